@@ -1,0 +1,10 @@
+using GALRALIX.Lib.Utils;
+
+namespace GALRALIX.DT.Lib1.DO.Signal
+{
+    public class DSArrayListEvent : DSArrayList<IDTEvent>
+    {
+        public DSArrayListEvent() : base() { }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALRALIX.Lib.Ctrl.Graphic.Data
+{
+    public enum DSGVModelDataStatus
+    {
+        Normal = 0,
+    }
+}

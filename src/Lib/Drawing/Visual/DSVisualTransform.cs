@@ -1,0 +1,32 @@
+namespace GALRALIX.Lib.Drawing.Visual
+{
+    /*
+     * Модификаторы трансформации
+     */
+    public class DSVisualTransform
+    {
+    /*
+     * Отступы
+     */
+        public DSThickness Padding;
+
+        /*
+         * Измерение пространства
+         */
+        public DSSize Scale;
+
+        /*
+         * Параметры модификации шрифта
+         */
+        public double FontScale= 1;//если шрифт какого-то элемента уже изменился на предыдущих модификаторов
+
+        /*
+         * Режим трансформации 
+         */
+        public int SizeType = DSTransformSizeType.BySelf;
+
+        public DSVisualTransform()
+        {
+        }
+    }
+}
