@@ -17,28 +17,8 @@ namespace GALRALIX.DT.Proc
     /// This class sets up the sleep-event output channel and the filters it needs on channels_info.
     /// It chooses heart-rate, airflow and effort-belt inputs by availability.
     /// </summary>
-    public class DTHRContinuesEngine : DTObjectBase
+    public partial class DTHRContinuesEngine : DTObjectBase
     {
-        /// <summary>
-        /// This must be set to true before Init_SleepEvents is called, otherwise the method returns
-        /// -1 and does nothing.
-        /// </summary>
-        public bool Enable_SleepEvents = false;
-
-        /// <summary>
-        /// channels_info must be set before Init_SleepEvents is called, because every step reads or
-        /// writes its tables.
-        /// </summary>
-        public DT.Lib2.Collect.DTHWDeviceChannelsInfo channels_info;
-        public double data_chunk_size_sec;
-
-        public DSHashtable<DTBeatToBeatFilter> filters;
-
-        //---------------------------------------------------------- 
-        private string hr_ch;
-        private string respiration_flow_ch;
-        private string respiration_effort_belt_ch;
-        private string respiration_effort_belt2_ch;
 
         //---------------------------------------------------------- 
         public virtual int Init_SleepEvents()

@@ -13,33 +13,8 @@ using GALRALIX.DT.Proc.Ca;
 
 namespace GALRALIX.DT.Proc
 {
-    public class DTHRContinuesEngine : DTObjectBase
+    public partial class DTHRContinuesEngine : DTObjectBase
     {
-        public bool Enable_HRV = false;
-        public bool Enable_HRV_CWT = false;
-        public bool Enable_HRV_Spectogram = false;
-        public bool Enable_SleepStages = false;
-
-        public double TimeStart = 0;
-        public DTQRSSettings channel_ecg_rrstate = null;
-        public DTQRSSettings channel_pl_rrstate = null;
-
-        /// <summary>
-        /// Holds the last 20 raw stage codes, newest first. They are used for majority smoothing
-        /// and kept between calls.
-        /// </summary>
-        private int[] sleep_stage_buffer = new int[20];
-
-        public bool ContinuesMode = false;
-        public double TimeMax = 0;
-        public int QRS_Detection_Mode = 0;
-
-        public double SignalOffLimit = 300; // sec
-
-        public DTHWDeviceChannelsInfo channels_info = null;
-
-        public double expire_time_sleep_events = 600; // sec
-        public double expire_time_hrv = 60; // sec
 
         /// <summary>
         /// Computes HRV measures and raw sleep-stage codes every 10 samples from the last processed

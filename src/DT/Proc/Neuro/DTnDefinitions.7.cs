@@ -13,7 +13,7 @@ using GALRALIX.Lib.Debug;
 
 namespace GALRALIX.DT.Proc.Neuro
 {
-    public static class DTnDefinitions
+    public static partial class DTnDefinitions
     {
         #region EEG
 

@@ -7,7 +7,7 @@ using GALRALIX.Lib.Utils;
 namespace GALRALIX.DT.Proc.Neuro
 {
     // Definitions 
-    public static class DTnDefinitions
+    public static partial class DTnDefinitions
     {
         /// <summary>
         /// Global mutable settings shared across the app. They have no synchronization, so writes
