@@ -669,7 +669,7 @@ namespace GALRALIX.DT.Proc
         /// The base filter holds no delayed samples, so nothing is emitted. Only the last index is
         /// stepped back by one, or set to 0 when it is -1.
         /// </summary>
-        public virtual (IList<double> output, long input_last_index1, long count, long out_offset1) Flush(long input_last_index = -1, long in_offset = 0, IList<double> output = null, long out_offset = 0)
+        public virtual (IList<double>, long, long, long) Flush(long input_last_index = -1, long in_offset = 0, IList<double> output = null, long out_offset = 0)
         {
 
             if (input_last_index == -1)

@@ -141,7 +141,7 @@ namespace GALRALIX.DT.Proc
 
                     double[] rrarray = DTCaHRV.GetCleanRR_Array(dtch,
                         dtch.ch_cattype == DTChCatType.HeartRate,
-                        skip_insert_dots: false,
+                        false,
                         QRS_Detection_Mode,
                         cwt_index0,
                         cwt_length,
@@ -190,7 +190,7 @@ namespace GALRALIX.DT.Proc
                     // Requests the 128 samples ending at i. The returned array may be shorter when
                     // samples are removed during cleaning.
                     double[] rr_array = DTCaHRV.GetCleanRR_Array(dtch, dtch.ch_cattype == DTChCatType.HeartRate,
-                        skip_insert_dots: false,
+                        false,
                         QRS_Detection_Mode,
                         i - 128,
                         128,
@@ -600,8 +600,8 @@ namespace GALRALIX.DT.Proc
                 var dtch = new DTChannel();
                 dtch.frequency = 1;
                 dtch.DataType = DSDataType.UInt16;
-                this.SetupChannelData(dtch, this.data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
-                dtch.initDataWithBuffer(300);
+                SetupChannelData(dtch, this.data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
+                dtch.initDataWithBuffer(300, 0);
 
                 dtch.ch_cattype = DTChCatType.Events;
                 dtch.ch_type1 = 2;
@@ -721,7 +721,7 @@ namespace GALRALIX.DT.Proc
                         }
 
                         // Links the previous beat to this one before the new beat is queued.
-                        var last1 = last_qrs_list.GetLast();
+                        var last1 = last_qrs_list.GetLast(0);
                         if (last1 != null)
                         {
                             last1.rrNext = i;
@@ -973,8 +973,8 @@ namespace GALRALIX.DT.Proc
                 var dtch = new DTChannel();
                 dtch.frequency = 1;
                 dtch.DataType = DSDataType.UInt16;
-                this.SetupChannelData(dtch, this.data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
-                dtch.initDataWithBuffer(300);
+                SetupChannelData(dtch, this.data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
+                dtch.initDataWithBuffer(300, 0);
 
                 dtch.ch_cattype = DTChCatType.Events;
 

@@ -43,7 +43,7 @@ namespace GALRALIX.DT.Proc
                 ch2.DataType = DSDataType.UInt16;
                 SetupChannelData(ch2, data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
                 ch2.ch_cattype = GALRALIX.DT.Lib1.DO.DTChCatType.Events;
-                ch2.ch_type1 = Convert.ToInt32(ChannelType1.sleep_events);
+                ch2.ch_type1 = Convert.ToInt32(DTChType.Ch_Events_Sleep);
                 ch2.status = 0;
                 ch2.XStart = 0;
                 ch2.XStep = 1;

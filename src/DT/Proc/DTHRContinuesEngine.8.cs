@@ -1,5 +1,4 @@
 using GALRALIX.Lib.Utils;
-using GALRALIX.Math;
 using GALRALIX.DT.Lib1;
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Base;

@@ -125,7 +125,7 @@ namespace GALRALIX.DT.Proc
 
         public DT.Lib2.Collect.DTHWDeviceChannelsInfo channels_info = new DTHWDeviceChannelsInfo();
 
-        public DSHashtable<DT.Lib2.Base.DTBeatToBeatFilter>filters = new DSHashtable<DTBeatToBeatFilter>();      // hr computation filters
+        public DSHashtable<DTBeatToBeatFilter>filters = new DSHashtable<DTBeatToBeatFilter>();      // hr computation filters
         public DSHashtable<IDTQFilter>filters2 = new DSHashtable<IDTQFilter>();  // filters to drive raw signal
 
         double WHR = 0.83;

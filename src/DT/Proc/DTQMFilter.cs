@@ -137,7 +137,7 @@ namespace GALRALIX.DT.Proc
                     if (qfilter != null)
                     {
                         IList<double> output_values = qfilter.Calculate(input_index_start, input[i], length, out filter_offset, in_offset, false, null);
-                        result[i] = output_values.ToDoubleArray();
+                        result[i] = DSConvert.ToDoubleArray(output_values);
                     }
                 }
                 // Both counters move by the whole block at once. Sample-by-sample mode instead
@@ -231,7 +231,7 @@ namespace GALRALIX.DT.Proc
                             // The filter reports how many samples its output lags the input. In
                             // the loop below, each output sample is written that many positions
                             // earlier.
-                            double[] output_values = qfilter.Calculate(input_index_start, channel_input, length, out filter_offset_value, in_offset).ToDoubleArray();
+                            double[] output_values = DSConvert.ToDoubleArray(qfilter.Calculate(input_index_start, channel_input, length, out filter_offset_value, in_offset));
                             // output must be non-null and have at least as many channels as input.
                             // It is indexed by position without a check.
                             DTChannel channel_output = output[i];
@@ -351,7 +351,7 @@ namespace GALRALIX.DT.Proc
 
 
         //we will call FlushM when it is the end off all input dataset
-        public virtual (double[][]flushed_values, long input_last_index, long out_offset, long flushed_length ) FlushM(long input_last_index = -1, long in_offset = 0)
+        public virtual (double[][], long, long, long) FlushM(long input_last_index = -1, long in_offset = 0)
         { 
 
             // -1 means "use the stored last index". Any other value is treated as one past the
@@ -372,7 +372,7 @@ namespace GALRALIX.DT.Proc
 
 
         //we will call FlushN when it is the end off all input dataset
-        public virtual (DTChannelList flushed_output, long input_last_index, long out_offset, long flushed_length) FlushN(DTChannelList output, long input_last_index = -1, long in_offset = 0,long out_offset = 0)
+        public virtual (DTChannelList, long, long, long) FlushN(DTChannelList output, long input_last_index = -1, long in_offset = 0,long out_offset = 0)
         {
             if (input_last_index == -1)
             {

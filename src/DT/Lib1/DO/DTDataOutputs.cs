@@ -78,6 +78,12 @@ namespace GALRALIX.DT.Lib1.DO
         Respiration = 60,
         Stimulator = 61,        // Stimulator
         NeuroFeedback = 62,
+        // Named by the channel views and the label import, with no other code: numbered on.
+        ART = 63,
+        TCO2 = 64,
+        R = 65,
+        Numeric1D = 66,
+        Sensor3D = 67,
 
         // output channels 
         DTParam = 100,  // internal DT output parameters: DT_HRV_Short_Report

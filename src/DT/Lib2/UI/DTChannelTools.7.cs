@@ -286,7 +286,7 @@ namespace GALRALIX.DT.Lib2.UI
                     chBits.data.Dispose();
                 }
             }
-            else if (mData.ChCatType == (long)DTChCatType.BP || mData.ChCatType == (long)DTChCatType.DopplerWave)
+            else if (mData.ChCatType == (long)DTChCatType.BloodPressure || mData.ChCatType == (long)DTChCatType.DopplerWave)
             {
                 mData.Data1Size = (long)mData.DataSize;
                 for (int i = 0; i < mData.DataSize; i++)
@@ -384,7 +384,7 @@ namespace GALRALIX.DT.Lib2.UI
                             chBits.VStart = 0;
                             chBits.VStep = 1;
                             chBits.SetInvalidValue(0, 0, 0);
-                            if (mData.ChCatType == (long)DTChCatType.BP)
+                            if (mData.ChCatType == (long)DTChCatType.BloodPressure)
                             {
                                 // BP traces go through ProcessPWV1 and Doppler traces through
                                 // ProcessDopplerWave1. Both write their tags into chBits.
@@ -435,7 +435,7 @@ namespace GALRALIX.DT.Lib2.UI
                         chBits.VStart = 0;
                         chBits.VStep = 1;
                         chBits.SetInvalidValue(0, 0, 0);
-                        if (mData.ChCatType == (long)DTChCatType.BP)
+                        if (mData.ChCatType == (long)DTChCatType.BloodPressure)
                         {
                             await ((DTRpBeatToBeatBase)GetMivoNexObject("DTRpBeatToBeat")).ProcessPWV1(ch, 0, (int)ch.GetSize(), chBits);
                         }
@@ -637,7 +637,7 @@ namespace GALRALIX.DT.Lib2.UI
                     gBrushes[81] = gBrushes[80];
                 }
             }
-            else if (ch_cattype == (int)DTChCatType.BP || ch_cattype == (int)DTChCatType.DopplerWave)
+            else if (ch_cattype == (int)DTChCatType.BloodPressure || ch_cattype == (int)DTChCatType.DopplerWave)
             {
                 gBrushes = new DSBrushList(100);
                 gBrushes.IsShared = true;

@@ -830,7 +830,7 @@ namespace GALRALIX.DT.Lib2.UI
             {
                 MemorySaveEnable = true;
             }
-            if (settings.PrimaryChType == DTChCatType.BREATH && mMachine.ViewTime >= 10.0)
+            if (settings.PrimaryChType == DTChCatType.Breathing && mMachine.ViewTime >= 10.0)
             {
                 MemorySaveEnable = true;
             }
@@ -850,11 +850,11 @@ namespace GALRALIX.DT.Lib2.UI
 
                 // EEG channels are shown only when the primary type is Undef or EEG. Other types
                 // are shown only when the primary type is Undef or equals their own.
-                if (ch != null && ch.ch_cattype == DTChCatType.EEG && settings.PrimaryChType != DTChCatType.Undef && settings.PrimaryChType != DTChCatType.EEG)
+                if (ch != null && ch.ch_cattype == DTChCatType.EEG && settings.PrimaryChType != DTChCatType.Unknown && settings.PrimaryChType != DTChCatType.EEG)
                 {
                     continue;
                 }
-                if (ch != null && ch.ch_cattype != DTChCatType.EEG && settings.PrimaryChType != DTChCatType.Undef && settings.PrimaryChType != ch.ch_cattype)
+                if (ch != null && ch.ch_cattype != DTChCatType.EEG && settings.PrimaryChType != DTChCatType.Unknown && settings.PrimaryChType != ch.ch_cattype)
                 {
                     continue;
                 }
@@ -972,7 +972,7 @@ namespace GALRALIX.DT.Lib2.UI
                         double clearError = (ScaleMax - ScaleMin) / 200.0;
 
                         double Ajust = 0;
-                        if (ch == null || ch.ch_cattype == DTChCatType.Undef)
+                        if (ch == null || ch.ch_cattype == DTChCatType.Unknown)
                         {
                             Ajust = (ScaleMax - ScaleMin) * 0.3;
                             clearError += (ScaleMax - ScaleMin) * 0.15;
@@ -1016,7 +1016,7 @@ namespace GALRALIX.DT.Lib2.UI
                             gv[i].SetVClearError(qStart, ScaleMin2, ScaleMax2, clearError);
                         }
 
-                        if (ch != null && (ch.ch_cattype == DTChCatType.SpO2 || ch.ch_cattype == DTChCatType.PLETH || ch.ch_cattype == DTChCatType.BPM))
+                        if (ch != null && (ch.ch_cattype == DTChCatType.SPO2 || ch.ch_cattype == DTChCatType.PL || ch.ch_cattype == DTChCatType.HeartRate))
                         {
                             gv[i].ViewCenterBarType = 1;
                             // The centre bar is drawn at 95, or at 97 when the view spans more
@@ -1055,7 +1055,7 @@ namespace GALRALIX.DT.Lib2.UI
                         gv[i].VScaleTextLast = (false);
                         if (ch != null)
                         {
-                            if (ch.ch_cattype == DTChCatType.SpO2)
+                            if (ch.ch_cattype == DTChCatType.SPO2)
                             {
                                 // SpO2 uses a fixed 40–110 scale and BPM uses 60–110. These
                                 // replace the computed range and are used by the data providers
@@ -1065,12 +1065,12 @@ namespace GALRALIX.DT.Lib2.UI
                                 gv[i].VScaleTextFirst = true;
                                 gv[i].VScaleTextLast = true;
                             }
-                            else if (ch.ch_cattype == DTChCatType.PLETH)
+                            else if (ch.ch_cattype == DTChCatType.PL)
                             {
                                 gv[i].VScaleTextFirst = true;
                                 gv[i].VScaleTextLast = true;
                             }
-                            else if (ch.ch_cattype == DTChCatType.BPM)
+                            else if (ch.ch_cattype == DTChCatType.HeartRate)
                             {
                                 ScaleMax = 110.0;
                                 ScaleMin = 60.0;
@@ -1156,7 +1156,7 @@ namespace GALRALIX.DT.Lib2.UI
                 }
 
 
-                if (color_mode > 1 && ch != null && ch.ch_cattype == DTChCatType.SpO2)
+                if (color_mode > 1 && ch != null && ch.ch_cattype == DTChCatType.SPO2)
                 {
                     // For SpO2 this looks up a type 2 provider. A newly created one is given type
                     // 1 and 30 seconds of samples.

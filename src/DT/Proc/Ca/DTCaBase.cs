@@ -117,7 +117,7 @@ namespace GALRALIX.DT.Proc.Ca
         /// Code 0 resets, and so does the first error. A later nonzero error overwrites the code,
         /// appends its text after a space and sets the result's status to 0.
         /// </summary>
-        public void SetError(long e, string eS)
+        public void SetError(long e, string eS = "")
         {
             if (e == 0 || this.Error == 0)
             {

@@ -1286,7 +1286,7 @@ namespace GALRALIX.DT.Proc.Ca
                 chEcg.VStep = ch.VStep;
                 chEcg.XStart = ch.XStart;
                 chEcg.VStart = ch.VStart;
-                chEcg.SetInvalidValue();
+                chEcg.SetInvalidValue(0, 0, 0);
                 // Past 720000 samples the marker channel is created with a chunked buffer rather
                 // than one block.
                 if (ch.GetSize() != chEcg.GetSize())

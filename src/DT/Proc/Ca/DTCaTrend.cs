@@ -264,7 +264,7 @@ namespace GALRALIX.DT.Proc.Ca
 
             if (res.Events == null)
             {
-                res.Events = new Lib.Utils.DSArrayList<Results.DTDOTrendEvent>();
+                res.Events = new DSArrayList<Results.DTDOTrendEvent>();
             }
 
             // The event is added before its HR average is computed. Values outside 40 to 220 are
@@ -994,7 +994,7 @@ namespace GALRALIX.DT.Proc.Ca
 
             //---- temp_ch ----
             Lib1.DO.Signal.DTChannel ffttemp_ch = new Lib1.DO.Signal.DTChannel();
-            ffttemp_ch.DataType = Lib.Utils.DSDataType.Double64;
+            ffttemp_ch.DataType = DSDataType.Double64;
             ffttemp_ch.initData(len);
 
             // Each value has the window mean subtracted, so bin 0 does not dominate the spectrum.

@@ -10,7 +10,7 @@ namespace GALRALIX.DT.Proc.Neuro
         /// <summary>
         /// Returns 100, meaning full quality, whatever channel or threshold is passed.
         /// </summary>
-        public static double CheckEEGChannelsQuality(DTChannel ch, int mode, DSRange range = null, DTChannel ch_raw = null, double max_threshold = 0)
+        public static double CheckEEGChannelsQuality(DTChannel ch, int mode = 0, DSRange range = null, DTChannel ch_raw = null, double max_threshold = 0)
         {
             return 100;
         }

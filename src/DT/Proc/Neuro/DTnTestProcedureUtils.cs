@@ -421,7 +421,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                     DTnTestStep ts = new DTnTestStep();
                                     ts.Duration = 0.7;
                                     ts.Image = "CheckerBoard2";
-                                    ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPCheckerBoard;
+                                    ts.AnnotationType = (int)DTAnnotationType.ERP_V_CheckerBoard;
                                     testprocedure.Items.Add(ts);
                                 }
                                 {
@@ -461,7 +461,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                     ts.Image = "no";
                                     ts.Sound = "Brown_Noise";
                                     ts.SoundOutMode = p_SoundOutMode;
-                                    ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPBrownNoise;
+                                    ts.AnnotationType = (int)DTAnnotationType.ERP_A_BrownNoise;
                                     testprocedure.Items.Add(ts);
                                 }
                                 {
@@ -552,7 +552,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts = new DTnTestStep();
                                 ts.Duration = 0.7;
                                 ts.Image = "CircleBlueBig";
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPTarget1;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_CircleBlue;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -561,7 +561,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts = new DTnTestStep();
                                 ts.Duration = 0.7;
                                 ts.Image = "CircleBlueSmall";
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPTarget2;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_CircleBlueSmall;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -570,7 +570,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts = new DTnTestStep();
                                 ts.Duration = 0.7;
                                 ts.Image = "CheckerBoard2";
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPCheckerBoard;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_CheckerBoard;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -581,7 +581,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts.Image = "no";
                                 ts.Sound = "Brown_Noise";
                                 ts.SoundOutMode = p_SoundOutMode;
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPBrownNoise;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_A_BrownNoise;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -725,7 +725,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                     ts.Image = "no";
                                     ts.Sound = "AlertLow";
                                     ts.SoundOutMode = p_SoundOutMode;
-                                    ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPAlertLow;
+                                    ts.AnnotationType = (int)DTAnnotationType.ERP_A_AlertNoise;
                                     testprocedure.Items.Add(ts);
                                 }
                                 {
@@ -853,7 +853,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts.Image = "no";
                                 ts.Sound = "AlertLow";
                                 ts.SoundOutMode = p_SoundOutMode;
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPAlertLow;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_A_AlertNoise;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -864,7 +864,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts.Image = "no";
                                 ts.Sound = "Pink_Noise";
                                 ts.SoundOutMode = p_SoundOutMode;
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPPinkNoise;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_A_PinkNoise;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -1115,7 +1115,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                     DTnTestStep ts = new DTnTestStep();
                                     ts.Duration = 0.7;
                                     ts.Image = "CheckerBoard2";
-                                    ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPCheckerBoard;
+                                    ts.AnnotationType = (int)DTAnnotationType.ERP_V_CheckerBoard;
                                     testprocedure.Items.Add(ts);
                                 }
                                 {
@@ -1211,7 +1211,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 // left off. The images cycle through all nine of each, in list
                                 // order.
                                 ts.Image = vegetables[vx++];
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPVisualTarget;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_Vegetable;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -1220,7 +1220,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts = new DTnTestStep();
                                 ts.Duration = 0.7;
                                 ts.Image = fruits[fx++];
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPVisualNonTarget;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_Fruit;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -1229,7 +1229,7 @@ namespace GALRALIX.DT.Proc.Neuro
                                 ts = new DTnTestStep();
                                 ts.Duration = 0.7;
                                 ts.Image = "CheckerBoard2";
-                                ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPCheckerBoard;
+                                ts.AnnotationType = (int)DTAnnotationType.ERP_V_CheckerBoard;
                                 testprocedure.Items.Add(ts);
                             }
 
@@ -1316,7 +1316,7 @@ namespace GALRALIX.DT.Proc.Neuro
                             DTnTestStep ts = new DTnTestStep();
                             ts.Duration = 0.7;
                             ts.PhoticFrequency = 200;
-                            ts.AnnotationType = (int)DTAnnotationType.EEG_Activity_ERPPhoticFlash;
+                            ts.AnnotationType = (int)DTAnnotationType.ERP_A_Photic;
                             testprocedure.Items.Add(ts);
 
                             // The first flash step gets a black background with no image or text.

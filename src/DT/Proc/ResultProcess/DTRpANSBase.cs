@@ -131,7 +131,7 @@ namespace GALRALIX.DT.Proc.ResultProcess
                 if (test_search != DTTestType.Unknown && test != test_search) continue;
                 // Each segment spans AStartTime to AStartTime plus ADuration in seconds. Steps
                 // whose slice is empty are dropped.
-                DTChannelList channels_slice = signal_single2.Channels.GetSlice(new DSRange() { From = procedure.AStartTime, To = procedure.AStartTime + procedure.ADuration, Units = DSTimeUnits.Second });
+                DTChannelList channels_slice = signal_single2.Channels.GetSlice(new DSRange() { From = procedure.AStartTime, To = procedure.AStartTime + procedure.ADuration, Units = DSUnits.UnitsSec });
                 if (channels_slice == null || channels_slice.Count <= 0) continue;
 
                 DTSignal signal_new = new DTSignal();

@@ -1,3 +1,5 @@
+using GALRALIX.Lib.Utils;
+
 namespace GALRALIX.DT.Lib1.DO.Collect;
 
 /// <summary>

@@ -175,6 +175,16 @@ namespace GALRALIX.DT.Lib1.DO.Collect
     /// </summary>
     public class DTDOCollectOptHW10 : DTDOCollectOptHW6Base
     {
+        /// <summary>
+        /// Blood-pressure sources that DTCollectManager accepts in chBPType. They are the four
+        /// codes UpdateDeviceTypeCh sets: 1 finger cuff (the DeviceType1 2 case), 2 BpCuffHead,
+        /// 3 BpCuffArmHead (the default), 4 BpCuffArm.
+        /// </summary>
+        public const int TEST_HW10_CHANNEL_BP_DARNITSA = 1;
+        public const int TEST_HW10_CHANNEL_BP_COMPUTER = 2;
+        public const int TEST_HW10_CHANNEL_BP_INTERNAL = 3;
+        public const int TEST_HW10_CHANNEL_BP_ANDUA767BT = 4;
+
         public DTDOCollectOptHW10()
         {
             DeviceType = DTHWType.HW10A;

@@ -1,3 +1,6 @@
+using GALRALIX.Lib.Utils;
+using GALRALIX.DT.Lib2.Base;
+
 namespace GALRALIX.DT.Lib1.DO.Collect;
 
 /// <summary>

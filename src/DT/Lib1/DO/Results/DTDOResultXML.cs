@@ -3035,7 +3035,7 @@ namespace GALRALIX.DT.Lib1.DO.Results
                 data = AddItem(output_mode, data, testCode, "TrainingPowerIndex", 1, "Training Power Index", step, (res.TrainingPowerIndex).ToString(), "");
                 data = AddItem(output_mode, data, testCode, "TrainingCapacityIndex", 1, "Training Capacity Index", step, (res.TrainingCapacityIndex).ToString(), "");
 
-                DTDOYVTResult v;
+                DTDOHRVPlusResultBase v;
 
                 v = res.RestingResult;
                 v = res.Squat15Result;

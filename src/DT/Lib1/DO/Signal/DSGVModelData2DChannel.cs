@@ -340,7 +340,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 if (dataType == DSDataType.ChData)
                 {
-                    dataYSize = dataCH.GetSizeY();
+                    dataYSize = dataCH.GetLength(1);
                 }
                 return dataYSize;
             }
@@ -360,7 +360,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 dataCH = value;
                 if (dataCH != null)
                 {
-                    dataYSize = dataCH.GetSizeY();
+                    dataYSize = dataCH.GetLength(1);
                     dataXSize = (long)(dataCH.GetSize(0) / dataXScale);
                 }
                 else

@@ -284,7 +284,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 if (dataType == DSDataType.ChData)
                 {
-                    dataYSize = dataCH.GetSizeY();
+                    dataYSize = dataCH.GetLength(1);
                 }
                 return dataYSize;
             }
@@ -304,7 +304,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 if (dataType == DSDataType.ChData)
                 {
-                    dataZSize = dataCH.GetSizeZ();
+                    dataZSize = dataCH.GetLength(2);
                 }
                 return dataZSize;
             }
@@ -324,8 +324,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 dataCH = value;
                 if (dataCH != null)
                 {
-                    dataYSize = dataCH.GetSizeY();
-                    dataZSize = dataCH.GetSizeZ();
+                    dataYSize = dataCH.GetLength(1);
+                    dataZSize = dataCH.GetLength(2);
                     dataXSize = (long)(dataCH.GetSize(0) / dataXScale);
                 }
                 else

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GALRALIX.DT.Lib2.Base;
-using GALRALIX.Device.Devices.Bits;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Utils;
 using GALRALIX.Util;

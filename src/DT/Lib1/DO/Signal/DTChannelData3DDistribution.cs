@@ -385,7 +385,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
         }
 
-        public Array CopyToArray(double[,,] a)
+        public double[,,] CopyToArray(double[,,] a)
         {
             lock (thisLock)
             {

@@ -289,7 +289,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
 
             // The language comes from the global app context, not from the patient, so the same
             // patient can serialize differently on different devices.
-            stpat += "<language>" + XmlText(MivoNexContext.Global.Properties.GetLanguage()?.ToString()) + "</language>";
+            stpat += "<language>" + XmlText(MivoNexContext.Global.Properties.GetLanguage().ToString()) + "</language>";
 
             stpat += "</patient_info>\n";
 

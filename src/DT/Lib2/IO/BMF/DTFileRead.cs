@@ -1733,23 +1733,23 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
 			s=s.Replace("-LE", "").Replace("-REF", "").Replace("-AVE", "");
 			string ss = "";
-			ss = "Dist"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Dist;
+			ss = "Dist"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Distance;
 			ss = "Area"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Area;
 			ss = "Vol"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Volume;
 			ss = "Dur"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Duration;
 
-			ss = "Vel"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Airspeed;
+			ss = "Vel"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Speed;
 			ss = "Mass"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Mass;
 			ss = "Angle"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Angle;
-			ss = "%"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Percent;
+			ss = "%"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Percentage;
 
 			ss = "Value"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.R;
-			ss = "Resp"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Resp;
-			ss = "SaO2"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.SaO2;
-			ss = "SpO2"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.SaO2;
+			ss = "Resp"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Respiration;
+			ss = "SaO2"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.SPO2;
+			ss = "SpO2"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.SPO2;
 			ss = "Light"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Light;
 			ss = "Sound"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Sound;
-			ss = "Event"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Event;
+			ss = "Event"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Events;
 			ss = "Unknown"; if (s.IndexOf(ss) >= 0) ch_cattype = (int)DTChCatType.Unknown;
 
 			s=s.ToUpper();

@@ -3237,27 +3237,27 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                 db_device = new DTDBDevice();
                 if (measurementinfo.hw_sn?.IndexOf("09S3") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_3_32ch;
+                    db_device.hardware = (int)DTHWType.HW9S3;
                 }
                 else if (measurementinfo.hw_sn?.IndexOf("09S2") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_2_EEG;
+                    db_device.hardware = (int)DTHWType.HW9S2;
                 }
                 else if (measurementinfo.hw_sn?.IndexOf("09N") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_21_EEG_NEW;
+                    db_device.hardware = (int)DTHWType.HW9N;
                 }
                 else if (measurementinfo.hw_sn?.IndexOf("09E") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_2;
+                    db_device.hardware = (int)DTHWType.HW9E;
                 }
                 else if (measurementinfo.hw_sn?.IndexOf("09A") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_NR;
+                    db_device.hardware = (int)DTHWType.HW9A;
                 }
                 else if (measurementinfo.hw_sn?.IndexOf("09") >= 0)
                 {
-                    db_device.hardware = (int)DTHWType.EllaVik_NR;
+                    db_device.hardware = (int)DTHWType.HW9A;
                 }
                 db_device.hw_sn = measurementinfo.hw_sn;
                 db_device.test = (int)measurementinfo.test;

@@ -1,0 +1,90 @@
+namespace GALRALIX.DT.Lib1.DO
+{
+    // Constant holders that the Lib2 pages and collectors name in GALRALIX.DT.Lib1.DO. Numbers come
+    // from the code that reads them, as noted at each one; where none does, members are numbered
+    // in order and must be stored by name.
+
+    public static class DTDO
+    {
+        /// <summary>
+        /// How a list page handles the chosen item (OnItemSelectMode / NavigationType). As on the
+        /// other list pages, 2 returns the choice to the caller and 3 opens the item's page; 0 to 6
+        /// are taken by those pages, so Insert and Delete follow them.
+        /// </summary>
+        public static class DataRender
+        {
+            public const int Service = 2;
+            public const int Edit = 3;
+            public const int Insert = 7;
+            public const int Delete = 8;
+        }
+    }
+
+    /// <summary>
+    /// Collector state (DTCollectBase.processStatus: 0 stop, 1 initialisation, 2 processing,
+    /// 3 cancel, 4 error).
+    /// </summary>
+    public static class DataCollectStatus
+    {
+        public const int OK = 0;
+        public const int INIT = 1;
+        public const int COLLECT = 2;
+        public const int ERROR = 4;
+    }
+
+    /// <summary>
+    /// Event and alert state (DTDBAlert/DTEvent Status); 0 or below is not a live event.
+    /// </summary>
+    public enum DTEventStatus
+    {
+        New = 1,
+        Silent = 2,
+        Closed = 3,
+        Cancelled = 4,
+        Rejected = 5,
+    }
+
+    /// <summary>
+    /// Alert severity, level 1 to 4.
+    /// </summary>
+    public enum DTEventAlertSeverenessLevel
+    {
+        Level1 = 1,
+        Level2 = 2,
+        Level3 = 3,
+        Level4 = 4,
+    }
+
+    /// <summary>
+    /// Result of a signal context's check of a measurement.
+    /// </summary>
+    public enum DTContextError
+    {
+        OK = 0,
+        NotAppropriateMeasurement = 1,
+    }
+}
+
+namespace GALRALIX.DT.Lib1.DO.Device
+{
+    /// <summary>
+    /// Collector state as DTCollectBase.processStatus holds it (4 is error).
+    /// </summary>
+    public static class DTProcessStatus
+    {
+        public const int Failed = 4;
+    }
+}
+
+namespace GALRALIX.DT.Lib1.DO.Collect
+{
+    /// <summary>
+    /// Refresh level of a device channel (DTChannel.hwremote_level, 1 main to 4 detail).
+    /// </summary>
+    public enum DTHWRemoteLevelType
+    {
+        Level1_Main = 1,
+        Level3_Extended = 3,
+        Level4_Detail = 4,
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using GALRALIX.DT.Proc.Maths;
+using Xunit;
+
+namespace DT.Tests
+{
+    public class Lib1ProcTests
+    {
+        // The channel view's mains filter (DTChannelTools.AutoFilterChannel) runs this notch at
+        // 50 Hz on the shown samples: the mains tone must go and the slow wave stay.
+        [Fact]
+        public void NotchRemovesTheMainsToneAndKeepsTheSignal()
+        {
+            const int fs = 500, n = 2000;
+            var data = new List<double>();
+            for (int i = 0; i < n; i++)
+                data.Add(Math.Sin(2 * Math.PI * 5 * i / fs) + Math.Sin(2 * Math.PI * 50 * i / fs));
+
+            new DTDSPFilters().IIR_Filter_Notch(data, data.Count, fs, 50, 0);
+
+            for (int i = 1000; i < n; i++)
+                Assert.InRange(data[i] - Math.Sin(2 * Math.PI * 5 * i / fs), -0.05, 0.05);
+        }
+    }
+}
