@@ -109,7 +109,7 @@ namespace Server
 		readonly object gate = new object();
 		readonly string dataDir;
 		readonly List<User> users = new List<User>();
-		readonly Dictionary<string, User> sessions = new Dictionary<string, User>();
+		readonly OrderedDictionary<string, User> sessions = new OrderedDictionary<string, User>();
 		readonly ServerData data = new ServerData();
 
 		public int Port { get; }
@@ -267,6 +267,7 @@ namespace Server
 			return attr ? s.Replace("\"", "&quot;") : s;
 		}
 
+		static string H(string s) { return WebUtility.HtmlEncode(s ?? ""); }
 		static string Reply(string content) { return Header + "<response>" + content + "</response>"; }
 		static string Error(int id, string text) { return Header + "<response><ERROR ID=\"" + id + "\">" + X(text) + "</ERROR></response>"; }
 		static string Now() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
@@ -460,6 +461,8 @@ namespace Server
 					{
 						sid = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 						sessions[sid] = u;
+						// The app logs in again before nearly every call: a user keeps his 20 latest sessions.
+						foreach (string old in sessions.Where(x => x.Value == u).Select(x => x.Key).SkipLast(20).ToList()) sessions.Remove(old);
 					}
 					return Reply(UserXml(u, sid));
 				case "patient_edit":
@@ -552,6 +555,7 @@ namespace Server
 			bool edit = ep.EndsWith("_edit") || ep.EndsWith("_add") || ep.EndsWith("_add1");
 			string tbl = edit ? ep.Substring(0, ep.LastIndexOf('_')) : ep;
 			if (tbl == "session") tbl = "dt_session";
+			if (tbl.EndsWith("_list")) tbl = tbl.Substring(0, tbl.Length - 5);
 			if (!edit)
 			{
 				if (L(id) > 0) return (r = Find(tbl, id, u)) == null ? Error(4, char.ToUpperInvariant(tbl[0]) + tbl.Substring(1).Replace('_', ' ') + " not found.") : Reply(Render(tbl, r));
@@ -568,6 +572,7 @@ namespace Server
 			p.Remove("d_id");
 			Apply(tbl, r, p);
 			if (tbl == "alert") { r["name"] = r.GetValueOrDefault("alert_text") ?? ""; r.TryAdd("date", Now()); r["date_client"] = Now(); }
+			if (tbl == "alert_setting") r["name"] = r["@name"];
 			if (tbl == "user_clientdevice") r["udate"] = Now();
 			Save();
 			return Reply(Render(tbl, r));
@@ -598,22 +603,22 @@ namespace Server
 		{
 			string err;
 			User u = p.ContainsKey("session_id") || p.ContainsKey("logincode") || p.ContainsKey("username") ? Auth(p, out err) : null;
-			var sb = new StringBuilder("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" + X(page) + "</title></head><body>\n<h1>" + X(page) + "</h1>\n");
-			sb.Append(u != null ? "<p>Signed in as " + X(u.Name) + "</p>\n" : "<p>Not signed in.</p>\n");
+			var sb = new StringBuilder("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" + H(page) + "</title></head><body>\n<h1>" + H(page) + "</h1>\n");
+			sb.Append(u != null ? "<p>Signed in as " + H(u.Name) + "</p>\n" : "<p>Not signed in.</p>\n");
 			sb.Append("<table>\n");
 			foreach (var kv in p)
 				if (kv.Key != "pass" && kv.Key != "logincode" && kv.Key != "login_code" && kv.Key != "session_id")
-					sb.Append("<tr><th>" + X(kv.Key) + "</th><td>" + X(kv.Value) + "</td></tr>\n");
+					sb.Append("<tr><th>" + H(kv.Key) + "</th><td>" + H(kv.Value) + "</td></tr>\n");
 			sb.Append("</table>\n");
 			string table = ReportPages.GetValueOrDefault(page) ?? (p.ContainsKey("pid") ? "patient" : null);
 			Row r = u != null && table != null ? Find(table, p.GetValueOrDefault(p.ContainsKey("id") ? "id" : "pid") ?? "", u) : null;
 			if (r != null)
 			{
-				sb.Append("<h2>" + X(table) + " " + X(r["@id"]) + "</h2>\n<table>\n");
-				foreach (var kv in r) if (!kv.Key.StartsWith("~") && kv.Value.Length < 300) sb.Append("<tr><th>" + X(kv.Key) + "</th><td>" + X(kv.Value) + "</td></tr>\n");
+				sb.Append("<h2>" + H(table) + " " + H(r["@id"]) + "</h2>\n<table>\n");
+				foreach (var kv in r) if (!kv.Key.StartsWith("~") && kv.Value.Length < 300) sb.Append("<tr><th>" + H(kv.Key) + "</th><td>" + H(kv.Value) + "</td></tr>\n");
 				if (table == "measurement")
 					foreach (var v in T("measurement_parameter").Where(x => x["@measurement"] == r["@id"]))
-						sb.Append("<tr><th>" + X(v["@parameter_code"]) + "</th><td>" + X(v["vt"] != "" ? v["vt"] : v["vd"]) + "</td></tr>\n");
+						sb.Append("<tr><th>" + H(v["@parameter_code"]) + "</th><td>" + H(v["vt"] != "" ? v["vt"] : v["vd"]) + "</td></tr>\n");
 				sb.Append("</table>\n");
 			}
 			return sb.Append("</body></html>\n").ToString();

@@ -1,0 +1,68 @@
+using System.IO;
+using System.Threading.Tasks;
+using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.DB;
+using Xunit;
+
+namespace DT.Tests
+{
+	// The app's server data access (DTDBDataAccess) against the cloud-service stand-in of stubs/Server,
+	// reached through the DBWebServer preference.
+	public class ServerTests
+	{
+		static Server.ServerHost Start(string dir)
+		{
+			File.WriteAllText(Path.Combine(dir, "users.txt"), "anna secret7 2 37=1&38=1&TEST_HRVStressTest=1&budget_balance=20\nbob pw9 2 38=1\n");
+			var host = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+			MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", host.Url);
+			return host;
+		}
+
+		[Fact]
+		public async Task LoginThenPatientRoundTrip()
+		{
+			string dir = Directory.CreateTempSubdirectory("dt-server").FullName;
+			long id;
+			using (Start(dir))
+			{
+				var da = DTDBDataAccess.G(null);
+				DTDBUser user = await da.GetUser("anna", "secret7");
+				Assert.Equal(0, da.Error);
+				Assert.NotEqual("", user.sid);
+				Assert.Equal(1L, user.CheckPermission("38"));
+				Assert.Equal(1L, user.CheckPermission("TEST_HRVStressTest"));
+				Assert.Equal(20.0, user.budget_balance);
+
+				DTDBPatient saved = await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg", sex = 2 });
+				Assert.True(saved.ID > 0);
+				id = saved.ID;
+				var list = await da.GetPatients(0, 1, 0, 1, 0, 0, 0, 0, 0, 0, "Berg", 400, "name");
+				Assert.Contains(list, p => p.ID == id && p.firstname == "Eva");
+			}
+			// The records outlive the server: a new start on the same folder still holds the patient.
+			using (Start(dir))
+			{
+				var da = DTDBDataAccess.G(null);
+				await da.GetUser("anna", "secret7");
+				Assert.Equal("Berg", (await da.GetPatient(1, 2, id)).lastname);
+			}
+		}
+
+		[Fact]
+		public async Task WrongPasswordAndOtherUsersPatient()
+		{
+			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				var da = DTDBDataAccess.G(null);
+				Assert.Null(await da.GetUser("anna", "wrong"));
+				Assert.Equal(101, da.Error);
+
+				await da.GetUser("anna", "secret7");
+				long id = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
+				await da.GetUser("bob", "pw9");
+				Assert.Null(await da.GetPatient(1, 2, id));
+				Assert.Equal(104, da.Error);
+			}
+		}
+	}
+}
