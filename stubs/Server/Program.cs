@@ -100,6 +100,7 @@ namespace Server
 			["test_procedure"] = new Dictionary<string, string> { ["type1"] = "type1@id", ["cat"] = "cat@id", ["cat1"] = "cat1@id", ["action"] = "action@id" },
 			["organization"] = new Dictionary<string, string> { ["industry"] = "industry@id", ["sector"] = "sector@id" },
 		};
+		static readonly HashSet<string> Searched = new HashSet<string> { "@name", "@code", "firstname", "middlename", "lastname", "email", "mrn", "idn", "description", "alert_text", "hw_sn" };
 		// Table numbers of x_field_update / x_status_update, as the app's callers use them.
 		static readonly Dictionary<string, string> TableNumbers = new Dictionary<string, string> { ["56"] = "channel", ["61"] = "measurement", ["65"] = "signal", ["140"] = "alert", ["145"] = "texttemplate" };
 		static readonly Dictionary<string, string> ReportPages = new Dictionary<string, string> { ["u_result"] = "measurement", ["f_measurement_view"] = "measurement",
@@ -324,10 +325,12 @@ namespace Server
 				rows = rows.Where(r => r.TryGetValue(k, out string rv) && rv == v);
 			}
 			string search = p.GetValueOrDefault("search") ?? "";
-			if (search != "") rows = rows.Where(r => r.Values.Any(x => x.Length < 300 && x.Contains(search, StringComparison.OrdinalIgnoreCase)));
+			if (search != "") rows = rows.Where(r => r.Any(x => Searched.Contains(x.Key) && x.Value.Contains(search, StringComparison.OrdinalIgnoreCase)));
 			string dateKey = table == "patient" || table == "organization" ? "cdate" : "date";
 			if (DateTime.TryParse(p.GetValueOrDefault("sdate"), out var sd)) rows = rows.Where(r => DateTime.TryParse(r.GetValueOrDefault(dateKey) ?? r["cdate"], out var d) && d >= sd);
-			if (DateTime.TryParse(p.GetValueOrDefault("edate"), out var ed)) rows = rows.Where(r => DateTime.TryParse(r.GetValueOrDefault(dateKey) ?? r["cdate"], out var d) && d <= ed);
+			// An end date without a time takes in the whole day.
+			if (DateTime.TryParse(p.GetValueOrDefault("edate"), out var ed) && ed.TimeOfDay == TimeSpan.Zero) ed = ed.AddDays(1).AddTicks(-1);
+			if (ed != default) rows = rows.Where(r => DateTime.TryParse(r.GetValueOrDefault(dateKey) ?? r["cdate"], out var d) && d <= ed);
 			foreach (string f in new[] { "start_nb", "package_nb" })
 			{
 				if (p.TryGetValue("s" + f, out string a) && L(a) > 0) rows = rows.Where(r => L(r.GetValueOrDefault(f)) >= L(a));
