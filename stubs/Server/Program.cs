@@ -252,8 +252,7 @@ namespace Server
 				int h = s.IndexOf("\r\n\r\n", pos, StringComparison.Ordinal), next = h < 0 ? -1 : s.IndexOf("\r\n" + b, h + 4, StringComparison.Ordinal);
 				if (next < 0) break;
 				string headers = s.Substring(pos, h - pos);
-				int n = headers.IndexOf("name=\"", StringComparison.Ordinal);
-				string name = n < 0 ? "" : headers.Substring(n + 6, headers.IndexOf('"', n + 6) - n - 6);
+				string name = System.Text.RegularExpressions.Regex.Match(headers, "[;\\s]name=\"?([^\";\r\n]*)").Groups[1].Value;
 				byte[] part = body[(h + 4)..next];
 				if (headers.Contains("filename=")) file = part;
 				else p[name] = Encoding.UTF8.GetString(part);
