@@ -17,6 +17,7 @@ using PCLStorage;
 using GALRALIX.DT.Lib;
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib4;
+using GALRALIX.DT.DTMobileApp.Droid;
 
 namespace GALRALIX.DT
 {

@@ -385,6 +385,8 @@ namespace GALRALIX.DT.DTMobileApp.Droid {
             public const int trackball_container = 2131427511;
             
             public const int trial_message = 2131427512;
+            public const int tabs = 2131427513;
+            public const int toolbar = 2131427514;
         }
         
         /// <summary>Resource plurals</summary>

@@ -9,6 +9,12 @@ namespace GALRALIX.DT.DTMobileApp.Droid {
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
 	public partial class Resource {
 		
+		public partial class Style {
+			
+			public const int AppTheme = 2131689472;
+			public const int MainTheme = 2131689473;
+		}
+		
 		public partial class Styleable {
 			
 			public static int[] ActionBar = new int[] {

@@ -442,6 +442,7 @@ namespace GALRALIX.DT.DTMobileApp.Droid {
 			public const int EllaVikLanding_Feature = 2131165616;
 			public const int EllaVikLanding_Landscape = 2131165617;
 			public const int EllaVikLanding_Portrait = 2131165618;
+			public const int icon_notification = 2131165619;
 			
 			static Drawable() {
 				Android.Runtime.ResourceIdManager.UpdateIdValues();

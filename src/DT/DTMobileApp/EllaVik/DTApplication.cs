@@ -27,7 +27,7 @@ namespace GALRALIX.DT.DTMobileApp.EllaVik
                     , Name = "ds.dt.ellavik.DTApplication"
                     , LargeHeap = true
                     )]
-    public class DTApplication : Application, Application.IActivityLifecycleCallbacks
+    public class DTApplication : Android.App.Application, Android.App.Application.IActivityLifecycleCallbacks
     {
         //---------------------------------------------------------------------
         public DTApplication(IntPtr handle, JniHandleOwnership transer) : base(handle, transer){}
@@ -140,4 +140,8 @@ namespace GALRALIX.DT.DTMobileApp.EllaVik
             }
         }
     }
+}
+
+namespace GALRALIX.DT.DTMobileApp.EllaVik.Droid
+{
 }
