@@ -748,10 +748,10 @@ namespace GALRALIX.DT.Lib2.DB
 
 				rcode, ccode, "", 0,
 				0, (int)measurement.status,
-				measurement.code1, measurement.comment1, measurement.comment2,
+				measurement.code1, measurement.resultcomment1, measurement.resultcomment2,
 
-				measurement.comment3, measurement.comment4, measurement.comment5,
-				measurement.resdate, (int)measurement.datetime_mode,
+				measurement.resultcomment3, measurement.resultcomment4, measurement.resultcomment5,
+				measurement.date, (int)measurement.datetime_mode,
 				measurement.reviewed_date,
 				measurement.categoryid,
 				data,
@@ -772,7 +772,7 @@ namespace GALRALIX.DT.Lib2.DB
 
                 measurement.id = m.id;
 				measurement.code = m.code;
-				measurement.resdate = m.resdate;
+				measurement.date = m.resdate;
 
 				measurement.outputSystemInfo = m.outputSystemInfo;
 				measurement.outputDoctorComment = m.outputDoctorComment;
