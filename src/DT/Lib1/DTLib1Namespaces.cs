@@ -1,4 +1,4 @@
-// Namespaces that files name only in a `using` directive (GALRALIX.DT.Lib1/Lib/Proc and the ones only
+// Namespaces that files name only in a `using` directive (GALRALIX.DT.Lib1/Lib/Proc, and the ones that only
 // src/DT/Lib1 and src/DT/Proc import). Not declared here: names that would hide a type for the code
 // inside GALRALIX (Math, Enum, System, Proc, Device); their `using` lines are dropped instead.
 
@@ -125,6 +125,14 @@ namespace GALRALIX.DT.Lib1.UI.Measurement { }
 namespace GALRALIX.DT.Lib1.Utils { }
 namespace GALRALIX.DT.Lib1.WLED { }
 namespace GALRALIX.DT.Lib1.WiFi { }
+namespace GALRALIX.DT.Lib2.AR { }
+namespace GALRALIX.DT.Lib2.Analyze { }
+namespace GALRALIX.DT.Lib2.Calc.CaBP { }
+namespace GALRALIX.DT.Lib2.MathUtils { }
+namespace GALRALIX.DT.Lib2.Possible { }
+namespace GALRALIX.DT.Lib2.Result { }
+namespace GALRALIX.DT.Lib2.Science.Algorithms { }
+namespace GALRALIX.DT.Lib2.Utils.TL { }
 namespace GALRALIX.DT.NLib1.BO { }
 namespace GALRALIX.DT.Proc.Ca.FFTW { }
 namespace GALRALIX.DT.Proc.Electro { }

@@ -144,8 +144,7 @@ namespace GALRALIX.DT.Proc
                         false,
                         QRS_Detection_Mode,
                         cwt_index0,
-                        cwt_length,
-                        ECG_HQ: true
+                        cwt_length
                         );
 
                     if (rrarray != null)
@@ -193,8 +192,7 @@ namespace GALRALIX.DT.Proc
                         false,
                         QRS_Detection_Mode,
                         i - 128,
-                        128,
-                        ECG_HQ: false);
+                        128);
 
                     // A null result is treated as an empty window, which then counts as 128
                     // missing samples.

@@ -717,7 +717,7 @@ namespace GALRALIX.DT.Proc.Ca
                 if (dtc != null)
                 {
                     var dtc1 = sRR1.GetChannel(b);
-                    DTCaHRV.GetCleanRR(dtc, dtc1, rr_mode, 0, dtc.GetSize(), 0);
+                    DTCaHRV.GetCleanRR(dtc, dtc1, rr_mode, 0, dtc.Size, 0);
                 }
             }
             return sRR1;
@@ -1241,7 +1241,7 @@ namespace GALRALIX.DT.Proc.Ca
                 sRR.AddChannel(dtc1, false);
                 if (dtc != null)
                 {
-                    DTCaHRV.GetRR(dtc, dtc1, rr_mode, 0, dtc.GetSize());
+                    DTCaHRV.GetRR(dtc, dtc1, rr_mode, 0, dtc.Size);
                 }
             }
             return sRR;
