@@ -5,6 +5,13 @@ using GALRALIX.Lib.Utils;
 namespace GALRALIX.Lib.Ctrl
 {
     /// <summary>
+    /// Marks any context (app, session, UI); DSUIContextHelper finds the level a caller needs.
+    /// </summary>
+    public interface IDSContext
+    {
+    }
+
+    /// <summary>
     /// Contexts are layered from app to session to UI. Each level exposes getters for its own level
     /// and for the levels above it.
     /// </summary>

@@ -33,6 +33,13 @@ namespace GALRALIX.Lib.Utils
     }
 
     /// <summary>
+    /// A typed view with keys of any type and values of type T.
+    /// </summary>
+    public interface IDSHashtable<T> : IDSHashtable<object, T>
+    {
+    }
+
+    /// <summary>
     /// Round-trips an object through a DSHashtable.
     /// </summary>
     public interface IDSHashtableSerializable

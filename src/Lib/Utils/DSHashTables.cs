@@ -151,6 +151,39 @@ namespace GALRALIX.Lib.Utils
 
 		#endregion
 
+		/// <summary>
+		/// Same as writing through the indexer.
+		/// </summary>
+		public virtual void Set(object key, object value)
+		{
+			this[key] = value;
+		}
+
+		/// <summary>
+		/// sort_type 0 keeps the table's own key order, 1 sorts by key text and 2 by value text
+		/// (both ordinal, so "10" comes before "9").
+		/// </summary>
+		public IList GetSortedKeyList(int sort_type = 0)
+		{
+			IList keys = GetKeyList();
+			if (sort_type != 1 && sort_type != 2)
+			{
+				return keys;
+			}
+			var sorted = keys.Cast<object>().OrderBy(k => sort_type == 1 ? (k + "") : (this[k] + ""), StringComparer.Ordinal).ToList();
+			return new DSArrayList<object>(sorted);
+		}
+
+		/// <summary>
+		/// False marks a table of request values that the server is not to keep.
+		/// </summary>
+		public bool SaveInDB { get; protected set; } = true;
+
+		public void SetSaveInDB(bool save)
+		{
+			SaveInDB = save;
+		}
+
 		public IEnumerable<DictionaryEntry> WithKey()
 		{
 			return this.Cast<DictionaryEntry> ();

@@ -10,6 +10,24 @@ namespace GALRALIX.Lib.Utils
     /// </summary>
     public class DSLog
     {
+        /// <summary>
+        /// Message levels for the type argument of Log: 1 information, 2 warning, 3 error.
+        /// </summary>
+        public static class LogFilter
+        {
+            public const int Low = 1;
+        }
+
+        public static class LogType
+        {
+            public const int Warning = 2;
+        }
+
+        public static class LOG_LEVEL
+        {
+            public const int LOG_DEBUG = 1;
+        }
+
         public static string LogFile = "";
         static private int log_level = 0;
         static System.IO.Stream ifs = null;
@@ -75,6 +93,19 @@ namespace GALRALIX.Lib.Utils
                 // output cannot throw again on every call.
                 log_level = 0;
             }
+        }
+
+        /// <summary>
+        /// The owner object is logged by its type name.
+        /// </summary>
+        public static void Log(int type, object owner, string s1, string s2 = "")
+        {
+            Log(type, owner?.GetType().FullName ?? "", s1, s2);
+        }
+
+        public static void Log(int type, object owner, string s1, Exception e)
+        {
+            Log(type, owner?.GetType().FullName ?? "", s1, e);
         }
 
         public static void Log(int type, string s, string s1, byte[] ba)
@@ -181,5 +212,16 @@ namespace GALRALIX.Lib.Utils
             }
             return true;
         }
+    }
+
+    public static class DSLogLevel
+    {
+        public const int Information = 1;
+        public const int Error = 3;
+    }
+
+    public static class DSLogType
+    {
+        public const int INFORMATION = 1;
     }
 }

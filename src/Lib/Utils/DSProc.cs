@@ -409,6 +409,26 @@ namespace GALRALIX.Lib.Utils
 	catch {}
 	return false;
     }
+
+	public async Task<IDSStorageFolder> CreateFolderAsync(string name, DSCreationCollisionOption option)
+    {
+    string name1 = name;
+    // A taken name gets " (2)", " (3)" ... added until it is free.
+    for(int i = 2; System.IO.Directory.Exists(System.IO.Path.Combine(Path, name1)); i++) name1 = name + " (" + i.ToString() + ")";
+	return await CreateFolder(name1);
+    }
+
+	public async Task DeleteAsync()
+    {
+	await DeleteFolder();
+    }
+
+	public async Task<Stream> OpenStreamForWriteAsync(string name)
+    {
+	IDSStorageFile file = await DSStorageFile.FromName(name, this);
+	if(file == null) return null;
+	return await file.OpenFile(FileAccess.Write);
+    }
     }
     
     /********************************************************************/
@@ -565,6 +585,37 @@ namespace GALRALIX.Lib.Utils
     fo.StorageFolder = folder;
     return fo;
     }
+
+    /****************************************************************/
+    public string DisplayName      {get{return Name;}}
+
+	public async Task<Stream> OpenAsync(FileMode mode)
+    {
+	return await OpenFile(mode == FileMode.Open ? FileAccess.Read : FileAccess.ReadWrite);
+    }
+
+	public async Task<IDSStorageFile> CopyAsync(IDSStorageFolder folder, string name)
+    {
+	if(folder == null || DSConvert.IsEmpty(name)) return null;
+	IDSStorageFile to_file = await DSStorageFile.FromName(name, folder);
+	if(to_file == null) return null;
+	using(Stream s = await OpenFile(FileAccess.Read))
+        {
+        if(s == null) return null;
+        using(Stream d = await to_file.OpenFile(FileAccess.Write))
+            {
+            if(d == null) return null;
+            d.SetLength(0);
+            await s.CopyToAsync(d);
+            }
+        }
+	return await folder.GetFile(name);
+    }
+
+	public async Task DeleteAsync()
+    {
+	await DeleteFile();
+    }
     
     /****************************************************************/
     public override string ToString()
@@ -656,6 +707,27 @@ namespace GALRALIX.Lib.Utils
 	public async Task<bool> IsReadOnly()
     {
 	return ReadOnly;
+    }
+
+    /****************************************************************/
+    public string DisplayName      {get{return Source;}}
+
+	public async Task<Stream> OpenAsync(FileMode mode)
+    {
+	return await OpenFile(mode == FileMode.Open ? FileAccess.Read : FileAccess.ReadWrite);
+    }
+
+	public async Task<IDSStorageFile> CopyAsync(IDSStorageFolder folder, string name)
+    {
+	if(folder == null || DSConvert.IsEmpty(name)) return null;
+	IDSStorageFile to_file = await DSStorageFile.FromName(name, folder);
+	if(to_file == null || !(await Copy(to_file))) return null;
+	return await folder.GetFile(name);
+    }
+
+	public async Task DeleteAsync()
+    {
+	await DeleteFile();
     }
     }
 }

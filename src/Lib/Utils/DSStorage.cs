@@ -178,6 +178,21 @@ namespace GALRALIX.Lib.Utils
         /// true if the requested folder exists and returns false if the folder does not exist.
         /// </returns>
         Task<bool> IsExists();
+
+        /// <summary>
+        /// Creates a sub-folder; with GenerateUniqueName a taken name gets a number added.
+        /// </summary>
+        Task<IDSStorageFolder> CreateFolderAsync(string name, DSCreationCollisionOption option);
+
+        /// <summary>
+        /// Deletes the folder with its content.
+        /// </summary>
+        Task DeleteAsync();
+
+        /// <summary>
+        /// Creates (or empties) the named file in this folder and opens it for writing.
+        /// </summary>
+        Task<Stream> OpenStreamForWriteAsync(string name);
     }
 
     /// <summary>
@@ -239,6 +254,23 @@ namespace GALRALIX.Lib.Utils
         /// </summary>
         /// <returns></returns>
         Task<bool> IsExists();
+
+        /// <summary>
+        /// The name shown to the user: the file name.
+        /// </summary>
+        string DisplayName { get; }
+
+        /// <summary>
+        /// Opens the file: FileMode.Open reads it, any other mode opens it for writing.
+        /// </summary>
+        Task<Stream> OpenAsync(FileMode mode);
+
+        /// <summary>
+        /// Copies the file into folder under name, replacing a file of that name, and gives the copy.
+        /// </summary>
+        Task<IDSStorageFile> CopyAsync(IDSStorageFolder folder, string name);
+
+        Task DeleteAsync();
     }
 
     /// <summary>
@@ -249,5 +281,21 @@ namespace GALRALIX.Lib.Utils
         Read = 0,
 
         ReadAndWrite = 1,
+    }
+
+    /// <summary>
+    /// What CreateFolderAsync does when the name is taken.
+    /// </summary>
+    public enum DSCreationCollisionOption
+    {
+        GenerateUniqueName = 0,
+    }
+
+    /// <summary>
+    /// Open modes for DSStorageUtils.OpenFileSync (3 appends).
+    /// </summary>
+    public static class DSOpenMode
+    {
+        public const int READWRITE = 1;
     }
 }

@@ -28,6 +28,21 @@ namespace GALRALIX.Lib.Utils
             _LogString = _LogString + log;
         }
 
+        /// <summary>
+        /// A builder that starts with the text s.
+        /// </summary>
+        public static implicit operator DSStringBuilder(string s)
+        {
+            DSStringBuilder sb = new DSStringBuilder();
+            sb.Append(s);
+            return sb;
+        }
+
+        public static explicit operator string(DSStringBuilder sb)
+        {
+            return sb?.ToString();
+        }
+
         public override string ToString()
         {
             return _LogString;
