@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.Lib.Ctrl;
 using GALRALIX.Lib.Utils;
@@ -269,6 +270,14 @@ namespace GALRALIX.DT.Lib2.Base
 		public string GetString(double d)
 		{
 			return DSConvert.GetString(d);
+		}
+
+		/// <summary>
+		///     ReadURL: a plain GET through the app's proxy
+		/// </summary>
+		public virtual Task<string> ReadURL(string sUrl)
+		{
+			return Task.FromResult(DSWeb.ReadURL(sUrl, GetAppContext().GlobalProxy, 0));
 		}
 	}
 

@@ -621,7 +621,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Reads a GET URL, optionally through the local offline cache. With caching on and no
         /// username or password, this answers from the cache alone and makes no network request.
         /// </summary>
-        public async Task<string> ReadURL(string sUrl)
+        public override async Task<string> ReadURL(string sUrl)
         {
             if (EnableCaching)
             {
@@ -809,7 +809,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Instance form of GetNode: it stores the found node's start offset in xmlnode_position
         /// for the list walks above.
         /// </summary>
-        public string GetNode(string nodeName, ref string content, int k, int node_type=0)
+        public string GetNode(string nodeName, ref string content, int k = 0, int node_type=0)
         {
             return GALRALIX.Lib.Utils.DSXML.GetXMLNode(nodeName, ref content, k, node_type, out xmlnode_position);
         }
@@ -829,17 +829,17 @@ namespace GALRALIX.DT.Lib2.DB
             return GALRALIX.Lib.Utils.DSXML.GetXMLNode1(nodeName, ref content, k, node_type, out xmlnode_position);
         }
 
-        public static string GetNodeContent(string nodeName, ref string content, int k, int node_type = 0)
+        public static string GetNodeContent(string nodeName, ref string content, int k = 0, int node_type = 0)
         {
             return GALRALIX.Lib.Utils.DSXML.GetXMLNodeContent(nodeName, ref content, k, node_type);
         }
 
-        public static string GetParam(string paramName, ref string content, int k)
+        public static string GetParam(string paramName, ref string content, int k = 0)
         {
             return GALRALIX.Lib.Utils.DSXML.GetXMLParam(paramName, ref content, k);
         }
 
-        public static string GetNodeParam(string nodeName, string paramName, ref string content, int k)
+        public static string GetNodeParam(string nodeName, string paramName, ref string content, int k = 0)
         {
             return GALRALIX.Lib.Utils.DSXML.GetXMLNodeParam(nodeName, paramName, ref content, k);
         }

@@ -14,30 +14,8 @@ namespace GALRALIX.DT.Lib2.DB
     /// first, and list parsing keeps its cursor in xmlnode_position, so two calls running at once
     /// on the same instance would overwrite each other's state.
     /// </summary>
-    public class DTDBDataAccess : DTObjectBase
+    public partial class DTDBDataAccess : DTObjectBase
     {
-        /// <summary>
-        /// 0 after a successful fetch; 1 when the server returned nothing. Callers should check
-        /// this before they read the returned object.
-        /// </summary>
-        public int error;
-        public int Error { get { return this.error; } set { error = value; } }
-        
-        /// <summary>
-        /// GetNode writes the start offset of the node it last found here. Read it right after that
-        /// GetNode call, because the next call overwrites it.
-        /// </summary>
-        public int xmlnode_position;
-        
-        public string errorString;
-        
-        /// <summary>
-        /// The file name is appended straight after this value, so the stored "url" property must
-        /// end with the path separator. A missing key makes the dictionary lookup throw.
-        /// </summary>
-        public string ServerUrl { get { return Application.Current.Properties["url"].ToString(); } }
-
-
         /// <summary>
         /// Fetches one procedure, with its steps, by id. Returns null when the response is empty
         /// (Error = 1) or when checkForErrorByXML reports a server error.

@@ -156,67 +156,67 @@ namespace GALRALIX.DT.Lib2.DB
             // id, name, code, type, type1 and status come from GetParam, while the other fields
             // come from GetNodeContent or GetNodeParam. When adding a field, the same lookup kind
             // must be used as the server reply uses for it.
-            item.id = (long)this.ToInt64(this.GetParam("id", ref xdata, 0), 0);
-            item.name = this.GetParam("name", ref xdata, 0);
-            item.hardware = (int)this.ToInt(this.GetNodeContent("hardware", ref xdata, 0), 0);
-            item.device_type1 = (int)this.ToInt(this.GetNodeContent("device_type1", ref xdata, 0), 0);
-            item.device_type2 = (int)this.ToInt(this.GetNodeContent("device_type2", ref xdata, 0), 0);
-            item.hw_sn = this.GetNodeContent("hw_sn", ref xdata, 0);
-            item.hw1_sn = this.GetNodeContent("hw1_sn", ref xdata, 0);
-            item.hw_version = this.GetNodeContent("hw_version", ref xdata, 0);
-            item.active_mode = (int)this.ToInt(this.GetNodeContent("active_mode", ref xdata, 0), 0);
-            item.refresh_rate = (double)this.ToDouble(this.GetNodeContent("refresh_rate", ref xdata, 0), 0);
-            item.refresh_rate1 = (double)this.ToDouble(this.GetNodeContent("refresh_rate1", ref xdata, 0), 0);
-            item.refresh_rate2 = (double)this.ToDouble(this.GetNodeContent("refresh_rate2", ref xdata, 0), 0);
-            item.refresh_rate3 = (double)this.ToDouble(this.GetNodeContent("refresh_rate3", ref xdata, 0), 0);
-            item.online_mode = (int)this.ToInt(this.GetNodeContent("online_mode", ref xdata, 0), 0);
-            item.online_mode1 = (int)this.ToInt(this.GetNodeContent("online_mode1", ref xdata, 0), 0);
-            item.online_mode2 = (int)this.ToInt(this.GetNodeContent("online_mode2", ref xdata, 0), 0);
-            item.online_mode3 = (int)this.ToInt(this.GetNodeContent("online_mode3", ref xdata, 0), 0);
-            item.measurement = (long)this.ToInt64(this.GetNodeContent("measurement", ref xdata, 0), 0);
-            item.record_mode = (int)this.ToInt(this.GetNodeContent("record_mode", ref xdata, 0), 0);
-            item.data_chunk_size = (double)this.ToDouble(this.GetNodeContent("data_chunk_size", ref xdata, 0), 0);
-            item.view_mode = (int)this.ToInt(this.GetNodeContent("view_mode", ref xdata, 0), 0);
-            item.secure_key = this.GetNodeContent("secure_key", ref xdata, 0);
-            item.view_settings = this.GetNodeContent("view_settings", ref xdata, 0);
-            item.test = (int)this.ToInt(this.GetNodeContent("test", ref xdata, 0), 0);
-            item.test1 = (int)this.ToInt(this.GetNodeContent("test1", ref xdata, 0), 0);
-            item.test2 = (int)this.ToInt(this.GetNodeContent("test2", ref xdata, 0), 0);
-            item.configuration = this.GetNodeContent("configuration", ref xdata, 0);
-            item.channels_settings = this.GetNodeContent("channels_settings", ref xdata, 0);
-            item.device_settings = this.GetNodeContent("device_settings", ref xdata, 0);
-            item.patient_settings = this.GetNodeContent("patient_settings", ref xdata, 0);
-            item.settings = this.GetNodeContent("settings", ref xdata, 0);
-            item.filter_settings = this.GetNodeContent("filter_settings", ref xdata, 0);
-            item.socket_server_ip = this.GetNodeContent("socket_server_ip", ref xdata, 0);
-            item.socket_server_port = (int)this.ToInt(this.GetNodeContent("socket_server_port", ref xdata, 0), 0);
-            item.last_parameters = this.GetNodeContent("last_parameters", ref xdata, 0);
-            item.last_parameters_date = (string)DSDateTime.FromString(this.GetNodeContent("last_parameters_date", ref xdata, 0));
-            item.code = this.GetParam("code", ref xdata, 0);
-            item.type = (int)this.ToInt(this.GetParam("type", ref xdata, 0), 0);
-            item.type1 = (int)this.ToInt(this.GetParam("type1", ref xdata, 0), 0);
-            item.status = (int)this.ToInt(this.GetParam("status", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(this.GetNodeContent("cdate", ref xdata, 0));
-            item.cuser = this.ToInt64(this.GetNodeParam("cuser", "id", ref xdata, 0), 0);
+            item.id = (long)this.ToInt64(GetParam("id", ref xdata, 0), 0);
+            item.name = GetParam("name", ref xdata, 0);
+            item.hardware = (int)this.ToInt(GetNodeContent("hardware", ref xdata, 0), 0);
+            item.device_type1 = (int)this.ToInt(GetNodeContent("device_type1", ref xdata, 0), 0);
+            item.device_type2 = (int)this.ToInt(GetNodeContent("device_type2", ref xdata, 0), 0);
+            item.hw_sn = GetNodeContent("hw_sn", ref xdata, 0);
+            item.hw1_sn = GetNodeContent("hw1_sn", ref xdata, 0);
+            item.hw_version = GetNodeContent("hw_version", ref xdata, 0);
+            item.active_mode = (int)this.ToInt(GetNodeContent("active_mode", ref xdata, 0), 0);
+            item.refresh_rate = (double)this.ToDouble(GetNodeContent("refresh_rate", ref xdata, 0), 0);
+            item.refresh_rate1 = (double)this.ToDouble(GetNodeContent("refresh_rate1", ref xdata, 0), 0);
+            item.refresh_rate2 = (double)this.ToDouble(GetNodeContent("refresh_rate2", ref xdata, 0), 0);
+            item.refresh_rate3 = (double)this.ToDouble(GetNodeContent("refresh_rate3", ref xdata, 0), 0);
+            item.online_mode = (int)this.ToInt(GetNodeContent("online_mode", ref xdata, 0), 0);
+            item.online_mode1 = (int)this.ToInt(GetNodeContent("online_mode1", ref xdata, 0), 0);
+            item.online_mode2 = (int)this.ToInt(GetNodeContent("online_mode2", ref xdata, 0), 0);
+            item.online_mode3 = (int)this.ToInt(GetNodeContent("online_mode3", ref xdata, 0), 0);
+            item.measurement = (long)this.ToInt64(GetNodeContent("measurement", ref xdata, 0), 0);
+            item.record_mode = (int)this.ToInt(GetNodeContent("record_mode", ref xdata, 0), 0);
+            item.data_chunk_size = (double)this.ToDouble(GetNodeContent("data_chunk_size", ref xdata, 0), 0);
+            item.view_mode = (int)this.ToInt(GetNodeContent("view_mode", ref xdata, 0), 0);
+            item.secure_key = GetNodeContent("secure_key", ref xdata, 0);
+            item.view_settings = GetNodeContent("view_settings", ref xdata, 0);
+            item.test = (int)this.ToInt(GetNodeContent("test", ref xdata, 0), 0);
+            item.test1 = (int)this.ToInt(GetNodeContent("test1", ref xdata, 0), 0);
+            item.test2 = (int)this.ToInt(GetNodeContent("test2", ref xdata, 0), 0);
+            item.configuration = GetNodeContent("configuration", ref xdata, 0);
+            item.channels_settings = GetNodeContent("channels_settings", ref xdata, 0);
+            item.device_settings = GetNodeContent("device_settings", ref xdata, 0);
+            item.patient_settings = GetNodeContent("patient_settings", ref xdata, 0);
+            item.settings = GetNodeContent("settings", ref xdata, 0);
+            item.filter_settings = GetNodeContent("filter_settings", ref xdata, 0);
+            item.socket_server_ip = GetNodeContent("socket_server_ip", ref xdata, 0);
+            item.socket_server_port = (int)this.ToInt(GetNodeContent("socket_server_port", ref xdata, 0), 0);
+            item.last_parameters = GetNodeContent("last_parameters", ref xdata, 0);
+            item.last_parameters_date = (string)DSDateTime.FromString(GetNodeContent("last_parameters_date", ref xdata, 0));
+            item.code = GetParam("code", ref xdata, 0);
+            item.type = (int)this.ToInt(GetParam("type", ref xdata, 0), 0);
+            item.type1 = (int)this.ToInt(GetParam("type1", ref xdata, 0), 0);
+            item.status = (int)this.ToInt(GetParam("status", ref xdata, 0), 0);
+            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
 
 
-            item.user = this.ToInt64(this.GetNodeParam("user", "id", ref xdata, 0), 0);
-            item.user_name = this.GetNodeParam("user", "name", ref xdata, 0);
+            item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
+            item.user_name = GetNodeParam("user", "name", ref xdata, 0);
             
 
             // A patient object is always attached, even when no patient is assigned. Callers
             // should test patient_obj.ID > 0 rather than null. The name fields are read only when
             // the ID is positive.
             DTDBPatient obj = new DTDBPatient();
-            obj.id = this.ToInt64(this.GetNodeParam("patient", "id", ref xdata, 0), 0);
+            obj.id = this.ToInt64(GetNodeParam("patient", "id", ref xdata, 0), 0);
             if (obj.ID > 0)
             {
-                obj.name = this.GetNodeParam("patient", "name", ref xdata, 0);
-                obj.code = this.GetNodeParam("patient", "code", ref xdata, 0);
-                obj.firstname = this.GetNodeParam("patient", "firstname", ref xdata, 0);
-                obj.middlename = this.GetNodeParam("patient", "middlename", ref xdata, 0);
-                obj.lastname = this.GetNodeParam("patient", "lastname", ref xdata, 0);
-                obj.room = this.GetNodeParam("patient", "room", ref xdata, 0);
+                obj.name = GetNodeParam("patient", "name", ref xdata, 0);
+                obj.code = GetNodeParam("patient", "code", ref xdata, 0);
+                obj.firstname = GetNodeParam("patient", "firstname", ref xdata, 0);
+                obj.middlename = GetNodeParam("patient", "middlename", ref xdata, 0);
+                obj.lastname = GetNodeParam("patient", "lastname", ref xdata, 0);
+                obj.room = GetNodeParam("patient", "room", ref xdata, 0);
             }
             item.patient_obj = obj;
 
@@ -727,49 +727,49 @@ namespace GALRALIX.DT.Lib2.DB
                 item = new DTDBUserChannelType();
             }
 
-            item.id = (long)this.ToInt64(this.GetParam("id", ref xdata, 0), 0);
-            item.name = this.GetParam("name", ref xdata, 0);
-            item.name_short = this.GetParam("name_short", ref xdata, 0);
+            item.id = (long)this.ToInt64(GetParam("id", ref xdata, 0), 0);
+            item.name = GetParam("name", ref xdata, 0);
+            item.name_short = GetParam("name_short", ref xdata, 0);
 
-            item.status = (int)this.ToInt(this.GetParam("status", ref xdata, 0), 0);
-            item.channel_type = (int)this.ToInt(this.GetNodeContent("channel_type", ref xdata, 0), 0);
-            item.channel_type_ref1 = (int)this.ToInt(this.GetNodeContent("channel_type_ref1", ref xdata, 0), 0);
-            item.channel_type_ref2 = (int)this.ToInt(this.GetNodeContent("channel_type_ref2", ref xdata, 0), 0);
-            item.color = this.GetNodeContent("color", ref xdata, 0);
-            item.color2 = this.GetNodeContent("color2", ref xdata, 0);
-            item.color3 = this.GetNodeContent("color3", ref xdata, 0);
-            item.color4 = this.GetNodeContent("color4", ref xdata, 0);
+            item.status = (int)this.ToInt(GetParam("status", ref xdata, 0), 0);
+            item.channel_type = (int)this.ToInt(GetNodeContent("channel_type", ref xdata, 0), 0);
+            item.channel_type_ref1 = (int)this.ToInt(GetNodeContent("channel_type_ref1", ref xdata, 0), 0);
+            item.channel_type_ref2 = (int)this.ToInt(GetNodeContent("channel_type_ref2", ref xdata, 0), 0);
+            item.color = GetNodeContent("color", ref xdata, 0);
+            item.color2 = GetNodeContent("color2", ref xdata, 0);
+            item.color3 = GetNodeContent("color3", ref xdata, 0);
+            item.color4 = GetNodeContent("color4", ref xdata, 0);
 
             // round_value falls back to -1 rather than 0, so a missing value can be told apart
             // from rounding to 0 places.
-            item.round_value = (int)this.ToInt(this.GetNodeContent("round_value", ref xdata, 0), -1);
-            item.zoom_min = (double)this.ToDouble(this.GetNodeContent("zoom_min", ref xdata, 0), 0);
-            item.zoom_max = (double)this.ToDouble(this.GetNodeContent("zoom_max", ref xdata, 0), 0);
+            item.round_value = (int)this.ToInt(GetNodeContent("round_value", ref xdata, 0), -1);
+            item.zoom_min = (double)this.ToDouble(GetNodeContent("zoom_min", ref xdata, 0), 0);
+            item.zoom_max = (double)this.ToDouble(GetNodeContent("zoom_max", ref xdata, 0), 0);
             // invalid_value falls back to -999999 rather than 0, so 0 stays usable as a real
             // value.
-            item.invalid_value = (double)this.ToDouble(this.GetNodeContent("invalid_value", ref xdata, 0), -999999d);
-            item.invalid_min = (double)this.ToDouble(this.GetNodeContent("invalid_min", ref xdata, 0), 0);
-            item.invalid_max = (double)this.ToDouble(this.GetNodeContent("invalid_max", ref xdata, 0), 0);
-            item.filters_high_pass = (double)this.ToDouble(this.GetNodeContent("filters_high_pass", ref xdata, 0), 0);
-            item.filters_low_pass = (double)this.ToDouble(this.GetNodeContent("filters_low_pass", ref xdata, 0), 0);
-            item.filters_notch = (double)this.ToDouble(this.GetNodeContent("filters_notch", ref xdata, 0), 0);
-            item.filter1_type = (int)this.ToInt(this.GetNodeContent("filter1_type", ref xdata, 0), 0);
-            item.filter2_type = (int)this.ToInt(this.GetNodeContent("filter2_type", ref xdata, 0), 0);
-            item.view_filter_type = (int)this.ToInt(this.GetNodeContent("view_filter_type", ref xdata, 0), 0);
-            item.average_filter_type = (int)this.ToInt(this.GetNodeContent("average_filter_type", ref xdata, 0), 0);
-            item.filter1_settings = this.GetNodeContent("filter1_settings", ref xdata, 0);
-            item.filter2_settings = this.GetNodeContent("filter2_settings", ref xdata, 0);
-            item.view_filter_settings = this.GetNodeContent("view_filter_settings", ref xdata, 0);
-            item.average_filter_settings = this.GetNodeContent("average_filter_settings", ref xdata, 0);
+            item.invalid_value = (double)this.ToDouble(GetNodeContent("invalid_value", ref xdata, 0), -999999d);
+            item.invalid_min = (double)this.ToDouble(GetNodeContent("invalid_min", ref xdata, 0), 0);
+            item.invalid_max = (double)this.ToDouble(GetNodeContent("invalid_max", ref xdata, 0), 0);
+            item.filters_high_pass = (double)this.ToDouble(GetNodeContent("filters_high_pass", ref xdata, 0), 0);
+            item.filters_low_pass = (double)this.ToDouble(GetNodeContent("filters_low_pass", ref xdata, 0), 0);
+            item.filters_notch = (double)this.ToDouble(GetNodeContent("filters_notch", ref xdata, 0), 0);
+            item.filter1_type = (int)this.ToInt(GetNodeContent("filter1_type", ref xdata, 0), 0);
+            item.filter2_type = (int)this.ToInt(GetNodeContent("filter2_type", ref xdata, 0), 0);
+            item.view_filter_type = (int)this.ToInt(GetNodeContent("view_filter_type", ref xdata, 0), 0);
+            item.average_filter_type = (int)this.ToInt(GetNodeContent("average_filter_type", ref xdata, 0), 0);
+            item.filter1_settings = GetNodeContent("filter1_settings", ref xdata, 0);
+            item.filter2_settings = GetNodeContent("filter2_settings", ref xdata, 0);
+            item.view_filter_settings = GetNodeContent("view_filter_settings", ref xdata, 0);
+            item.average_filter_settings = GetNodeContent("average_filter_settings", ref xdata, 0);
             // The integer read from the ch_cattype attribute is cast straight to DTChCatType. A
             // number with no matching member is kept as it is, and unparsable text becomes 0.
-            item.ch_cattype = (DTChCatType)this.ToInt(this.GetParam("ch_cattype", ref xdata, 0), 0);
-            item.ch_type1 = (int)this.ToInt(this.GetParam("ch_type1", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(this.GetNodeContent("cdate", ref xdata, 0));
-            item.cuser = this.ToInt64(this.GetNodeParam("cuser", "id", ref xdata, 0), 0);
+            item.ch_cattype = (DTChCatType)this.ToInt(GetParam("ch_cattype", ref xdata, 0), 0);
+            item.ch_type1 = (int)this.ToInt(GetParam("ch_type1", ref xdata, 0), 0);
+            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
 
-            item.user = this.ToInt64(this.GetNodeParam("user", "id", ref xdata, 0), 0);
-            item.user_name = this.GetNodeParam("user", "name", ref xdata, 0);
+            item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
+            item.user_name = GetNodeParam("user", "name", ref xdata, 0);
 
             return item;
         }
@@ -939,16 +939,16 @@ namespace GALRALIX.DT.Lib2.DB
                 item = new DTDBUserClientDevice();
             }
 
-            item.id = (long)this.ToInt64(this.GetParam("id", ref xdata, 0), 0);
-            item.name = this.GetParam("name", ref xdata, 0);
-            item.device_token = this.GetNodeContent("device_token", ref xdata, 0);
-            item.app_code = this.GetNodeContent("app_code", ref xdata, 0);
-            item.type = (int)this.ToInt(this.GetParam("type", ref xdata, 0), 0);
-            item.status = (int)this.ToInt(this.GetParam("status", ref xdata, 0), 0);
-            item.user = this.ToInt64(this.GetNodeParam("user", "id", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(this.GetNodeContent("cdate", ref xdata, 0));
-            item.udate = this.GetDateTime(this.GetNodeContent("udate", ref xdata, 0));
-            item.edate = this.GetDateTime(this.GetNodeContent("edate", ref xdata, 0));
+            item.id = (long)this.ToInt64(GetParam("id", ref xdata, 0), 0);
+            item.name = GetParam("name", ref xdata, 0);
+            item.device_token = GetNodeContent("device_token", ref xdata, 0);
+            item.app_code = GetNodeContent("app_code", ref xdata, 0);
+            item.type = (int)this.ToInt(GetParam("type", ref xdata, 0), 0);
+            item.status = (int)this.ToInt(GetParam("status", ref xdata, 0), 0);
+            item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
+            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.udate = this.GetDateTime(GetNodeContent("udate", ref xdata, 0));
+            item.edate = this.GetDateTime(GetNodeContent("edate", ref xdata, 0));
 
             return item;
         }

@@ -16,38 +16,8 @@ using GALRALIX.DT.Lib2.DO;
 
 namespace GALRALIX.DT.Lib2.DB
 {		
-	public class DTDBDataAccess : DTObjectBase 
+	public partial class DTDBDataAccess : DTObjectBase 
 	{
-		/// <summary>
-		/// error holds 0 for no error, 1 for an internet connection error and 2 for server busy.
-		/// errorString carries the text.
-		/// </summary>
-		public int error = 0; //0 no error, 1 internet connection error, 2 server busy 
-
-		/// <summary>
-		/// This is written by GetNode with the offset of the last node it found. The list parsers
-		/// read it to step through a response.
-		/// </summary>
-		public int xmlnode_position;
-		public string errorString = "";
-		
-		public int Error { get { return error; } set { error = value; } }
-		public string ServerUrl {
-			get
-			{
-				string url = DTParameters.GetValue ("ServerUrl", "");
-				// A null or empty setting falls back to the built-in server URL. Either way the
-				// result goes through ConvertLocalDomain2 before being used.
-				if (url==null || url=="") { 
-					url = "http://dataserver.example/";
-				} 
-				url = DSStr.ConvertLocalDomain2 (url);
-				return url;
-				
-			}
-		}		
-
-
 		// *** BEGINING OF CH result *** //
 		public DTDBResultValue GetResultValueByXML (DTDBResultValue item, ref string xdata)
 		{

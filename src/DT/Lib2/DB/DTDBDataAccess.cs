@@ -265,37 +265,37 @@ namespace GALRALIX.DT.Lib2.DB
 				{
 						if (xdata == null || xdata.Length <= 0) return null;
 						if (item == null) item = new DTDBUser();
-						item.name = this.GetParam("name", ref xdata, 0);
-						item.id = this.ToInt64(this.GetParam("id", ref xdata, 0), 0);
-						item.code = this.GetParam("code", ref xdata, 0);
+						item.name = GetParam("name", ref xdata, 0);
+						item.id = this.ToInt64(GetParam("id", ref xdata, 0), 0);
+						item.code = GetParam("code", ref xdata, 0);
 
-						server_version = this.GetNodeContent("server_version", ref xdata, 0);
-						item.sid = this.GetNodeContent("sid", ref xdata, 0);
+						server_version = GetNodeContent("server_version", ref xdata, 0);
+						item.sid = GetNodeContent("sid", ref xdata, 0);
 
-						item.type = this.ToInt(this.GetNodeParam("type", "id", ref xdata, 0), 0);
-						item.status = this.ToInt(this.GetNodeParam("status", "id", ref xdata, 0), 0);
-						item.firstname = this.GetNodeContent("firstname", ref xdata, 0);
-						item.middlename = this.GetNodeContent("middlename", ref xdata, 0);
-						item.lastname = this.GetNodeContent("lastname", ref xdata, 0);
-						item.organisation = this.GetNodeContent("organisation", ref xdata, 0);
-						item.muser = this.ToInt64(this.GetNodeParam("muser", "id", ref xdata, 0), 0);
-						item.muser1 = this.ToInt64(this.GetNodeParam("muser1", "id", ref xdata, 0), 0);
-						item.muser2 = this.ToInt64(this.GetNodeParam("muser2", "id", ref xdata, 0), 0);
-						item.suser = this.ToInt64(this.GetNodeParam("suser", "id", ref xdata, 0), 0);
-						item.webserver = this.GetNodeContent("webserver", ref xdata, 0);
-						item.language = this.ToInt(this.GetNodeParam("language", "id", ref xdata, 0), 0);
-						item.agreement = this.ToInt(this.GetNodeParam("agreement", "id", ref xdata, 0), 0);
-						item.info = this.ToInt64(this.GetNodeParam("info", "id", ref xdata, 0), 0);
-						item.currency = this.ToInt(this.GetNodeParam("currency", "id", ref xdata, 0), 0);
-						item.units = this.ToInt(this.GetNodeParam("units", "id", ref xdata, 0), 0);
-						item.timeregion = this.ToInt(this.GetNodeParam("timeregion", "id", ref xdata, 0), 0);
-						item.timeregion_server_offset = this.ToInt(this.GetNodeParam("timeregion", "offset_from_server", ref xdata, 0), 0);
-						item.cdate = this.GetDateTime(this.GetNodeContent("cdate", ref xdata, 0));
-						item.description = this.GetNodeContent("note", ref xdata, 0);
+						item.type = this.ToInt(GetNodeParam("type", "id", ref xdata, 0), 0);
+						item.status = this.ToInt(GetNodeParam("status", "id", ref xdata, 0), 0);
+						item.firstname = GetNodeContent("firstname", ref xdata, 0);
+						item.middlename = GetNodeContent("middlename", ref xdata, 0);
+						item.lastname = GetNodeContent("lastname", ref xdata, 0);
+						item.organisation = GetNodeContent("organisation", ref xdata, 0);
+						item.muser = this.ToInt64(GetNodeParam("muser", "id", ref xdata, 0), 0);
+						item.muser1 = this.ToInt64(GetNodeParam("muser1", "id", ref xdata, 0), 0);
+						item.muser2 = this.ToInt64(GetNodeParam("muser2", "id", ref xdata, 0), 0);
+						item.suser = this.ToInt64(GetNodeParam("suser", "id", ref xdata, 0), 0);
+						item.webserver = GetNodeContent("webserver", ref xdata, 0);
+						item.language = this.ToInt(GetNodeParam("language", "id", ref xdata, 0), 0);
+						item.agreement = this.ToInt(GetNodeParam("agreement", "id", ref xdata, 0), 0);
+						item.info = this.ToInt64(GetNodeParam("info", "id", ref xdata, 0), 0);
+						item.currency = this.ToInt(GetNodeParam("currency", "id", ref xdata, 0), 0);
+						item.units = this.ToInt(GetNodeParam("units", "id", ref xdata, 0), 0);
+						item.timeregion = this.ToInt(GetNodeParam("timeregion", "id", ref xdata, 0), 0);
+						item.timeregion_server_offset = this.ToInt(GetNodeParam("timeregion", "offset_from_server", ref xdata, 0), 0);
+						item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+						item.description = GetNodeContent("note", ref xdata, 0);
 
-						item.usergroup = this.ToInt(this.GetNodeParam("usergroup", "id", ref xdata, 0), 0);
-						item.usergroup1 = this.ToInt(this.GetNodeParam("usergroup1", "id", ref xdata, 0), 0);
-						string ss = this.GetNodeContent("usergroup", ref xdata, 0);
+						item.usergroup = this.ToInt(GetNodeParam("usergroup", "id", ref xdata, 0), 0);
+						item.usergroup1 = this.ToInt(GetNodeParam("usergroup1", "id", ref xdata, 0), 0);
+						string ss = GetNodeContent("usergroup", ref xdata, 0);
 						item.usergroups = DSHashtable.FromString(ss, "&", "=");
 
 						if (ss != null && ss?.IndexOf("=") < 0)
@@ -314,8 +314,8 @@ namespace GALRALIX.DT.Lib2.DB
 						item.table = this.ToInt(GetNodeContent("table", ref xdata, 0), 0);
 						item.tid = this.ToInt64(GetNodeContent("tid", ref xdata, 0), 0);
 
-						item.practice_logo = this.GetNodeContent("practice_logo", ref xdata, 0);
-						item.report_advisor = this.GetNodeContent("report_advisor", ref xdata, 0);
+						item.practice_logo = GetNodeContent("practice_logo", ref xdata, 0);
+						item.report_advisor = GetNodeContent("report_advisor", ref xdata, 0);
 
 						string nc = this.GetNode("addressbook", ref xdata, 0);
 						item.address_obj = this.GetAddressByXML(null, ref nc);
@@ -573,36 +573,36 @@ namespace GALRALIX.DT.Lib2.DB
 				{
 						if (xdata == null || xdata.Length <= 0) return null;
 						if (item == null) item = new DTDBOrganization();
-						item.name = this.GetParam("name", ref xdata, 0);
-						item.id = this.ToInt64(this.GetParam("id", ref xdata, 0), 0);
-						item.code = this.GetParam("code", ref xdata, 0);
-						item.type = this.ToInt(this.GetNodeParam("type", "id", ref xdata, 0), 0);
-						item.status = this.ToInt(this.GetNodeParam("status", "id", ref xdata, 0), 0);
-						item.cdate = this.GetDateTime(this.GetNodeContent("cdate", ref xdata, 0));
-						item.user = this.ToInt64(this.GetNodeParam("user", "id", ref xdata, 0), 0);
-						item.cuser = this.ToInt64(this.GetNodeParam("cuser", "id", ref xdata, 0), 0);
-						item.duser = this.ToInt64(this.GetNodeParam("duser", "id", ref xdata, 0), 0);
-						item.description = this.GetNodeContent("description", ref xdata, 0);
-						item.description1 = this.GetNodeContent("description1", ref xdata, 0);
-						item.code1 = this.GetNodeContent("code1", ref xdata, 0);
+						item.name = GetParam("name", ref xdata, 0);
+						item.id = this.ToInt64(GetParam("id", ref xdata, 0), 0);
+						item.code = GetParam("code", ref xdata, 0);
+						item.type = this.ToInt(GetNodeParam("type", "id", ref xdata, 0), 0);
+						item.status = this.ToInt(GetNodeParam("status", "id", ref xdata, 0), 0);
+						item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+						item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
+						item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
+						item.duser = this.ToInt64(GetNodeParam("duser", "id", ref xdata, 0), 0);
+						item.description = GetNodeContent("description", ref xdata, 0);
+						item.description1 = GetNodeContent("description1", ref xdata, 0);
+						item.code1 = GetNodeContent("code1", ref xdata, 0);
 
 						DTDBObject bo = new DTDBObject();
-						bo.id = this.ToInt64(this.GetNodeParam("industry", "id", ref xdata, 0), 0);
-						bo.name = this.GetNodeParam("industry", "name", ref xdata, 0);
+						bo.id = this.ToInt64(GetNodeParam("industry", "id", ref xdata, 0), 0);
+						bo.name = GetNodeParam("industry", "name", ref xdata, 0);
 						item.industry_obj = bo;
 
 
 						bo = new DTDBObject();
-						bo.id = this.ToInt64(this.GetNodeParam("sector", "id", ref xdata, 0), 0);
-						bo.name = this.GetNodeParam("sector", "name", ref xdata, 0);
+						bo.id = this.ToInt64(GetNodeParam("sector", "id", ref xdata, 0), 0);
+						bo.name = GetNodeParam("sector", "name", ref xdata, 0);
 						item.sector_obj = bo;
 						
-						item.scope = this.GetNodeContent("scope", ref xdata, 0);
-						item.nb_employees = this.ToInt(this.GetNodeContent("nb_employees", ref xdata, 0), 0);
-						item.age = this.ToInt(this.GetNodeContent("age", ref xdata, 0), 0);
-						item.nonprofit = this.ToInt(this.GetNodeContent("nonprofit", ref xdata, 0), 0);
+						item.scope = GetNodeContent("scope", ref xdata, 0);
+						item.nb_employees = this.ToInt(GetNodeContent("nb_employees", ref xdata, 0), 0);
+						item.age = this.ToInt(GetNodeContent("age", ref xdata, 0), 0);
+						item.nonprofit = this.ToInt(GetNodeContent("nonprofit", ref xdata, 0), 0);
 
-						item.logo = this.GetNodeContent("logo", ref xdata, 0);
+						item.logo = GetNodeContent("logo", ref xdata, 0);
 
 						string s = this.GetNode("addressbook", ref xdata, 0);
 						item.address_obj = this.GetAddressByXML(null, ref s);

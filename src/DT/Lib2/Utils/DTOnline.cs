@@ -18,7 +18,16 @@ namespace GALRALIX.DT.Lib2.Utils
 {
 	public class DTOnline : DTObjectBase
 	{
-		public static DTOnline G(IDSContext c) { return new DTOnline(c); }
+		public static DTOnline G(IDSContext c = null) { return new DTOnline(c); }
+
+		/// <summary>
+		/// Report types of SendAppStat that have a name.
+		/// </summary>
+		public static class STATUS_REQUST_TYPE
+		{
+			public const int COMPLETE_APP_RUN = 1;
+			public const int OPEN_OFFLINE_FILE = 2;
+		}
 
 		public DTOnline(IDSContext c) : base(c != null ? DSUIContextHelper.GetDSSessionContext(c) : null) { }
 
@@ -165,7 +174,7 @@ namespace GALRALIX.DT.Lib2.Utils
 
 			return sUrl;
 		}
-		public async Task<string> SendAppStat(int type, string param)
+		public async Task<string> SendAppStat(int type, string param = "")
 		{
 			// The whole query is AES-encrypted into one data parameter, so BuildAppStatUrl's
 			// leading "&" pairs stay inside the ciphertext.
