@@ -277,7 +277,7 @@ namespace GALRALIX.DT.Lib2.Base
                     // object shared with the measurement is not changed.
                     var old = sig.measurementinfo;
                     sig.measurementinfo = new GALRALIX.DT.Lib1.DO.Signal.DTMeasurementInfo();
-                    sig.measurementinfo.DoCopy(old);
+                    sig.measurementinfo.DoCopy(old, true);
                     sig.measurementinfo.test = DTTestType.ArterialVascular;
                     // This marks the combined signal as ArterialVascular, with subtype 6.
                     sig.measurementinfo.test1 = 6;

@@ -37,7 +37,7 @@ namespace GALRALIX.DT.Lib2.Base
         }
         public virtual DSHashtable Load(string s, int lang)
         {
-            var assembly = typeof(DTLib1.DTLib1).GetTypeInfo().Assembly;
+            var assembly = typeof(DTLib1).GetTypeInfo().Assembly;
             // The stream is read to its full length, so the whole resource is held in memory
             // before it is parsed.
             System.IO.Stream stream = assembly.GetManifestResourceStream(DSEmbeddedResource.GetResourcePath(2, s, "DTLib1"));

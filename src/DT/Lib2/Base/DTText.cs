@@ -51,7 +51,7 @@ namespace GALRALIX.DT.Lib2.Base
                 lang = GetLanguage();
             }
 
-            var assembly = typeof(DTLib1.DTLib1).GetTypeInfo().Assembly;
+            var assembly = typeof(DTLib1).GetTypeInfo().Assembly;
             System.IO.Stream stream = assembly.GetManifestResourceStream(DSEmbeddedResource.GetResourcePath(2, s, "DTLib1"));
 
             int count = (int)stream.Length;

@@ -27,7 +27,7 @@ namespace GALRALIX.DT.Lib2.Base
         /// <summary>
         /// Open a measurement specified by a file name
         /// </summary>
-        public async override System.Threading.Tasks.Task<int> OpenMeasurement(Lib.Utils.IDSStorageFile file)
+        public async override System.Threading.Tasks.Task<int> OpenMeasurement(GALRALIX.Lib.Utils.IDSStorageFile file)
         {
             // The signal is cleared first so a failed open leaves no old signal behind.
             Signal = null;
@@ -44,7 +44,7 @@ namespace GALRALIX.DT.Lib2.Base
 
                     if (await dsf_read.OpenStream() == null)
                     {
-                        Error = new Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
+                        Error = new GALRALIX.Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
                         return -1;
                     }
 
@@ -53,7 +53,7 @@ namespace GALRALIX.DT.Lib2.Base
 
                     if (result < 0)
                     {
-                        Error = new Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
+                        Error = new GALRALIX.Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
                         // DSF reader failures are shifted down by 1000 so they cannot clash with
                         // the -1 to -4 codes below; for example, -3 becomes -1003.
                         return result - 1000;
@@ -66,7 +66,7 @@ namespace GALRALIX.DT.Lib2.Base
                     measurement = await fileread.ReadBMF();
                     if (measurement == null)
                     {
-                        Error = new Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
+                        Error = new GALRALIX.Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n");
                         return -1000;
                     }
                 }
@@ -86,17 +86,17 @@ namespace GALRALIX.DT.Lib2.Base
             }
             catch (FileNotFoundException e)
             {
-                Error = new Lib.Utils.DSError(1, 1, GetText("File Not Found") + ".\n" + e.ToString());
+                Error = new GALRALIX.Lib.Utils.DSError(1, 1, GetText("File Not Found") + ".\n" + e.ToString());
                 return -1;
             }
             catch (FileLoadException e)
             {
-                Error = new Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n" + e.ToString());
+                Error = new GALRALIX.Lib.Utils.DSError(2, 1, GetText("File cannot be loaded") + ".\n" + e.ToString());
                 return -2;
             }
             catch (IOException e)
             {
-                Error = new Lib.Utils.DSError(3, 1, GetText("IOException") + ".\n" + e.ToString());
+                Error = new GALRALIX.Lib.Utils.DSError(3, 1, GetText("IOException") + ".\n" + e.ToString());
                 return -3;
             }
 
@@ -114,7 +114,7 @@ namespace GALRALIX.DT.Lib2.Base
         /// <summary>
         /// Returns the results of IBHRM Training Assessment measurement
         /// </summary>
-        public async System.Threading.Tasks.Task<DTDOTrainingAssessmentResult> GetTrainingAssessmentResultsProcess(Lib.Ctrl.IDSContext scx)
+        public async System.Threading.Tasks.Task<DTDOTrainingAssessmentResult> GetTrainingAssessmentResultsProcess(GALRALIX.Lib.Ctrl.IDSContext scx)
         {
             // Returns null when no training assessment object is available from the context.
             if (GetMivoNexObject(scx, "DTRpTrainingAssessment") == null)

@@ -340,7 +340,7 @@ namespace GALRALIX.DT.Lib2.Base
             {
                 save = new DTSaveOffline(null); 
             }
-            DSArrayList<IDTPatient> patients = await save.GetPatientList(null);
+            DSArrayList<IDTPatient> patients = await save.GetPatientList(null, null);
             if (patients != null && patients.Count > 0)
             {
                 // Copies the list without null entries; an empty or null source list yields null
@@ -986,12 +986,12 @@ namespace GALRALIX.DT.Lib2.Base
 
             if (this.GetAppSettingInt("Cloud") > 0)
             {
-                lst = await dataAccess.GetTextTemplates(0, 3, 3, 3, templatecatid: TemplateCatID);
+                lst = await dataAccess.GetTextTemplates(0, 3, 3, 3, cat: TemplateCatID);
             }
             else
             {        
                 dataAccess.EnableCaching = true;
-                lst = await dataAccess.GetTextTemplates(0, 3, 3, 3, templatecatid: TemplateCatID);
+                lst = await dataAccess.GetTextTemplates(0, 3, 3, 3, cat: TemplateCatID);
                 dataAccess.EnableCaching = false;
             }
             // Error codes 102 and 1 are tolerated and still return the list; any other positive

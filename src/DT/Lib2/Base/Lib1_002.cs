@@ -505,7 +505,7 @@ namespace GALRALIX.DT.Lib2.Base
 				return true;
 			}
 			DTRegNBTests nBC = new DTRegNBTests();
-			await DTRegSysUtils.IsRegistered(GetPropString("VAL", "", "LICENSE_CODE1"), GetPropString("VAL", "", "LICENSE_CODE2"), nBC, unregister: true);
+			await DTRegSysUtils.IsRegistered(GetPropString("VAL", "", "LICENSE_CODE1"), GetPropString("VAL", "", "LICENSE_CODE2"), nBC, doUnRegist: true);
 			isRegisteredStatus = -2;
 			// The codes are cleared with null, but the login values are set to empty strings.
 			SetPropString("DATAKEY", "", "CCODE", null);
@@ -600,6 +600,9 @@ namespace GALRALIX.DT.Lib2.Base
 	public class DTBaseContext
 	{
 		public static long proccessStatus = 1L;
+
+		// proccessStatus as it was before the last change; InitContext of the text tables compares the two.
+		public static long backup_proccessStatus = 1L;
 
 		protected IDSContext ds_context;
 

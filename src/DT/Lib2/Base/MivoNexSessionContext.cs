@@ -451,7 +451,7 @@ namespace GALRALIX.DT.Lib2.Base
                     // The derived signal copies the session's measurement info and is then
                     // retagged as HRVStressTest with Test1 and Test2 set to 1. This lets HRV
                     // processing treat it as a plain stress test.
-                    hrvSignal.measurementinfo.DoCopy(measurement.measurementinfo, setsignaldata: true);
+                    hrvSignal.measurementinfo.DoCopy(measurement.measurementinfo, copy_date: true);
                     hrvSignal.measurementinfo.TestType = DTTestType.HRVStressTest;
                     hrvSignal.measurementinfo.Test1 = 1;
                     hrvSignal.measurementinfo.Test2 = 1;
@@ -518,7 +518,7 @@ namespace GALRALIX.DT.Lib2.Base
                     hrvSignal.measurementinfo = new DTMeasurementInfo();
                     hrvSignal.signalinfo = new DTSignalInfo();
 
-                    hrvSignal.measurementinfo.DoCopy(measurement.measurementinfo, setsignaldata: true);
+                    hrvSignal.measurementinfo.DoCopy(measurement.measurementinfo, copy_date: true);
                     hrvSignal.measurementinfo.TestType = DTTestType.HRVStressTest;
                     hrvSignal.measurementinfo.Test1 = 1;
                     hrvSignal.measurementinfo.Test2 = 1;

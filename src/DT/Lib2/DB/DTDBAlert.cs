@@ -8,7 +8,7 @@ namespace GALRALIX.DT.Lib2.DB
     /// The fields keep the server's names; the properties give them the names the event views use.
     /// Linked records are id-only placeholders unless the reply carries more.
     /// </summary>
-    public class DTDBAlert : DTDBObject
+    public class DTDBAlert : DTDBObject, IDTEvent
     {
         public string code = "";
         public int type;
@@ -76,6 +76,19 @@ namespace GALRALIX.DT.Lib2.DB
         public int ChannelType { get => channel_type; set => channel_type = value; }
         public int DTParameter { get => dt_parameter; set => dt_parameter = value; }
         public DTChCatType ChCatType { get => ch_cattype; set => ch_cattype = value; }
+
+        /// <summary>
+        /// Id of the linked channel as text; setting it links an id-only channel.
+        /// </summary>
+        public string ChannelDBID
+        {
+            get => channel_obj?.DBID ?? "";
+            set
+            {
+                if (channel_obj == null) channel_obj = new DTDBChannel();
+                channel_obj.DBID = value;
+            }
+        }
     }
 
     /// <summary>

@@ -268,7 +268,7 @@ namespace GALRALIX.DT.Lib2.DB
 
       // A null measurement is rejected before any request is sent.
       if (measurement == null) {
-        errorString = DTLocale.Key ("DB_MISSING_PARAMETERS");
+        errorString = GetText ("DB_MISSING_PARAMETERS");
         error = 1;
         return null;
       }

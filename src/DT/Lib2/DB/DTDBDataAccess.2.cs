@@ -779,7 +779,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Fetches every template that matches the filters. Returns an empty list when none match,
         /// and null on connection or server error.
         /// </summary>
-        public async Task<DSArrayList<DTDBTextTemplate>> GetTextTemplates(int t, int t1, int type, int status, long cat, long cat1, int test, int test1, int type1, int language)
+        public async Task<DSArrayList<DTDBTextTemplate>> GetTextTemplates(int t, int t1, int type, int status, long cat, long cat1 = 0, int test = 0, int test1 = 0, int type1 = 0, int language = 0)
         {
             errorString = "";
             error = 0;
@@ -878,7 +878,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Serializes the templates and stores the result in the cache under the query URL. Nothing
         /// is sent. Returns -1 for a null list and 1 otherwise.
         /// </summary>
-        public async Task<int> SetTextTemplates(System.Collections.Generic.IList<DTDBTextTemplate> list, int t, int t1, int type, int status, long cat, long cat1, int test, int test1, int type1, int language)
+        public async Task<int> SetTextTemplates(System.Collections.Generic.IList<DTDBTextTemplate> list, int t, int t1, int type, int status, long cat, long cat1 = 0, int test = 0, int test1 = 0, int type1 = 0, int language = 0)
         {
             if (list == null)
             {

@@ -110,7 +110,7 @@ namespace GALRALIX.DT.Lib2.DB
             else
             {
                 int node_position = 0;
-                string str = this.GetNode("device", ref sData, node_position, true);
+                string str = this.GetNode("device", ref sData, node_position, 1);
                 // xmlnode_position is set as a side effect of the GetNode call just above. It must
                 // be read right after that call, before any other GetNode call overwrites it.
                 int xml_position = this.xmlnode_position;
@@ -128,7 +128,7 @@ namespace GALRALIX.DT.Lib2.DB
                     // found at 120 with length 300 resumes at 420. If the offset did not move
                     // forward, the same node would be found again and the loop would never end.
                     node_position = xml_position + str.Length;
-                    str = this.GetNode("device", ref sData, node_position, true);
+                    str = this.GetNode("device", ref sData, node_position, 1);
                     xml_position = this.xmlnode_position;
                 }
             }
@@ -196,7 +196,7 @@ namespace GALRALIX.DT.Lib2.DB
             item.type = (int)this.ToInt(GetParam("type", ref xdata, 0), 0);
             item.type1 = (int)this.ToInt(GetParam("type1", ref xdata, 0), 0);
             item.status = (int)this.ToInt(GetParam("status", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata, 0));
             item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
 
 
@@ -676,7 +676,7 @@ namespace GALRALIX.DT.Lib2.DB
             int node_position = 0;
             // The true flag is passed here as in GetDevices. The client device list below passes
             // false instead, so the two calls do not search alike.
-            string str = this.GetNode("dt_channel_type", ref sData, node_position, true);
+            string str = this.GetNode("dt_channel_type", ref sData, node_position, 1);
             int xml_position = this.xmlnode_position;
 
             while (str != null && str.Length > 0)
@@ -687,14 +687,14 @@ namespace GALRALIX.DT.Lib2.DB
                     alObj.Add(dbobj);
                 }
                 node_position = xml_position + str.Length;
-                str = this.GetNode("dt_channel_type", ref sData, node_position, true);
+                str = this.GetNode("dt_channel_type", ref sData, node_position, 1);
                 xml_position = this.xmlnode_position;
             }
             //--------
             node_position = 0;
             // The second pass rescans the whole reply from offset 0, because the first pass ended
             // at the point where no more nodes were found.
-            str = this.GetNode("user_channel_type", ref sData, node_position, true);
+            str = this.GetNode("user_channel_type", ref sData, node_position, 1);
             xml_position = this.xmlnode_position;
 
             while (str != null && str.Length > 0)
@@ -705,7 +705,7 @@ namespace GALRALIX.DT.Lib2.DB
                     alObj.Add(dbobj);
                 }
                 node_position = xml_position + str.Length;
-                str = this.GetNode("user_channel_type", ref sData, node_position, true);
+                str = this.GetNode("user_channel_type", ref sData, node_position, 1);
                 xml_position = this.xmlnode_position;
             }
 
@@ -765,7 +765,7 @@ namespace GALRALIX.DT.Lib2.DB
             // number with no matching member is kept as it is, and unparsable text becomes 0.
             item.ch_cattype = (DTChCatType)this.ToInt(GetParam("ch_cattype", ref xdata, 0), 0);
             item.ch_type1 = (int)this.ToInt(GetParam("ch_type1", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata, 0));
             item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
 
             item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
@@ -906,7 +906,7 @@ namespace GALRALIX.DT.Lib2.DB
             DSArrayList<DTDBUserClientDevice> alObj = new DSArrayList<DTDBUserClientDevice>();
 
             int node_position = 0;
-            string str = this.GetNode("user_clientdevice", ref sData, node_position, false);
+            string str = this.GetNode("user_clientdevice", ref sData, node_position, 0);
             int xml_position = this.xmlnode_position;
 
             while (str != null && str.Length > 0)
@@ -917,7 +917,7 @@ namespace GALRALIX.DT.Lib2.DB
                     alObj.Add(dbobj);
                 }
                 node_position = xml_position + str.Length;
-                str = this.GetNode("user_clientdevice", ref sData, node_position, false);
+                str = this.GetNode("user_clientdevice", ref sData, node_position, 0);
                 xml_position = this.xmlnode_position;
             }
 
@@ -946,9 +946,9 @@ namespace GALRALIX.DT.Lib2.DB
             item.type = (int)this.ToInt(GetParam("type", ref xdata, 0), 0);
             item.status = (int)this.ToInt(GetParam("status", ref xdata, 0), 0);
             item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
-            item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
-            item.udate = this.GetDateTime(GetNodeContent("udate", ref xdata, 0));
-            item.edate = this.GetDateTime(GetNodeContent("edate", ref xdata, 0));
+            item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+            item.udate = GetDateTime(GetNodeContent("udate", ref xdata, 0));
+            item.edate = GetDateTime(GetNodeContent("edate", ref xdata, 0));
 
             return item;
         }

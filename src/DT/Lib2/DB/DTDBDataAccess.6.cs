@@ -758,7 +758,7 @@ namespace GALRALIX.DT.Lib2.DB
 		public async Task<int>
 			OpenMeasurementEvents(long measurement_id,long signal_id, DTSignal signal)
 		{
-            DSArrayList<DTDBAlert> dtAlerts = await GetAlerts(0, 4, 0, 1, 0, DTChCatType.Unknown, 0, 0, 0, 0, 0, signal_id, 0, 0, 0, 1, 0, 0, 0, 0, 0, "", "", 0, null);
+            DSArrayList<DTDBAlert> dtAlerts = await GetAlerts(0, 4, 0, 1, 0, DTChCatType.Unknown, 0, 0, 0, 0, 0, signal_id, 0, 0, 0, 1, 0, 0, 0, 0, "", "", 0, null);
 
 			// Events are attached only when the signal already has a non-empty first channel.
 			// Alert times are given in seconds relative to the signal's start date.
@@ -914,7 +914,7 @@ namespace GALRALIX.DT.Lib2.DB
 		}
 
 		public async Task<DSArrayList<DTDBResultValue>> 
-            GetResultValues(int t, int t1, long dt_measurement, int parameter, int step, int test, int group)
+            GetResultValues(int t, int t1, long dt_measurement, int parameter = 0, int step = 0, int test = 0, int group = 0)
 		{
 
             errorString = "";

@@ -79,7 +79,7 @@ namespace GALRALIX.DT.Lib2.DB
 			return GetResultValue1ByXML (null, ref xdata);
 		}
 
-		public async Task<DSArrayList<DTDBResultValue1>> GetResultValues1 (int t, int t1, long dt_measurement, int parameter, int step, int test, int group)
+		public async Task<DSArrayList<DTDBResultValue1>> GetResultValues1 (int t, int t1, long dt_measurement, int parameter = 0, int step = 0, int test = 0, int group = 0)
 		{
 			errorString = "";
 			error = 0;

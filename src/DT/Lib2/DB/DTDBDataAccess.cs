@@ -290,7 +290,7 @@ namespace GALRALIX.DT.Lib2.DB
 						item.units = this.ToInt(GetNodeParam("units", "id", ref xdata, 0), 0);
 						item.timeregion = this.ToInt(GetNodeParam("timeregion", "id", ref xdata, 0), 0);
 						item.timeregion_server_offset = this.ToInt(GetNodeParam("timeregion", "offset_from_server", ref xdata, 0), 0);
-						item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+						item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata, 0));
 						item.description = GetNodeContent("note", ref xdata, 0);
 
 						item.usergroup = this.ToInt(GetNodeParam("usergroup", "id", ref xdata, 0), 0);
@@ -326,7 +326,7 @@ namespace GALRALIX.DT.Lib2.DB
 						item.budget_balance = this.ToDouble(GetNodeContent("budget_balance", ref xdata, 0), 0);
 						item.budget_currency = this.ToInt(GetNodeContent("budget_currency", ref xdata, 0), 0);
 
-						item.exdate = this.GetDateTime(GetNodeContent("exdate", ref xdata, 0));
+						item.exdate = GetDateTime(GetNodeContent("exdate", ref xdata, 0));
 						return item;
 				}
 
@@ -578,7 +578,7 @@ namespace GALRALIX.DT.Lib2.DB
 						item.code = GetParam("code", ref xdata, 0);
 						item.type = this.ToInt(GetNodeParam("type", "id", ref xdata, 0), 0);
 						item.status = this.ToInt(GetNodeParam("status", "id", ref xdata, 0), 0);
-						item.cdate = this.GetDateTime(GetNodeContent("cdate", ref xdata, 0));
+						item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata, 0));
 						item.user = this.ToInt64(GetNodeParam("user", "id", ref xdata, 0), 0);
 						item.cuser = this.ToInt64(GetNodeParam("cuser", "id", ref xdata, 0), 0);
 						item.duser = this.ToInt64(GetNodeParam("duser", "id", ref xdata, 0), 0);

@@ -9,6 +9,22 @@ namespace GALRALIX.DT.Lib2.Utils.Registration
 {
     public class DTRegUtils : DTObjectBase
 	{
+		// Keys of the test counters (nb_<key>) and licensed maxima (ex_<key>), as the licence
+		// and DTRegNBTests name them.
+		public const string REG_TEST_TYPE_HRV_STRESSTEST = "hrv_stresstest";
+		public const string REG_TEST_TYPE_HRV_CUSTOM_TEST = "hrv_custom_test";
+		public const string REG_TEST_TYPE_NEURO = "neuro";
+		public const string REG_TEST_TYPE_VITALITYTEST = "vitalitytest";
+		public const string REG_TEST_TYPE_ANS = "ans";
+		public const string REG_TEST_TYPE_VASCULAR = "vascular";
+		public const string REG_TEST_TYPE_PHYSICAL_ACTIVITY = "physical_activity";
+		public const string REG_TEST_TYPE_TRAINING_ASSESSMENT = "training_assessment";
+		public const string REG_TEST_TYPE_HRV_BIOFEEDBACK = "hrv_biofeedback";
+		public const string REG_TEST_TYPE_VITALSIGN = "vitalsign";
+		public const string REG_TEST_TYPE_ECG = "ecg";
+		public const string REG_TEST_TYPE_SLEEP = "sleep";
+		public const string REG_TEST_TYPE_BIOIMPEDANCE = "bioimpedance";
+
 		public DTRegUtils(IDSContext c)
             : base(c != null ? DSUIContextHelper.GetDSSessionContext(c) : null)
 		{
