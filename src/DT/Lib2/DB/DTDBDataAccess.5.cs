@@ -408,7 +408,9 @@ namespace GALRALIX.DT.Lib2.DB
 			int i = 0;
 			do
 			{
-				n = GetNode("measurement", ref r, i++);
+				n = GetNode("measurement", ref r, i);
+				// The next search starts past this node (i is an offset in the reply, as in the other list walks).
+				i = xmlnode_position + (n ?? "").Length;
 				var m = GetMeasurementByXML(null, ref n);
 				if (m != null)
 					list.Add(m);

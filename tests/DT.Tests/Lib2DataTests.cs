@@ -1,0 +1,181 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Signal;
+using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.DB;
+using GALRALIX.DT.Lib2.IO.BMF;
+using Xunit;
+
+namespace DT.Tests
+{
+    public class Lib2DataTests
+    {
+        // A listener on 127.0.0.1 that answers each request through the test's own function.
+        sealed class Replies : IDisposable
+        {
+            readonly HttpListener listener = new HttpListener();
+            public readonly string Url;
+            public int UserRequests;
+
+            public Replies(Func<HttpListenerRequest, string> answer)
+            {
+                var l = new TcpListener(IPAddress.Loopback, 0);
+                l.Start();
+                int port = ((IPEndPoint)l.LocalEndpoint).Port;
+                l.Stop();
+                Url = "http://127.0.0.1:" + port + "/";
+                listener.Prefixes.Add(Url);
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext c;
+                        try { c = await listener.GetContextAsync(); } catch { return; }
+                        if (c.Request.Url.AbsolutePath.EndsWith("x_user.xml")) Interlocked.Increment(ref UserRequests);
+                        byte[] b = Encoding.UTF8.GetBytes(answer(c.Request) ?? "");
+                        c.Response.ContentType = "text/xml";
+                        c.Response.OutputStream.Write(b, 0, b.Length);
+                        c.Response.Close();
+                    }
+                });
+            }
+
+            public void Dispose() { listener.Stop(); }
+        }
+
+        static string LoginOf(HttpListenerRequest r)
+        {
+            string code = r.QueryString["login_code"];
+            if (code == null) return null;
+            byte[] b = Convert.FromBase64String(code);
+            for (int i = 0; i < b.Length; i++) b[i] = (byte)(b[i] - 4);
+            return Encoding.UTF8.GetString(b);
+        }
+
+        static DTDBDataAccess DataAccessAt(string url)
+        {
+            MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", url);
+            return new DTDBDataAccess(null);
+        }
+
+        [Fact]
+        public async Task LoginKeepsTheSessionAndAWrongPasswordGetsTheServerError()
+        {
+            int sid = 0;
+            using var server = new Replies(r =>
+            {
+                if (!r.Url.AbsolutePath.EndsWith("x_user.xml")) return "";
+                string login = LoginOf(r);
+                if (login == null || !login.StartsWith("username=anna&pass=pw&"))
+                    return "<?xml version=\"1.0\"?><DANTEST><ERROR ID=\"3\">Wrong user name or password</ERROR></DANTEST>";
+                return "<?xml version=\"1.0\"?><DANTEST><user name=\"anna\" id=\"7\" code=\"U7\"><sid>S" + Interlocked.Increment(ref sid)
+                    + "</sid><firstname>Anna</firstname><usergroup id=\"2\">38=1&amp;39=0</usergroup></user></DANTEST>";
+            });
+            DTDBDataAccess da = DataAccessAt(server.Url);
+
+            DTDBUser user = await da.GetUser("anna", "pw");
+            Assert.NotNull(user);
+            Assert.Equal(7, user.ID);
+            Assert.Equal("Anna", user.firstname);
+
+            string s = await da.GetLoginStrAsync();
+            Assert.Matches("^&session_id=S[0-9]+&uid=7&sw_version=", s);
+
+            Assert.Null(await da.GetUser("anna", "wrong"));
+            Assert.Equal(103, da.Error);
+            Assert.Equal("Wrong user name or password", da.ErrorString);
+            // Without a session the login code goes with every request.
+            Assert.StartsWith("&login_code=", await da.GetLoginStrAsync());
+        }
+
+        [Fact]
+        public async Task PatientAndMeasurementListRepliesAreParsed()
+        {
+            using var server = new Replies(r =>
+            {
+                if (r.Url.AbsolutePath.EndsWith("x_measurement_list.xml"))
+                    return "<?xml version=\"1.0\"?><DANTEST>"
+                        + "<measurement name=\"HRV\" id=\"31\" code=\"M31\"><test>1</test><duration>180</duration><patient id=\"5\" name=\"Berg Anna\"/></measurement>"
+                        + "<measurement name=\"Workout\" id=\"32\" code=\"M32\"><test>2</test><patient id=\"5\" name=\"Berg Anna\"/></measurement>"
+                        + "</DANTEST>";
+                return "";
+            });
+            DTDBDataAccess da = DataAccessAt(server.Url);
+
+            string x = "<patient name=\"Berg Anna\" id=\"5\" code=\"P5\"><firstname>Anna</firstname><lastname>Berg</lastname>"
+                + "<sex>2</sex><organization id=\"9\" name=\"Clinic\" code=\"C9\"/><department id=\"0\"/></patient>";
+            DTDBPatient p = da.GetPatientByXML(null, ref x);
+            Assert.Equal(5, p.ID);
+            Assert.Equal("Anna", p.firstname);
+            Assert.Equal("Berg", p.lastname);
+            Assert.Equal(2, p.sex);
+            Assert.Equal(9, p.organization_obj.ID);
+            Assert.Equal("Clinic", p.organization_obj.name);
+            Assert.Null(p.department_obj);
+
+            var list = await da.GetMeasurements(0, 3, 0, 0, 0, 5, 0, 0, 0, 0, 0, "", null, null, 10);
+            Assert.NotNull(list);
+            Assert.Equal(new long[] { 31, 32 }, new[] { list[0].ID, list[1].ID });
+            Assert.Equal(2, list.Count);
+            Assert.Equal(180, list[0].duration);
+            Assert.Equal(-1, list[1].duration);
+        }
+
+        [Fact]
+        public async Task DataStorageReadsBackWhatItSaved()
+        {
+            string file = "dt_test_" + Guid.NewGuid().ToString("N");
+            var s = new DTDataStorage(null);
+            s.fileName = file;
+            s.Set("OnlineData", "a", "", "x~y^z");
+            s.Set("OnlineData", "b", "2", "plain");
+            Assert.Equal(1, await s.Save());
+
+            DTDataStorage r = DTDataStorage.G(null, file, true);
+            Assert.Equal("x~y^z", r.Get("OnlineData", "a", ""));
+            Assert.Equal("plain", r.Get("OnlineData", "b", "2"));
+            Assert.Null(r.Get("OnlineData", "c", ""));
+        }
+
+        [Fact]
+        public async Task BmfKeepsTwoChannelsOfAMeasurement()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo { fname = "Anna", lname = "Berg" };
+            m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo };
+            double[][] values = { new double[] { 800, 810, 790, 805 }, new double[] { 1.5, -2.25, 0, 3 } };
+            for (int c = 0; c < 2; c++)
+            {
+                var ch = new DTChannel();
+                ch.SetSize(values[c].Length);
+                for (int i = 0; i < values[c].Length; i++) ch[i] = values[c][i];
+                ch.frequency = c == 0 ? 1 : 250;
+                ch.name = "ch" + c;
+                sig.AddChannel(ch);
+            }
+            m.AddSignal(sig);
+
+            byte[] bmf = await new DTQFile().MeasurementToBMF(m);
+            DTMeasurement r = await new DTQFile().MeasurementFromBMF(bmf);
+
+            Assert.Equal("Anna", r.patientinfo.fname);
+            Assert.Equal(DTTestType.HRVStressTest, r.measurementinfo.test);
+            DTSignal rs = r.GetSignal(0);
+            Assert.Equal(2, (int)rs.GetChannelCount());
+            for (int c = 0; c < 2; c++)
+            {
+                DTChannel ch = rs.GetChannel(c);
+                Assert.Equal(values[c].Length, (int)ch.GetSize());
+                Assert.Equal(c == 0 ? 1 : 250, ch.frequency);
+                for (int i = 0; i < values[c].Length; i++) Assert.Equal(values[c][i], ch[i], 6);
+            }
+        }
+    }
+}
