@@ -663,9 +663,8 @@ namespace GALRALIX.DT.Lib2.Collect
             var q = 2;
             if ((v[0] & 1) == 1) { q = q + 1; }
 
-            // Bit 3 marks an Energy Expended field of two bytes. Each flag only adds one to q, so
-            // the offset reflects these flags as the code defines them.
-            if ((v[0] & 8) == 8) { q = q + 1; }
+            // Bit 3 marks an Energy Expended field of two bytes, which the RR values follow.
+            if ((v[0] & 8) == 8) { q = q + 2; }
             // Bit 4 means RR intervals are present. When it is clear, only the heart rate in hr1
             // is used (the else branch below).
             if ((v[0] & 16) == 16) { value_format8 = true; }

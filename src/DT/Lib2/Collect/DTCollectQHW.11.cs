@@ -50,7 +50,7 @@ namespace GALRALIX.DT.Lib2.Collect {
 	//#region DTCollectQHW
 
 
-	public class DTCollectQHW : DTCollectBase2 {
+	public partial class DTCollectQHW : DTCollectBase2 {
 
 		//##################################################################################################
 		//#region Data preparation

@@ -29,7 +29,7 @@ namespace GALRALIX.DT.Lib2.Collect
     /// option, reads a sensor block, writes the newest sample into each channel, and forwards
     /// readings to a linked transmitter.
     /// </summary>
-    public class DTCollectQHW : DTCollectBase2
+    public partial class DTCollectQHW : DTCollectBase2
     {
         /// <summary>
         /// Returns -1 when the channels have no room for a sample yet, and 1 otherwise. Each

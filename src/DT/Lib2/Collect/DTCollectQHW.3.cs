@@ -14,10 +14,8 @@ using System.Threading.Tasks;
 
 namespace GALRALIX.DT.Lib2.Collect
 {
-    public class DTCollectQHW : DTCollectBase2
+    public partial class DTCollectQHW : DTCollectBase2
     {
-        public DTDOCollectOptQHW qhrvCollectOpt;
-        public DTQHWProtocol qhwConn;
 
         /// <summary>
         /// Advances the beat-to-beat engine by the newly collected span. Engine failures are

@@ -26,10 +26,8 @@ namespace GALRALIX.DT.Lib2.Collect
     /// per-device signals and channel state, and sets up beat-to-beat analysis before collection
     /// runs.
     /// </summary>
-    public class DTCollectQHW : DTCollectBase2
+    public partial class DTCollectQHW : DTCollectBase2
     {
-        public DTDOCollectOptQHW qhrvCollectOpt;
-        public DTQHWProtocol qhwConn;
 
         /// <summary>
         /// Returns 1 when the device is back in the wanted collect state, or a negative code; any

@@ -1,3 +1,4 @@
+using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Collect;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
@@ -17,20 +18,8 @@ namespace GALRALIX.DT.Lib2.Collect
     /// - decode received data to get one or more samples
     /// - write samples to the signal file and save to device local database or result server
 	/// </summary>
-	public class DTCollectQHW : DTCollectBase2
+	public partial class DTCollectQHW : DTCollectBase2
 	{
-        public int bpDoMeasuerType = 0;
-
-        public int bpDoMeasuerCuffType = 0;
-
-        public uint set_sensor_id = 0;
-
-        public uint set_sensor_cmd = 0;
-
-        public IList<byte> set_sensor_data = null;
-
-        public DTQHWDevice set_sensor_device = null;
-
         /// <summary>
         /// Builds per-channel filter chains from CollectOpt. Always returns 1. Any earlier chains
         /// on the device are discarded, so calling it again rebuilds from the current options.
@@ -40,7 +29,7 @@ namespace GALRALIX.DT.Lib2.Collect
             // For HW9N options whose data type is not UInt24, PowerFilter 3 becomes 0 and 1
             // becomes 2. This changes CollectOpt itself, so no notch filter is built for these
             // devices.
-            if (device.CollectOpt is DTDOCollectOptHW9N && (device.CollectOpt.DataType != Lib.Utils.DSDataType.UInt24))
+            if (device.CollectOpt is DTDOCollectOptHW9N && (device.CollectOpt.DataType != GALRALIX.Lib.Utils.DSDataType.UInt24))
             {
                 if (device.CollectOpt.PowerFilter == 3)
                 {

@@ -13,7 +13,7 @@ namespace GALRALIX.DT.Lib2.Collect
     /// Adds optional recording channels (events, SpO2, blood pressure, derived ECG leads) to a
     /// signal, based on the device channel settings, the collect options and the test type.
     /// </summary>
-    public class DTCollectQHW : DTCollectBase2
+    public partial class DTCollectQHW : DTCollectBase2
     {
         //---------------------------------------------------------------------
         #region SetupChannel

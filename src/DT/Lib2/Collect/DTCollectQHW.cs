@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace GALRALIX.DT.Lib2.Collect
 {
-    public class DTCollectQHW : DTCollectBase2
+    public partial class DTCollectQHW : DTCollectBase2
     {
 
         public DTDOCollectOptQHW qhrvCollectOpt;

@@ -694,15 +694,15 @@ namespace GALRALIX.DT.Lib2.Collect
 
 			int HeartRateValue = 0;
 
-			// Bit 0 of the flags byte picks the value width. Example: {0x00, 72} gives 72, and
-			// {0x01, 1, 44} gives 1 * 256 + 44 = 300.
+			// Bit 0 of the flags byte picks the value width; the 16-bit value is little-endian, as
+			// the RR values are. Example: {0x00, 72} gives 72, and {0x01, 44, 1} gives 44 + 1 * 256 = 300.
 			if ((data[0] & 0x01) == 0)
 			{
 				HeartRateValue = data[1];
 			}
 			else
 			{
-				HeartRateValue = data[1] * 256 + data[2];
+				HeartRateValue = data[1] + data[2] * 256;
 			}
 
 			dv.Data.HeartRate = HeartRateValue;

@@ -213,6 +213,18 @@ namespace GALRALIX.DT.Lib2.Collect
 			}
 		}
 
+		/// <summary>
+		/// Disposes every device of the list, then empties it.
+		/// </summary>
+		public void DisposeAndClear()
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				this[i]?.Dispose();
+			}
+			Clear();
+		}
+
 		public int GetIndex(string code)
 		{
 			if (this == null || Count <= 0)

@@ -123,7 +123,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 return -1;
             }
 
-            Android.Content.Context c = Lib.Ctrl.DSUIContextHelper.GetAndroidContext(context);
+            Android.Content.Context c = GALRALIX.Lib.Ctrl.DSUIContextHelper.GetAndroidContext(context);
 
             try
             {

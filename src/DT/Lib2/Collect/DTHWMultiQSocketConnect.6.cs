@@ -7,9 +7,6 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.Lib.Ctrl;
 using System.Net.Sockets;
 using GALRALIX.Lib.Comm;
-using GALRALIX.DT.Lib2.DT.Base.Process.DSP;
-using GALRALIX.DT.Lib2.DT.Lib.Algoris;
-using GALRALIX.DT.Lib2.DT.Base.Auth;
 using GALRALIX.Lib.Utils;
 
 namespace GALRALIX.DT.Lib2.Collect

@@ -11,7 +11,6 @@ using GALRALIX.DT.Lib1.DO.Collect;
 using GALRALIX.DT.Lib1.DO.Info;
 using GALRALIX.DT.Lib1.Const.Collect;
 using GALRALIX.Lib.Ctrl;
-using GALRALIX.DT.Lib2.Collect.DO;
 using GALRALIX.DT.Lib1.DO.Collect.DTClassHolter;
 using GALRALIX.Lib.Utils.Collect;
 using GALRALIX.DT.Lib1.Msg;
@@ -19,7 +18,7 @@ using GALRALIX.DT.Lib1.DO;
 
 namespace GALRALIX.DT.Lib2.Collect
 {
-    public class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
+    public partial class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
     {
         /// <summary>
         /// Builds each channel the settings and test allow, registers it with sig and channels, and

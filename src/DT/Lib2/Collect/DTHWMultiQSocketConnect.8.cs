@@ -6,6 +6,7 @@ using GALRALIX.Lib.IO;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib1.DO.DTHW;
 using GALRALIX.DT.Lib1;
+using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal.Utils;
 using GALRALIX.DT.Lib1.TD.Filter;
 using GALRALIX.DT.Lib1.DO.Collect;
@@ -14,7 +15,7 @@ using GALRALIX.DT.Lib2.Base;
 
 namespace GALRALIX.DT.Lib2.Collect
 {
-    public class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
+    public partial class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
     {
 
 
@@ -24,7 +25,7 @@ namespace GALRALIX.DT.Lib2.Collect
         /// checked on every call, so existing channels are handled by replaceIfExist. With a null
         /// device nothing is added and sig is returned unchanged.
         /// </summary>
-        public static DTSignal SetChannels3(IDSContext DSC, DTSignal sig, DTHWMultiQSocketDevice device, DTDOCollectOptServerQSocket collectOpt, DSHashtableChannel channels, DTQHWChSettings cs, int replaceIfExist, DTChannel chPrimary, DO.DTTestType test, int test1, DSHashtable param, DTPatientInfo patientinfo, DTMeasurementInfo measurementinfo, double buffer_size = 300, double data_chunk_size_sec = 0)
+        public static DTSignal SetChannels3(IDSContext DSC, DTSignal sig, DTHWMultiQSocketDevice device, DTDOCollectOptServerQSocket collectOpt, DSHashtableChannel channels, DTQHWChSettings cs, int replaceIfExist, DTChannel chPrimary, Lib1.DO.DTTestType test, int test1, DSHashtable param, DTPatientInfo patientinfo, DTMeasurementInfo measurementinfo, double buffer_size = 300, double data_chunk_size_sec = 0)
         {
 
 
@@ -92,7 +93,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep") && test == DO.DTTestType.Sleep)
+                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep") && test == Lib1.DO.DTTestType.Sleep)
                 {
                     if (channels?["respiration"] != null)
                     {

@@ -13,7 +13,7 @@ namespace GALRALIX.DT.Lib2.Collect
 	/// Connector that works through the server-side device registry instead of opening its own link
 	/// to the hardware.
 	/// </summary>
-	public class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
+	public partial class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
 	{
 		#region Members
 

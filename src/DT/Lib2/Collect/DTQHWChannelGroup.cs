@@ -31,5 +31,19 @@ namespace GALRALIX.DT.Lib2.Collect
         public long pk_number_first;
         public long pk_number;
 
+        /// <summary>
+        /// Values of package_type, as DTQHWProtocol.GetChannelGroupInfo sets them: 0 has no status
+        /// header, 1 one status byte a channel, 2 one or two status bytes, 3 one status bit a
+        /// channel, 4 two bits a channel, 5 two bits a channel and three values a record.
+        /// </summary>
+        public static class PackageType
+        {
+            public const byte ECG8 = 0;
+            public const byte ECG10 = 1;
+            public const byte ECG16 = 2;
+            public const byte ECG24 = 3;
+            public const byte ECG32BIT = 4;
+            public const byte RAW20 = 5;
+        }
     }
 }

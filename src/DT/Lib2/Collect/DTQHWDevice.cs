@@ -26,7 +26,7 @@ namespace GALRALIX.DT.Lib2.Collect {
 	using static DTStrings;
 	using static DTString;
 	using static DTUIMessages;
-	using static DTUtils;
+	using static Base.DTUtils;
 	using static DTimeM;
 
 

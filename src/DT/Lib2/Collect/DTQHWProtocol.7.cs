@@ -17,6 +17,20 @@ namespace GALRALIX.DT.Lib2.Collect
         public static int DEVICE_TIMEOUT_FRAMEDATA1 = 1000;
         public static int DEVICE_MAXERROR_DATASIZE = 10;
 
+        /// <summary>
+        /// System-setting IDs for cmSetSystemSettings. The device's own table of IDs is not in
+        /// these sources; 1 (the clock block) and 29 are used as literals elsewhere, so these
+        /// take the numbers after them.
+        /// </summary>
+        public enum SSetInputType : uint
+        {
+            ADC_CalSoundLevel = 30,
+            ADC_ExtRespChannel = 31,
+            ADC_EEGSpindleProtection = 32,
+            ADC_RespComputing = 33,
+            ADC_RespSensorDelay = 34
+        }
+
         public struct DTQHWDeviceInfo
         {
             public int status;

@@ -12,7 +12,7 @@ using GALRALIX.DT.Lib2.Utils;
 
 namespace GALRALIX.DT.Lib2.Collect
 {
-	public class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
+	public partial class DTHWMultiQSocketConnect : DTHWMultiConnectBase2
 	{
 		/// <summary>
 		/// Resolves the QSocket device for a caller that may hold either the device itself or a
@@ -49,7 +49,6 @@ namespace GALRALIX.DT.Lib2.Collect
             }
             return new DTHWMultiQSocketDevice();
         }
-        public static string ClientAddr = "";
     }
 
     class DTHWQSocketECG

@@ -66,9 +66,10 @@ namespace GALRALIX.DT.Lib1.DO.Collect
         IR = 1,
         USB_FTDI = 2,
         /// <summary>
-        /// The numbers are not contiguous (3, 6–11, 13, 16, 17 are unused). Do not iterate over a
+        /// The numbers are not contiguous (6–11, 13, 16, 17 are unused). Do not iterate over a
         /// numeric range to enumerate connection types.
         /// </summary>
+        USB_MANUFACTURER = 3,
         BluetoothRF = 4,
         File = 5,
         BluetoothLE = 12,

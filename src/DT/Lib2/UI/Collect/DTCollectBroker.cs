@@ -997,15 +997,15 @@ namespace GALRALIX.DT.Lib2.UI.Collect
             else if (GALRALIX.DT.Lib2.Collect.DTQHWChannelTools.IsTelemonitoringTest(CDevice.Test, 0))
             {
                 //save signals in db every 4 minutes
-                if (curentTime > frm.SignalsDataSaveLast + 240)
+                if (curentTime > SignalsDataSaveLast + 240)
                 {
-                    frm.SignalsDataSaveLast = curentTime;
-                    DSAsyncHelper.RunAsync(frm.SignalsDataTempSave(true));
+                    SignalsDataSaveLast = curentTime;
+                    DSAsyncHelper.RunAsync(SignalsDataTempSave(true));
                 }
-                if (curentTime > frm.SignalsDataSaveLast1 + SignalsDataLogSaveRefreshRate && collectOptions.IsHWClient)
+                if (curentTime > SignalsDataSaveLast1 + SignalsDataLogSaveRefreshRate && collectOptions.IsHWClient)
                 {
-                    frm.SignalsDataSaveLast1 = curentTime;
-                    DSAsyncHelper.RunAsync(frm.SignalsDataLogSave1(true));
+                    SignalsDataSaveLast1 = curentTime;
+                    DSAsyncHelper.RunAsync(SignalsDataLogSave1(true));
                 }
                 if (collectOptions.duration > 0 && curentTime > collectOptions.duration)
                     return 2;  //END of test
