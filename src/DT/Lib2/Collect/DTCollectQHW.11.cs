@@ -58,7 +58,7 @@ namespace GALRALIX.DT.Lib2.Collect {
 		public static DTChannel SetupChannelData(
 			DTChannel chE,
 			double data_chunk_size_sec, double buffer_size,
-			double invalid_value, double invalid_min, double invalid_max,
+			double invalid_value = -9.9999999E+7, double invalid_min = 0, double invalid_max = 0,
 			long size_x = 0, long size_y = 1, long size_z = 1) {
 			// Forwards every argument unchanged to the shared channel tools, so the size defaults
 			// (x 0, y 1, z 1) match those used by other callers.

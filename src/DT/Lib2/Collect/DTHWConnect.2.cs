@@ -510,7 +510,7 @@ namespace GALRALIX.DT.Lib2.Collect
 										// A doubled 255 is an escaped data byte. It is appended as
 										// the integer, so the text gets the digits "255", not one
 										// character.
-										sb.Append(inputverb);
+										sb.Append(inputverb.ToString());
 										break;
 									}
 								// Other commands, subnegotiation included, are dropped, and their
@@ -522,7 +522,7 @@ namespace GALRALIX.DT.Lib2.Collect
 						}
 					default:
 						{
-							sb.Append((char)input);
+							sb.Append(((char)input).ToString());
 							break;
 						}
 				}

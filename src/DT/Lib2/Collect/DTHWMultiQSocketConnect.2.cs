@@ -78,25 +78,25 @@ namespace GALRALIX.DT.Lib2.Collect
 			if (t == 20 || t == 24 || t == 27) { device.ecg_primary_type = 3; }
 
 			//3.1.4 new ch settings
-			int pr1 = DSConvert.ToInt((this.GetDeviceSetting(device, "ChannelPrimaryECG")?.ToString() ?? "").Replace("1_", ""), 0);
+			int pr1 = DSConvert.ToInt((GetDeviceSetting(device, "ChannelPrimaryECG")?.ToString() ?? "").Replace("1_", ""), 0);
 			if (pr1 > 0) device.ecg_primary_type = pr1;
 
-			if (DSConvert.ToInt((this.GetDeviceSetting(device, "ChannelPrimaryRespiration")?.ToString() ?? "").Replace("10_", ""), 0) > 0)
+			if (DSConvert.ToInt((GetDeviceSetting(device, "ChannelPrimaryRespiration")?.ToString() ?? "").Replace("10_", ""), 0) > 0)
 			{
-				device.respiration_primary_type = DSConvert.ToInt((this.GetDeviceSetting(device, "ChannelPrimaryRespiration")?.ToString() ?? "").Replace("10_", ""), 0);
+				device.respiration_primary_type = DSConvert.ToInt((GetDeviceSetting(device, "ChannelPrimaryRespiration")?.ToString() ?? "").Replace("10_", ""), 0);
 			}
 
-			if (DSConvert.ToInt(this.GetDeviceSetting(device, "QRS_Detection_Mode"), 0) > 0)
+			if (DSConvert.ToInt(GetDeviceSetting(device, "QRS_Detection_Mode"), 0) > 0)
 			{
-				device.qrs_detection_mode = DSConvert.ToInt(this.GetDeviceSetting(device, "QRS_Detection_Mode"), 0);
+				device.qrs_detection_mode = DSConvert.ToInt(GetDeviceSetting(device, "QRS_Detection_Mode"), 0);
 			}
-			if (DSConvert.ToInt(this.GetDeviceSetting(device, "PPGType"), 0) > 0)
+			if (DSConvert.ToInt(GetDeviceSetting(device, "PPGType"), 0) > 0)
 			{
-				device.ppg_type = DSConvert.ToInt(this.GetDeviceSetting(device, "PPGType"), 0);
+				device.ppg_type = DSConvert.ToInt(GetDeviceSetting(device, "PPGType"), 0);
 			}
-			if (DSConvert.ToInt(this.GetDeviceSetting(device, "EEGType"), 0) > 0)
+			if (DSConvert.ToInt(GetDeviceSetting(device, "EEGType"), 0) > 0)
 			{
-				device.eeg_type = DSConvert.ToInt(this.GetDeviceSetting(device, "EEGType"), 0);
+				device.eeg_type = DSConvert.ToInt(GetDeviceSetting(device, "EEGType"), 0);
 			}
 
 			//The old way of configuration using the h.settings field:

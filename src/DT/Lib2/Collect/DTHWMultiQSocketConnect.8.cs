@@ -745,7 +745,7 @@ namespace GALRALIX.DT.Lib2.Collect
         /// Passes straight through to DTQHWChannelTools. size_x defaults to 0, and size_y and
         /// size_z default to 1, matching the values every caller above passes.
         /// </summary>
-        public static DTChannel SetupChannelData(DTChannel chE, double data_chunk_size_sec, double buffer_size, double invalid_value, double invalid_min, double invalid_max, long size_x = 0, long size_y = 1, long size_z = 1)
+        public static DTChannel SetupChannelData(DTChannel chE, double data_chunk_size_sec, double buffer_size, double invalid_value = -9.9999999E+7, double invalid_min = 0, double invalid_max = 0, long size_x = 0, long size_y = 1, long size_z = 1)
         {
             return DTQHWChannelTools.SetupChannelData(chE, data_chunk_size_sec, buffer_size,
                                                 invalid_value, invalid_min, invalid_max, size_x, size_y, size_z);

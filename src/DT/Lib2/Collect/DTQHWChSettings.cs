@@ -26,7 +26,7 @@ namespace GALRALIX.DT.Lib2.Collect
         {
             return IsCh(new int[] { c });
         }
-        public bool IsCh(int[] cc)
+        public bool IsCh(params int[] cc)
         {
             if (this.IsChs(cc) > 0)
             {
@@ -95,7 +95,7 @@ namespace GALRALIX.DT.Lib2.Collect
         /// Leaves chE unchanged when no group matches. Mutates and returns the same record, so
         /// callers may ignore the result.
         /// </summary>
-        public DTChannel SetCh(DTChannel chE, int[] cc)
+        public DTChannel SetCh(DTChannel chE, params int[] cc)
         {
             if (this.IsChs(cc) == 1)
             {

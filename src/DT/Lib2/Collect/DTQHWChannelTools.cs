@@ -3142,7 +3142,7 @@ namespace GALRALIX.DT.Lib2.Collect
 		/// final, so call this after the SetChBit helpers. When chE.mode is not 2 or 3 and
 		/// data_type matches no listed type, chE.data is not replaced.
 		/// </summary>
-		public static DTChannel SetupChannelData(DTChannel chE, double data_chunk_size_sec, double buffer_size, double invalid_value, double invalid_min, double invalid_max, long size_x = 0L, long size_y = 1L, long size_z = 1L)
+		public static DTChannel SetupChannelData(DTChannel chE, double data_chunk_size_sec, double buffer_size, double invalid_value = -9.9999999E+7, double invalid_min = 0, double invalid_max = 0, long size_x = 0L, long size_y = 1L, long size_z = 1L)
 		{
 			// In mode 2 each sample is a row of size_y values. Mode 3 adds size_z. Both start with
 			// 0 rows and grow as data arrives.

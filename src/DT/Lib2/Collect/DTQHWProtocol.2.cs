@@ -87,7 +87,7 @@ namespace GALRALIX.DT.Lib2.Collect
             return (1, bdata);
         }
         //==================================================
-        public async ValueTask<DTQHWProtocol_CollectPropertiesLevel0> cmGetCollectPropertiesLevel0(byte dID, byte channelGroupID, byte mode)
+        public async ValueTask<DTQHWProtocol_CollectPropertiesLevel0> cmGetCollectPropertiesLevel0(byte dID, byte channelGroupID, byte mode = 0)
         {
             // Defaults are returned with the status set when the exchange fails, so callers must
             // check status before using the fields.
@@ -134,7 +134,7 @@ namespace GALRALIX.DT.Lib2.Collect
             };
 
             // A null conversion yields status -1 with default fields.
-            var gbdata = this.GetByteArray(bdata1);
+            var gbdata = GetByteArray(bdata1);
 
             if (gbdata == null)
             {
@@ -408,7 +408,7 @@ namespace GALRALIX.DT.Lib2.Collect
         //==================================================
         //==================================================
         //==================================================
-        public async ValueTask<(int, IList<byte>, Int64, UInt32, DTQHWBitsType)> cmGetSensorValue(byte dID, UInt32 sensorID, byte package_type = 0, int delay = 5)
+        public async ValueTask<(int status, IList<byte> data, Int64, UInt32, DTQHWBitsType)> cmGetSensorValue(byte dID, UInt32 sensorID, byte package_type = 0, int delay = 5)
         {
             IList<byte> bparams = null;
 
@@ -708,7 +708,7 @@ namespace GALRALIX.DT.Lib2.Collect
             return 1;
         }
         //==================================================
-        public async ValueTask<(int, IList<byte>)> cmFileRead(byte dID, int offset, int size)
+        public async ValueTask<(int, IList<byte> retB)> cmFileRead(byte dID, int offset, int size)
         {
             // The read request is a four-byte offset and a two-byte size. A size above 65535 is
             // cut to its low 16 bits.

@@ -236,7 +236,7 @@ namespace GALRALIX.DT.Lib2.Collect
         // function: Get device state information
         // return values: 1 success, bdata, 0= communication error, -1= invalid parameters
 
-        public async ValueTask<(int, IList<byte>)> cmGetDeviceState(byte dID, byte level)
+        public async ValueTask<(int status, IList<byte> data)> cmGetDeviceState(byte dID, byte level = 0)
         {
             IList<byte> param = null;
             // With cmV12 set, the level goes out as a 2-byte ushort. Otherwise it goes out as a
@@ -282,7 +282,7 @@ namespace GALRALIX.DT.Lib2.Collect
             return (1, bdata);
         }
 
-        public async ValueTask<(int, IList<byte>)> cmGetDeviceInfo(byte dID, uint settingID)
+        public async ValueTask<(int status, IList<byte> data)> cmGetDeviceInfo(byte dID, uint settingID)
         {
             // Build parameters
             IList<byte> param;

@@ -200,7 +200,7 @@ namespace GALRALIX.DT.Lib2.Collect
         /// Sends cmd 0 with an empty payload and stores the UTF-8 reply text as ProtocolVersion.
         /// The 100 ms wait comes before the request.
         /// </summary>
-        public async ValueTask<(int status, string reply)> cmTestCommunication(byte dID)
+        public async ValueTask<(int status, string protocol_version)> cmTestCommunication(byte dID)
         {
             await DTHWConnect.ThreadSleepAsync(100);
             IList<byte> bdata = new byte[0];

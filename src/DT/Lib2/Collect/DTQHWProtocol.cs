@@ -154,7 +154,7 @@ namespace GALRALIX.DT.Lib2.Collect
             : this(c, d, protocolVersion, "", "", true)
         {
         }
-        public DTQHWProtocol(DTHWConnect c, IDTHWDevice d, string protocolVersion, string dAddr, string cAddr, bool autoLog)
+        public DTQHWProtocol(DTHWConnect c, IDTHWDevice d, string protocolVersion, string dAddr, string cAddr, bool autoLog = true)
         {
             conn = c;
             device = d;
@@ -348,7 +348,7 @@ namespace GALRALIX.DT.Lib2.Collect
             return cmSendFrame(inFrame);
         }
         public bool do_clear_buffer = true;//输出命令之前情况输入缓冲区
-        public (int ret, DTQHWDataFrame ret_frame) cmReceiveFrame(long timeout_datasize, long timeout)
+        public (int status, DTQHWDataFrame outFrame) cmReceiveFrame(long timeout_datasize, long timeout)
         {
             if (conn is DTQHWDataFrameConnect)
             {
@@ -741,7 +741,7 @@ namespace GALRALIX.DT.Lib2.Collect
         }
         #endregion
         /// <param name="inFrame">发送一帧数据</param>
-        public async ValueTask<(int ret, DTQHWDataFrame ret_frame)> cmSendReceiveFrameAsync(DTQHWDataFrame inFrame, int delay)
+        public async ValueTask<(int status, DTQHWDataFrame outFrame)> cmSendReceiveFrameAsync(DTQHWDataFrame inFrame, int delay)
         {
             try
             {

@@ -241,7 +241,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 return -1;
             };
             // The timestamp is cut to 32 bits by the UInt32 cast.
-            Int64 lsec = DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
+            Int64 lsec = (Int64)DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[0];
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[1];
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[2];
@@ -306,7 +306,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     {
                         return -1;
                     };
-                    Int64 lsec = DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
+                    Int64 lsec = (Int64)DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[0];
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[1];
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[2];
@@ -473,7 +473,7 @@ namespace GALRALIX.DT.Lib2.Collect
             {
                 return -1;
             };
-            Int64 lsec = DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
+            Int64 lsec = (Int64)DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[0];
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[1];
             data[n1++] = BitConverter.GetBytes((UInt32)lsec)[2];
@@ -528,7 +528,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     {
                         return -1;
                     };
-                    Int64 lsec = DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
+                    Int64 lsec = (Int64)DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - new DateTime(1970, 1, 1).Ticks);
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[0];
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[1];
                     data[n1++] = BitConverter.GetBytes((UInt32)lsec)[2];
@@ -879,7 +879,7 @@ namespace GALRALIX.DT.Lib2.Collect
                         (connDevice.GetAvailableBytesToRead() <= 5)) break;
                     try
                     {
-                        var rec = await qhwSocket.cmSendReceiveFrameAsync();
+                        var rec = await qhwSocket.cmReceiveFrameAsync(DTQHWProtocol.DEVICE_MAXERROR_DATASIZE, DTQHWProtocol.DEVICE_TIMEOUT_FRAMEDATA);
                         res = rec.Item1;
                         frame = rec.Item2;
                     }

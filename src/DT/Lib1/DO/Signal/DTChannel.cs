@@ -285,7 +285,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
         }
         // установить невалидное значение
-        public virtual void SetInvalidValue(double _invalid_value, double _invalid_min, double _invalid_max)
+        public virtual void SetInvalidValue(double _invalid_value = -9.9999999E+7, double _invalid_min = 0, double _invalid_max = 0)
         {
             invalid_value = _invalid_value;
             invalid_min = _invalid_min;
