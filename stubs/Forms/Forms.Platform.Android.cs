@@ -241,6 +241,7 @@ namespace Xamarin.Forms.Platform.Android
 			// The platform builds a renderer for each page it shows; here the page is made live
 			// (so alerts raised on it are delivered) and laid out at the screen's size.
 			application.DescendantAdded += (s, e) => ShowElement(e.Element);
+			application.ModalPushed += (s, e) => ShowElement(e.Modal);
 			application.PropertyChanged += (s, e) =>
 			{
 				if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage)) ShowElement(application.MainPage);
@@ -288,12 +289,18 @@ namespace Xamarin.Forms.Platform.Android
 			application?.SendSleep();
 		}
 
-		/// <summary>The page on top handles Back first; when it doesn't, the activity finishes.</summary>
+		/// <summary>The page on top handles Back first; when it doesn't, a modal page is closed, and
+		/// with none left the activity finishes.</summary>
 		public override void OnBackPressed()
 		{
 			var page = application?.MainPage;
 			var modal = page?.Navigation?.ModalStack?.LastOrDefault();
 			if ((modal ?? page)?.SendBackButtonPressed() == true) return;
+			if (modal != null)
+			{
+				page.Navigation.PopModalAsync();
+				return;
+			}
 			base.OnBackPressed();
 		}
 	}

@@ -25,6 +25,8 @@ namespace DT.Tests
                     await first.Navigation.PushAsync(new ContentPage { Title = "Second", Content = new Label { Text = "Hello" } });
                     await first.DisplayAlert("Pushed", "", "OK");
                 }) };
+                first.ToolbarItems.Add(new ToolbarItem { Text = "About", Command = new Command(async () =>
+                    await first.Navigation.PushModalAsync(new ContentPage { Title = "About", Content = new Entry { Placeholder = "Name" } })) });
                 LoadApplication(new Xamarin.Forms.Application { MainPage = new NavigationPage(first) });
             }
         }
@@ -39,6 +41,9 @@ namespace DT.Tests
             Assert.Contains("Hello", second);
             Assert.Contains("--- alert: Pushed [OK]", second);
             Assert.DoesNotContain("alert", phone.Do("answer OK"));
+            Assert.Contains("=== First", phone.Do("back"));
+            Assert.Contains("=== About", phone.Do("tap About"));
+            Assert.Contains("Name: [Ann]", phone.Do("type Name Ann"));
             Assert.Contains("=== First", phone.Do("back"));
         }
     }
