@@ -82,8 +82,9 @@ namespace Android.App
 			current = this;
 		}
 
-		/// <summary>The application's context, as soon as the application object exists.</summary>
-		public static Context Context => current;
+		/// <summary>The application's context. An Android process always has its application object:
+		/// when none was made yet (code run without the host), a plain one is made.</summary>
+		public static Context Context => current ?? new Application();
 
 		public override Context ApplicationContext => this;
 
