@@ -295,6 +295,15 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			var page = application?.MainPage;
 			var modal = page?.Navigation?.ModalStack?.LastOrDefault();
+			for (Page p = modal ?? page; p != null; p = (p as IPageContainer<Page>)?.CurrentPage ?? (p as FlyoutPage)?.Detail)
+			{
+				// An open side menu closes first.
+				if (p is FlyoutPage f && f.IsPresented)
+				{
+					f.IsPresented = false;
+					return;
+				}
+			}
 			if ((modal ?? page)?.SendBackButtonPressed() == true) return;
 			if (modal != null)
 			{

@@ -136,10 +136,10 @@ namespace Host
 					Field(indent, sb.Placeholder, sb.Text, sb);
 					return;
 				case Switch sw:
-					Add(indent + "<" + (sw.IsToggled ? "on" : "off") + ">", null, () => sw.IsToggled = !sw.IsToggled, sw);
+					Add(indent + "<" + (sw.IsToggled ? "on" : "off") + ">", LastLabel(), () => sw.IsToggled = !sw.IsToggled, sw);
 					return;
 				case CheckBox cb:
-					Add(indent + "[" + (cb.IsChecked ? "x" : " ") + "]", null, () => cb.IsChecked = !cb.IsChecked, cb);
+					Add(indent + "[" + (cb.IsChecked ? "x" : " ") + "]", LastLabel(), () => cb.IsChecked = !cb.IsChecked, cb);
 					return;
 				case Picker p:
 					Field(indent, p.Title, p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "", p);
@@ -174,11 +174,14 @@ namespace Host
 				Walk(c, indent);
 		}
 
+		/// <summary>A switch or field without a name of its own is named by the label just before it.</summary>
+		string LastLabel() { return items.LastOrDefault(i => i.Element is Label)?.Text; }
+
 		void Field(string indent, string name, string value, View v)
 		{
 			// An unnamed field takes its name from the label just before it.
 			if (string.IsNullOrEmpty(name)) name = v.AutomationId;
-			if (string.IsNullOrEmpty(name)) name = items.LastOrDefault(i => i.Element is Label)?.Text;
+			if (string.IsNullOrEmpty(name)) name = LastLabel();
 			var it = Add(indent + name + ": [" + value + "]", null, null, v);
 			it.Field = name;
 		}
@@ -190,8 +193,11 @@ namespace Host
 			if (content != null) Walk(content, indent + "  ");
 			if (string.IsNullOrEmpty(line))
 			{
-				row.Text = string.Join(" | ", items.Skip(first).Where(i => i.Text != null && i.Element is Label).Select(i => i.Text));
+				// The row shows its labels on one line; what else it holds stays on lines of its own.
+				var labels = items.Skip(first).Where(i => i.Text != null && i.Element is Label).ToList();
+				row.Text = string.Join(" | ", labels.Select(i => i.Text));
 				row.Line = indent + "- " + row.Text;
+				foreach (var l in labels) l.Line = null;
 			}
 		}
 
@@ -307,7 +313,7 @@ namespace Host
 		{
 			var sb = new StringBuilder();
 			sb.Append("=== ").Append(title ?? "(no page)").Append(" ===");
-			foreach (var i in items) sb.Append('\n').Append(i.Line);
+			foreach (var i in items.Where(i => i.Line != null)) sb.Append('\n').Append(i.Line);
 			return sb.ToString();
 		}
 	}
