@@ -181,7 +181,7 @@ namespace Android.Content.Res
 	public class Resources : Java.Lang.Object
 	{
 		/// <summary>The id of resource "name" of kind defType (or "type/name"), taken from the app's
-		/// Resource class; 0 when there is none, as on Android.</summary>
+		/// Resource class; 0 when there is none or no kind is given, as on Android.</summary>
 		public int GetIdentifier(string name, string defType, string defPackage)
 		{
 			if (string.IsNullOrEmpty(name)) return 0;
@@ -193,6 +193,7 @@ namespace Android.Content.Res
 				defType = name.Substring(0, slash);
 				name = name.Substring(slash + 1);
 			}
+			if (defType == null) return 0;
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
@@ -201,7 +202,7 @@ namespace Android.Content.Res
 				{
 					foreach (var kind in res.GetNestedTypes())
 					{
-						if (defType != null && !string.Equals(kind.Name, defType, StringComparison.OrdinalIgnoreCase)) continue;
+						if (!string.Equals(kind.Name, defType, StringComparison.OrdinalIgnoreCase)) continue;
 						var f = kind.GetField(name, BindingFlags.Public | BindingFlags.Static);
 						if (f != null && f.FieldType == typeof(int)) return (int)f.GetValue(null);
 					}
