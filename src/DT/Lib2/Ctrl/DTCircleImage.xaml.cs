@@ -9,7 +9,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
     /// <summary>
     /// Marks the round image type with this namespace so screens can use it.
     /// </summary>
-    public class DTCircleImage : CircleImage {
+    public partial class DTCircleImage : CircleImage {
         public DTCircleImage() :base()
         {
 

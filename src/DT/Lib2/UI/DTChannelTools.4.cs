@@ -60,7 +60,7 @@ namespace GALRALIX.DT.Lib2.UI
         }
 
 
-        public class SetGVChannelsSettings
+        public partial class SetGVChannelsSettings
         {
             public Func<List<int>, Task<(bool, int, int)>> RefreshGVGroups;
             public Func<DTChannelList, Task<bool>> ShowChannelListView;

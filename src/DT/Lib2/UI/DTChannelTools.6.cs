@@ -13,7 +13,7 @@ namespace GALRALIX.DT.Lib2.UI {
     /// <summary>
     /// Outils pour limiter l'encombrement du code dcs gestionnaires de formulaire dans l'application
     /// </summary>
-    public class DTChannelTools : DTObjectBase {
+    public partial class DTChannelTools : DTObjectBase {
         /// <summary>
         /// Gère le positionnement et l'affichage des listes de canaux
         /// </summary>

@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 
 namespace GALRALIX.DT.Lib2.UI
 {
-    public class DTChannelTools : DTObjectBase
+    public partial class DTChannelTools : DTObjectBase
     {
         public static double PenThickness = 1.0;
         public static DSHashtable<DSBrushList> BrushsCache = null;
@@ -761,7 +761,7 @@ namespace GALRALIX.DT.Lib2.UI
         {
 
         }
-        public class SetGVChannelsSettings
+        public partial class SetGVChannelsSettings
         {
             public DTChCatType PrimaryChType;
             public DSArrayListInt HiddenChannelTypes = null;

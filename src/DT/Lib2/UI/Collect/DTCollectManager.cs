@@ -179,7 +179,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 		}
 
 		//---------------------------------------------------------------------------
-		public virtual async Task<Int32> DoCollect(DTTestType atest, Int32 atest1, Int32 atest2, DSHashtable aparam, Int32 DataTransferType)
+		public virtual async Task<Int32> DoCollect(DTTestType atest = DTTestType.Unknown, Int32 atest1 = 0, Int32 atest2 = 0, DSHashtable aparam = null, Int32 DataTransferType = -1)
 		{
 			this.test = atest;
 			this.test1 = atest1;

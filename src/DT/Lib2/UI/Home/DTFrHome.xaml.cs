@@ -332,7 +332,7 @@ namespace GALRALIX.DT.Lib2.UI.Home
             rList = new List<DTDONavItem>();
 
             // redmine #8731
-            Patient pPatient = uic.GetPatientContext();
+            var pPatient = uic.GetPatientContext();
             // With no selected patient the ID is 0. Then the patient-specific tiles inside the
             // PatientID > 0 check are skipped, and the start tiles carry PatientID=0.
             long PatientID = pPatient?.PatientID ?? 0;
@@ -411,7 +411,7 @@ namespace GALRALIX.DT.Lib2.UI.Home
                 {
                     NavPageClassType = typeof(DTCollectManager),
                     NavSubPage = "",
-                    ParamsString = "PatientID=" + PatientID + "&TestType=0&TransferType=1",
+                    ParamsString = "PatientID=" + PatientID + "&TestType=0&DataTransferType=1",
                     Name = uic.GetText("Transfer Data"),
                     Code = "Transfer",
                     IconFA4 = DSIconFA4Icon.Download,

@@ -151,7 +151,7 @@ namespace GALRALIX.DT.Lib2.UI.Home
             // A missing or zero "Cloud" setting gives the home-and-settings menu.
             if (ctx.GetAppContext().GetAppSettingInt("Cloud") > 0)
             {
-                DTIDataAccess dobasew = ctx.GetAppContext().GetOnlineDataAccess();
+                var dobasew = ctx.GetAppContext().GetOnlineDataAccess();
                 IDTUser user = await ctx.GetAppContext().GetUserAsync();
                 if (user != null && user.DBID.ToInt64() > 0)
                 {

@@ -1,0 +1,10 @@
+namespace GALRALIX.DT.Lib2.Ctrl
+{
+    /// <summary>
+    /// Marks the pages and views that DTHelper's extension methods serve; DTHelper finds the app
+    /// context from the object's own type.
+    /// </summary>
+    public interface IDTObject
+    {
+    }
+}
