@@ -602,6 +602,14 @@ namespace GALRALIX.DT.Lib2.Ctrl {
         }
 
         /// <summary>
+        /// The page or dialog that hosts this view, as DSUIHelper.GetDSMasterParent finds it.
+        /// </summary>
+        public VisualElement GetDSMasterParent(bool isViewEnable)
+        {
+            return DSUIHelper.GetDSMasterParent(this, isViewEnable);
+        }
+
+        /// <summary>
         /// Only a DTPageBase master parent counts; any other page type gives null.
         /// </summary>
         public DSPage ParentPage {
