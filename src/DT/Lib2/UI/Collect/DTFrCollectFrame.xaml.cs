@@ -16,7 +16,6 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Collect;
 using GALRALIX.DT.Lib1.Utils;
 using GALRALIX.DT.Lib2.UI.Collect.Realtime;
-using GALRALIX.DT.Lib2.UI.Collect.Test;
 using GALRALIX.DT.Lib2.Ctrl;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;

@@ -8,7 +8,6 @@ using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Ctrl;
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib2.EX;
-using GALRALIX.DT.Lib2.UI.Device;
 using GALRALIX.DT.Lib2.UI.Measurement;
 using GALRALIX.DT.Lib2.UI.Patient;
 using System;

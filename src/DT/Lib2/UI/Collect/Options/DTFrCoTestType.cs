@@ -10,7 +10,6 @@ using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib1.DO.Process.Result;
 using GALRALIX.DT.Lib1.Ctrl;
 using GALRALIX.DT.Lib2.Ctrl;
-using GALRALIX.DT.Lib2.UI.View;
 using Xamarin.Forms;
 
 namespace GALRALIX.DT.Lib2.UI.Collect.Options

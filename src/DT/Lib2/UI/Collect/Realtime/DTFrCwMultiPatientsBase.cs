@@ -1,7 +1,6 @@
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Collect;
-using GALRALIX.DT.Lib2.UI.Controls;
 using GALRALIX.DT.Lib2.UI.Patient;
 using GALRALIX.Lib.Ctrl.UI.Widgets;
 using System;

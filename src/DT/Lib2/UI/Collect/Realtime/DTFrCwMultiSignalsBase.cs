@@ -3,7 +3,6 @@ using GALRALIX.DT.Lib1.DO.MDData;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Collect;
-using GALRALIX.DT.Lib2.UI.Controls;
 using GALRALIX.Lib.Ctrl.Graphic;
 using GALRALIX.Lib.Ctrl.Graphic.Data;
 using GALRALIX.Lib.Drawing;

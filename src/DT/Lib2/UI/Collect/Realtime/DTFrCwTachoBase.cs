@@ -2,7 +2,6 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.UI.Collect;
-using GALRALIX.DT.Lib2.UI.Controls;
 using GALRALIX.Lib.Ctrl.Consoles;
 using GALRALIX.Lib.Ctrl.Graphic;
 using GALRALIX.Lib.Ctrl.Graphic.Data;

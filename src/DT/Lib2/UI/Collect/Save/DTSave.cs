@@ -29,6 +29,17 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Save
 			get{return saveMode;}
 			set{ saveMode = value; }
 		}
+
+		/// <summary>
+		/// SaveMode values: 1 asks the user, 2 saves on its own (COLLECT_AUTO_SAVE), 3 saves on its
+		/// own and sends to the server.
+		/// </summary>
+		public static class SAVE_MODE
+		{
+			public const int LOCAL = 1;
+			public const int AUTO_LOCAL = 2;
+			public const int AUTO_LOCAL_SERVER = 3;
+		}
 		
 		public virtual async Task<int> SetPersonInfo(DTMeasurement measurement)
 		{
