@@ -19,8 +19,8 @@ namespace GALRALIX.DT.DTMobileApp
             // skipped on resume.
             AppInitialising(1);
 
-            Lib.Utils.DSLog.Log (1, "DT.exe", "Start", "");
-            Lib.Utils.DSAsyncHelper.RunAsyncNewThread ( async () => { await Lib2.Utils.DTOnline.G ().SendAppStat (1);} );
+            GALRALIX.Lib.Utils.DSLog.Log (1, "DT.exe", "Start", "");
+            GALRALIX.Lib.Utils.DSAsyncHelper.RunAsyncNewThread ( async () => { await Lib2.Utils.DTOnline.G ().SendAppStat (1);} );
         }
 
         protected override void OnSleep()
@@ -28,7 +28,7 @@ namespace GALRALIX.DT.DTMobileApp
             // Settings are saved on the calling thread before the background saves start.
             GetAppContext().Settings.Save ();
 
-            Lib.Utils.DSAsyncHelper.RunSyncNewThread<Task>(async () => {
+            GALRALIX.Lib.Utils.DSAsyncHelper.RunSyncNewThread<Task>(async () => {
                 await SavePropertiesAsync();
                 await Lib2.Base.MivoNexContext.G(this).DataSave ();
                 await Lib2.Utils.DTOnline.G(this).SendAppStat(4);
@@ -37,15 +37,15 @@ namespace GALRALIX.DT.DTMobileApp
             });
 
             // The close entry is written before the log itself is closed.
-            Lib.Utils.DSLog.Log (1, "DT.exe", "Close", "");
-            Lib.Utils.DSLog.Close ();
+            GALRALIX.Lib.Utils.DSLog.Log (1, "DT.exe", "Close", "");
+            GALRALIX.Lib.Utils.DSLog.Close ();
         }
 
         protected override void OnResume()
         {
             AppInitialising (2);
-            Lib.Utils.DSLog.Log (1, "DT.exe" , "Resume", "");
-            Lib.Utils.DSAsyncHelper.RunAsyncNewThread ( async () => { await Lib2.Utils.DTOnline.G ().SendAppStat (10);} );
+            GALRALIX.Lib.Utils.DSLog.Log (1, "DT.exe" , "Resume", "");
+            GALRALIX.Lib.Utils.DSAsyncHelper.RunAsyncNewThread ( async () => { await Lib2.Utils.DTOnline.G ().SendAppStat (10);} );
         }
 
         private void AppInitialising (int mode)
@@ -61,7 +61,7 @@ namespace GALRALIX.DT.DTMobileApp
             Proc.DTProc .Set("PROC_KEY_PLACEHOLDER");
 
             //set log level
-            Lib.Utils.DSLog.SetLogLevel ((int) GetAppContext().GetDTPropDataInt ("OPT_LOG"), "LOG_KEY_PLACEHOLDER");
+            GALRALIX.Lib.Utils.DSLog.SetLogLevel ((int) GetAppContext().GetDTPropDataInt ("OPT_LOG"), "LOG_KEY_PLACEHOLDER");
 
             GetAppContext().Settings.Load ();
             

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.ConstrainedExecution;
 using System.Threading.Tasks;
+using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib2.Ctrl;
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib2.DO;

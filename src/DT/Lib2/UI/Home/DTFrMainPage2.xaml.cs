@@ -31,7 +31,7 @@ namespace GALRALIX.DT.Lib2.UI.Home
             Title = DTHelper.GetPropString(this, "TEXTKEY", "", "AppName", "EllaVik");
 
             // Run on the UI thread because the refresh changes Children.
-            Lib.Utils.DSAsyncHelper.RunOnUIThread(async () => await DoRefreshing());
+            GALRALIX.Lib.Utils.DSAsyncHelper.RunOnUIThread(async () => await DoRefreshing());
         }
 
         protected virtual async System.Threading.Tasks.Task<int> DoRefreshing()
@@ -73,7 +73,7 @@ namespace GALRALIX.DT.Lib2.UI.Home
                 {
                     DTPageBase tabPage = DTPageBase.Create(new DTFrMainMenu { OnItemSelectMode = 4 });
 
-                    tabPage.IconImageSource = Lib.Utils.DSEmbeddedResource.GetImagePath(1, "Icons3/icon3_list_1.png");
+                    tabPage.IconImageSource = GALRALIX.Lib.Utils.DSEmbeddedResource.GetImagePath(1, "Icons3/icon3_list_1.png");
                     tabPage.Title = "";
 
                     if (tabPage != null)

@@ -11,7 +11,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         public StackLayout pGVContainer;
         public StackLayout pNav;
 
-        public DTFrCwChannels(Lib.Ctrl.IDSContext context) : base(context) { }
+        public DTFrCwChannels(GALRALIX.Lib.Ctrl.IDSContext context) : base(context) { }
         public DTFrCwChannels() { }
         public override async System.Threading.Tasks.Task LoadUI()
         {
@@ -59,11 +59,11 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             var bArrangeMode = GetXamlItem(this, "bArrangeMode") as DTButton;
             // Charts must exist before the handlers are attached and before any resize needs gv.
             BuildGVs1();
-            if (bPause != null) bPause.Clicked += Lib.Utils.DSAsyncHelper.CreateEventHandler(bPause_Click);
-            if (bZoomIn != null) bZoomIn.Clicked += Lib.Utils.DSAsyncHelper.CreateEventHandler(bZoomIn_Click);
-            if (bZoomOut != null) bZoomOut.Clicked += Lib.Utils.DSAsyncHelper.CreateEventHandler(bZoomOut_Click);
-            if (bSkin != null) bSkin.Clicked += Lib.Utils.DSAsyncHelper.CreateEventHandler(bSkin_Click);
-            if (bArrangeMode != null) bArrangeMode.Clicked += Lib.Utils.DSAsyncHelper.CreateEventHandler(bArrangeMode_Click);
+            if (bPause != null) bPause.Clicked += GALRALIX.Lib.Utils.DSAsyncHelper.CreateEventHandler(bPause_Click);
+            if (bZoomIn != null) bZoomIn.Clicked += GALRALIX.Lib.Utils.DSAsyncHelper.CreateEventHandler(bZoomIn_Click);
+            if (bZoomOut != null) bZoomOut.Clicked += GALRALIX.Lib.Utils.DSAsyncHelper.CreateEventHandler(bZoomOut_Click);
+            if (bSkin != null) bSkin.Clicked += GALRALIX.Lib.Utils.DSAsyncHelper.CreateEventHandler(bSkin_Click);
+            if (bArrangeMode != null) bArrangeMode.Clicked += GALRALIX.Lib.Utils.DSAsyncHelper.CreateEventHandler(bArrangeMode_Click);
 
         }
 
@@ -89,7 +89,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             // Runs once; later calls keep the existing 24 charts and their state.
             if (gv != null) return;
 
-            gv = new Lib.Ctrl.Graphic.DSGVCtrl[24];
+            gv = new GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl[24];
             for (int i = 0; i < gv.Length; i++)
             {
                 var gv1 = CreateGV(i);
@@ -98,17 +98,17 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                 gv[i] = gv1;
             }
         }
-        protected override Lib.Ctrl.Graphic.DSGVCtrl CreateGV(int index)
+        protected override GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl CreateGV(int index)
         {
             // Charts come from the loaded XAML by the names gv0 to gv23; a missing name leaves a
             // null slot, which the other steps skip.
-            var gv1 = GetXamlItem(this, "gv" + index.ToString()) as Lib.Ctrl.Graphic.DSGVCtrl;
+            var gv1 = GetXamlItem(this, "gv" + index.ToString()) as GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl;
             return gv1;
         }
         /// <summary>
         /// Charts start hidden, disabled and with no channel, until a device assigns channels.
         /// </summary>
-        protected override Lib.Ctrl.Graphic.DSGVCtrl InitGV(int index, Lib.Ctrl.Graphic.DSGVCtrl gvi)
+        protected override GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl InitGV(int index, GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl gvi)
         {
             if (gvi == null) return gvi;
             gvi.IsEnabled = false;
@@ -124,7 +124,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         /// <summary>
         /// Charts are already in the visual tree from the XAML layout, so nothing is added here.
         /// </summary>
-        protected override Lib.Ctrl.Graphic.DSGVCtrl AddGVtoUI(int index, Lib.Ctrl.Graphic.DSGVCtrl gvi)
+        protected override GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl AddGVtoUI(int index, GALRALIX.Lib.Ctrl.Graphic.DSGVCtrl gvi)
         {
             return gvi;
         }
@@ -145,7 +145,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             if (isPaused) mode = 1;
             
             await OnResizeGraphics(gv, nbChannels, 
-                new Lib.Drawing.DSRectangle(0, 0, Width, Height),
+                new GALRALIX.Lib.Drawing.DSRectangle(0, 0, Width, Height),
                 null,
                 false, false, arrange_mode, -1, mode);
 
@@ -165,12 +165,12 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
 
             // Layout runs on the UI thread because DoResize can be called from elsewhere, while
             // OnResize already runs there.
-            Lib.Utils.DSAsyncHelper.RunOnUIThread(
+            GALRALIX.Lib.Utils.DSAsyncHelper.RunOnUIThread(
                 async () =>
                 {
                     int mode = 0;
                     if (isPaused) mode = 1;
-                    await OnResizeGraphics(gv, nbChannels, new Lib.Drawing.DSRectangle(0, 0, Width, Height),
+                    await OnResizeGraphics(gv, nbChannels, new GALRALIX.Lib.Drawing.DSRectangle(0, 0, Width, Height),
                     null,
                     false, false, arrange_mode, -1, mode);
 
@@ -198,7 +198,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             int mode = 0;
             // This path passes mode 2 when paused, unlike OnResize and DoResize, which pass 1.
             if (isPaused) mode = 2;
-            await OnResizeGraphics(gv, nb, new Lib.Drawing.DSRectangle(0, 0, Width, Height),
+            await OnResizeGraphics(gv, nb, new GALRALIX.Lib.Drawing.DSRectangle(0, 0, Width, Height),
                 null,
                 false, false, arrange_mode, -1, mode);
 
@@ -261,11 +261,11 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             base.SetSkin(SkinIndex);
             if (SkinIndex == 1)
             {
-                if (lVal != null) lVal.TextColor = Lib.Drawing.DSColor.Black;
+                if (lVal != null) lVal.TextColor = GALRALIX.Lib.Drawing.DSColor.Black;
             }
             else if (SkinIndex == 2)
             {
-                if (lVal != null) lVal.TextColor = Lib.Drawing.DSColor.White;
+                if (lVal != null) lVal.TextColor = GALRALIX.Lib.Drawing.DSColor.White;
             }
 
 
@@ -273,14 +273,14 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             // content and the top scroll view so no light area shows through.
             if (SkinIndex == 1)
             {
-                BackColor = Lib.Drawing.DSColor.White;
+                BackColor = GALRALIX.Lib.Drawing.DSColor.White;
             }
             else if (SkinIndex == 2)
             {
-                BackColor = Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
-                if (Content != null) Content.BackgroundColor = Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
+                BackColor = GALRALIX.Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
+                if (Content != null) Content.BackgroundColor = GALRALIX.Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
                 var v = (GetXamlItem(this, "topScrollView") as View);
-                if (v != null) v.BackgroundColor = Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
+                if (v != null) v.BackgroundColor = GALRALIX.Lib.Drawing.DSColor.FromArgb(255, 30, 30, 30);
 
             }
             Invalidate(true);
