@@ -1,5 +1,3 @@
-using System.Net;
-using System.Text;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Ctrl;
 using GALRALIX.DT.Lib2.UI;
@@ -18,18 +16,41 @@ namespace DT.Tests
     [Collection("UI")]
     public class UITests : IDisposable
     {
-        readonly HttpListener server = new HttpListener();
-        readonly Dictionary<string, string> groups = new Dictionary<string, string> { ["ann"] = "34&141&194", ["bob"] = "" };
+        // Xamarin.Forms runs on a main Looper thread, started once, as the app's activity starts it.
+        static readonly Lazy<Task> mainThread = new Lazy<Task>(() =>
+        {
+            var ready = new TaskCompletionSource();
+            Android.Content.Context.HostDataFolder = Directory.CreateTempSubdirectory("dt-ui").FullName;
+            new Thread(() =>
+            {
+                Android.OS.Looper.PrepareMainLooper();
+                Forms.Init(new Android.App.Activity(), null);
+                ready.SetResult();
+                Android.OS.Looper.Loop();
+            }) { IsBackground = true }.Start();
+            return ready.Task;
+        });
+
+        static async Task OnMain(Func<Task> f)
+        {
+            await mainThread.Value;
+            var done = new TaskCompletionSource();
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
+            {
+                try { await f(); done.SetResult(); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            await done.Task;
+        }
+
+        readonly Server.ServerHost server;
 
         public UITests()
         {
-            Device.PlatformServices ??= new TestPlatform();
-            int port = 20000 + Environment.ProcessId % 20000;
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.Start();
-            _ = Task.Run(Serve);
-            MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", "http://127.0.0.1:" + port + "/");
-            Application.Current = new Application();
+            string dir = Directory.CreateTempSubdirectory("dt-ui-server").FullName;
+            File.WriteAllText(Path.Combine(dir, "users.txt"), "ann pw 2 34=1&141=1&194=1\nbob pw 2 38=1\n");
+            server = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+            MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", server.Url);
             // every message box is answered with its cancel button
             MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (p, a) => a.SetResult(false));
         }
@@ -37,38 +58,20 @@ namespace DT.Tests
         public void Dispose()
         {
             MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
-            server.Close();
-        }
-
-        // x_user.xml: the user named by the login code, with the groups given above.
-        async Task Serve()
-        {
-            while (server.IsListening)
-            {
-                var c = await server.GetContextAsync();
-                // login_code: Base64 of "username=..&pass=..&today=.." with every byte raised by 4
-                byte[] lc = Convert.FromBase64String((c.Request.QueryString["login_code"] ?? "").Replace(' ', '+'));
-                string login = Encoding.UTF8.GetString(lc.Select(x => (byte)(x - 4)).ToArray());
-                string name = groups.Keys.FirstOrDefault(n => login.StartsWith("username=" + n + "&"));
-                string xml = name == null ? "<xml><ERROR ID=\"1\">Login failed</ERROR></xml>"
-                    : "<xml><user name=\"" + name + "\" id=\"7\" code=\"\"><sid>S" + name + "</sid><usergroup id=\"1\">" + groups[name] + "</usergroup></user></xml>";
-                byte[] b = Encoding.UTF8.GetBytes(xml);
-                c.Response.OutputStream.Write(b, 0, b.Length);
-                c.Response.Close();
-            }
+            server.Dispose();
         }
 
         async Task<DTFrHomeList> LogIn(string user)
         {
             var ctx = MivoNexContext.G();
-            ctx.GetOnlineDataAccess().LogOut();
+            await ctx.GetOnlineDataAccess().LogOut();
             Assert.NotNull(await ctx.GetOnlineDataAccess().GetUser(user, "pw"));
             ctx.GetPatientContext().PatientID = 5;
             return new DTFrHomeList();
         }
 
         [Fact]
-        public async Task HomeTilesFollowTheUserGroups()
+        public Task HomeTilesFollowTheUserGroups() => OnMain(async () =>
         {
             var tiles = await DTFrHome.GetNavList(await LogIn("ann"));
             Assert.All(tiles, t => Assert.Equal(DTNavigationType.PushModalPage, t.NavigationType));
@@ -79,10 +82,10 @@ namespace DT.Tests
             var bob = (await DTFrHome.GetNavList(await LogIn("bob"))).Select(t => t.Code).ToList();
             Assert.DoesNotContain("u_measurement_new_dv", bob);
             Assert.DoesNotContain("MeasurementsAssessments", bob);
-        }
+        });
 
         [Fact]
-        public async Task MainMenuFollowsTheUserGroups()
+        public Task MainMenuFollowsTheUserGroups() => OnMain(async () =>
         {
             var ann = (await DTFrMainMenu.GetMenuList(await LogIn("ann"))).Select(t => t.Code).ToList();
             Assert.Equal("Name", ann.First());
@@ -93,15 +96,14 @@ namespace DT.Tests
             Assert.DoesNotContain("Patients", bob);
             Assert.Contains("Patient", bob);
             Assert.Contains("Settings", bob);
-        }
+        });
 
         [Fact]
-        public async Task OpenNavItemOpensEachNavigationType()
+        public Task OpenNavItemOpensEachNavigationType() => OnMain(async () =>
         {
             await LogIn("ann");
-            var home = DTPageBase.Create(new DTFrHomeList());
             var main = new DTFrMainPage();
-            Application.Current.MainPage = main;
+            Application.Current = new Application { MainPage = main };
             var detail = (DTNavigationPage)main.Detail;
             var root = (DTPageBase)detail.CurrentPage;
 
@@ -127,10 +129,10 @@ namespace DT.Tests
             // the detail of the main page is replaced
             Assert.Equal(1, await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrMeasurementList), NavigationType = DTNavigationType.NewRootNavigationPage }));
             Assert.IsType<DTFrMeasurementList>(((DTPageBase)((NavigationPage)main.Detail).CurrentPage).ContentView);
-        }
+        });
 
         [Fact]
-        public async Task TransferTileAsksTheCollectForATransferAfterCollection()
+        public Task TransferTileAsksTheCollectForATransferAfterCollection() => OnMain(async () =>
         {
             await LogIn("ann");
             var opt = new GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptBase { IsSDCard = 1, DataTransferType = 0 };
@@ -138,32 +140,6 @@ namespace DT.Tests
             var tile = (await DTFrHome.GetNavList(new DTFrHomeList())).Single(t => t.Code == "Transfer");
             await DTUIHelper.OpenNavItem(DTPageBase.Create(new DTFrHomeList()), tile);
             Assert.Equal(GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION, opt.DataTransferType);
-        }
-
-        /// <summary>
-        /// What a platform gives Xamarin.Forms, no more: main-thread work run at once, timers, sizes.
-        /// </summary>
-        class TestPlatform : Xamarin.Forms.Internals.IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public OSAppTheme RequestedTheme => OSAppTheme.Light;
-            public string RuntimePlatform => "Test";
-            public void BeginInvokeOnMainThread(Action action) => action();
-            public Xamarin.Forms.Internals.Ticker CreateTicker() => null;
-            public System.Reflection.Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => input;
-            public string GetMD5Hash(string input) => input;
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(new MemoryStream());
-            public Xamarin.Forms.Internals.IIsolatedStorageFile GetUserStoreForApplication() => null;
-            public void OpenUriAction(Uri uri) { }
-            public void QuitApplication() { }
-            public void StartTimer(TimeSpan interval, Func<bool> callback)
-            {
-                _ = Task.Run(async () => { while (callback()) await Task.Delay(interval); });
-            }
-        }
+        });
     }
 }
