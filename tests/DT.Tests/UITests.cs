@@ -1,0 +1,145 @@
+using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.Ctrl;
+using GALRALIX.DT.Lib2.UI;
+using GALRALIX.DT.Lib2.UI.Home;
+using GALRALIX.DT.Lib2.UI.Open;
+using GALRALIX.Lib.Ctrl;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DT.Tests
+{
+    /// <summary>
+    /// Home tiles, main menu and the opening of navigation items, for users logged in through the
+    /// app's own data access against a local reply of x_user.xml.
+    /// </summary>
+    [Collection("UI")]
+    public class UITests : IDisposable
+    {
+        // Xamarin.Forms runs on a main Looper thread, started once, as the app's activity starts it.
+        static readonly Lazy<Task> mainThread = new Lazy<Task>(() =>
+        {
+            var ready = new TaskCompletionSource();
+            Android.Content.Context.HostDataFolder = Directory.CreateTempSubdirectory("dt-ui").FullName;
+            new Thread(() =>
+            {
+                Android.OS.Looper.PrepareMainLooper();
+                Forms.Init(new Android.App.Activity(), null);
+                ready.SetResult();
+                Android.OS.Looper.Loop();
+            }) { IsBackground = true }.Start();
+            return ready.Task;
+        });
+
+        static async Task OnMain(Func<Task> f)
+        {
+            await mainThread.Value;
+            var done = new TaskCompletionSource();
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
+            {
+                try { await f(); done.SetResult(); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            await done.Task;
+        }
+
+        readonly Server.ServerHost server;
+
+        public UITests()
+        {
+            string dir = Directory.CreateTempSubdirectory("dt-ui-server").FullName;
+            File.WriteAllText(Path.Combine(dir, "users.txt"), "ann pw 2 34=1&141=1&194=1\nbob pw 2 38=1\n");
+            server = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+            MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", server.Url);
+            // every message box is answered with its cancel button
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (p, a) => a.SetResult(false));
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
+            server.Dispose();
+        }
+
+        async Task<DTFrHomeList> LogIn(string user)
+        {
+            var ctx = MivoNexContext.G();
+            await ctx.GetOnlineDataAccess().LogOut();
+            Assert.NotNull(await ctx.GetOnlineDataAccess().GetUser(user, "pw"));
+            ctx.GetPatientContext().PatientID = 5;
+            return new DTFrHomeList();
+        }
+
+        [Fact]
+        public Task HomeTilesFollowTheUserGroups() => OnMain(async () =>
+        {
+            var tiles = await DTFrHome.GetNavList(await LogIn("ann"));
+            Assert.All(tiles, t => Assert.Equal(DTNavigationType.PushModalPage, t.NavigationType));
+            var ann = tiles.Select(t => t.Code).ToList();
+            Assert.Contains("u_measurement_new_dv", ann);
+            Assert.Contains("MeasurementsAssessments", ann);
+
+            var bob = (await DTFrHome.GetNavList(await LogIn("bob"))).Select(t => t.Code).ToList();
+            Assert.DoesNotContain("u_measurement_new_dv", bob);
+            Assert.DoesNotContain("MeasurementsAssessments", bob);
+        });
+
+        [Fact]
+        public Task MainMenuFollowsTheUserGroups() => OnMain(async () =>
+        {
+            var ann = (await DTFrMainMenu.GetMenuList(await LogIn("ann"))).Select(t => t.Code).ToList();
+            Assert.Equal("Name", ann.First());
+            Assert.Contains("Patients", ann);
+            Assert.Contains("Logout", ann);
+
+            var bob = (await DTFrMainMenu.GetMenuList(await LogIn("bob"))).Select(t => t.Code).ToList();
+            Assert.DoesNotContain("Patients", bob);
+            Assert.Contains("Patient", bob);
+            Assert.Contains("Settings", bob);
+        });
+
+        [Fact]
+        public Task OpenNavItemOpensEachNavigationType() => OnMain(async () =>
+        {
+            await LogIn("ann");
+            var main = new DTFrMainPage();
+            Application.Current = new Application { MainPage = main };
+            var detail = (DTNavigationPage)main.Detail;
+            var root = (DTPageBase)detail.CurrentPage;
+
+            // a page is pushed
+            Assert.Equal(1, await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(ContentPage) }));
+            Assert.IsType<ContentPage>(detail.CurrentPage);
+            await detail.PopAsync();
+
+            // a view is pushed in a page of its own
+            Assert.Equal(1, await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrMeasurementList), NavigationType = DTNavigationType.NewNavigationPage }));
+            Assert.IsType<DTFrMeasurementList>(((DTPageBase)detail.CurrentPage).ContentView);
+            await detail.PopAsync();
+
+            // modal: shown in a dialog until it is closed
+            var modal = DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrMeasurementList), NavigationType = DTNavigationType.PushModalPage });
+            while (root.Navigation.ModalStack.Count == 0) await Task.Delay(10);
+            var dialog = (DTDialogPage)((NavigationPage)root.Navigation.ModalStack[0]).CurrentPage;
+            Assert.IsType<DTFrMeasurementList>(dialog.ContentView);
+            dialog.DialogResult = DSDialogBoxResult.OK;
+            await dialog.Close();
+            Assert.Equal(1, await modal);
+
+            // the detail of the main page is replaced
+            Assert.Equal(1, await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrMeasurementList), NavigationType = DTNavigationType.NewRootNavigationPage }));
+            Assert.IsType<DTFrMeasurementList>(((DTPageBase)((NavigationPage)main.Detail).CurrentPage).ContentView);
+        });
+
+        [Fact]
+        public Task TransferTileAsksTheCollectForATransferAfterCollection() => OnMain(async () =>
+        {
+            await LogIn("ann");
+            var opt = new GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptBase { IsSDCard = 1, DataTransferType = 0 };
+            MivoNexContext.G().SetSessionAttribute("DTDOCollectOpt", opt);
+            var tile = (await DTFrHome.GetNavList(new DTFrHomeList())).Single(t => t.Code == "Transfer");
+            await DTUIHelper.OpenNavItem(DTPageBase.Create(new DTFrHomeList()), tile);
+            Assert.Equal(GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION, opt.DataTransferType);
+        });
+    }
+}
