@@ -21,7 +21,7 @@ namespace DT.Tests
                 ch[k] = 600 + k % 400;
             }
 
-            Assert.Equal(1000, ch.GetSize(0));
+            Assert.Equal(1000, ch.Size);
             for (int k = 0; k < 1000; k++)
                 Assert.Equal(600 + k % 400, ch[k]);
         }

@@ -4,22 +4,6 @@ namespace GALRALIX.DT.Lib1.DO
     // from the code that reads them, as noted at each one; where none does, members are numbered
     // in order and must be stored by name.
 
-    public static class DTDO
-    {
-        /// <summary>
-        /// How a list page handles the chosen item (OnItemSelectMode / NavigationType). As on the
-        /// other list pages, 2 returns the choice to the caller and 3 opens the item's page; 0 to 6
-        /// are taken by those pages, so Insert and Delete follow them.
-        /// </summary>
-        public static class DataRender
-        {
-            public const int Service = 2;
-            public const int Edit = 3;
-            public const int Insert = 7;
-            public const int Delete = 8;
-        }
-    }
-
     /// <summary>
     /// Collector state (DTCollectBase.processStatus: 0 stop, 1 initialisation, 2 processing,
     /// 3 cancel, 4 error).
