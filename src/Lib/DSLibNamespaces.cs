@@ -1,10 +1,11 @@
 // Namespaces that the files name in `using` directives but that hold no types of their own.
-// GALRALIX.Lib.Math is left out: declared, it would hide System.Math from the code under GALRALIX.Lib.
+// GALRALIX.Lib.Math, .Application and .Resources are left out: declared, they would hide System.Math,
+// the Application base class and Android's Resources from the code under GALRALIX.Lib.
 
+namespace GALRALIX.Framework { }
 namespace GALRALIX.Lib.Account { }
 namespace GALRALIX.Lib.Adjunct { }
 namespace GALRALIX.Lib.AndroidLib.Ctrl { }
-namespace GALRALIX.Lib.Application { }
 namespace GALRALIX.Lib.BS { }
 namespace GALRALIX.Lib.BTService { }
 namespace GALRALIX.Lib.Base { }
@@ -29,7 +30,6 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Coord { }
 namespace GALRALIX.Lib.Ctrl.Graphic.Drawing { }
 namespace GALRALIX.Lib.Ctrl.Graphic.Objects { }
 namespace GALRALIX.Lib.Ctrl.ListEx { }
-namespace GALRALIX.Lib.Ctrl.Media { }
 namespace GALRALIX.Lib.Ctrl.UI.Action { }
 namespace GALRALIX.Lib.Ctrl.UI.Widgets { }
 namespace GALRALIX.Lib.DA.HW { }
@@ -96,7 +96,6 @@ namespace GALRALIX.Lib.Printing { }
 namespace GALRALIX.Lib.Protocol { }
 namespace GALRALIX.Lib.Reporting { }
 namespace GALRALIX.Lib.Repository { }
-namespace GALRALIX.Lib.Resources { }
 namespace GALRALIX.Lib.SQLite { }
 namespace GALRALIX.Lib.Script { }
 namespace GALRALIX.Lib.Serial { }
@@ -147,4 +146,14 @@ namespace GALRALIX.Lib.Utils
     public static class DSCreateStreamFromFile { }
     public static class DSFileChecking { }
     public static class DSLogger { }
+}
+namespace GALRALIX.Lib.Ctrl.Media
+{
+    /// <summary>
+    /// States of a data collection (DTCollectBase.Status).
+    /// </summary>
+    public static class DSCollectStatus
+    {
+        public const int COLLECTING = 1;
+    }
 }

@@ -28,7 +28,7 @@ namespace GALRALIX.Lib.Ctrl
         {
             get
             {
-                var context = GetDSUIContext();
+                IDSContext context = GetDSUIContext();
                 if (context == null) { context = GetDSSessionContext(); }
                 return context;
             }

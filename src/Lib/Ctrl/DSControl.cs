@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Utils;
-using GALRALIX.Lib.Resources;
 #if ANDROID
 using Android.Animation;
 using Android.Views;

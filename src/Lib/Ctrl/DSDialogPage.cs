@@ -115,7 +115,7 @@ namespace GALRALIX.Lib.Ctrl
                 return;
 
             
-            Xamarin.Forms.INavigation nav = DSUIHelper.GetNavigation(this);
+            Xamarin.Forms.INavigation nav = DSUIHelper.GetNavigation((IDSUIContext)this);
             if (nav != null)
             {
                 await nav.PopModalAsync();

@@ -601,7 +601,7 @@ namespace GALRALIX.Lib.Ctrl
         public virtual async Task Close()
         {
             // Pops the navigation stack, whichever page is on top of it.
-            await DSUIHelper.GetNavigation(this).PopAsync();
+            await DSUIHelper.GetNavigation((IDSUIContext)this).PopAsync();
         }
 
         public virtual async Task Show(IDSUIContext context, string title = null)

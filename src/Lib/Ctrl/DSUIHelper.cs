@@ -383,7 +383,7 @@ namespace GALRALIX.Lib.Ctrl
         }
 
         // get inner layout panel
-        public static Layout<View> GetUIPanel(VisualElement uie, int create_if_not_present)
+        public static Layout<View> GetUIPanel(VisualElement uie, int create_if_not_present = 0)
         {
             if (uie == null)
             {

@@ -8,7 +8,7 @@ namespace GALRALIX.Lib.Drawing
     /// An ARGB colour, compared by value, converted to and from the toolkit colour and an ARGB int,
     /// and saved as "#AARRGGBB" text. Empty is a colour of its own, distinct from Transparent.
     /// </summary>
-    public class DSColor
+    public partial class DSColor
     {
         private readonly int argb;
         private readonly bool isEmpty;
@@ -130,7 +130,7 @@ namespace GALRALIX.Lib.Drawing
         /// <summary>
         /// The toolkit's Default colour (all components -1) becomes Empty.
         /// </summary>
-        public static explicit operator DSColor(Xamarin.Forms.Color c)
+        public static implicit operator DSColor(Xamarin.Forms.Color c)
         {
             if (c.IsDefault) return Empty;
             return FromArgb((int)Math.Round(c.A * 255), (int)Math.Round(c.R * 255), (int)Math.Round(c.G * 255), (int)Math.Round(c.B * 255));

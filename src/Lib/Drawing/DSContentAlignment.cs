@@ -29,6 +29,7 @@ namespace GALRALIX.Lib.Drawing
     /// </summary>
     public enum ContentAlignment
     {
+        None = -1,
         TopLeft = 0,
         TopCenter = 1,
         TopRight = 2,

@@ -288,4 +288,17 @@ namespace GALRALIX.Lib.Drawing
 
 
     }
+
+    /// <summary>
+    /// Lets XAML give a DSImage as text: a web address ("http...") or a file path.
+    /// </summary>
+    public class DSImageConverter : TypeConverter
+    {
+        public override object ConvertFromInvariantString(string value)
+        {
+            if (string.IsNullOrEmpty(value)) return DSImage.Empty;
+            if (value.StartsWith("http", StringComparison.OrdinalIgnoreCase)) return DSImage.FromUrl(value);
+            return DSImage.FromFile(value);
+        }
+    }
 }

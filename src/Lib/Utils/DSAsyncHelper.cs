@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 
 using Android.App;
 using Android.OS;
+using Activity = Android.App.Activity;
 
 using System.Globalization;
 

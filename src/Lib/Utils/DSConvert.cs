@@ -838,13 +838,14 @@ namespace GALRALIX.Lib.Utils
             return result;
         }
 
-        public static byte[] EncodeArrayDouble(IList<double> data, DSDataType data_type, int mode, int xsize)
+        public static byte[] EncodeArrayDouble(IList<double> data, DSDataType data_type, int mode = 0, int xsize = -1)
         {
             if (data == null)
             {
                 return null;
             }
             int bytes = GetDataTypeBytes(data_type);
+            if (xsize < 0) xsize = (int)data.Count;
             byte[] ba = new byte[xsize * bytes];
             double dv = 0;
             for (int x = 0; x < xsize; x++)
@@ -1203,7 +1204,7 @@ namespace GALRALIX.Lib.Utils
             return result;
         }
 
-        public static byte[] EncodeArrayInt(IList<int> data, DSDataType data_type, int mode, int xsize)
+        public static byte[] EncodeArrayInt(IList<int> data, DSDataType data_type, int mode = 0, int xsize = -1)
         {
             if (data == null)
             {

@@ -29,6 +29,7 @@ namespace GALRALIX.Lib.Utils
     public enum DSDataType
     {
         Unknown = 0,
+        None = 0,
 
         //Data Type - Single
 

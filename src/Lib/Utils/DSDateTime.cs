@@ -323,6 +323,33 @@ namespace GALRALIX.Lib.Utils
             return o.ToString("yyyy-MM-dd HH:mm:ss").Replace(" 00:00:00", "");
         }
 
+        /// <summary>
+        /// The date and time in the given format with invariant digits; an empty date gives "".
+        /// </summary>
+        public string ToStringDateTime(string format = "yyyy-MM-dd HH:mm:ss")
+        {
+            if (o == DateTime.MinValue || o == DateTime.MaxValue)
+                return "";
+
+            return o.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The date only, "yyyy-MM-dd"; an empty date gives "".
+        /// </summary>
+        public string DateString
+        {
+            get { return ToStringDateTime("yyyy-MM-dd"); }
+        }
+
+        /// <summary>
+        /// ToStringDateTime() encoded for a URL query.
+        /// </summary>
+        public string GetUrlString()
+        {
+            return Uri.EscapeDataString(ToStringDateTime());
+        }
+
         public string ToLongString()
         {
             if (o == DateTime.MinValue || o == DateTime.MaxValue)

@@ -21,6 +21,13 @@ namespace GALRALIX.Lib.Utils
         object this[object key] { set; get; }
 
         bool ContainsKey(object key);
+
+        string ToJson();
+
+        /// <summary>
+        /// The pairs as text: key sp1 value, pairs separated by sp (the reverse of DSHashtable.FromString).
+        /// </summary>
+        string ToString(string sp, string sp1);
     }
 
     /// <summary>

@@ -152,6 +152,21 @@ namespace GALRALIX.Lib.Utils
 		#endregion
 
 		/// <summary>
+		/// Pairs as "key" + sp1 + "value", joined by sp, in key order; FromString reads it back.
+		/// </summary>
+		public string ToString(string sp, string sp1)
+		{
+			var sb = new System.Text.StringBuilder();
+			var keys = GetKeyList();
+			for (int a = 0; a < keys.Count; a++)
+			{
+				if (a > 0) sb.Append(sp);
+				sb.Append(keys[a]).Append(sp1).Append(this[keys[a]]);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
 		/// Same as writing through the indexer.
 		/// </summary>
 		public virtual void Set(object key, object value)

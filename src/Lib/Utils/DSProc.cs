@@ -57,6 +57,16 @@ namespace GALRALIX.Lib.Utils
     public class DSEmbeddedResource
     {
 	/// <summary>
+	/// Resource types that callers name by the kind of image: both are embedded resources
+	/// (type 2); GetImagePath tells an svg by its name.
+	/// </summary>
+	public static class SRCaller
+    {
+	public const int SVG = 2;
+	public const int BMP = 2;
+    }
+
+	/// <summary>
 	/// Type 1 is a local file, type 2 an embedded assembly resource and type 4 a web address; lib
 	/// only matters for type 2.
 	/// </summary>

@@ -372,6 +372,20 @@ namespace GALRALIX.Lib.Utils
     }
 
 
+    /// <summary>
+    /// A single point of a signal: From is the position and To is unused (a range index of a
+    /// position always spans one sample).
+    /// </summary>
+    public class DSPosition : DSRange
+    {
+        public DSPosition() : base() { }
+
+        /// <summary>
+        /// The first sample of a signal.
+        /// </summary>
+        public static DSPosition StartPosition { get { return new DSPosition() { From = DSRange.vStart }; } }
+    }
+
     public class DSDuration : DSRange
     {
         public DSDuration() : base() { }

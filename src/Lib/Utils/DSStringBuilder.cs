@@ -28,6 +28,11 @@ namespace GALRALIX.Lib.Utils
             _LogString = _LogString + log;
         }
 
+        public void Append(object o)
+        {
+            Append(o?.ToString());
+        }
+
         /// <summary>
         /// A builder that starts with the text s.
         /// </summary>

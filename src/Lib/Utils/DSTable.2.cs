@@ -752,6 +752,34 @@ namespace GALRALIX.Lib.Utils
             get { return GetByKey(DSConvert.GetString(key)); }
             set { SetByKey(DSConvert.GetString(key), value); }
         }
+
+        /// <summary>
+        /// The row as "column" + sp1 + "value" pairs joined by sp.
+        /// </summary>
+        public string ToString(string sp, string sp1)
+        {
+            DSHashtable ht = new DSHashtable();
+            System.Collections.IList keys = GetKeyList();
+            for (int i = 0; keys != null && i < keys.Count; i++)
+            {
+                ht[keys[i] ?? ""] = ((IDSHashtable)this)[keys[i]];
+            }
+            return ht.ToString(sp, sp1);
+        }
+
+        /// <summary>
+        /// The row as a JSON object of column name to value.
+        /// </summary>
+        public string ToJson()
+        {
+            DSHashtable ht = new DSHashtable();
+            System.Collections.IList keys = GetKeyList();
+            for (int i = 0; keys != null && i < keys.Count; i++)
+            {
+                ht[keys[i] ?? ""] = ((IDSHashtable)this)[keys[i]];
+            }
+            return ht.ToJson();
+        }
     }
 
     /// <summary>

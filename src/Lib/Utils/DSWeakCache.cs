@@ -214,4 +214,15 @@ namespace GALRALIX.Lib.Utils {
 
 
     }
+
+    /// <summary>
+    /// The strong holder that DSWeakCache refers to weakly.
+    /// </summary>
+    public class DSWeakCacheData {
+        public object o;
+
+        public DSWeakCacheData(object o) {
+            this.o = o;
+        }
+    }
 }

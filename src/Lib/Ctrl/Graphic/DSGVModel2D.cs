@@ -32,12 +32,12 @@ namespace GALRALIX.Lib.Ctrl.Graphic
         public DSGVModel2D(IDSContext context) : base(context)
         {
             // Painted output is cached in memory for this model type.
-            this.paintCacheMode = (int)DSGVModel.PaintCacheMode.CacheOnMemory;
+            this.paintCacheMode = (int)DSGVModelPaintCacheMode.CacheOnMemory;
         }
 
         public DSGVModel2D()
         {
-            this.paintCacheMode = (int)DSGVModel.PaintCacheMode.CacheOnMemory;
+            this.paintCacheMode = (int)DSGVModelPaintCacheMode.CacheOnMemory;
         }
 
         /// <summary>

@@ -14,12 +14,12 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
         public DSGVModel3D(IDSContext context) : base(context)
         {
-            paintCacheMode = PaintCacheMode.Draw2D;
+            paintCacheMode = DSGVModelPaintCacheMode.Draw2D;
         }
 
         public DSGVModel3D()
         {
-            paintCacheMode = PaintCacheMode.Draw2D;
+            paintCacheMode = DSGVModelPaintCacheMode.Draw2D;
         }
 
         /// <summary>

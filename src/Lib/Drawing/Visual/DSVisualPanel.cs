@@ -310,7 +310,7 @@ namespace GALRALIX.Lib.Drawing.Visual
                                     // non-DSVisual types, unresolvable names or a failing
                                     // constructor all fall back to a plain DSVisual, so one bad
                                     // entry never stops the load.
-                                    Type t = Type.GetType(s);
+                                    Type t = System.Type.GetType(s);
                                     if (t != null && !t.IsAbstract && typeof(DSVisual).IsAssignableFrom(t))
                                     {
                                         v = (DSVisual)Activator.CreateInstance(t);

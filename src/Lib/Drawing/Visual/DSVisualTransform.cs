@@ -28,5 +28,13 @@ namespace GALRALIX.Lib.Drawing.Visual
         public DSVisualTransform()
         {
         }
+
+        /// <summary>
+        /// Sizes given in millimetres of the output.
+        /// </summary>
+        public static class DSVTSizeType
+        {
+            public const int Millimeters = 20;
+        }
     }
 }
