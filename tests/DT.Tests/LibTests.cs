@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using GALRALIX.Lib.Utils;
+using Xunit;
+
+namespace DT.Tests
+{
+    public class LibTests
+    {
+        // A record, a list walked as the data access walks it (from position + length), and an
+        // error reply, shaped as the server answers.
+        [Fact]
+        public void XmlReadsRecordListAndError()
+        {
+            string reply = "<?xml version=\"1.0\"?><xml><user sid=\"s9\" id=\"7\" name=\"Doe\">"
+                + "<usergroup id=\"3\">TEST_HRV=1&amp;OPT_X</usergroup><organization id=\"2\" name=\"A &amp; B\"/>"
+                + "<firstname>John</firstname></user></xml>";
+            string user = DSXML.GetXMLNode("user", ref reply, 0, 0, out int pos);
+            Assert.True(pos > 0);
+            Assert.Equal("7", DSXML.GetXMLParam("id", ref user, 0));
+            Assert.Equal("John", DSXML.GetXMLNodeContent("firstname", ref user, 0));
+            Assert.Equal("TEST_HRV=1&OPT_X", DSXML.GetXMLNodeContent("usergroup", ref user, 0));
+            Assert.Equal("A & B", DSXML.GetXMLNodeParam("organization", "name", ref user, 0));
+
+            string list = "<xml><patient id=\"1\"><name>A</name><patient_link id=\"9\"/></patient>"
+                + "<patient id=\"2\"><name>B</name></patient></xml>";
+            var ids = new List<string>();
+            string node = DSXML.GetXMLNode("patient", ref list, 0, 1, out pos);
+            while (node != null && node.Length > 0)
+            {
+                ids.Add(DSXML.GetXMLParam("id", ref node, 0) + DSXML.GetXMLNodeContent("name", ref node, 0));
+                node = DSXML.GetXMLNode("patient", ref list, pos + node.Length, 1, out pos);
+            }
+            Assert.Equal(new[] { "1A", "2B" }, ids);
+
+            string error = "<?xml version=\"1.0\"?><xml><ERROR ID=\"5\">Wrong password</ERROR></xml>";
+            Assert.Equal("", DSXML.GetXMLNode("user", ref error, 0, 0, out pos));
+            Assert.Equal(-1, pos);
+            Assert.Equal("5", DSXML.GetXMLNodeParam("ERROR", "ID", ref error, 0));
+            Assert.Equal("Wrong password", DSXML.GetXMLNodeContent("ERROR", ref error, 0));
+        }
+
+        // GET as text, POST of a table as a form, and a failed request giving null.
+        [Fact]
+        public async System.Threading.Tasks.Task WebGetsAndPostsToALocalServer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port + "/";
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var served = System.Threading.Tasks.Task.Run(async () =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    string body = new System.IO.StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    if (ctx.Request.Url.AbsolutePath == "/missing") ctx.Response.StatusCode = 404;
+                    byte[] b = Encoding.UTF8.GetBytes(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery + " " + body);
+                    ctx.Response.OutputStream.Write(b, 0, b.Length);
+                    ctx.Response.Close();
+                }
+            });
+
+            Assert.Equal("GET /x_user.xml?t1=2 ", DSWeb.ReadURL(url + "x_user.xml?t1=2", null, 5000));
+            var form = new DSHashtable();
+            form.Set("name", "A B");
+            Assert.Equal("POST /x_patient_edit.xml name=A+B", await DSWeb.ReadURLAsync(url + "x_patient_edit.xml", form, null, 5000));
+            Assert.Null(await DSWeb.ReadURLDataAsync(url + "missing", null, null, 5000));
+            await served;
+        }
+    }
+}
