@@ -1,3 +1,4 @@
+using GALRALIX.Lib.Utils;
 using SystemMath = System.Math;
 
 

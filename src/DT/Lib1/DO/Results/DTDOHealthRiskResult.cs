@@ -1,3 +1,4 @@
+using GALRALIX.Lib.Utils;
 namespace GALRALIX.DT.Lib1.DO.Results;
 
 public class DTDOHealthRiskResult : DTDOBaseResult

@@ -448,7 +448,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 }
             }
             xml = xml + "</measurement>\n";
-			return xml;
+			return xml.ToString();
 		}
 
         /// <summary>

@@ -289,7 +289,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             // line by line.
             sbuilder += "</measurement_info>" + '\n';
 
-            return sbuilder;
+            return sbuilder.ToString();
         }
 
         /// <summary>

@@ -293,7 +293,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
 
             stpat += "</patient_info>\n";
 
-            return stpat;
+            return stpat.ToString();
         }
 
         /// <summary>

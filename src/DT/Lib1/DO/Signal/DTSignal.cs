@@ -405,7 +405,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
 
             xml = xml + "</signal>\n";
-			return xml;
+			return xml.ToString();
 		}
 
         /// <summary>

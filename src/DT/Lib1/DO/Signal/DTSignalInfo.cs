@@ -111,7 +111,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 "<data_chunk_duration>" + infoFrom.data_chunk_duration + "</data_chunk_duration>" +
                  "</signal_info>" + '\n';
 
-            return sbuilder;
+            return sbuilder.ToString();
         }
 
     }
