@@ -3206,7 +3206,7 @@ namespace GALRALIX.DT.Lib1.DO.Results
         /// norms attributes are written only when they are non-empty or positive. Values and names
         /// are inserted without escaping.
         /// </summary>
-        public static GALRALIX.Lib.Utils.DSStringBuilder AddItem(int output_mode, GALRALIX.Lib.Utils.DSStringBuilder data, string testCode, string paramCode, int type, string name, int step, string paramValue, string paramUnits, string paramComment = null, long paramSize = 0, string paramNorms = null)
+        public static GALRALIX.Lib.Utils.DSStringBuilder AddItem(int output_mode, GALRALIX.Lib.Utils.DSStringBuilder data, string testCode, string paramCode, int type, string name, int step, string paramValue, string paramUnits = "", string paramComment = null, long paramSize = 0, string paramNorms = null)
         {
             string xpCode = testCode + "-" + paramCode;
             // When testCode is empty, the code gets no leading "-". Calls that pass "" put
