@@ -17,15 +17,17 @@ namespace GALRALIX.DT.Lib1.DO
     }
 
     /// <summary>
-    /// Event and alert state (DTDBAlert/DTEvent Status); 0 or below is not a live event.
+    /// Event and alert state (DTDBAlert/DTEvent Status); 0 or below is not a live event. A new
+    /// event gets 1 (DTUtils), the alert list closes an alert with 2, and the monitor keeps
+    /// alerts of status 5 and 6 on show; the other members take numbers apart from those.
     /// </summary>
     public enum DTEventStatus
     {
         New = 1,
-        Silent = 2,
-        Closed = 3,
+        Closed = 2,
+        Silent = 3,
         Cancelled = 4,
-        Rejected = 5,
+        Rejected = 7,
     }
 
     /// <summary>

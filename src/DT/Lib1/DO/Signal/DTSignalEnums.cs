@@ -30,14 +30,17 @@ namespace GALRALIX.DT.Lib1.DO.Signal
     }
 
     /// <summary>
-    /// Marks written into the beat channel by the QRS detector of DTMainMath.
+    /// Marks written into the beat channel by the QRS detector of DTMainMath. The readers of that
+    /// channel count 11, 21 and 101 to 189 as beats, and leave 21 out where only normal beats are
+    /// wanted: a normal beat (at its R maximum, or a ventricular mark taken back) is 11, a
+    /// ventricular beat 21. A sample beyond the range is marked with a code no reader counts.
     /// </summary>
     public enum BitChecks
     {
-        Normal = 1,
-        Ventricular = 2,
-        BeatMax = 3,
-        SampleBeyondMax = 4,
+        SampleBeyondMax = 1,
+        BeatMax = 11,
+        Normal = 11,
+        Ventricular = 21,
     }
 
     public static class DTSignalUtils
