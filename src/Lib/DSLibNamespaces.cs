@@ -1,4 +1,5 @@
-// Namespaces that the files name in `using` directives but that hold no types of their own.
+// Namespaces that the files name in `using` directives (or as the target of an alias) but that
+// hold no types of their own.
 // GALRALIX.Lib.Math, .Application and .Resources are left out: declared, they would hide System.Math,
 // the Application base class and Android's Resources from the code under GALRALIX.Lib.
 
@@ -108,6 +109,9 @@ namespace GALRALIX.Lib.Structures { }
 namespace GALRALIX.Lib.Sys { }
 namespace GALRALIX.Lib.Text { }
 namespace GALRALIX.Lib.Timing { }
+namespace GALRALIX.Lib.Tool.General.TGeneral { }
+namespace GALRALIX.Lib.Tool.Specific.TSpecificP5 { }
+namespace GALRALIX.Lib.Tool.XamarinForms.TXamarinForms { }
 namespace GALRALIX.Lib.To { }
 namespace GALRALIX.Lib.UI { }
 namespace GALRALIX.Lib.UI.Base { }

@@ -43,16 +43,29 @@ namespace GALRALIX.Lib.Utils
     }
 
     /// <summary>
+    /// A single value (double, int or byte), readable as a double.
+    /// </summary>
+    public abstract class DSStruct
+    {
+        public abstract double GetValue(int p1 = 0, int p2 = 0);
+
+        public double ToDouble()
+        {
+            return GetValue();
+        }
+    }
+
+    /// <summary>
     /// One double; 8 bytes.
     /// </summary>
-    public class DSDataDouble : IDSData
+    public class DSDataDouble : DSStruct, IDSData
     {
         public double data;
 
         public int DSDataType1ID { get { return (int)DSDataType.Double64; } }
         public int DSDataType2ID { get { return 0; } }
 
-        public double GetValue(int p1 = 0, int p2 = 0) { return data; }
+        public override double GetValue(int p1 = 0, int p2 = 0) { return data; }
         public void SetValue(double v1, int p1 = 0, int p2 = 0) { data = v1; }
 
         public byte[] ToBytes() { return BitConverter.GetBytes(data); }
@@ -70,14 +83,14 @@ namespace GALRALIX.Lib.Utils
     /// <summary>
     /// One int; 4 bytes.
     /// </summary>
-    public class DSDataInt : IDSData
+    public class DSDataInt : DSStruct, IDSData
     {
         public int data;
 
         public int DSDataType1ID { get { return (int)DSDataType.Int32; } }
         public int DSDataType2ID { get { return 0; } }
 
-        public double GetValue(int p1 = 0, int p2 = 0) { return data; }
+        public override double GetValue(int p1 = 0, int p2 = 0) { return data; }
         public void SetValue(double v1, int p1 = 0, int p2 = 0) { data = (int)v1; }
 
         public byte[] ToBytes() { return BitConverter.GetBytes(data); }
@@ -95,14 +108,14 @@ namespace GALRALIX.Lib.Utils
     /// <summary>
     /// One byte.
     /// </summary>
-    public class DSDataByte : IDSData
+    public class DSDataByte : DSStruct, IDSData
     {
         public byte data;
 
         public int DSDataType1ID { get { return (int)DSDataType.Byte; } }
         public int DSDataType2ID { get { return 0; } }
 
-        public double GetValue(int p1 = 0, int p2 = 0) { return data; }
+        public override double GetValue(int p1 = 0, int p2 = 0) { return data; }
         public void SetValue(double v1, int p1 = 0, int p2 = 0) { data = (byte)v1; }
 
         public byte[] ToBytes() { return new byte[] { data }; }

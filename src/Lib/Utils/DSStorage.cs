@@ -298,4 +298,18 @@ namespace GALRALIX.Lib.Utils
     {
         public const int READWRITE = 1;
     }
+
+    /// <summary>
+    /// Open modes for IDSStorageFile.OpenFile, named as the file modes they give: a write
+    /// replaces the file's content (mode 3 would append).
+    /// </summary>
+    public static class DSFileMode
+    {
+        public const int Create = 1;
+    }
+
+    public static class DSFileShare
+    {
+        public const int Read = 1;
+    }
 }

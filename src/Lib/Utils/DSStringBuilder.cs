@@ -43,7 +43,7 @@ namespace GALRALIX.Lib.Utils
             return sb;
         }
 
-        public static explicit operator string(DSStringBuilder sb)
+        public static implicit operator string(DSStringBuilder sb)
         {
             return sb?.ToString();
         }

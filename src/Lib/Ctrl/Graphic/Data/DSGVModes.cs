@@ -43,6 +43,25 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
     }
 
     /// <summary>
+    /// More label placements (DSGV.PaintLabelsMode): in the middle of the X and Y axes, in the
+    /// first column, and the values at the points.
+    /// </summary>
+    public static class DSGVPaintLabelsMode
+    {
+        public const int InMiddleX1Y1 = 3;
+    }
+
+    public static class DSGVCtrlPaintLabelsMode
+    {
+        public const int FIRST_COLUMN = 4;
+    }
+
+    public static class DSGVCtrlPointModeLabel
+    {
+        public const int Value = 5;
+    }
+
+    /// <summary>
     /// Title placements of a graph (DSGV.ShowTitleMode); Sleva_vespod is left, at the bottom.
     /// </summary>
     public enum ShowTitleModes
