@@ -28,6 +28,11 @@ namespace GALRALIX.Lib.Utils
             _LogString = _LogString + log;
         }
 
+        public void Append(object o)
+        {
+            Append(o?.ToString());
+        }
+
         /// <summary>
         /// A builder that starts with the text s.
         /// </summary>
@@ -38,7 +43,7 @@ namespace GALRALIX.Lib.Utils
             return sb;
         }
 
-        public static explicit operator string(DSStringBuilder sb)
+        public static implicit operator string(DSStringBuilder sb)
         {
             return sb?.ToString();
         }
