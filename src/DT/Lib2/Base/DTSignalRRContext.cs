@@ -152,7 +152,7 @@ namespace GALRALIX.DT.Lib2.Base
             var RR = new DTChannel();
 
             if (brN == 0 || brN == -1)
-                brN = ch.GetSize();
+                brN = (long)ch.GetSize();
 
             if (ch.ch_cattype == DTChCatType.ECG || ch.ch_cattype == DTChCatType.PL)
             {

@@ -4,7 +4,6 @@ using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.Lib.Utils;
 using System;
 using GALRALIX.DT.Lib1.DO.Results;
-using GALRALIX.DT.Lib2.Log;
 using GALRALIX.DT.Proc.ResultProcess;
 using System.Threading.Tasks;
 

@@ -172,7 +172,7 @@ namespace GALRALIX.DT.Lib2.DB
             
             // The cache key is the full URL including the login string, so the same filters under
             // another login land in a separate entry.
-            DTDBDataAccess.SetCache(sUrl, ref xdata);
+            SetCache(sUrl, ref xdata);
 
             return 1;
         }

@@ -1,6 +1,5 @@
 using System;
 using GALRALIX.DT.Lib1.DO.Signal;
-using GALRALIX.DT.Lib1.DO.System;
 using GALRALIX.DT.Lib1.DO.Device;
 using GALRALIX.DT.Lib1.DO.Report;
 using GALRALIX.Lib.Utils;
@@ -8,7 +7,6 @@ using System.Threading.Tasks;
 
 
 using GALRALIX.DT.Lib1.DO;
-using GALRALIX.DT.Lib1.Math;
 using GALRALIX.DT.Lib1.Misc;
 using GALRALIX.DT.Lib1.Signal;
 using GALRALIX.DT.Lib2.Base;

@@ -37,7 +37,7 @@ namespace GALRALIX.DT.Lib2.DB
 
         public double data_chunk_duration;
 
-        public DTTestType? test;
+        public DTTestType test;
 
         public long cuser;
 

@@ -6,7 +6,6 @@ using GALRALIX.DT.Lib1.DO.Results;
 using GALRALIX.DT.Lib1.DO.Trends;
 using GALRALIX.DT.Lib2.DO;
 using GALRALIX.DT.Lib2.UI;
-using GALRALIX.DT.Lib2.UI.Ctrl;
 using GALRALIX.DT.Lib2.UI.Graphic;
 using Xamarin.Forms;
 

@@ -1758,7 +1758,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                     {
                         for (long z = 0; z < ch.YSize; z++)
                         {
-                            long iii = j * ch.YSize + z;
+                            long iii = (long)(j * ch.YSize + z);
                             value = 0;
                             if (arr_data.Length > iii)
                             {
@@ -1859,7 +1859,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                         {
                             for (long t = 0; t < ch.ZSize; t++)
                             {
-                                long iii = j * ch.YSize * ch.ZSize + z * ch.ZSize + t;
+                                long iii = (long)(j * ch.YSize * ch.ZSize + z * ch.ZSize + t);
                                 value = 0;
                                 if (arr_data.Length > iii)
                                 {
