@@ -68,9 +68,11 @@ namespace DT.Tests
         public async Task LoginKeepsTheSessionAndAWrongPasswordGetsTheServerError()
         {
             int sid = 0;
+            bool slow = false;
             using var server = new Replies(r =>
             {
                 if (!r.Url.AbsolutePath.EndsWith("x_user.xml")) return "";
+                if (slow) Thread.Sleep(500);
                 string login = LoginOf(r);
                 if (login == null || !login.StartsWith("username=anna&pass=pw&"))
                     return "<?xml version=\"1.0\"?><DANTEST><ERROR ID=\"3\">Wrong user name or password</ERROR></DANTEST>";
@@ -86,6 +88,17 @@ namespace DT.Tests
 
             string s = await da.GetLoginStrAsync();
             Assert.Matches("^&session_id=S[0-9]+&uid=7&sw_version=", s);
+
+            // A session a second old is still used: two requests running side by side both go
+            // with it, none with the credentials cleared by a re-login of the other.
+            await Task.Delay(1000);
+            slow = true;
+            Task<string> first = Task.Run(() => da.GetLoginStrAsync());
+            await Task.Delay(150);
+            Task<string> second = Task.Run(() => da.GetLoginStrAsync());
+            foreach (string x in await Task.WhenAll(first, second))
+                Assert.StartsWith("&session_id=S1&uid=7", x);
+            slow = false;
 
             Assert.Null(await da.GetUser("anna", "wrong"));
             Assert.Equal(103, da.Error);

@@ -130,7 +130,7 @@ namespace GALRALIX.DT.Lib2.DB
 				{
 						string xs = "";
 
-						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) *60>12)
+						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) /60>12)
 						{
 								sid ="";
 								sid_last_date = System.DateTime.MinValue;
@@ -160,7 +160,7 @@ namespace GALRALIX.DT.Lib2.DB
 				{
 						string xs = "";
 
-						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) *60>12)
+						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) /60>12)
 						{
 								sid ="";
 								sid_last_date = System.DateTime.MinValue;
@@ -188,7 +188,7 @@ namespace GALRALIX.DT.Lib2.DB
 
 				public async Task<DSHashtable> GetLoginStr(DSHashtable ht)
 				{
-						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) *60>12)
+						if( (sid ?? "") != "" && DSDateTime.GetTimeSpanSeconds( DSDateTime.NowTicks() - sid_last_date.Ticks) /60>12)
 						{
 								sid ="";
 								sid_last_date = System.DateTime.MinValue;
