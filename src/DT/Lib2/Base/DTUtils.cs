@@ -506,9 +506,9 @@ namespace GALRALIX.DT.Lib2.Base
                     if (file != null)
                     {
                             if (mode == 2)
-                                fs = await file.OpenFile(FileAccess.ReadWrite, FileShare.Read);
+                                fs = await file.OpenFile(FileAccess.ReadWrite, (int)FileShare.Read);
                             else
-                                fs = await file.OpenFile(FileAccess.ReadWrite, FileShare.ReadWrite);
+                                fs = await file.OpenFile(FileAccess.ReadWrite, (int)FileShare.ReadWrite);
                         }
                 }
                 catch
@@ -527,9 +527,9 @@ namespace GALRALIX.DT.Lib2.Base
                         if (file != null)
                         {
                                 if (mode == 2)
-                                    fs = await file.OpenFile(FileAccess.ReadWrite, FileShare.Read);
+                                    fs = await file.OpenFile(FileAccess.ReadWrite, (int)FileShare.Read);
                                 else
-                                    fs = await file.OpenFile(FileAccess.ReadWrite, FileShare.ReadWrite);
+                                    fs = await file.OpenFile(FileAccess.ReadWrite, (int)FileShare.ReadWrite);
                             }
                     }
                     catch

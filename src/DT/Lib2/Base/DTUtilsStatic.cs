@@ -30,7 +30,7 @@ namespace GALRALIX.DT.Lib2.Base
         public static int GetChannelType(DTChCatType ch_cattype, long ch_type1)
         {
             int ch_type = 0;
-            DTDefinitions.G().GetChannelName(ch_cattype, ch_type1, out ch_type, 0);
+            DTDefinitions.G(null).GetChannelName(ch_cattype, ch_type1, out ch_type, 0);
             if(ch_type <= 0 && (int)ch_cattype > 0)
             {
                 // This is a fallback for when the definitions table returns no positive channel

@@ -535,7 +535,7 @@ namespace GALRALIX.DT.Lib2.Base
                     // the HRV signal. The slice runs from AStartTime over ADuration and is
                     // measured in time, not in samples.
                     hrvSignal.Channels = measurement[0]?.Channels?.GetSlice(new DSRange
-                        {From = eyesOpenProcedure.AStartTime, To = eyesOpenProcedure.AStartTime + eyesOpenProcedure.ADuration, Units = DSRangeUnits.Duration});
+                        {From = eyesOpenProcedure.AStartTime, To = eyesOpenProcedure.AStartTime + eyesOpenProcedure.ADuration, Units = DSUnits.UnitsSec});
                     hrvSignal.signal_code = measurement[0].signal_code;
 
                     var hrvMeasurement = new DTMeasurement(hrvSignal);

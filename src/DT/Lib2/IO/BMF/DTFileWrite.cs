@@ -93,11 +93,11 @@ namespace GALRALIX.DT.Lib2.IO.BMF
         public virtual async Task<Stream> OpenStream() {
             CloseStream();
             if (File != null)
-                fileStream = await File.OpenFile(FileAccess.Write, FileShare.Read);
+                fileStream = await File.OpenFile(FileAccess.Write, (int)FileShare.Read);
             else
                 if (fileName == null)
                     return null;
-                else fileStream = await DSStorageUtils.OpenFile(fileName, FileAccess.Write, FileShare.Read);
+                else fileStream = await DSStorageUtils.OpenFile(fileName, FileAccess.Write, (int)FileShare.Read);
             return fileStream;
         }
         
