@@ -26,7 +26,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// report file and a video, sets status flags and starts processing. Returns the saved
         /// measurement, or null with this.error and this.errorString set.
         /// </summary>
-        public async Task<DTDBMeasurement> AddMeasurementResult(DTMeasurement measurement1, string DataSaveType, string resultCode, string patientCode, string sessionCode, int compress, bool isUpload, int rcode, int ccode, string statdata)
+        public async Task<DTDBMeasurement> AddMeasurementResult(DTMeasurement measurement1, string DataSaveType, string resultCode, string patientCode, string sessionCode, int compress, bool isUpload, string rcode, string ccode, string statdata)
         {
             // The refresh level is read from settings only once and then cached; zero means not
             // loaded yet. In "R" mode, signals and channels whose hwremote_level is above it are
@@ -408,9 +408,9 @@ namespace GALRALIX.DT.Lib2.DB
                             string[] dataA_min = null;
                             string[] dataA_max = null;
 
-                            DSData[,,] dataD = null;
-                            DSData[,,] dataD_min = null;
-                            DSData[,,] dataD_max = null;
+                            IDSData[,,] dataD = null;
+                            IDSData[,,] dataD_min = null;
+                            IDSData[,,] dataD_max = null;
 
                             double[,,] dataF = null;
                             double[,,] dataF_min = null;
@@ -430,12 +430,12 @@ namespace GALRALIX.DT.Lib2.DB
                             }
                             else if (dataType == 4 || channel.data_type == DSDataType.DSData)
                             {
-                                dataD = (DSData[,,])DSWeakCache.G().GetDSData3Array("oA", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
+                                dataD = (IDSData[,,])DSWeakCache.G().GetDSData3Array("oA", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
 
                                 if (channel.mode == 4)
                                 {
-                                    dataD_min = (DSData[,,])DSWeakCache.G().GetDSData3Array("oA_min", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
-                                    dataD_max = (DSData[,,])DSWeakCache.G().GetDSData3Array("oA_max", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
+                                    dataD_min = (IDSData[,,])DSWeakCache.G().GetDSData3Array("oA_min", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
+                                    dataD_max = (IDSData[,,])DSWeakCache.G().GetDSData3Array("oA_max", false, chunk_size, (int)channel.YSize, (int)channel.ZSize);
                                 }
                             }
                             else if (dataType == 2 || dataType == 3)    //32i
@@ -450,13 +450,13 @@ namespace GALRALIX.DT.Lib2.DB
 
                             // In "R" mode only the samples collected so far (SizeC) are sent,
                             // capped at Size.
-                            int chsize = channel.Size;
+                            int chsize = (int)channel.Size;
 
                             if (DataSaveType == "R")
                                 chsize = (int)channel.SizeC;
 
                             if (chsize > channel.Size)
-                                chsize = channel.Size;
+                                chsize = (int)channel.Size;
 
                             // This is a ceiling division. Example: 2500 samples with a chunk size
                             // of 1200 gives 3 chunks, the last holding 100.
@@ -472,9 +472,9 @@ namespace GALRALIX.DT.Lib2.DB
                                 string dv_min = "";
                                 string dv_max = "";
 
-                                byte[] dvo = null;
-                                byte[] dvo_min = null;
-                                byte[] dvo_max = null;
+                                char[] dvo = null;
+                                char[] dvo_min = null;
+                                char[] dvo_max = null;
 
                                 bool isAllValid = true;
 

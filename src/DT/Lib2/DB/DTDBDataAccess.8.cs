@@ -366,7 +366,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Single-entry upload: builds the post table with plain keys and sends it. The return
         /// convention matches the batch overload.
         /// </summary>
-        public async Task<DTDBChannelLog> AddChannelLog(long channel, long size, long startNb, long packageNb, GALRALIX.Lib.Utils.DSDateTime date, int datetime_mode, object data, object data_min, object data_max, int data_mode, int data_mode1, int compress, bool wait_for_response)
+        public async Task<DTDBChannelLog> AddChannelLog(long channel, long size, long startNb, long packageNb, GALRALIX.Lib.Utils.DSDateTime date, int datetime_mode, object data, object data_min, object data_max, int data_mode, int data_mode1, int compress, bool wait_for_response = true)
         {
             this.errorString = "";
             this.error = 0;
