@@ -284,7 +284,7 @@ namespace GALRALIX.DT.Lib2.Base
                     sig.test = sig.measurementinfo.test;
                     sig.test1 = sig.measurementinfo.test1;
                 }
-                sig.measurementinfo.collectoptions = stms1.ToString("&", "=", false);
+                sig.measurementinfo.collectoptions = stms1.ToString("&", "=");
             }
             return sig;
         }

@@ -564,12 +564,12 @@ namespace GALRALIX.DT.Lib2.DB
 			cUrl = cUrl + "&d_view_type=" + view_type;
 			cUrl = cUrl + "&d_date=" + date.GetUrlString();
 			cUrl = cUrl + "&d_datetime_mode=" + datetime_mode;
-			// Doubles are formatted with DSConvert.ToString rather than plain concatenation, so
+			// Doubles are formatted with DSConvert.GetString rather than plain concatenation, so
 			// the number format does not depend on the device culture setting.
-			cUrl = cUrl + "&d_duration=" + DSConvert.ToString(duration);
-			cUrl = cUrl + "&d_time=" + DSConvert.ToString(time);
-			cUrl = cUrl + "&d_offset=" + DSConvert.ToString(offset);
-			cUrl = cUrl + "&d_alert_value=" + DSConvert.ToString(alert_value);
+			cUrl = cUrl + "&d_duration=" + DSConvert.GetString(duration);
+			cUrl = cUrl + "&d_time=" + DSConvert.GetString(time);
+			cUrl = cUrl + "&d_offset=" + DSConvert.GetString(offset);
+			cUrl = cUrl + "&d_alert_value=" + DSConvert.GetString(alert_value);
 			if(alert_text != null && alert_text != "")
 			{
 				cUrl = cUrl + "&d_alert_text=" + DSConvert.UrlEncode(alert_text);
