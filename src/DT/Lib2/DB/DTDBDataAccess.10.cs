@@ -560,21 +560,21 @@ namespace GALRALIX.DT.Lib2.DB
             sXML += "&code=" + resultCode;
             if (measurement1 != null)
             {
-                sXML += "&code_ch1=" + measurement1.Code;
-                sXML += "&device_module1=" + measurement1.DevideCode;
-                sXML += "&start_date_ch1=" + measurement1.GetStartDateString();
-                sXML += "&end_date_ch1=" + measurement1.GetEndDateString();
-                sXML += "&measurement_secs=" + measurement1.OriginalDuration.ToString();
+                sXML += "&code_ch1=" + measurement1.measurement_code;
+                sXML += "&device_module1=" + measurement1.measurementinfo.devicecode;
+                sXML += "&start_date_ch1=" + measurement1.measurementinfo.date.GetUrlString();
+                sXML += "&end_date_ch1=" + measurement1.measurementinfo.date.AddSeconds(measurement1.measurementinfo.duration).GetUrlString();
+                sXML += "&measurement_secs=" + measurement1.measurementinfo.duration.ToString();
             }
             if (measurement2 != null)
             {
-                sXML += "&code_ch2=" + measurement2.Code;
-                sXML += "&device_module2=" + measurement2.DevideCode;
-                sXML += "&start_date_ch2=" + measurement2.GetStartDateString();
-                sXML += "&end_date_ch2=" + measurement2.GetEndDateString();
+                sXML += "&code_ch2=" + measurement2.measurement_code;
+                sXML += "&device_module2=" + measurement2.measurementinfo.devicecode;
+                sXML += "&start_date_ch2=" + measurement2.measurementinfo.date.GetUrlString();
+                sXML += "&end_date_ch2=" + measurement2.measurementinfo.date.AddSeconds(measurement2.measurementinfo.duration).GetUrlString();
                 // If channel 2 has a positive duration, a second measurement_secs field is
                 // appended after channel 1's value.
-                if (measurement2.OriginalDuration > 0) sXML += "&measurement_secs=" + measurement2.OriginalDuration.ToString();
+                if (measurement2.measurementinfo.duration > 0) sXML += "&measurement_secs=" + measurement2.measurementinfo.duration.ToString();
             }
 
             sXML += "&device_sn=" + Engine.PhoneInfo.ID;
