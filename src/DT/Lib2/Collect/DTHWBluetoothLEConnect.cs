@@ -798,7 +798,7 @@ namespace GALRALIX.DT.Lib2.Collect
 						// NewTask is required when the Android context is not an activity.
 						enableBtIntent.SetFlags(Android.Content.ActivityFlags.NewTask);
 						context.GetAndroidContext().StartActivity(enableBtIntent);
-					}, null);
+					});
 				}
 			}
 
