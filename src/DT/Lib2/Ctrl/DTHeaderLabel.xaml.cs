@@ -3,7 +3,7 @@ using GALRALIX.GeoLib;
 using GALRALIX.DT.Lib2.Ctrl;
 using GALRALIX.Lib.Ctrl;
 using DSCommon1;
-using DT.Lib ;
+using GALRALIX.DT.Lib ;
 
 using Xamarin.CommunityToolkit.Helpers ;
 using Xamarin.CommunityToolkit.Effects ;

@@ -48,7 +48,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
 					else
 						Source = new HtmlWebViewSource() {Html = s };
 				},
-					null
+					(VisualElement)null
 				);
 			}
 		}

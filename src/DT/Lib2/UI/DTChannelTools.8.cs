@@ -8,7 +8,6 @@ using TSE = GALRALIX.Lib.Tool.Specific.TSpecificP5;
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DTS;
 using GALRALIX.DT.Lib1.DC;
-using GALRALIX.DT.Lib1.ST;
 using GALRALIX.DT.Lib1.BLL;
 using DT.DS.Lib2.UI.ST;
 using GALRALIX.DT.Lib2.Base;

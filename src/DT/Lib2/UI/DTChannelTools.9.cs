@@ -3,7 +3,6 @@ using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Sensors;
 using GALRALIX.DT.Lib2.Base;
-using GALRALIX.DT.Lib2.Proc;
 using GALRALIX.DT.Proc;
 using GALRALIX.DT.Proc.Maths;
 using GALRALIX.Lib.Base;

@@ -20,7 +20,6 @@ using GALRALIX.DT.Lib2.UI.Collect.Save;
 
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Base.Data;
-using GALRALIX.DT.Lib2.Base.Collect;
 
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib2.IO;

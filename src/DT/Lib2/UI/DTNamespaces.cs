@@ -1,6 +1,7 @@
 // Namespaces that files of UI and Ctrl name only in `using` directives; nothing is used from them.
-// (UI.Controls, UI.Device, UI.View and UI.Collect.Test would hide names the code uses, so their
-// `using` lines are dropped instead.)
+// Besides those of UI and Ctrl, the ones under GALRALIX.DT.Lib2 and GALRALIX.DT that no folder holds.
+// (UI.Controls, UI.Device, UI.View, UI.Collect.Test, DT.Type, Lib2.Devices, Lib2.Proc, Lib2.Base.Collect,
+// Lib2.Collect.HW and Lib1.ST would hide names the code uses, so their `using` lines are dropped instead.)
 
 namespace DSCommon1 { }
 namespace GALRALIX.DT.Lib2.Ctrl.Collect { }
@@ -25,3 +26,23 @@ namespace GALRALIX.DT.Lib2.UI.Options { }
 namespace GALRALIX.DT.Lib2.UI.Report { }
 namespace GALRALIX.DT.Lib2.UI.Review { }
 namespace GALRALIX.DT.Lib2.UI.SubView { }
+namespace GALRALIX.DT.Lib0.Base { }
+namespace GALRALIX.DT.Lib2.BC { }
+namespace GALRALIX.DT.Lib2.BO { }
+namespace GALRALIX.DT.Lib2.Comm { }
+namespace GALRALIX.DT.Lib2.Common { }
+namespace GALRALIX.DT.Lib2.DAL { }
+namespace GALRALIX.DT.Lib2.DOB { }
+namespace GALRALIX.DT.Lib2.DTControls.Charts { }
+namespace GALRALIX.DT.Lib2.DTControls.Peakboard.Notation.BarsNLines { }
+namespace GALRALIX.DT.Lib2.DTControls.UBDialog { }
+namespace GALRALIX.DT.Lib2.EX { }
+namespace GALRALIX.DT.Lib2.Gestion.Codification { }
+namespace GALRALIX.DT.Lib2.Gestion.Tools.Patient { }
+namespace GALRALIX.DT.Lib2.Mobile.DA.Collect { }
+namespace GALRALIX.DT.Lib2.Model { }
+namespace GALRALIX.DT.Lib2.Quality.DA { }
+namespace GALRALIX.DT.Lib2.Reports { }
+namespace GALRALIX.DT.Lib2.Repository { }
+namespace GALRALIX.DT.Lib2.Sensors { }
+namespace GALRALIX.DT.Lib2.Xml.allXml { }

@@ -1,6 +1,5 @@
 using System;
 using GALRALIX.DT.Lib2.Ctrl;
-using GALRALIX.DT.Type;
 using GALRALIX.Lib.Ctrl;
 using GALRALIX.Lib.Utils;
 using Xamarin.Forms;

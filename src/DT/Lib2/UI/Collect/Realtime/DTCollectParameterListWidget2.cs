@@ -8,7 +8,6 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Collect;
 using GALRALIX.DT.Lib1.DO.Results;
 using GALRALIX.DT.Lib2.Base;
-using GALRALIX.DT.Lib2.Collect.HW;
 using GALRALIX.Lib.Comm;
 using GALRALIX.Lib.Collect;
 using GALRALIX.Lib.Ctrl;

@@ -21,7 +21,6 @@ using GALRALIX.DT.Lib1.Devices;
 using GALRALIX.DT.Lib1.Devices.BLE.Std;
 using GALRALIX.DT.Lib2.Collect;
 using GALRALIX.DT.Lib2.Ctrl.Collect;
-using GALRALIX.DT.Lib2.Devices;
 using GALRALIX.DT.Lib2.DO.AlertData;
 using GALRALIX.DT.Lib2.DO.Patient;
 using GALRALIX.DT.Lib2.DO.Print;
