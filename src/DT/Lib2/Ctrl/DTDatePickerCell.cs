@@ -39,7 +39,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
         }
 
         /// <summary>
-        /// Returns null both before BuildContent and when the picker holds no date.
+        /// Returns null before BuildContent.
         /// </summary>
         public GALRALIX.Lib.Utils.DSDateTime Date
         {
@@ -48,7 +48,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 if (datePicker == null) return null;
                 var d = datePicker.Date;
                 if (d == null) return null;
-                return (GALRALIX.Lib.Utils.DSDateTime)d.GetValueOrDefault();
+                return (GALRALIX.Lib.Utils.DSDateTime)d;
             }
             set
             {

@@ -154,7 +154,7 @@ namespace GALRALIX.DT.Lib2.Ctrl {
         /// Returns -1 for an empty path, a null container or a layout that fails to parse, -2 on
         /// any exception, and 1 on success.
         /// </summary>
-        public static async Task<int> LoadXamlUIFromFile(VisualElement container, string lib, string xamlPath, VisualElement view, bool clearAll)
+        public static async Task<int> LoadXamlUIFromFile(VisualElement container, string lib, string xamlPath, VisualElement view, bool clearAll = false)
         {
             try
             {
