@@ -17,28 +17,8 @@ namespace GALRALIX.DT.Proc
     /// This class sets up the sleep-event output channel and the filters it needs on channels_info.
     /// It chooses heart-rate, airflow and effort-belt inputs by availability.
     /// </summary>
-    public class DTHRContinuesEngine : DTObjectBase
+    public partial class DTHRContinuesEngine : DTObjectBase
     {
-        /// <summary>
-        /// This must be set to true before Init_SleepEvents is called, otherwise the method returns
-        /// -1 and does nothing.
-        /// </summary>
-        public bool Enable_SleepEvents = false;
-
-        /// <summary>
-        /// channels_info must be set before Init_SleepEvents is called, because every step reads or
-        /// writes its tables.
-        /// </summary>
-        public DT.Lib2.Collect.DTHWDeviceChannelsInfo channels_info;
-        public double data_chunk_size_sec;
-
-        public DSHashtable<DTBeatToBeatFilter> filters;
-
-        //---------------------------------------------------------- 
-        private string hr_ch;
-        private string respiration_flow_ch;
-        private string respiration_effort_belt_ch;
-        private string respiration_effort_belt2_ch;
 
         //---------------------------------------------------------- 
         public virtual int Init_SleepEvents()
@@ -63,7 +43,7 @@ namespace GALRALIX.DT.Proc
                 ch2.DataType = DSDataType.UInt16;
                 SetupChannelData(ch2, data_chunk_size_sec, 300, 0, 0, 0, 0, 1, 1);
                 ch2.ch_cattype = GALRALIX.DT.Lib1.DO.DTChCatType.Events;
-                ch2.ch_type1 = Convert.ToInt32(ChannelType1.sleep_events);
+                ch2.ch_type1 = Convert.ToInt32(DTChType.Ch_Events_Sleep);
                 ch2.status = 0;
                 ch2.XStart = 0;
                 ch2.XStep = 1;

@@ -14,30 +14,8 @@ namespace GALRALIX.DT.Lib2.DB
     /// first, and list parsing keeps its cursor in xmlnode_position, so two calls running at once
     /// on the same instance would overwrite each other's state.
     /// </summary>
-    public class DTDBDataAccess : DTObjectBase
+    public partial class DTDBDataAccess : DTObjectBase
     {
-        /// <summary>
-        /// 0 after a successful fetch; 1 when the server returned nothing. Callers should check
-        /// this before they read the returned object.
-        /// </summary>
-        public int error;
-        public int Error { get { return this.error; } set { error = value; } }
-        
-        /// <summary>
-        /// GetNode writes the start offset of the node it last found here. Read it right after that
-        /// GetNode call, because the next call overwrites it.
-        /// </summary>
-        public int xmlnode_position;
-        
-        public string errorString;
-        
-        /// <summary>
-        /// The file name is appended straight after this value, so the stored "url" property must
-        /// end with the path separator. A missing key makes the dictionary lookup throw.
-        /// </summary>
-        public string ServerUrl { get { return Application.Current.Properties["url"].ToString(); } }
-
-
         /// <summary>
         /// Fetches one procedure, with its steps, by id. Returns null when the response is empty
         /// (Error = 1) or when checkForErrorByXML reports a server error.
@@ -801,7 +779,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Fetches every template that matches the filters. Returns an empty list when none match,
         /// and null on connection or server error.
         /// </summary>
-        public async Task<DSArrayList<DTDBTextTemplate>> GetTextTemplates(int t, int t1, int type, int status, long cat, long cat1, int test, int test1, int type1, int language)
+        public async Task<DSArrayList<DTDBTextTemplate>> GetTextTemplates(int t, int t1, int type, int status, long cat, long cat1 = 0, int test = 0, int test1 = 0, int type1 = 0, int language = 0)
         {
             errorString = "";
             error = 0;
@@ -900,7 +878,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// Serializes the templates and stores the result in the cache under the query URL. Nothing
         /// is sent. Returns -1 for a null list and 1 otherwise.
         /// </summary>
-        public async Task<int> SetTextTemplates(System.Collections.Generic.IList<DTDBTextTemplate> list, int t, int t1, int type, int status, long cat, long cat1, int test, int test1, int type1, int language)
+        public async Task<int> SetTextTemplates(System.Collections.Generic.IList<DTDBTextTemplate> list, int t, int t1, int type, int status, long cat, long cat1 = 0, int test = 0, int test1 = 0, int type1 = 0, int language = 0)
         {
             if (list == null)
             {
