@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using GALRALIX.Lib.Utils;
 
 namespace GALRALIX.DT.Lib2.Ctrl
@@ -39,43 +38,6 @@ namespace GALRALIX.DT.Lib2.Ctrl
             EditorSettings = editorSettings;
             ListValues = listValues;
             Tag = tag;
-        }
-    }
-
-    /// <summary>
-    /// The rows of a property grid and the store of their values; subclasses keep the values.
-    /// </summary>
-    public class DTPropertyGridDataBase
-    {
-        public class DTPropertyGridCollection : List<DTPropertyGridSpec>
-        {
-        }
-
-        public DTPropertyGridCollection Properties { get; } = new DTPropertyGridCollection();
-
-        public event EventHandler<DTPropertyGridSpecEventArgs> GetValueEvent;
-        public event EventHandler<DTPropertyGridSpecEventArgs> SetValueEvent;
-
-        protected virtual void OnGetValue(DTPropertyGridSpecEventArgs e)
-        {
-            GetValueEvent?.Invoke(this, e);
-        }
-
-        protected virtual void OnSetValue(DTPropertyGridSpecEventArgs e)
-        {
-            SetValueEvent?.Invoke(this, e);
-        }
-
-        public virtual object GetValue(DTPropertyGridSpec property)
-        {
-            var e = new DTPropertyGridSpecEventArgs(property, null);
-            OnGetValue(e);
-            return e.Value;
-        }
-
-        public virtual void SetValue(DTPropertyGridSpec property, object v)
-        {
-            OnSetValue(new DTPropertyGridSpecEventArgs(property, v));
         }
     }
 }

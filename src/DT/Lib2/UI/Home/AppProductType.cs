@@ -14,13 +14,4 @@ namespace GALRALIX.DT.Lib2.UI.Home
         BRAINVIEW = 22,
         SLEEP = 24,
     }
-
-    /// <summary>
-    /// Where an image comes from, as the resourceType of DSEmbeddedResource: 1 the app's own
-    /// (platform) resources by file name.
-    /// </summary>
-    public static class AppBundleType
-    {
-        public const int APP_RESOURCE = 1;
-    }
 }
