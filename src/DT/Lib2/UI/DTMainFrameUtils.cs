@@ -231,7 +231,7 @@ namespace GALRALIX.DT.Lib2.UI
             DTSaveOnline save = new DTSaveOnline(this.UICo);
             save.isUpload = true;
 
-            return await save.Save(measurement);
+            return (await save.Save(measurement)).Item1;
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace GALRALIX.DT.Lib2.UI
                 }
             }
 
-            int rc = await save.Save(measurement);
+            int rc = await save.Save(measurement, null, false);
 
             return (rc, null);
         }
@@ -829,7 +829,7 @@ namespace GALRALIX.DT.Lib2.UI
             try
             {
                 int rc = await GetAppContext().IsRegistered();
-                long gProxy = GetAppContext().GlobalProxy;
+                var gProxy = GetAppContext().GlobalProxy;
                 string rStr = await DTOnline.G(DSC).SendAppStat(DTOnline.STATUS_REQUST_TYPE.COMPLETE_APP_RUN, "");
 
                 if (rStr?.Length > 0)

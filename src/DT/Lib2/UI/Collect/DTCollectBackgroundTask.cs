@@ -41,7 +41,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
                 // the task.
                 if (IsActive)
                 {
-                    DSAsyncHelper.RunOnUIThread(async () => { await StopTask(); }, null);
+                    DSAsyncHelper.RunOnUIThread(async () => { await StopTask(); });
                     base.StopForeground(true);
                     base.StopSelf();
                 }
@@ -55,7 +55,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 
             IsActive = true;
 
-            DSAsyncHelper.RunOnUIThread(async () => { await StartTask(CUtils); }, null);
+            DSAsyncHelper.RunOnUIThread(async () => { await StartTask(CUtils); });
             // Sticky lets Android restart the service; on a restart CUtils may be null, and
             // StartTask then does nothing.
             return StartCommandResult.Sticky;
@@ -82,7 +82,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
             {
                 if (IsActive)
                 {
-                    DSAsyncHelper.RunOnUIThread(async () => { await StopTask(); }, null);
+                    DSAsyncHelper.RunOnUIThread(async () => { await StopTask(); });
                 }
                 base.StopForeground(true);
                 base.StopSelf();

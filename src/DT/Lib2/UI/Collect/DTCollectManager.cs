@@ -1465,7 +1465,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 												await ShowMsg(s1, sTitle);
 
 												var qhwConn = new DTQHWProtocol(conn0, conn0?.GetDefaultDevice(), ((DTDOCollectOptQHW)collectOpt).hwProtocolVersion);
-												DTQHWProtocol.DTQHWDeviceInfo qhwInfo = await qhwConn.GetDeviceInfo();
+												DTQHWProtocol.DTQHWDeviceInfo qhwInfo = await qhwConn.GetDeviceInfo(0);
 												qhwConn.Close();
 
 												collectOpt.ModuleAvailability = qhwInfo.features;
@@ -2639,7 +2639,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 				}
 
 				s += "\n";
-				return await GetDTUtils().SaveToLog("DTCollectLog.txt", s);
+				return await GetDTUtils().SaveToLog("DTCollectLog.txt", s, 1);
 			}//end try
 			catch (Exception)
 			{

@@ -176,7 +176,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 			var permissionRequestResult = PermissionsImplementation.Current;
 			// Permission is only checked, never requested. A missing permission implementation
 			// counts as denied, and without location no Map tab is added.
-			if ((permissionRequestResult == null) || (await permissionRequestResult.CheckPermissionStatusAsync(Permission.Location) != PermissionStatus.Granted))
+			if ((permissionRequestResult == null) || (await permissionRequestResult.CheckPermissionStatusAsync(Permission.Location) != Plugin.Permissions.Abstractions.PermissionStatus.Granted))
 				isLocationEnabled = false;
 
 			

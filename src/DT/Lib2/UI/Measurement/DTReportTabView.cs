@@ -118,7 +118,7 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
             await base.DoRefreshing();
 
             // Load Objects.
-            int cloud = GetAppSettingInt("Cloud");
+            var cloud = GetAppSettingInt("Cloud");
             // With the "Cloud" setting at 0 or below nothing is loaded here, so unless
             // MeasurementObj was supplied, GetTestList gets MeasurementObj null and no tabs are
             // built.
@@ -220,8 +220,8 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
             DTTabItemList list = new DTTabItemList();
             // testType and test1 are computed but not used afterwards; tabs carry the TestType
             // property, not the value worked out here.
-            int testType = DTUtilsStatic.GetDBTestType(MeasurementObj.TestType, MeasurementObj.Test1);
-            string test1 = MeasurementObj.Test1;
+            var testType = DTUtilsStatic.GetDBTestType(MeasurementObj.TestType, MeasurementObj.Test1);
+            var test1 = MeasurementObj.Test1;
 
             DTPatientContext patientContext = GetPatientContext();
 

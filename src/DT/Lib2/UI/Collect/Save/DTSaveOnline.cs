@@ -69,7 +69,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Save
 					p1["OnItemSelectMode"] = 2;
 					DTFrPatientList pt = new DTFrPatientList();
 					pt.SetParams(p1);
-					DSDialogBoxResult result = (await pt.ShowModalAsync(UICo, null, null, isModal: true, showLoading: false, center: true));
+					DSDialogBoxResult result = (await pt.ShowModalAsync(UICo, null, null, true, false, true));
 					if (result == DSDialogBoxResult.OK)
 					{
 						await SetProgressBar1(true, true);
