@@ -191,8 +191,6 @@ namespace Android.App
 
 	public abstract class Service : ContextWrapper
 	{
-		public Notification ForegroundNotification { get; private set; }
-
 		public virtual void OnCreate() { }
 
 		public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
@@ -206,14 +204,10 @@ namespace Android.App
 
 		public void StartForeground(int id, Notification notification)
 		{
-			ForegroundNotification = notification;
 			NotificationManager.Instance.Notify(id, notification);
 		}
 
-		public void StopForeground(bool removeNotification)
-		{
-			ForegroundNotification = null;
-		}
+		public void StopForeground(bool removeNotification) { }
 
 		public void StopSelf()
 		{
@@ -294,9 +288,8 @@ namespace Android.App
 	{
 		internal static readonly NotificationManager Instance = new NotificationManager();
 
-		public Dictionary<string, NotificationChannel> Channels { get; } = new Dictionary<string, NotificationChannel>();
-
-		public Dictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+		readonly Dictionary<string, NotificationChannel> Channels = new Dictionary<string, NotificationChannel>();
+		readonly Dictionary<int, Notification> Posted = new Dictionary<int, Notification>();
 
 		public void CreateNotificationChannel(NotificationChannel channel)
 		{

@@ -70,8 +70,6 @@ namespace Android.Bluetooth
 
 		public bool IsEnabled { get; set; } = true;
 
-		public bool IsDiscovering { get; private set; }
-
 		/// <summary>Not Android's: the devices within reach of this phone (bonded or not).</summary>
 		public List<BluetoothDevice> Devices { get; } = new List<BluetoothDevice>();
 
@@ -84,18 +82,7 @@ namespace Android.Bluetooth
 
 		public LE.BluetoothLeScanner BluetoothLeScanner { get; }
 
-		public bool StartDiscovery()
-		{
-			if (!IsEnabled) return false;
-			IsDiscovering = true;
-			return true;
-		}
-
-		public bool CancelDiscovery()
-		{
-			IsDiscovering = false;
-			return true;
-		}
+		public bool StartDiscovery() { return IsEnabled; }
 
 		public BluetoothDevice GetRemoteDevice(string address)
 		{
@@ -143,11 +130,6 @@ namespace Android.Bluetooth
 		}
 
 		public BluetoothSocket CreateInsecureRfcommSocketToServiceRecord(UUID uuid)
-		{
-			return new BluetoothSocket(this, uuid);
-		}
-
-		public BluetoothSocket CreateRfcommSocketToServiceRecord(UUID uuid)
 		{
 			return new BluetoothSocket(this, uuid);
 		}

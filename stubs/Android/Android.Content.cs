@@ -102,7 +102,7 @@ namespace Android.Content
 		}
 
 		/// <summary>Services run in the app's process: the host keeps them in this list.</summary>
-		public static List<Android.App.Service> RunningServices { get; } = new List<Android.App.Service>();
+		internal static List<Android.App.Service> RunningServices { get; } = new List<Android.App.Service>();
 
 		public virtual ComponentName StartService(Intent service)
 		{

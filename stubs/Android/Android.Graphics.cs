@@ -24,13 +24,7 @@ namespace Android.Graphics
 
 		public int ToArgb() { return (A << 24) | (R << 16) | (G << 8) | B; }
 
-		public static Color Argb(int a, int r, int g, int b) { return new Color(r, g, b, a); }
-
-		public static implicit operator int(Color c) { return c.ToArgb(); }
-
-		public static readonly Color Transparent = new Color(0, 0, 0, 0);
 		public static readonly Color Black = new Color(0, 0, 0, 255);
-		public static readonly Color White = new Color(255, 255, 255, 255);
 	}
 
 	public sealed class Bitmap : Java.Lang.Object
@@ -174,7 +168,6 @@ namespace Android.Graphics
 		{
 			if (paint == null) return;
 			Color = paint.Color;
-			StrokeWidth = paint.StrokeWidth;
 			TextSize = paint.TextSize;
 			TextAlign = paint.TextAlign;
 			typeface = paint.typeface;
@@ -186,8 +179,6 @@ namespace Android.Graphics
 
 		public Color Color { get; set; } = Color.Black;
 
-		public float StrokeWidth { get; set; }
-
 		public float TextSize { get; set; } = 12;
 
 		public Align TextAlign { get; set; } = Align.Left;
@@ -195,8 +186,6 @@ namespace Android.Graphics
 		public float FontSpacing => TextSize * 1.17f;
 
 		public void SetStyle(Style s) { style = s; }
-
-		public Style GetStyle() { return style; }
 
 		public Typeface SetTypeface(Typeface t)
 		{
@@ -215,10 +204,6 @@ namespace Android.Graphics
 		public Canvas(Bitmap bitmap) { Bitmap = bitmap; }
 
 		public Bitmap Bitmap { get; }
-
-		public int Width => Bitmap?.Width ?? 0;
-
-		public int Height => Bitmap?.Height ?? 0;
 
 		public void Translate(float dx, float dy) { }
 

@@ -26,10 +26,6 @@ namespace Android.Util
 		public static int Debug(string tag, string msg) { return Write("D", tag, msg); }
 
 		public static int Info(string tag, string msg) { return Write("I", tag, msg); }
-
-		public static int Warn(string tag, string msg) { return Write("W", tag, msg); }
-
-		public static int Error(string tag, string msg) { return Write("E", tag, msg); }
 	}
 }
 
@@ -53,8 +49,6 @@ namespace Android.Views
 		readonly HashSet<WindowFeatures> features = new HashSet<WindowFeatures>();
 
 		public bool RequestFeature(WindowFeatures featureId) { return features.Add(featureId); }
-
-		public bool HasFeature(WindowFeatures featureId) { return features.Contains(featureId); }
 	}
 
 	public class View : Java.Lang.Object
@@ -138,22 +132,14 @@ namespace Android.Webkit
 {
 	public class WebView : Android.Views.View
 	{
-		WebViewClient client;
-
 		public WebView(Android.Content.Context context) : base(context) { }
-
-		public string Url { get; private set; }
 
 		/// <summary>Nothing is laid out here, so the content has no height.</summary>
 		public int ContentHeight => 0;
 
-		public void SetWebViewClient(WebViewClient c) { client = c; }
+		public WebViewClient WebViewClient { get; private set; }
 
-		public void LoadUrl(string url)
-		{
-			Url = url;
-			client?.OnPageFinished(this, url);
-		}
+		public void SetWebViewClient(WebViewClient c) { WebViewClient = c; }
 	}
 
 	public class WebViewClient : Java.Lang.Object
@@ -198,8 +184,6 @@ namespace Android.Media
 	{
 		string source;
 
-		public bool IsPlaying { get; private set; }
-
 		/// <summary>Null for a resource id of 0 (no such resource), as on Android.</summary>
 		public static MediaPlayer Create(Android.Content.Context context, int resid)
 		{
@@ -218,13 +202,9 @@ namespace Android.Media
 			if (source == null) throw new InvalidOperationException("prepare called in state 1");
 		}
 
-		public void Start() { IsPlaying = source != null; }
+		public void Start() { }
 
-		public void Reset()
-		{
-			IsPlaying = false;
-			source = null;
-		}
+		public void Reset() { source = null; }
 
 		public void Release() { Reset(); }
 	}
@@ -248,7 +228,6 @@ namespace Android.Locations
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
 		public float Speed { get; set; }
-		public long Time { get; set; }
 	}
 
 	public interface ILocationListener
@@ -262,7 +241,6 @@ namespace Android.Locations
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
-		public const string NetworkProvider = "network";
 
 		internal static readonly LocationManager Instance = new LocationManager();
 

@@ -27,11 +27,6 @@ namespace Android.OS
 			}
 		}
 
-		internal void Remove(Handler owner)
-		{
-			lock (items) items.RemoveAll(x => x.owner == owner);
-		}
-
 		internal void Quit()
 		{
 			lock (items)
@@ -182,30 +177,13 @@ namespace Android.OS
 			looper.Queue.Enqueue(action, delayMillis, this);
 			return true;
 		}
-
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token)
-		{
-			looper.Queue.Remove(this);
-		}
 	}
 
-	public class Bundle : Java.Lang.Object
-	{
-		readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-		public void PutString(string key, string value) { values[key] = value; }
-
-		public string GetString(string key) { return values.TryGetValue(key, out var v) ? v as string : null; }
-	}
+	public class Bundle : Java.Lang.Object { }
 
 	public enum BuildVersionCodes
 	{
-		Lollipop = 21,
-		M = 23,
-		N = 24,
 		O = 26,
-		P = 28,
-		Q = 29,
 		R = 30,
 	}
 
@@ -218,8 +196,6 @@ namespace Android.OS
 		}
 
 		public static string Model => "Host";
-
-		public static string Manufacturer => "Host";
 	}
 
 	public interface IBinder { }

@@ -83,10 +83,6 @@ namespace Java.IO
 
 		public string AbsolutePath { get; }
 
-		public string Path => AbsolutePath;
-
-		public bool Exists() { return System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath); }
-
 		public override string ToString() { return AbsolutePath; }
 	}
 

@@ -24,13 +24,7 @@ namespace Firebase.Messaging
 
 		public class Notification : Java.Lang.Object
 		{
-			public Notification(string title, string body)
-			{
-				Title = title;
-				Body = body;
-			}
-
-			public string Title { get; }
+			public Notification(string body) { Body = body; }
 
 			public string Body { get; }
 		}

@@ -38,15 +38,9 @@ namespace Xamarin.Forms.Maps
 
 		public double Meters { get; }
 
-		public double Miles => Meters / MetersPerMile;
-
 		public double Kilometers => Meters / 1000.0;
 
 		public static Distance FromMiles(double miles) { return new Distance(miles * MetersPerMile); }
-
-		public static Distance FromMeters(double meters) { return new Distance(meters); }
-
-		public static Distance FromKilometers(double kilometers) { return new Distance(kilometers * 1000.0); }
 	}
 
 	public sealed class MapSpan
@@ -66,8 +60,6 @@ namespace Xamarin.Forms.Maps
 
 		public double LongitudeDegrees { get; }
 
-		public Distance Radius => Distance.FromKilometers(LatitudeDegrees / 2 * Math.PI / 180.0 * EarthRadiusKm);
-
 		/// <summary>The span that reaches the radius from the centre in every direction.</summary>
 		public static MapSpan FromCenterAndRadius(Position center, Distance radius)
 		{
@@ -82,8 +74,6 @@ namespace Xamarin.Forms.Maps
 	{
 		Generic,
 		Place,
-		SavedPin,
-		SearchResult,
 	}
 
 	public class PinClickedEventArgs : EventArgs
@@ -97,19 +87,9 @@ namespace Xamarin.Forms.Maps
 
 		public string Label { get; set; }
 
-		public string Address { get; set; }
-
 		public PinType Type { get; set; }
 
 		public event EventHandler<PinClickedEventArgs> MarkerClicked;
-
-		/// <summary>A tap on the pin's marker.</summary>
-		public bool SendMarkerClick()
-		{
-			var args = new PinClickedEventArgs();
-			MarkerClicked?.Invoke(this, args);
-			return args.HideInfoWindow;
-		}
 	}
 
 	public class Map : View

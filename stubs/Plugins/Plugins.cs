@@ -33,28 +33,13 @@ namespace Plugin.Permissions.Abstractions
 	public enum Permission
 	{
 		Unknown,
-		Calendar,
-		Camera,
-		Contacts,
 		Location,
-		Microphone,
-		Phone,
-		Photos,
-		Reminders,
-		Sensors,
-		Sms,
-		Storage,
-		Speech,
-		LocationAlways,
-		LocationWhenInUse,
 	}
 
 	public enum PermissionStatus
 	{
 		Denied,
-		Disabled,
 		Granted,
-		Restricted,
 		Unknown,
 	}
 }
@@ -95,11 +80,8 @@ namespace Plugin.Geolocator.Abstractions
 {
 	public class Position
 	{
-		public DateTimeOffset Timestamp { get; set; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
-		public double Altitude { get; set; }
-		public double Speed { get; set; }
 	}
 
 	public interface IGeolocator
@@ -131,7 +113,7 @@ namespace Plugin.Geolocator
 
 			public void OnLocationChanged(Location l)
 			{
-				Fix.TrySetResult(new Position { Latitude = l.Latitude, Longitude = l.Longitude, Altitude = l.Altitude, Speed = l.Speed, Timestamp = DateTimeOffset.Now });
+				Fix.TrySetResult(new Position { Latitude = l.Latitude, Longitude = l.Longitude });
 			}
 
 			public void OnProviderDisabled(string provider) { }
@@ -170,10 +152,6 @@ namespace Plugin.Settings.Abstractions
 		string GetValueOrDefault(string key, string defaultValue, string fileName = null);
 
 		bool AddOrUpdateValue(string key, string value, string fileName = null);
-
-		void Remove(string key, string fileName = null);
-
-		bool Contains(string key, string fileName = null);
 	}
 }
 
@@ -227,21 +205,6 @@ namespace Plugin.Settings
 				Save(path, values);
 				return true;
 			}
-		}
-
-		public void Remove(string key, string fileName = null)
-		{
-			lock (sync)
-			{
-				string path = FilePath(fileName);
-				var values = Load(path);
-				if (values.Remove(key)) Save(path, values);
-			}
-		}
-
-		public bool Contains(string key, string fileName = null)
-		{
-			lock (sync) return Load(FilePath(fileName)).ContainsKey(key);
 		}
 	}
 }
