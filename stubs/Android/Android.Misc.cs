@@ -228,6 +228,7 @@ namespace Android.Locations
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
 		public float Speed { get; set; }
+		public long Time { get; set; }
 	}
 
 	public interface ILocationListener
