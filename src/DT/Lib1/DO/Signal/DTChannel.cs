@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GALRALIX.DT.Lib2.Base;
-using GALRALIX.Device.Devices.Bits;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Utils;
 using GALRALIX.Util;
@@ -285,7 +284,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
         }
         // установить невалидное значение
-        public virtual void SetInvalidValue(double _invalid_value, double _invalid_min, double _invalid_max)
+        public virtual void SetInvalidValue(double _invalid_value = -9.9999999E+7, double _invalid_min = 0, double _invalid_max = 0)
         {
             invalid_value = _invalid_value;
             invalid_min = _invalid_min;
