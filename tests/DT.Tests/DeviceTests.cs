@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.OS;
+using Devices;
+using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Collect;
+using GALRALIX.DT.Lib1.DO.Signal;
+using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.Collect;
+using GALRALIX.DT.Lib2.IO.BMF;
+using GALRALIX.DT.Lib2.UI.Collect;
+using GALRALIX.DT.Lib2.UI.Collect.Save;
+using GALRALIX.DT.Proc;
+using GALRALIX.Lib.Ctrl;
+using GALRALIX.Lib.Utils;
+using Xunit;
+
+namespace DT.Tests
+{
+	// Measurements from the device stand-ins (stubs/Devices) through the collectors of src/DT/Lib2/Collect.
+	// DTCollectManager.DoCollectInit begins with the DTProc access-code gate, which stays in force, so each
+	// test begins behind it: it sets the options and connects as DoCollect does after the gate
+	// (SetCollectOptions, SetCollectOptions1, CreateConnections, DoCollectRealTimeInit), runs the collectors
+	// through DTCollectBroker as the collect frame does (start, record, stop, merge), then DoCollectRealTimeFinish,
+	// DTSaveOffline (BMF) and DTFileRead.
+	[Collection("devices")]
+	public class DeviceTests
+	{
+		static readonly object once = new object();
+		static IDSUIContext ui;
+
+		// The phone: a main looper, Forms.Init with an activity, uploads of the offline save pointed at the
+		// server stand-in on this machine.
+		static IDSUIContext Phone()
+		{
+			lock (once)
+			{
+				if (ui != null) return ui;
+				string dir = Directory.CreateTempSubdirectory("dt-devices").FullName;
+				Android.Content.Context.HostDataFolder = dir;
+				var ready = new ManualResetEventSlim();
+				new Thread(() => { Looper.PrepareMainLooper(); ready.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
+				ready.Wait();
+				var activity = new Android.App.Activity();
+				Xamarin.Forms.Forms.Init(activity, null);
+				DSUIContextWrapper.aContextDefault = activity;
+				File.WriteAllText(Path.Combine(dir, "users.txt"), "");
+				var server = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+				MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", server.Url);
+				MivoNexContext.G().SetPropString("REGKEY", "", "MYDATADIR", Path.Combine(dir, "Measurements"));
+				ui = new DSControl();
+				return ui;
+			}
+		}
+
+		static async Task Until(Func<bool> ok, double seconds)
+		{
+			var end = DateTime.UtcNow.AddSeconds(seconds);
+			while (!ok())
+			{
+				Assert.True(DateTime.UtcNow < end, "timed out");
+				await Task.Delay(50);
+			}
+		}
+
+		// DoCollect after DoCollectInit: options, connections and collectors, then the broker started as
+		// DTFrCollectFrameBase.OnStart does, waiting until every collector runs.
+		static async Task<(DTCollectManager cm, DTCollectBroker broker)> Start(DTDOCollectOptBase opt, DTTestType test)
+		{
+			var cm = new DTCollectManager(Phone());
+			cm.test = test;
+			cm.test1 = 1;
+			cm.param = new DSHashtable();
+			cm.collectOpt = opt;
+			cm.collectOptHW1 = opt;
+			Assert.Equal(1, await cm.SetCollectOptions());
+			Assert.Equal(1, await cm.SetCollectOptions1());
+			Assert.Equal(1, await cm.CreateConnections());
+			Assert.Equal(1, await cm.DoCollectRealTimeInit());
+			var broker = new DTCollectBroker(Phone());
+			broker.Collect = (DTCollectBase2)cm.collect;
+			broker.Collect1 = (DTCollectBase2)cm.collect1;
+			await broker.DoCollectStart();
+			await Until(() => cm.collect.ProcessStatus == 2 && (cm.collect1 == null || cm.collect1.ProcessStatus == 2), 20);
+			return (cm, broker);
+		}
+
+		// bCollect: recording starts when each collector has rebuilt its signals for it.
+		static async Task Record(params DTCollectBase[] collects)
+		{
+			foreach (DTCollectBase2 c in collects.Where(c => c != null))
+			{
+				var before = c.Device?.S;
+				c.Status = 1;
+				await Until(() => c.Device?.S != null && c.Device.S != before, 10);
+			}
+		}
+
+		// bOK: the broker stops the collectors; the frame merges the measurements of collect1 into those of
+		// collect (DTFrCollectFrameBase.ToClose); the manager takes them, saves them offline, and the file is read back.
+		static async Task<(DTMeasurement taken, DTMeasurement read)> Finish(DTCollectManager cm, DTCollectBroker broker)
+		{
+			await broker.CollectStop();
+			await Until(() => !broker.IsCollectRuning(), 20);
+			if (cm.collect1 != null)
+				DTCollectBroker.MergeMeasurements(DTCollectBroker.GetSignalsFromDevices(cm.collect.Devices, 2, 0), DTCollectBroker.GetSignalsFromDevices(cm.collect1.Devices, 2, 1));
+			Assert.Equal(1, await cm.DoCollectRealTimeFinish());
+			DTMeasurement m = cm.measurements[0];
+			Assert.Equal(1, await new DTSaveOffline(Phone()).Save(m, cm.collect, true));
+			Assert.True(File.Exists(m.measurementinfo.fileName));
+			return (m, await new DTFileRead(m.measurementinfo.fileName).ReadBMF());
+		}
+
+		static double[] Values(DTChannel ch)
+		{
+			return Enumerable.Range(0, (int)ch.GetSize(0)).Select(i => (double)ch[i]).ToArray();
+		}
+
+		static DTChannel Channel(DTMeasurement m, DTChCatType type, int nth = 0)
+		{
+			return m[0].Channels.Where(c => c.ch_cattype == type).ElementAt(nth);
+		}
+
+		[Fact]
+		public async Task MeasurementEndsAtTheAccessCodeGate()
+		{
+			DTProc.Set("PROC_KEY_PLACEHOLDER");
+			Assert.Equal(-1, await new DTCollectManager(Phone()).DoCollectInit());
+		}
+
+		[Fact]
+		public async Task HeartRateBeltRRIntervals()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:01", "HRM Belt 1");
+			belt.Enter();
+			try
+			{
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt(), DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				double[] rr = { 812, 790, 1004, 955, 870, 640, 733 };
+				await belt.Play(rr);
+				await Task.Delay(700);
+				var (m, read) = await Finish(cm, broker);
+
+				// The collector keeps the RR field of 0x2A37 as it comes, in 1/1024 s.
+				double[] expected = rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray();
+				Assert.Equal(expected, Values(Channel(m, DTChCatType.RR)));
+				Assert.Equal(expected, Values(Channel(read, DTChCatType.RR)));
+			}
+			finally { belt.Leave(); }
+		}
+
+		[Fact]
+		public async Task QhwHw6EcgSamples()
+		{
+			var hw6 = new QhwHw6("00:80:25:00:00:06", "DANTEST 06") { Family = "HW6C", SerialNumber = "06C0001" };
+			// Channel group type 1: one ECG channel of 16-bit values after one status byte a package.
+			hw6.Layouts[1] = new QhwGroupLayout { Channels = 1, PackageType = 1, StatusBytes = 1, ValueBytes = 2 };
+			var samples = Enumerable.Range(0, 200 * 12).Select(i => new[] { 30000 + (i * 7919) % 4000 }).ToList();
+			hw6.Play(1, samples);
+			hw6.Enter();
+			try
+			{
+				var (cm, broker) = await Start(new DTDOCollectOptHW6C(), DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				await Task.Delay(5000);
+				hw6.Stop();
+				var (m, read) = await Finish(cm, broker);
+
+				// Recording began in the middle of the stream: the channel holds a run of the samples given, in order.
+				double[] got = Values(Channel(m, DTChCatType.ECG));
+				Assert.True(got.Length >= 200 * 3);
+				var given = samples.Select(s => (double)s[0]).ToList();
+				Assert.Contains(Enumerable.Range(0, given.Count - got.Length + 1), i => given.Skip(i).Take(got.Length).SequenceEqual(got));
+				Assert.Equal(got, Values(Channel(read, DTChCatType.ECG)));
+				Assert.Equal("06C0001", ((DTDOCollectOptQHW)cm.collectOpt).hwSN);
+			}
+			finally { hw6.Leave(); }
+		}
+
+		[Fact]
+		public async Task MegaEcgSamples()
+		{
+			var ecg = new MegaEcg("00:19:5D:00:00:07", "WBA_ECG 07");
+			ecg.Enter();
+			try
+			{
+				// Chosen on the settings page as a Bluetooth device.
+				var (cm, broker) = await Start(new DTDOCollectOptHWMegaECG { ConnectionType = DTHWConnectionType.BluetoothRF }, DTTestType.HRVStressTest);
+				var samples = Enumerable.Range(0, 1000 * 10).Select(i => i % 4096).ToList();
+				var playing = ecg.Play(samples);
+				await Task.Delay(1000);
+				await Record(cm.collect);
+				await Task.Delay(4000);
+				var (m, read) = await Finish(cm, broker);
+				await playing;
+
+				// Over Bluetooth the collector keeps one frame in five (200 Hz): a run of every fifth sample given.
+				var ch = Channel(m, DTChCatType.ECG);
+				Assert.Equal(200, ch.frequency);
+				double[] got = Values(ch);
+				Assert.True(got.Length >= 200 * 3);
+				for (int j = 1; j < got.Length - 1; j++) Assert.Equal((got[0] + 5 * j) % 4096, got[j]);
+				Assert.Equal(got, Values(Channel(read, DTChCatType.ECG)));
+			}
+			finally { ecg.Leave(); }
+		}
+
+		[Fact]
+		public async Task ZephyrHxMRRIntervals()
+		{
+			var hxm = new ZephyrHxM("00:07:80:00:00:08", "HXM012345") { Gsr = 21, Temperature = 33, Activity = 7 };
+			hxm.Enter();
+			try
+			{
+				var (cm, broker) = await Start(new DTDOCollectOptHWZephyr(), DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				int[] rr = { 760, 810, 905, 1000, 880, 795 };
+				await hxm.Play(rr);
+				await Task.Delay(700);
+				var (m, read) = await Finish(cm, broker);
+
+				double[] expected = rr.Select(v => (double)v).ToArray();
+				Assert.Equal(expected, Values(Channel(m, DTChCatType.RR)));
+				Assert.Equal(expected, Values(Channel(read, DTChCatType.RR)));
+				Assert.All(Values(m[0].GetChannel(2)), v => Assert.Equal(33, v));
+			}
+			finally { hxm.Leave(); }
+		}
+
+		[Fact]
+		public async Task GpsPositionsOfAWorkout()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:02", "HRM Belt 2");
+			belt.Enter();
+			var gps = new GpsReceiver { IntervalMs = 2500 };
+			try
+			{
+				// Start Workout: the belt, and GPS attached by CreateConnections as collect1.
+				MivoNexContext.G().SetSessionAttribute("DTDOGPSCollectOpt", new DTDOGPSCollectOpt());
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt(), DTTestType.PhysicalActivity);
+				Assert.NotNull(cm.collect1);
+				await Record(cm.collect, cm.collect1);
+				var beats = belt.Play(Enumerable.Repeat(800.0, 12));
+				var fixes = new[] { (46.0569, 14.5058, 295.0, 2.5f), (46.0571, 14.5062, 296.0, 2.7f), (46.0574, 14.5067, 298.0, 3.1f) };
+				await gps.Play(fixes);
+				await Task.Delay(1500);
+				var (m, read) = await Finish(cm, broker);
+				await beats;
+
+				// One sample a second of the last fix: each position given, in order.
+				double[] Positions(DTMeasurement x) => Values(Channel(x, DTChCatType.GPSLocation, 0)).Where(v => v != 0).Aggregate(new List<double>(), (l, v) => { if (l.Count == 0 || l[^1] != v) l.Add(v); return l; }).ToArray();
+				Assert.Equal(fixes.Select(f => f.Item1).ToArray(), Positions(m));
+				Assert.Equal(Positions(m), Positions(read));
+				Assert.Equal(Values(Channel(m, DTChCatType.GPSLocation, 1)), Values(Channel(read, DTChCatType.GPSLocation, 1)));
+			}
+			finally
+			{
+				gps.Stop();
+				belt.Leave();
+				MivoNexContext.G().SetSessionAttribute("DTDOGPSCollectOpt", null);
+			}
+		}
+
+		[Fact]
+		public async Task BeltFallsSilentDataLostThenError107()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:03", "HRM Belt 3");
+			belt.Enter();
+			try
+			{
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt(), DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				await belt.Play(new[] { 800.0, 820, 790 });
+
+				// Silent for more than 5 s: the device's data is marked lost, the collection goes on.
+				await Task.Delay(7000);
+				Assert.True(cm.collect.Devices[0].DataLost);
+				Assert.Equal(2, cm.collect.ProcessStatus);
+
+				// Silent for more than 15 s while recording: the collector ends with error 107, which the manager
+				// reports as a data input error.
+				await Until(() => !broker.IsCollectRuning(), 15);
+				Assert.Equal(107, cm.collect.Error);
+				Assert.Equal(-107, await cm.DoCollectRealTimeFinish());
+				Assert.Equal(107, cm.error);
+				Assert.Null(cm.measurements);
+			}
+			finally { belt.Leave(); }
+		}
+	}
+}
