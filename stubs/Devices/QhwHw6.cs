@@ -131,8 +131,16 @@ namespace Devices
 				var payload = new byte[len];
 				Array.Copy(rest, dID == 0x81 ? 16 : 0, payload, 0, len);
 				if (cmd == 10) continue; // keep-alive: not answered
-				var reply = Answer(cmd, payload, out byte replyCmd);
+				List<byte[]> more = null;
+				byte[] reply;
+				byte replyCmd = cmd;
+				if (cmd == 2)
+					lock (this) reply = DataTake(payload, out more);
+				else
+					reply = Answer(cmd, payload, out replyCmd);
 				Send(Frame(dID, ReplyType(frameType), replyCmd, reply));
+				if (more != null)
+					foreach (var r in more) Send(Frame(dID, ReplyType(frameType), cmd, r));
 			}
 		}
 
@@ -179,8 +187,6 @@ namespace Devices
 						if (p.Length > 0 && p[0] <= 1) StartCollect();
 						else Collecting = false;
 						return new byte[0];
-					case 2: // data take
-						return DataTake(p.Length > 0 ? p[0] : 0);
 					case 3: // set collect properties: group | mode << 4, level, block
 						if (p.Length >= 16 && p[1] == 0) Array.Copy(p, 2, GetGroup(p[0] & 0x0F).Properties, 0, 14);
 						return new byte[0];
@@ -268,15 +274,27 @@ namespace Devices
 			return measured - s.Taken;
 		}
 
-		/// <summary>Reply: package id (UInt32), more-data flag and a spare byte, then one package
-		/// (status bytes and records) when a whole one has been measured, else nothing.</summary>
-		byte[] DataTake(int id)
+		/// <summary>Data take (group, packages, size): a reply of package id (UInt32), more-data
+		/// flag and a spare byte, then one package (status bytes and records) when a whole one has
+		/// been measured, else nothing; asked for more than one package, it streams up to that many
+		/// replies while whole packages are ready (the rest in more).</summary>
+		byte[] DataTake(byte[] p, out List<byte[]> more)
 		{
-			var g = GetGroup(id & 0x0F);
+			more = null;
+			var g = GetGroup(p.Length > 0 ? p[0] & 0x0F : 0);
+			var first = Package(g);
+			var last = first;
+			for (int n = p.Length > 1 ? p[1] : 0; last != null && n > 1 && last[4] == 1; n--)
+				(more ??= new List<byte[]>()).Add(last = Package(g));
+			return first ?? new byte[6];
+		}
+
+		byte[] Package(Group g)
+		{
 			var l = Layout(g);
 			samples.TryGetValue(GroupType(g), out var s);
 			int rpp = RecordsPerPackage(g);
-			if (!Collecting || l == null || rpp <= 0 || Ready(g, s) < rpp) return new byte[6];
+			if (!Collecting || l == null || rpp <= 0 || Ready(g, s) < rpp) return null;
 			var r = new byte[6 + l.StatusBytes + rpp * l.Channels * l.ValueBytes];
 			g.PackageId++;
 			r[0] = (byte)g.PackageId;
