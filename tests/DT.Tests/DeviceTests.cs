@@ -42,9 +42,12 @@ namespace DT.Tests
 				if (ui != null) return ui;
 				string dir = Directory.CreateTempSubdirectory("dt-devices").FullName;
 				Android.Content.Context.HostDataFolder = dir;
-				var ready = new ManualResetEventSlim();
-				new Thread(() => { Looper.PrepareMainLooper(); ready.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
-				ready.Wait();
+				if (Looper.MainLooper == null)
+				{
+					var ready = new ManualResetEventSlim();
+					new Thread(() => { Looper.PrepareMainLooper(); ready.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
+					ready.Wait();
+				}
 				var activity = new Android.App.Activity();
 				Xamarin.Forms.Forms.Init(activity, null);
 				DSUIContextWrapper.aContextDefault = activity;
