@@ -74,3 +74,16 @@ namespace GALRALIX.DT.Lib1.DO.Collect
         Level4_Detail = 4,
     }
 }
+
+namespace GALRALIX.DT.Lib1.DO.Signal
+{
+    /// <summary>
+    /// How a collector gets its data (DTCollectBase.DataTransferType; -1 unset, 0 as set by
+    /// DTCollectBase2). Nothing reads the value back; numbered on from there.
+    /// </summary>
+    public static class DTCollectDataTransferType
+    {
+        public const int HWBluetooth = 1;
+        public const int Continuous = 2;
+    }
+}
