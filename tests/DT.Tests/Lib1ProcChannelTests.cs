@@ -1,4 +1,7 @@
+using System;
+using GALRALIX.DT.Lib1.DO.Results;
 using GALRALIX.DT.Lib1.DO.Signal;
+using GALRALIX.DT.Proc.Ca;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -44,6 +47,36 @@ namespace DT.Tests
             for (int i = 0; i < 3; i++)
                 for (int j = 0; j < 4; j++)
                     Assert.Equal(i * 10 + j, r.GetValue(i, j));
+        }
+
+        // The live ECG parameters (QRS, PR, QT) come from DTCaECG.ProcessQRS on the beat the
+        // detector marked. A synthetic beat at 500 Hz: P top 160 ms before R, QRS from -40 to
+        // +40 ms, T top 300 ms after R.
+        [Fact]
+        public void QRSAnalysisMeasuresTheIntervalsOfABeat()
+        {
+            const double fs = 500;
+            const int n = 1000, r = 500;
+            var ch = new DTChannel(n) { frequency = fs };
+            var bits = new DTChannel(n) { frequency = fs };
+            for (int i = 0; i < n; i++)
+            {
+                double t = (i - r) / fs * 1000;
+                double v = 0.15 * Math.Exp(-(t + 160) * (t + 160) / 800) + 0.3 * Math.Exp(-(t - 300) * (t - 300) / 3200);
+                if (t > -40 && t <= -20) v += -0.1 * (t + 40) / 20;
+                else if (t > -20 && t <= 0) v += -0.1 + 1.1 * (t + 20) / 20;
+                else if (t > 0 && t <= 20) v += 1.0 - 1.2 * t / 20;
+                else if (t > 20 && t < 40) v += -0.2 + 0.2 * (t - 20) / 20;
+                ch[i] = v;
+            }
+            bits[r] = 11;
+
+            var q = new DTDOQRSResult();
+            Assert.Equal(1, new DTCaECG(null).ProcessQRS(ch, ch, bits, r, 0, 0, q));
+            Assert.Equal(r, (int)q.rR);
+            Assert.InRange(q.QRS, 50, 90);
+            Assert.InRange(q.PRint, 130, 200);
+            Assert.InRange(q.QT, 380, 450);
         }
     }
 }
