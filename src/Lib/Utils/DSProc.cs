@@ -515,10 +515,10 @@ namespace GALRALIX.Lib.Utils
     PCLStorage.FileAccess fa = PCLStorage.FileAccess.Read;
     if(fileAccess == FileAccess.ReadWrite || fileAccess == FileAccess.Write)
         {
-        // An existing file is opened for read and write even when only writing was requested.
+        // The file is opened for read and write even when only writing was requested.
+        fa = PCLStorage.FileAccess.ReadAndWrite;
         if(await IsExists()) 
             {   
-            fa = PCLStorage.FileAccess.ReadAndWrite;
             if(o == null) return null;
 	        return await o.OpenAsync(fa);
             }

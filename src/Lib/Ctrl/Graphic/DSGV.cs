@@ -36,6 +36,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
             Grid1Size = new DSSize(0, 0);
             GridPen = DSPen.GatPen(DSColor.LightGray, 1);
             Grid1Pen = DSPen.GatPen(DSColor.Gray, 1);
+            if (Font == null) Font = DSFont.GetFont(9);
         }
 
         /// <summary>
