@@ -106,16 +106,17 @@ namespace GALRALIX.DT.Lib2.DB
             var list = new DSArrayList<DTDBReport>();
 			string n;
 			int i = 0;
-			// GetNode returns null once the index passes the last node. The null feeds
+			// GetNode returns "" once no node follows offset i. The empty node feeds
 			// GetReportByXML, which returns null and adds nothing, and then the loop ends. An
 			// empty response therefore gives an empty list, not null.
 			do
 			{
-				n = GetNode("report", ref r, i++);
+				n = GetNode("report", ref r, i);
+				i = xmlnode_position + (n ?? "").Length;
 				var m = GetReportByXML(null, ref n);
 				if (m != null)
 					list.Add(m);
-			} while (n != null);
+			} while (n != null && n.Length > 0);
 
 			return list;
 		}
@@ -258,11 +259,12 @@ namespace GALRALIX.DT.Lib2.DB
 			int i = 0;
 			do
 			{
-				n = GetNode("value", ref r, i++);
+				n = GetNode("value", ref r, i);
+				i = xmlnode_position + (n ?? "").Length;
 				var m = GetReportValueByXML(null, ref n);
 				if (m != null)
 					list.Add(m);
-			} while (n != null);
+			} while (n != null && n.Length > 0);
 
 			return list;
 		}
@@ -409,12 +411,12 @@ namespace GALRALIX.DT.Lib2.DB
 			do
 			{
 				n = GetNode("measurement", ref r, i);
-				// The next search starts past this node (i is an offset in the reply, as in the other list walks).
+				// As in the other list walks, i is an offset in the reply and an empty node ends the list.
 				i = xmlnode_position + (n ?? "").Length;
 				var m = GetMeasurementByXML(null, ref n);
 				if (m != null)
 					list.Add(m);
-			} while (n != null);
+			} while (n != null && n.Length > 0);
 
 			return list;
 		}
