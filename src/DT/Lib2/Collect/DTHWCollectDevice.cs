@@ -220,7 +220,7 @@ namespace GALRALIX.DT.Lib2.Collect
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				this[i]?.Dispose();
+				base[i]?.Dispose();
 			}
 			Clear();
 		}
