@@ -266,7 +266,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                         return -1;
                     }
 
-                    DSHashtable ht = DSHashtable.FromString(navItem.ParamsString);                                
+                    DSHashtable ht = DSHashtable.FromString(navItem.ParamsString, "&", "=");                                
                     DTCollectManager dtCollect = DTCollectManager.G(UIC);
                     // Settings are cleared so that options left over from an earlier session are
                     // not reused.

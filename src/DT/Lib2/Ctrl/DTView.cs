@@ -431,7 +431,7 @@ namespace GALRALIX.DT.Lib2.Ctrl {
             // The getter reads the bindable value, while the setter parses the string and stores
             // the table through SetParams. ParamsString therefore reads back ht.ToString(), which
             // may not match the assigned text exactly.
-            set => SetParams(DSHashtable.FromString(value));
+            set => SetParams(DSHashtable.FromString(value, "&", "="));
         }
 
         public virtual void SetParams(DSHashtable ht)

@@ -1,7 +1,7 @@
 // Namespaces that files of UI and Ctrl name only in `using` directives; nothing is used from them.
-// Besides those of UI and Ctrl, the ones under GALRALIX.DT.Lib2 and GALRALIX.DT that no folder holds.
+// Besides those of UI and Ctrl, the ones under GALRALIX, GALRALIX.DT and GALRALIX.DT.Lib2 that no folder holds.
 // (UI.Controls, UI.Device, UI.View, UI.Collect.Test, DT.Type, Lib2.Devices, Lib2.Proc, Lib2.Base.Collect,
-// Lib2.Collect.HW and Lib1.ST would hide names the code uses, so their `using` lines are dropped instead.)
+// Lib2.Collect.HW, Lib1.ST, GALRALIX.Signal and GALRALIX.Signals would hide names the code uses, so their `using` lines are dropped instead.)
 
 namespace DSCommon1 { }
 namespace GALRALIX.DT.Lib2.Ctrl.Collect { }
@@ -46,3 +46,10 @@ namespace GALRALIX.DT.Lib2.Reports { }
 namespace GALRALIX.DT.Lib2.Repository { }
 namespace GALRALIX.DT.Lib2.Sensors { }
 namespace GALRALIX.DT.Lib2.Xml.allXml { }
+namespace GALRALIX.Base { }
+namespace GALRALIX.Drawing { }
+namespace GALRALIX.GeoLib { }
+namespace GALRALIX.Lib2.Ctrl.Excel { }
+namespace GALRALIX.Lib2.Ctrl.Printing { }
+namespace GALRALIX.Mobile.Lib2.Net.DSRawBTClient { }
+namespace GALRALIX.Module.UI3.Chart { }

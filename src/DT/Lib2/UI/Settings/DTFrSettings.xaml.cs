@@ -311,7 +311,7 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			// written back unchanged.
 			if (properties["LANGUAGE"] != null)
 			{
-				_ = SetPropString("REGKEY", "", "LANGUAGE", ToInt(properties["LANGUAGE"], 0).ToString(), -1);
+				SetPropString("REGKEY", "", "LANGUAGE", ToInt(properties["LANGUAGE"], 0).ToString(), -1);
 				GetAppContext().SetSessionAttribute("LANGUAGE", ToInt(properties["LANGUAGE"], 0).ToString());
 				// The texts are reloaded after the session language is set, so the next text
 				// lookups use the new language.
@@ -324,12 +324,12 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 				// with ToInt.
 				if (DSConvert.ToBool(properties["UNITS"]))
 				{
-					_ = SetPropString("REGKEY", "", "UNITS", 1.ToString(), -1);
+					SetPropString("REGKEY", "", "UNITS", 1.ToString(), -1);
 					GetAppContext().SetSessionAttribute("UNITS", 1.ToString());
 				}
 				else
 				{
-					_ = SetPropString("REGKEY", "", "UNITS", 0.ToString(), -1);
+					SetPropString("REGKEY", "", "UNITS", 0.ToString(), -1);
 					GetAppContext().SetSessionAttribute("UNITS", 0.ToString());
 				}
 				
@@ -339,11 +339,11 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			{
 				if (DSConvert.ToBool(properties["HWRemoteAutoSendWebServer"]))
 				{
-					_ = SetPropString("REGKEY", "", "HWRemoteAutoSendWebServer", "Y", -1);
+					SetPropString("REGKEY", "", "HWRemoteAutoSendWebServer", "Y", -1);
 				}
 				else
 				{
-					_ = SetPropString("REGKEY", "", "HWRemoteAutoSendWebServer", "N", -1);
+					SetPropString("REGKEY", "", "HWRemoteAutoSendWebServer", "N", -1);
 				}
 			}
 			
@@ -351,11 +351,11 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			{
 				if (DSConvert.ToBool(properties["HWRemoteAutoSendSocketServer"]))
 				{
-					_ = SetPropString("REGKEY", "", "HWRemoteAutoSendSocketServer", "Y", -1);
+					SetPropString("REGKEY", "", "HWRemoteAutoSendSocketServer", "Y", -1);
 				}
 				else
 				{
-					_ = SetPropString("REGKEY", "", "HWRemoteAutoSendSocketServer", "N", -1);
+					SetPropString("REGKEY", "", "HWRemoteAutoSendSocketServer", "N", -1);
 				}
 			}
 			
@@ -367,11 +367,11 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 				{
 					if (DSConvert.ToBool(properties["CollectUIRefreshDelay"]))
 					{
-						_ = SetPropString("REGKEY", "", "CollectUIRefreshDelay", "1", -1);
+						SetPropString("REGKEY", "", "CollectUIRefreshDelay", "1", -1);
 					}
 					else
 					{
-						_ = SetPropString("REGKEY", "", "CollectUIRefreshDelay", "0", -1);
+						SetPropString("REGKEY", "", "CollectUIRefreshDelay", "0", -1);
 					}
 				}
 			}
@@ -379,23 +379,23 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			
 			if (properties["HWRemoteRefreshRate"] != null)
 			{
-				_ = SetPropString("REGKEY", "", "HW_HWREMOTE_REFRESHRATE", ToInt(properties["HWRemoteRefreshRate"], 0).ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HWREMOTE_REFRESHRATE", ToInt(properties["HWRemoteRefreshRate"], 0).ToString(), -1);
 			}
 			
 			if (properties["HWRemoteRefreshLevel"] != null)
 			{
-				_ = SetPropString("REGKEY", "", "HW_HWREMOTE_REFRESHLEVEL", ToInt(properties["HWRemoteRefreshLevel"], 0).ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HWREMOTE_REFRESHLEVEL", ToInt(properties["HWRemoteRefreshLevel"], 0).ToString(), -1);
 			}
 			
 			if (properties["HW_HWREMOTE_GPS"] != null)
 			{
 				if (DSConvert.ToBool(properties["HW_HWREMOTE_GPS"]))
 				{
-					_ = SetPropString("REGKEY", "", "HW_HWREMOTE_GPS", "Y", -1);
+					SetPropString("REGKEY", "", "HW_HWREMOTE_GPS", "Y", -1);
 				}
 				else
 				{
-					_ = SetPropString("REGKEY", "", "HW_HWREMOTE_GPS", "N", -1);
+					SetPropString("REGKEY", "", "HW_HWREMOTE_GPS", "N", -1);
 				}
 			}
 			
@@ -403,11 +403,11 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			{
 				if (DSConvert.ToBool(properties["HWRemotePauseIfBackground"]))
 				{
-					_ = SetPropString("REGKEY", "", "HWRemotePauseIfBackground", "Y", -1);
+					SetPropString("REGKEY", "", "HWRemotePauseIfBackground", "Y", -1);
 				}
 				else
 				{
-					_ = SetPropString("REGKEY", "", "HWRemotePauseIfBackground", "N", -1);
+					SetPropString("REGKEY", "", "HWRemotePauseIfBackground", "N", -1);
 				}
 			}
 			
@@ -588,24 +588,24 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 				// Every channel value, including PPG and SPO2 which this method never sets, is
 				// written to the HW_HW9_ keys after the permission filtering, so the stored values
 				// match what the session options carry.
-				_ = SetPropString("REGKEY", "", "HW_HW9_chPPG", ((DTDOCollectOptServerQSocket)opt).chPPG.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chSPO2", ((DTDOCollectOptServerQSocket)opt).chSPO2.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chRESP", ((DTDOCollectOptServerQSocket)opt).chResp.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chBP", ((DTDOCollectOptServerQSocket)opt).chBP.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chHRCalc", ((DTDOCollectOptServerQSocket)opt).chHRCalc.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chEWS", ((DTDOCollectOptServerQSocket)opt).chEWS.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chCoSv", ((DTDOCollectOptServerQSocket)opt).chCoSv.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chTEMPERATURE", ((DTDOCollectOptServerQSocket)opt).chTemperature.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chBATTERY", ((DTDOCollectOptServerQSocket)opt).chBattery.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chACCELEROMETER", ((DTDOCollectOptServerQSocket)opt).chAccelerometer.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chGPS", ((DTDOCollectOptServerQSocket)opt).chGPS.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chEventsCalc", ((DTDOCollectOptServerQSocket)opt).chEventsCalc.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chECGEVENTS", ((DTDOCollectOptServerQSocket)opt).chECGEvents.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chHRV", ((DTDOCollectOptServerQSocket)opt).chHRV.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chQRS", ((DTDOCollectOptServerQSocket)opt).chQRS.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chEEG", ((DTDOCollectOptServerQSocket)opt).chEEG.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chEMG", ((DTDOCollectOptServerQSocket)opt).chEMG.ToString(), -1);
-				_ = SetPropString("REGKEY", "", "HW_HW9_chSLEEP", ((DTDOCollectOptServerQSocket)opt).chSleep.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chPPG", ((DTDOCollectOptServerQSocket)opt).chPPG.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chSPO2", ((DTDOCollectOptServerQSocket)opt).chSPO2.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chRESP", ((DTDOCollectOptServerQSocket)opt).chResp.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chBP", ((DTDOCollectOptServerQSocket)opt).chBP.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chHRCalc", ((DTDOCollectOptServerQSocket)opt).chHRCalc.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chEWS", ((DTDOCollectOptServerQSocket)opt).chEWS.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chCoSv", ((DTDOCollectOptServerQSocket)opt).chCoSv.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chTEMPERATURE", ((DTDOCollectOptServerQSocket)opt).chTemperature.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chBATTERY", ((DTDOCollectOptServerQSocket)opt).chBattery.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chACCELEROMETER", ((DTDOCollectOptServerQSocket)opt).chAccelerometer.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chGPS", ((DTDOCollectOptServerQSocket)opt).chGPS.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chEventsCalc", ((DTDOCollectOptServerQSocket)opt).chEventsCalc.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chECGEVENTS", ((DTDOCollectOptServerQSocket)opt).chECGEvents.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chHRV", ((DTDOCollectOptServerQSocket)opt).chHRV.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chQRS", ((DTDOCollectOptServerQSocket)opt).chQRS.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chEEG", ((DTDOCollectOptServerQSocket)opt).chEEG.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chEMG", ((DTDOCollectOptServerQSocket)opt).chEMG.ToString(), -1);
+				SetPropString("REGKEY", "", "HW_HW9_chSLEEP", ((DTDOCollectOptServerQSocket)opt).chSleep.ToString(), -1);
 			}
 			else if (hwType == DTHWType.HW10A)
 			{

@@ -6,7 +6,6 @@ using GALRALIX.DT.Lib1.DO.Signal;
 using Plugin.Geolocator;
 using Xamarin.Forms.Maps;
 using GALRALIX.DT.Lib1.DO;
-using GALRALIX.Signals;
 using GALRALIX.DT.Lib2.Collect;
 using GALRALIX.Lib.Utils;
 using GALRALIX.Lib.Ctrl;

@@ -14,7 +14,6 @@ using GALRALIX.Lib.Ctrl.Graphic;
 using GALRALIX.Lib.Ctrl.Graphic.Data;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Utils;
-using GALRALIX.Signal;
 using Xamarin.Forms;
 
 namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
