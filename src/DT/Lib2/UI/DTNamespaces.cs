@@ -50,6 +50,10 @@ namespace GALRALIX.Base { }
 namespace GALRALIX.Drawing { }
 namespace GALRALIX.GeoLib { }
 namespace GALRALIX.Lib2.Ctrl.Excel { }
-namespace GALRALIX.Lib2.Ctrl.Printing { }
+namespace GALRALIX.Lib2.Ctrl.Printing
+{
+    // Named only by a `using static` in DTReportScrollView; none of its members is used.
+    public static class DSPageReflowNO { }
+}
 namespace GALRALIX.Mobile.Lib2.Net.DSRawBTClient { }
 namespace GALRALIX.Module.UI3.Chart { }
