@@ -91,7 +91,7 @@ public class DTCollectParameterListWidget1: DTCollectParameterListWidget
     }
     else
     {
-     item.TextColor = GetDTUtils().GetChannelColor(ch_cattype, ch_type1);
+     item.TextColor = GetDTUtils().GetChannelColor(ch_cattype, ch_type1, 1);
     }
     // A channel colour that is pure red or that semi-transparent dark red is replaced by plain
     // text colour, so red does not show on the value text.

@@ -905,11 +905,11 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                 gvi.GV.GVCursor.ZoomYMode = 1;
             }
         }
-        int filter_index = DSConvert.ToInt(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "view_filter_type"), 0);
+        int filter_index = DSConvert.ToInt(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "view_filter_type", 1), 0);
         if (ch?.view_filter_type > 0) {
             gvi.GV.filter = DTQFilterCreator.GetFilter(ch.view_filter_type, ch?.view_filter_settings, ch);
         } else if (filter_index > 0) {
-            string s = DSConvert.GetString(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "view_filter_settings"));
+            string s = DSConvert.GetString(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "view_filter_settings", 1));
             gvi.GV.filter = DTQFilterCreator.GetFilter(filter_index, s, ch);
         }
         DSGVModel1D gvm = null;
@@ -938,24 +938,24 @@ public class DTFrCwChannelsBase : DTFrCwBase {
         }
         {
             // DynamicCalibration, default value for non empty fields
-            double zoom_min = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "zoom_min"), 0);
+            double zoom_min = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "zoom_min", 1), 0);
             // Configured values override the channel's only when they are non-zero (or >= 0 for
             // rounding). The invalid value is applied only if the channel still has the -99999999
             // marker, meaning it was never set.
             if ((zoom_min != 0)) {
                 ch.zoom_min = zoom_min;
             }
-            double zoom_max = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "zoom_max"), 0);
+            double zoom_max = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "zoom_max", 1), 0);
             if ((zoom_max != 0)) {
                 ch.zoom_max = zoom_max;
             }
-            int round_value = DSConvert.ToInt(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "round_value"), -1);
+            int round_value = DSConvert.ToInt(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "round_value", 1), -1);
             if (round_value >= 0) {
                 ch.round_value = round_value;
             }
-            double set_invalid_value = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_value"), -99999999);
-            double set_invalid_min = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_min"), 0);
-            double set_invalid_max = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_max"), 0);
+            double set_invalid_value = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_value", 1), -99999999);
+            double set_invalid_min = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_min", 1), 0);
+            double set_invalid_max = DSConvert.ToDouble(DTDefinitions.G(DSC).GetChannelSetting(ch.ch_cattype, ch.ch_type1, "invalid_max", 1), 0);
             if ((set_invalid_value) != -99999999 && ((ch.invalid_value) == -99999999)) {
                 ch.SetInvalidValue(set_invalid_value, set_invalid_min, set_invalid_max);
             }

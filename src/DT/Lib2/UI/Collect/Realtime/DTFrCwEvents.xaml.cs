@@ -116,21 +116,21 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         public override async Task collect_DevicesChanged(object sender, EventArgs e)
         {
             await base.collect_DevicesChanged(sender, e);
-            if (ToCloseInProcess)
+            if (ToCloseInProcess == 1)
                 return;
         }
 
         public override async Task collect_StatusChanged(object sender, EventArgs e)
         {
             await base.collect_StatusChanged(sender, e);
-            if (ToCloseInProcess)
+            if (ToCloseInProcess == 1)
                 return;
         }
 
         public override async Task collect_EventChanged(object sender, EventArgs e)
         {
             await base.collect_EventChanged(sender, e);
-            if (ToCloseInProcess)
+            if (ToCloseInProcess == 1)
                 return;
         }
 

@@ -119,8 +119,8 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                 {
                     // Values count as current only within 30 seconds of the last device data;
                     // signal loss is flagged after 20 seconds.
-                    long t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
-                    long t2 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(GALRALIX.Lib.Utils.DSDateTime.NowTicks());
+                    var t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
+                    var t2 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(GALRALIX.Lib.Utils.DSDateTime.NowTicks());
                     if (device != null && t2 <= (t1 + 30) && device.DataSize >= 1 && !device.DataLost && device.channels_info.last_value["hr"] > 0)
                     {
                         hr = device.channels_info.last_value["hr"];
@@ -141,8 +141,8 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                 {
                     // Hardware collectors use a tighter 10-second freshness window for RR, with
                     // the same 20-second loss limit.
-                    long t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
-                    long t2 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(GALRALIX.Lib.Utils.DSDateTime.NowTicks());
+                    var t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
+                    var t2 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(GALRALIX.Lib.Utils.DSDateTime.NowTicks());
                     if (device != null && device.channels_info.channel["rr"] != null && t2 <= t1 + 10 && device.DataSize >= 1 && !device.DataLost)
                     {
                         double v = device.channels_info.last_value["rr"];
@@ -156,7 +156,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             {
                 if (device != null && device.channels_info != null)
                 {
-                    long t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
+                    var t1 = GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(device.DataDeviceLast);
                     // The tile is shown as signal lost after 20 seconds without data or when the
                     // device reports data loss.
                     if ((GALRALIX.Lib.Utils.DSDateTime.GetTimeSpanSeconds(GALRALIX.Lib.Utils.DSDateTime.NowTicks()) - t1) > 20 || device.DataLost)

@@ -243,7 +243,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     // Adding 1.2 before truncating makes the start-delay countdown show the next
                     // whole second instead of 0 while time remains.
                     int newValue = (int)(GetTime(CDevice, DataSize) + 1.2);
-                    UpdateCollectTextMessage(2, 1, 1, newValue, CDevice, collect, lText);
+                    UpdateCollectTextMessage(2, 1, 1, newValue, CDevice, collect, lText, null);
                 }
                 else if (lText != null)
                 {
@@ -270,7 +270,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     // The whole channel, from 0 to SizeC, is cleaned. The window is then taken
                     // from the end of the cleaned result, so the indexLast and indexNew arguments
                     // do not bound it.
-                    rrDataClean = DTCaHRV.GetCleanRR(rRCh, rrDataClean, 5, 0, rRCh.SizeC);
+                    rrDataClean = DTCaHRV.GetCleanRR(rRCh, rrDataClean, 5, 0, (long)rRCh.SizeC);
                     rrDataSize = (int)rrDataClean.GetSize(0);
 
                     // The window is the last rsize cleaned intervals (32 by default), or fewer if

@@ -262,7 +262,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         {
           // The 1.2 offset rounds the elapsed time up for display, e.g. 58.9 s becomes 60 s.
           curentTime = (int)(GetTime(this.CDevice, this.DataSize) + 1.2);
-          this.UpdateCollectTextMessage(2, 1, 1, curentTime, this.CDevice, collect, lText);
+          this.UpdateCollectTextMessage(2, 1, 1, curentTime, this.CDevice, collect, lText, null);
         }
         else
         {
@@ -377,7 +377,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         // Reached after the swallowed catch as well, so a failing analysis never leaves processing
         // blocked.
         collect_DataChanged_Process_Status = 0;
-      }), null);
+      }));
     }
     public async override Task collect_DeviceChanged(object sender, EventArgs e)
     {
