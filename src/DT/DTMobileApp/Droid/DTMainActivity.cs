@@ -66,3 +66,7 @@ namespace GALRALIX.DT.DTMobileApp.Droid
 		#endregion
 	}
 }
+
+namespace GALRALIX.DT.Lib2.Model.WS
+{
+}
