@@ -126,6 +126,7 @@ namespace GALRALIX.DT.Lib1.DO
         /// unrelated to the equally named DTTestType numbers (VitalityTest is 6 there).
         /// </summary>
         NM_HRV_54_ANS = 54,
+        NM_HRV_15_HRVSingleMeasurementUpload = 15,
         NM_HRV_84_HRVCustomTest = 84,
         NM_HRV_103_ExerciseReserve = 103,
         NM_HRV_41_VitalityTest = 41,

@@ -615,7 +615,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                         int data_mode1 = DSConvert.ToInt((object)ht["data_mode1"], 0);
                         signal.signalinfo.data_mode1 = data_mode1;
                         //If TEST Info is missing from signal, set it from measurement
-                        if (signal.test == DTTestType.General)
+                        if (signal.test == DTTestType.Unknown)
                         {
                             signal.test = measurementinfo.test;
                             signal.test1 = measurementinfo.test1;

@@ -234,7 +234,7 @@ namespace GALRALIX.DT.Lib2.UI.Patient
                     profileList.Add(new DTFrDOPatientPropertyItem() { Name = GetText("Gender"), Description = caption });
                 }
 
-                if (GetUnits() == (int)DTUG.LCUnits.ftLbs)
+                if (GetUnits() == 1)
                 {
                     if (PatientObj.Weight > 0)
                         profileList.Add(new DTFrDOPatientPropertyItem() { Name = GetText("Weight"), Description = ((int)Math.Round(PatientObj.Weight * 2.20462262)) + "Lbs" });
