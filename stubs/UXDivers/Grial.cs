@@ -9,7 +9,7 @@ namespace UXDivers.Artina.Shared
 {
     public static class FontAwesome
     {
-        /// <summary>The font family of the icon glyphs.</summary>
+        /// <summary>The font family of the icon glyphs (the name DTCustomFontLabelRenderer maps to fontawesome-webfont.ttf).</summary>
         public const string FontName = "FontAwesome";
     }
 
