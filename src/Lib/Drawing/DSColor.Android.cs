@@ -7,7 +7,7 @@ namespace GALRALIX.Lib.Drawing
     {
         public static implicit operator Android.Graphics.Color(DSColor d)
         {
-            if ((object)d == null || d.IsEmpty) return Android.Graphics.Color.Transparent;
+            if ((object)d == null || d.IsEmpty) return new Android.Graphics.Color(0);
             return new Android.Graphics.Color(d.argb);
         }
 
