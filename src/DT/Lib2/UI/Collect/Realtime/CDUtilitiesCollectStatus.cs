@@ -1,14 +1,9 @@
 namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
 {
     /// <summary>
-    /// Values of a collector's Status: 0 until recording starts (the start delay), 1 while it
-    /// records (set by the collectors once data flows, and by the frame's autostart).
+    /// A collector's Status before recording starts (the start delay); it is 1 while it records
+    /// (DSCollectStatus.COLLECTING).
     /// </summary>
-    public static class DSCollectStatus
-    {
-        public const int COLLECTING = 1;
-    }
-
     public static class CDUtilitiesCollectStatus
     {
         public const int StartDelay = 0;
