@@ -57,3 +57,26 @@ namespace GALRALIX.Lib2.Ctrl.Printing
 }
 namespace GALRALIX.Mobile.Lib2.Net.DSRawBTClient { }
 namespace GALRALIX.Module.UI3.Chart { }
+
+// Named only in `using` directives of UI files; they sit under other parts' namespaces, which
+// declare none of them (should they add one, a second empty declaration is harmless).
+namespace GALRALIX.DT.Lib2.Base.Data { }
+namespace GALRALIX.DT.Lib2.Base.DTPath { }
+namespace GALRALIX.DT.Lib2.Base.LD { }
+namespace GALRALIX.DT.Lib2.Collect.ECG_Monitor { }
+namespace GALRALIX.DT.Lib2.DB.Collect { }
+namespace GALRALIX.DT.Lib2.DB.Model { }
+namespace GALRALIX.DT.Lib2.DB.Offline { }
+namespace GALRALIX.DT.Lib2.DO.AlertData { }
+namespace GALRALIX.DT.Lib2.DO.Patient { }
+namespace GALRALIX.DT.Lib2.DO.Print { }
+namespace GALRALIX.DT.Lib2.DO.Settings { }
+namespace GALRALIX.DT.Lib2.IO.ADinstruments { }
+namespace GALRALIX.DT.Lib2.IO.BBV { }
+namespace GALRALIX.DT.Lib2.IO.Bioharness3 { }
+namespace GALRALIX.DT.Lib2.IO.ECGSim { }
+namespace GALRALIX.DT.Lib2.IO.ExpSim { }
+namespace GALRALIX.DT.Lib2.IO.Nonin { }
+namespace GALRALIX.DT.Lib2.IO.PushOx { }
+namespace GALRALIX.DT.Lib2.IO.Xwerks { }
+namespace GALRALIX.DT.Lib2.Utils.ANS { }
