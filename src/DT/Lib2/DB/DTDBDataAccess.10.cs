@@ -538,7 +538,7 @@ namespace GALRALIX.DT.Lib2.DB
         /// </summary>
         public async Task<DTDBMeasurement> AddMeasurement1(string patientCode, string sessionCode, string resultCode, DTMeasurement measurement, string DataSaveType, bool isUpload, string rcode, string ccode, string statdata, int compress)
         {
-            return await AddMeasurement1(patientCode, sessionCode, resultCode, measurement, null, DataSaveType, isUpload, rcode, ccode, statdata, compress);
+            return await AddMeasurementResult(measurement, DataSaveType, resultCode, patientCode, sessionCode, compress, isUpload, rcode, ccode, statdata);
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace GALRALIX.DT.Lib2.DB
             }
 
             // The new id is read from the text of the result node.
-            content = GetNode("result", ref content, 0);
+            content = GetNodeContent("result", ref content, 0);
             int rresult = Int32.Parse(content);
             DTDBMeasurement item = new DTDBMeasurement();
             item.id = rresult;

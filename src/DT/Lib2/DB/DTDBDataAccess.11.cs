@@ -258,7 +258,7 @@ namespace GALRALIX.DT.Lib2.DB
     }
     #endregion
     /// <summary>
-    /// Changes only the status of the measurement; the reply's summary node is parsed back into the
+    /// Changes only the status of the measurement; the reply's measurement node is parsed back into the
     /// same measurement object.
     /// </summary>
     public async Task<DTDBMeasurement> EditMeasurementAsync (DTDBMeasurement measurement, int status, bool isUpload = true) {
@@ -295,7 +295,7 @@ namespace GALRALIX.DT.Lib2.DB
       if (s == null) {
         return null;
       }
-      s = GetNode ("summary", ref s, 0, 0);
+      s = GetNode ("measurement", ref s, 0, 0);
       return GetMeasurementByXML (measurement, ref s);
     }
     #region CODE  to get single item

@@ -554,22 +554,22 @@ namespace GALRALIX.DT.Lib2.DB
 			if (measurement == null)
 				return null;
 
-			if (measurement.patient_id == 0)
+			if (measurement.patient == 0)
 			{
-				// A missing patient_id falls back to patient_obj's ID. With neither set, the call
+				// A missing patient falls back to patient_obj's ID. With neither set, the call
 				// returns null without contacting the server. The session follows the same rule.
 				if (measurement.patient_obj == null)
 					return null;
 
-				measurement.patient_id = measurement.patient_obj.ID;
+				measurement.patient = measurement.patient_obj.ID;
 			}
 
-            if (measurement.session_id == 0)
+            if (measurement.dt_session == 0)
             {
                 if (measurement.session_obj == null)
                     return null;
 
-                measurement.session_id = measurement.session_obj.ID;
+                measurement.dt_session = measurement.session_obj.ID;
             }
 
             errorString = "";
@@ -583,61 +583,7 @@ namespace GALRALIX.DT.Lib2.DB
                 measurement.status = status;
             }
 
-            var m = await ProcessMeasurement
-                (
-                               measurement.id,
-                                measurement.patient_id,
-                                measurement.session_id,
-
-                measurement.organization_id,
-    measurement.department_id,
-
-                                measurement.code,
-                                measurement.description,
-                                measurement.hw,
-                                measurement.hw1,
-                                measurement.reporting_type,
-
-                                measurement.whenisdone,
-                                measurement.patientcondition,
-                                measurement.patientcondition1,
-                                measurement.systeminfo,
-                                measurement.collections,
-
-                measurement.doctorcomments,
-                measurement.testprocedure,
-                measurement.options,
-                measurement.medicaments,
-                measurement.symptoms,
-                measurement.collectdata,
-                measurement.summary,
-                measurement.collectoptions,
-                measurement.hwoptions,
-
-                measurement.hw_name,
-                measurement.hw_sn,
-                measurement.sw_sn,
-
-                measurement.report_file_bmf,
-                measurement.report_file_video,
-
-                measurement.description, measurement.date_client,
-                measurement.date, measurement.duration,
-
-                measurement.test, measurement.test1,
-                measurement.whenisdone, measurement.whencode,
-                measurement.patientcondition, measurement.patientcondition1,
-
-                measurement.rcode, measurement.ccode, measurement.ucode, measurement.duration_value,
-                measurement.duration_unit, (int)measurement.status,
-                measurement.code1, measurement.comment1, measurement.comment2,
-
-                measurement.comment3, measurement.comment4, measurement.comment5,
-                measurement.resdate, (int)measurement.datetime_mode,
-                measurement.reviewed_date,
-                measurement.cat,
-                measurement.data
-                );
+            var m = await M_AddAsync(measurement, status, isUpload);
 
             // On failure the record is marked with status 12 and null is returned. The caller can
             // read errorString and error.
@@ -702,77 +648,20 @@ namespace GALRALIX.DT.Lib2.DB
 			error = 0;
 
 			if (measurement.status == 0)
-				measurement.status = (DTMeasurementCommentType)status;
+				measurement.status = status;
 
-			var m = await ProcessMeasurement
-				(
-                measurement.id,
-
-                patient_id,
-                0,
-
-				measurement.organizationid,
-    measurement.departmentid,
-
-				measurement.patientcode,
-				measurement.GetDescription(),
-				measurement.hw,
-				measurement.hw1,
-				measurement.reporting_type,
-
-				measurement.whenisdone,
-				measurement.patientcondition,
-				measurement.patientcondition1,
-				measurement.systeminfo,
-				measurement.collections,
-
-                measurement.doctorcomments,
-                measurement.testprocedure,
-                measurement.options,
-                measurement.medicaments,
-                measurement.symptoms,
-                measurement.collectdata,
-                measurement.summary,
-                measurement.collectoptions,
-                measurement.hwoptions,
-
-                measurement.hw_name,
-                measurement.hw_sn,
-                measurement.sw_sn,
-
-				measurement.report_file_bmf,
-				measurement.report_file_video,
-
-				measurement.description, GetDTUtils().GetClientDate(),
-				measurement.date, measurement.duration,
-
-				(int)measurement.test, measurement.test1,
-				measurement.whenisdone, measurement.whencode,
-				measurement.patientcondition, measurement.patientcondition1,
-
-				rcode, ccode, "", 0,
-				0, (int)measurement.status,
-				measurement.code1, measurement.resultcomment1, measurement.resultcomment2,
-
-				measurement.resultcomment3, measurement.resultcomment4, measurement.resultcomment5,
-				measurement.date, (int)measurement.datetime_mode,
-				measurement.reviewed_date,
-				measurement.categoryid,
-				data,
-
-                statdata
-                );
+			var m = await M_AddAsync(measurement, status, patient_id, rcode, ccode, isUpload, statdata, data);
 
             if (error > 0)
 			{
 				// On failure the info object is marked Failed. On success the status argument
 				// replaces it and a new server record is returned, not the input.
-				measurement.status = DTMeasurementCommentType.Failed;
+				measurement.status = 12;
 				return null;
 			}
 			else
 			{
-				measurement.status = (DTMeasurementCommentType)status;
+				measurement.status = status;
 
                 measurement.id = m.id;
 				measurement.code = m.code;

@@ -508,6 +508,7 @@ namespace GALRALIX.DT.Lib2.DB
 						q = GetNodeContent("budget_balance", ref xdata, 0);
 						if( q != null && q!="") permission_data["BUDGETBALANCE"] = DSConvert.ToDouble(q);
 
+						permissions.SetData(permission_data);
 						return permissions;
 				}
 

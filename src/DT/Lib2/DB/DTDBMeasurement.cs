@@ -98,6 +98,7 @@ namespace GALRALIX.DT.Lib2.DB
         public long signature_user;
         public string signature;
         public string signature_name;
+        public string outputSystemInfo, outputDoctorComment, outputMedicaments, outputSymptoms, outputCollectedData, outputSummary, outputOptions, outputCollectOptions, outputHwOptions;
 
         /// <summary>
         /// Related objects may be placeholders that hold only an id, created by the dt_session and
