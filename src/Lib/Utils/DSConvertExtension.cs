@@ -5,6 +5,29 @@ using System.Collections;
 namespace GALRALIX.Lib.Utils {
     public static class DSConvertExtension
     {
+        /// <summary>
+        /// DSConvert's readings of a value, written on the value itself.
+        /// </summary>
+        public static bool ToBool(this object o)
+        {
+            return DSConvert.ToBool(o);
+        }
+
+        public static string GetString(this object o)
+        {
+            return DSConvert.GetString(o);
+        }
+
+        public static int ToInt(this object o, int default_value = 0)
+        {
+            return DSConvert.ToInt(o, default_value);
+        }
+
+        public static long ToInt64(this object o, long default_value = 0)
+        {
+            return DSConvert.ToInt64(o, default_value);
+        }
+
         public static bool IsEmpty(this String s)
         {
             return DSConvert.IsEmpty(s);
