@@ -112,7 +112,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
         /// <summary>
         /// The channel, signal and view filter the graph shows, set by the screens that fill it.
         /// </summary>
-        public object ch;
+        public IDSChannel ch;
         public object signal;
         public object filter;
         /// <summary>
@@ -196,7 +196,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
         /// Repaints after the cursor moved from r1 to r2 (both in view units); the whole graph is
         /// painted again.
         /// </summary>
-        public virtual void InvalidateOtnos(DSRectangle r1, DSRectangle r2)
+        public virtual void InvalidateOtnos(DSRectangle r1, DSRectangle r2 = null)
         {
             Invalidate();
         }

@@ -30,7 +30,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
         /// <summary>
         /// The channel the model shows, when it shows one.
         /// </summary>
-        public object ch;
+        public IDSChannel ch;
 
         public DSGVModelStatus Status = DSGVModelStatus.Normal;
 
