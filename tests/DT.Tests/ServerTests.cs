@@ -1,5 +1,7 @@
 using System.IO;
 using System.Threading.Tasks;
+using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.DB;
 using Xunit;
@@ -62,6 +64,32 @@ namespace DT.Tests
 				await da.GetUser("bob", "pw9");
 				Assert.Null(await da.GetPatient(1, 2, id));
 				Assert.Equal(104, da.Error);
+			}
+		}
+
+		// The online save (DTSaveOnline.DoSave) opens the report link of the measurement it uploads.
+		[Fact]
+		public async Task SavedMeasurementBringsItsReportLink()
+		{
+			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				var da = DTDBDataAccess.G(null);
+				await da.GetUser("anna", "secret7");
+				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
+				var m = new DTMeasurement();
+				m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
+				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
+				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo };
+				var ch = new DTChannel();
+				ch.SetSize(3);
+				for (int i = 0; i < 3; i++) ch[i] = 800 + i;
+				ch.frequency = 1;
+				sig.AddChannel(ch);
+				m.AddSignal(sig);
+
+				DTDBMeasurement saved = await da.AddMeasurement1(pid.ToString(), "", "", m, "D", false, "", "", "", 0);
+				Assert.Equal(0, da.Error);
+				Assert.EndsWith("u_result.dhtml?id=" + saved.ID, saved.report_obj.url);
 			}
 		}
 	}
