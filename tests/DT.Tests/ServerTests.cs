@@ -90,6 +90,10 @@ namespace DT.Tests
 				DTDBMeasurement saved = await da.AddMeasurement1(pid.ToString(), "", "", m, "D", false, "", "", "", 0);
 				Assert.Equal(0, da.Error);
 				Assert.EndsWith("u_result.dhtml?id=" + saved.ID, saved.report_obj.url);
+
+				// A remote session's log upload (DTCollectBroker, "R") gets the new id back as the text of <result>.
+				DTDBMeasurement log = await da.AddMeasurement1(pid.ToString(), "", "", m, null, "R", false, "", "", "", 0);
+				Assert.True(log.ID > 0);
 			}
 		}
 	}
