@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using GALRALIX.DT;
 using GALRALIX.Lib.Ctrl;
 using GALRALIX.Lib.Utils;
+using Telerik.XamarinForms.DataControls;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 

@@ -10,7 +10,6 @@ using GALRALIX.Lib.Ctrl.Graphic.Data;
 using GALRALIX.Lib.Utils;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Drawing.Charts;
-using GALRALIX.Lib.Application;
 
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal;

@@ -14,7 +14,6 @@ using GALRALIX.Lib.Document.Presenter;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Drawing.Visual;
 using GALRALIX.Lib.Event;
-using GALRALIX.Lib.Math;
 using System;
 using System.Threading.Tasks;
 

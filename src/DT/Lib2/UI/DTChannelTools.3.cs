@@ -540,7 +540,7 @@ namespace GALRALIX.DT.Lib2.UI
                 gv.ShowTitleMode = 1;
                 if (SaveMemory != 2)
                 {
-                    mData2D.DataYSize = ch.GetSizeY();
+                    mData2D.DataYSize = (long)ch.GetSizeY();
                     mData2D.DataXSize = (int)xSize1;
                     xStart1 = 0;
 
