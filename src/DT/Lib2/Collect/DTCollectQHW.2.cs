@@ -127,7 +127,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             // the raw byte.
                             spo2 = SpO2Correct(spo2Val[0]);
 
-                            device.channels_info.channel["spo2"][device.channels_info.channel["spo2"].SizeC - 1] = spo2;
+                            device.channels_info.channel["spo2"][(int)device.channels_info.channel["spo2"].SizeC - 1] = spo2;
                             device.channels_info.channel["spo2"].status1 = 0;
 
                             device.channels_info.last_value["spo2"] = spo2;
@@ -167,7 +167,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             // 36.5.
                             temperature = (tempVal[0] + tempVal[1] * 256) / 10.0;
 
-                            device.channels_info.channel["temperature"][device.channels_info.channel["temperature"].SizeC - 1] = temperature * 10;
+                            device.channels_info.channel["temperature"][(int)device.channels_info.channel["temperature"].SizeC - 1] = temperature * 10;
                             device.channels_info.channel["temperature"].status1 = 0;
 
                             device.channels_info.last_value["temperature"] = temperature;
@@ -280,7 +280,7 @@ namespace GALRALIX.DT.Lib2.Collect
                         {
                             spo2 = SpO2Correct(data[1]);
 
-                            device.channels_info.channel["spo2"][device.channels_info.channel["spo2"].SizeC - 1] = spo2;
+                            device.channels_info.channel["spo2"][(int)device.channels_info.channel["spo2"].SizeC - 1] = spo2;
                             device.channels_info.channel["spo2"].status1 = 0;
 
                             device.channels_info.last_value["spo2"] = spo2;
@@ -312,7 +312,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             // across both branches.
                             temperature = data[2];
 
-                            device.channels_info.channel["temperature"][device.channels_info.channel["temperature"].SizeC - 1] = temperature * 10;
+                            device.channels_info.channel["temperature"][(int)device.channels_info.channel["temperature"].SizeC - 1] = temperature * 10;
                             device.channels_info.channel["temperature"].status1 = 0;
 
                             device.channels_info.last_value["temperature"] = temperature;
@@ -343,7 +343,7 @@ namespace GALRALIX.DT.Lib2.Collect
                         {
                             body_position = data[4];
 
-                            device.channels_info.channel["body_position"][device.channels_info.channel["body_position"].SizeC - 1] = body_position;
+                            device.channels_info.channel["body_position"][(int)device.channels_info.channel["body_position"].SizeC - 1] = body_position;
                             device.channels_info.channel["body_position"].status1 = 0;
 
                             device.channels_info.last_value["body_position"] = body_position;
@@ -377,8 +377,8 @@ namespace GALRALIX.DT.Lib2.Collect
                                 eventt = data[5];
                                 // A valid event is written to the last two samples, so the mark
                                 // covers two positions. This requires SizeC of at least 2.
-                                device.channels_info.channel["event"][device.channels_info.channel["event"].SizeC - 2] = eventt;
-                                device.channels_info.channel["event"][device.channels_info.channel["event"].SizeC - 1] = eventt;
+                                device.channels_info.channel["event"][(int)device.channels_info.channel["event"].SizeC - 2] = eventt;
+                                device.channels_info.channel["event"][(int)device.channels_info.channel["event"].SizeC - 1] = eventt;
                                 device.channels_info.channel["event"].status1 = 0;
                             }
                             else
@@ -386,7 +386,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 device.channels_info.channel["event"].status1 = 1;
                                 // A failed event read zeroes only the newest sample. The sample
                                 // before it keeps whatever was written earlier.
-                                device.channels_info.channel["event"][device.channels_info.channel["event"].SizeC - 1] = 0;
+                                device.channels_info.channel["event"][(int)device.channels_info.channel["event"].SizeC - 1] = 0;
                             }
 
                             device.channels_info.last_update_index["event"] = (int)(device.DataSize + sartIndex);
@@ -474,7 +474,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
                                     if (res > 0 && bdata != null && bdata.Count > 1 && bdata[1] > 0 && bdata[1] <= 100)
                                     {
-                                        device.channels_info.channel["spo2"][device.channels_info.channel["spo2"].SizeC - 1] = SpO2Correct(bdata[1]);
+                                        device.channels_info.channel["spo2"][(int)device.channels_info.channel["spo2"].SizeC - 1] = SpO2Correct(bdata[1]);
                                         device.channels_info.channel["spo2"].status1 = 0;
 
                                         // The channel stores the corrected value, but last_value
@@ -500,7 +500,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
                                     if (res > 0 && bdata != null && bdata.Count > 2 && bdata[2] > 0 && bdata[2] <= 100)
                                     {
-                                        device.channels_info.channel["spo2_2"][device.channels_info.channel["spo2_2"].SizeC - 1] = SpO2Correct(bdata[2]);
+                                        device.channels_info.channel["spo2_2"][(int)device.channels_info.channel["spo2_2"].SizeC - 1] = SpO2Correct(bdata[2]);
                                         device.channels_info.channel["spo2_2"].status1 = 0;
 
                                         device.channels_info.last_value["spo2_2"] = bdata[2];
@@ -527,7 +527,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     // least 24 bytes.
                                     if (res > 0 && bdata != null && bdata.Count > 23 && bdata[23] > 0 && bdata[23] <= 100)
                                     {
-                                        device.channels_info.channel["spo2_3"][device.channels_info.channel["spo2_3"].SizeC - 1] = SpO2Correct(bdata[23]);
+                                        device.channels_info.channel["spo2_3"][(int)device.channels_info.channel["spo2_3"].SizeC - 1] = SpO2Correct(bdata[23]);
                                         device.channels_info.channel["spo2_3"].status1 = 0;
 
                                         device.channels_info.last_value["spo2_3"] = bdata[23];
@@ -726,7 +726,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         // Pressures of 30 or below are treated as no reading.
                                         if (bdata[3] > 30 && bdata[3] <= 255)
                                         {
-                                            device.channels_info.channel["bp_sys"][device.channels_info.channel["bp_sys"].SizeC - 1] = bdata[3];
+                                            device.channels_info.channel["bp_sys"][(int)device.channels_info.channel["bp_sys"].SizeC - 1] = bdata[3];
                                             device.channels_info.channel["bp_sys"].status1 = 0;
 
                                             device.channels_info.last_value["bp_sys"] = bdata[3];
@@ -762,7 +762,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[4] > 30 && bdata[4] <= 255)
                                         {
-                                            device.channels_info.channel["bp_dia"][device.channels_info.channel["bp_dia"].SizeC - 1] = bdata[4];
+                                            device.channels_info.channel["bp_dia"][(int)device.channels_info.channel["bp_dia"].SizeC - 1] = bdata[4];
                                             device.channels_info.channel["bp_dia"].status1 = 0;
 
                                             device.channels_info.last_value["bp_dia"] = bdata[4];
@@ -801,7 +801,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         // zeroes the sample but leaves last_value as it was.
                                         if (bdata[5] > 0 && bdata[5] <= 255)
                                         {
-                                            device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = bdata[5];
+                                            device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = bdata[5];
                                             device.channels_info.channel["bp_cuff"].status1 = 0;
 
                                             device.channels_info.last_value["bp_cuff"] = bdata[5];
@@ -811,13 +811,13 @@ namespace GALRALIX.DT.Lib2.Collect
                                         else
                                         {
                                             device.channels_info.last_value["bp_cuff"] = 0;
-                                            device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
+                                            device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
                                             device.channels_info.channel["bp_cuff"].status1 = 1;
                                         }
                                     }
                                     else
                                     {
-                                        device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
+                                        device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
                                         device.channels_info.channel["bp_cuff"].status1 = 1;
                                     }
                                 }
@@ -847,7 +847,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[6] > 30 && bdata[6] <= 255)
                                         {
-                                            device.channels_info.channel["bp2_sys"][device.channels_info.channel["bp2_sys"].SizeC - 1] = bdata[6];
+                                            device.channels_info.channel["bp2_sys"][(int)device.channels_info.channel["bp2_sys"].SizeC - 1] = bdata[6];
                                             device.channels_info.channel["bp2_sys"].status1 = 0;
 
                                             device.channels_info.last_value["bp2_sys"] = bdata[6];
@@ -883,7 +883,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[7] > 30 && bdata[7] <= 255)
                                         {
-                                            device.channels_info.channel["bp2_dia"][device.channels_info.channel["bp2_dia"].SizeC - 1] = bdata[7];
+                                            device.channels_info.channel["bp2_dia"][(int)device.channels_info.channel["bp2_dia"].SizeC - 1] = bdata[7];
                                             device.channels_info.channel["bp2_dia"].status1 = 0;
 
                                             device.channels_info.last_value["bp2_dia"] = bdata[7];
@@ -919,7 +919,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[8] > 0 && bdata[8] <= 255)
                                         {
-                                            device.channels_info.channel["bp2_cuff"][device.channels_info.channel["bp2_cuff"].SizeC - 1] = bdata[8];
+                                            device.channels_info.channel["bp2_cuff"][(int)device.channels_info.channel["bp2_cuff"].SizeC - 1] = bdata[8];
                                             device.channels_info.channel["bp2_cuff"].status1 = 0;
 
                                             device.channels_info.last_value["bp2_cuff"] = bdata[8];
@@ -929,13 +929,13 @@ namespace GALRALIX.DT.Lib2.Collect
                                         else
                                         {
                                             device.channels_info.last_value["bp2_cuff"] = 0;
-                                            device.channels_info.channel["bp2_cuff"][device.channels_info.channel["bp2_cuff"].SizeC - 1] = 0;
+                                            device.channels_info.channel["bp2_cuff"][(int)device.channels_info.channel["bp2_cuff"].SizeC - 1] = 0;
                                             device.channels_info.channel["bp2_cuff"].status1 = 1;
                                         }
                                     }
                                     else
                                     {
-                                        device.channels_info.channel["bp2_cuff"][device.channels_info.channel["bp2_cuff"].SizeC - 1] = 0;
+                                        device.channels_info.channel["bp2_cuff"][(int)device.channels_info.channel["bp2_cuff"].SizeC - 1] = 0;
                                         device.channels_info.channel["bp2_cuff"].status1 = 1;
                                     }
                                 }
@@ -964,7 +964,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[13] > 30 && bdata[13] <= 255)
                                         {
-                                            device.channels_info.channel["bp3_sys"][device.channels_info.channel["bp3_sys"].SizeC - 1] = bdata[13];
+                                            device.channels_info.channel["bp3_sys"][(int)device.channels_info.channel["bp3_sys"].SizeC - 1] = bdata[13];
                                             device.channels_info.channel["bp3_sys"].status1 = 0;
 
                                             device.channels_info.last_value["bp3_sys"] = bdata[13];
@@ -1000,7 +1000,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[14] > 30 && bdata[14] <= 255)
                                         {
-                                            device.channels_info.channel["bp3_dia"][device.channels_info.channel["bp3_dia"].SizeC - 1] = bdata[14];
+                                            device.channels_info.channel["bp3_dia"][(int)device.channels_info.channel["bp3_dia"].SizeC - 1] = bdata[14];
                                             device.channels_info.channel["bp3_dia"].status1 = 0;
 
                                             device.channels_info.last_value["bp3_dia"] = bdata[14];
@@ -1036,7 +1036,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[15] > 0 && bdata[15] <= 255)
                                         {
-                                            device.channels_info.channel["bp3_cuff"][device.channels_info.channel["bp3_cuff"].SizeC - 1] = bdata[15];
+                                            device.channels_info.channel["bp3_cuff"][(int)device.channels_info.channel["bp3_cuff"].SizeC - 1] = bdata[15];
                                             device.channels_info.channel["bp3_cuff"].status1 = 0;
 
                                             device.channels_info.last_value["bp3_cuff"] = bdata[15];
@@ -1046,13 +1046,13 @@ namespace GALRALIX.DT.Lib2.Collect
                                         else
                                         {
                                             device.channels_info.last_value["bp3_cuff"] = 0;
-                                            device.channels_info.channel["bp3_cuff"][device.channels_info.channel["bp3_cuff"].SizeC - 1] = 0;
+                                            device.channels_info.channel["bp3_cuff"][(int)device.channels_info.channel["bp3_cuff"].SizeC - 1] = 0;
                                             device.channels_info.channel["bp3_cuff"].status1 = 1;
                                         }
                                     }
                                     else
                                     {
-                                        device.channels_info.channel["bp3_cuff"][device.channels_info.channel["bp3_cuff"].SizeC - 1] = 0;
+                                        device.channels_info.channel["bp3_cuff"][(int)device.channels_info.channel["bp3_cuff"].SizeC - 1] = 0;
                                         device.channels_info.channel["bp3_cuff"].status1 = 1;
                                     }
                                 }
@@ -1082,7 +1082,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[18] > 30 && bdata[18] <= 255)
                                         {
-                                            device.channels_info.channel["bp4_sys"][device.channels_info.channel["bp4_sys"].SizeC - 1] = bdata[18];
+                                            device.channels_info.channel["bp4_sys"][(int)device.channels_info.channel["bp4_sys"].SizeC - 1] = bdata[18];
                                             device.channels_info.channel["bp4_sys"].status1 = 0;
 
                                             device.channels_info.last_value["bp4_sys"] = bdata[18];
@@ -1118,7 +1118,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[19] > 30 && bdata[19] <= 255)
                                         {
-                                            device.channels_info.channel["bp4_dia"][device.channels_info.channel["bp4_dia"].SizeC - 1] = bdata[19];
+                                            device.channels_info.channel["bp4_dia"][(int)device.channels_info.channel["bp4_dia"].SizeC - 1] = bdata[19];
                                             device.channels_info.channel["bp4_dia"].status1 = 0;
 
                                             device.channels_info.last_value["bp4_dia"] = bdata[19];
@@ -1154,7 +1154,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         if (bdata[20] > 0 && bdata[20] <= 255)
                                         {
-                                            device.channels_info.channel["bp4_cuff"][device.channels_info.channel["bp4_cuff"].SizeC - 1] = bdata[20];
+                                            device.channels_info.channel["bp4_cuff"][(int)device.channels_info.channel["bp4_cuff"].SizeC - 1] = bdata[20];
                                             device.channels_info.channel["bp4_cuff"].status1 = 0;
 
                                             device.channels_info.last_value["bp4_cuff"] = bdata[20];
@@ -1164,13 +1164,13 @@ namespace GALRALIX.DT.Lib2.Collect
                                         else
                                         {
                                             device.channels_info.last_value["bp4_cuff"] = 0;
-                                            device.channels_info.channel["bp4_cuff"][device.channels_info.channel["bp4_cuff"].SizeC - 1] = 0;
+                                            device.channels_info.channel["bp4_cuff"][(int)device.channels_info.channel["bp4_cuff"].SizeC - 1] = 0;
                                             device.channels_info.channel["bp4_cuff"].status1 = 1;
                                         }
                                     }
                                     else
                                     {
-                                        device.channels_info.channel["bp4_cuff"][device.channels_info.channel["bp4_cuff"].SizeC - 1] = 0;
+                                        device.channels_info.channel["bp4_cuff"][(int)device.channels_info.channel["bp4_cuff"].SizeC - 1] = 0;
                                         device.channels_info.channel["bp4_cuff"].status1 = 1;
                                     }
                                 }
@@ -1203,12 +1203,12 @@ namespace GALRALIX.DT.Lib2.Collect
 
                                     // Unlike the second branch, the event is written to the newest
                                     // sample only.
-                                    device.channels_info.channel["event"][device.channels_info.channel["event"].SizeC - 1] = bdata[0];
+                                    device.channels_info.channel["event"][(int)device.channels_info.channel["event"].SizeC - 1] = bdata[0];
                                     device.channels_info.channel["event"].status1 = 0;
                                 }
                                 else
                                 {
-                                    device.channels_info.channel["event"][device.channels_info.channel["event"].SizeC - 1] = 0;
+                                    device.channels_info.channel["event"][(int)device.channels_info.channel["event"].SizeC - 1] = 0;
                                     device.channels_info.channel["event"].status1 = 1;
                                 }
                             }
@@ -1348,7 +1348,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             {
                                 if (bdata[3] > 30 && bdata[3] <= 255)
                                 {
-                                    device.channels_info.channel["bp_sys"][device.channels_info.channel["bp_sys"].SizeC - 1] = bdata[3];
+                                    device.channels_info.channel["bp_sys"][(int)device.channels_info.channel["bp_sys"].SizeC - 1] = bdata[3];
                                     device.channels_info.channel["bp_sys"].status1 = 0;
 
                                     device.channels_info.last_value["bp_sys"] = bdata[3];
@@ -1384,7 +1384,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             {
                                 if (bdata[4] > 30 && bdata[4] <= 255)
                                 {
-                                    device.channels_info.channel["bp_dia"][device.channels_info.channel["bp_dia"].SizeC - 1] = bdata[4];
+                                    device.channels_info.channel["bp_dia"][(int)device.channels_info.channel["bp_dia"].SizeC - 1] = bdata[4];
                                     device.channels_info.channel["bp_dia"].status1 = 0;
 
                                     device.channels_info.last_value["bp_dia"] = bdata[4];
@@ -1420,7 +1420,7 @@ namespace GALRALIX.DT.Lib2.Collect
                             {
                                 if (bdata[5] > 0 && bdata[5] <= 255)
                                 {
-                                    device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = bdata[5];
+                                    device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = bdata[5];
                                     device.channels_info.channel["bp_cuff"].status1 = 0;
 
                                     device.channels_info.last_value["bp_cuff"] = bdata[5];
@@ -1430,13 +1430,13 @@ namespace GALRALIX.DT.Lib2.Collect
                                 else
                                 {
                                     device.channels_info.last_value["bp_cuff"] = 0;
-                                    device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
+                                    device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
                                     device.channels_info.channel["bp_cuff"].status1 = 1;
                                 }
                             }
                             else
                             {
-                                device.channels_info.channel["bp_cuff"][device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
+                                device.channels_info.channel["bp_cuff"][(int)device.channels_info.channel["bp_cuff"].SizeC - 1] = 0;
                                 device.channels_info.channel["bp_cuff"].status1 = 1;
                             }
                         }
@@ -1478,7 +1478,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         spo2 = SpO2Correct(spo2Val[0]);
 
-                                        device.channels_info.channel["spo2"][device.channels_info.channel["spo2"].SizeC - 1] = spo2;
+                                        device.channels_info.channel["spo2"][(int)device.channels_info.channel["spo2"].SizeC - 1] = spo2;
                                         device.channels_info.channel["spo2"].status1 = 0;
 
                                         device.channels_info.last_value["spo2"] = spo2;
@@ -1510,7 +1510,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         spo2_2 = SpO2Correct(spo2ValII[0]);
 
-                                        device.channels_info.channel["spo2_2"][device.channels_info.channel["spo2_2"].SizeC - 1] = spo2_2;
+                                        device.channels_info.channel["spo2_2"][(int)device.channels_info.channel["spo2_2"].SizeC - 1] = spo2_2;
                                         device.channels_info.channel["spo2_2"].status1 = 0;
 
                                         device.channels_info.last_value["spo2_2"] = spo2_2;
