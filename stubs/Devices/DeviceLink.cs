@@ -1,10 +1,8 @@
 // Part of the device stand-ins (stubs/Devices): what a Bluetooth serial device has in common. It
 // is bonded to the phone and in range through the Android Bluetooth stand-in, takes the RFCOMM
 // link the phone opens (a newer link replaces the older one, as a device serves one socket),
-// and sends bytes down it. DeviceInput reads the values a stand-in is given from a text file.
+// and sends bytes down it.
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using Android.Bluetooth;
 using Java.Util;
@@ -66,18 +64,6 @@ namespace Devices
 			catch (Java.IO.IOException) { }
 			lock (this) if (link == s) link = null;
 			return false;
-		}
-	}
-
-	public static class DeviceInput
-	{
-		/// <summary>The numbers of a text file, in order (separated by blanks, commas, semicolons or lines).</summary>
-		public static List<double> ReadNumbers(string path)
-		{
-			var r = new List<double>();
-			foreach (var w in File.ReadAllText(path).Split(new[] { ' ', '\t', '\r', '\n', ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
-				r.Add(double.Parse(w, CultureInfo.InvariantCulture));
-			return r;
 		}
 	}
 }
