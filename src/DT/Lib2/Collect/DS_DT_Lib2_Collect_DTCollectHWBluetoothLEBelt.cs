@@ -119,7 +119,7 @@ namespace GALRALIX.DT.Lib2.Collect
             if (test == DTTestType.VitalSign || test == DTTestType.PhysicalActivity)
             {
                 // In multi-device mode 2 no events channel is created.
-                if (GALRALIX.Lib.Ctrl.Data.CollectOptions.IsMultiDeviceMode != 2) 
+                if (CollectOptions.IsMultiDeviceMode != 2) 
                 { 
                     var ev1 = new DTChannel();
                     ev1.data = new DTChannelData1DByte();
@@ -502,7 +502,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
             
 
-            var mm = GALRALIX.Lib.Ctrl.Data.CollectOptions.IsMultiDeviceMode;
+            var mm = CollectOptions.IsMultiDeviceMode;
             
             if (Device==null && Devices.Count>0)
             {
