@@ -170,6 +170,10 @@ namespace GALRALIX.DT.Lib1.DO
         ECG_SinusPause = 80,
         ECG_SinusArrhythmia = 81,
         ECG_AtrialEscape = 82,
+        /// <summary>
+        /// The asystole alarm of the ecg_events channel (event code 24 there); numbered on after the ECG types.
+        /// </summary>
+        Asystole = 83,
 
         // PPG
         PPG_P = 22,

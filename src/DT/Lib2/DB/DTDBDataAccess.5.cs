@@ -664,7 +664,7 @@ namespace GALRALIX.DT.Lib2.DB
 				measurement.status = status;
 
                 measurement.id = m.id;
-				measurement.code = m.code;
+				measurement.measurement_code = m.code;
 				measurement.date = m.resdate;
 
 				measurement.outputSystemInfo = m.outputSystemInfo;

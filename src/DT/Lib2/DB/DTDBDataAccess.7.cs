@@ -611,19 +611,19 @@ namespace GALRALIX.DT.Lib2.DB
 			
 			htPostData = await GetLoginStr (htPostData);
 
-			htPostData ["name"] = ch.Name;
-			htPostData ["ch_cattype"] = (int)ch.CatType;
-			htPostData ["ch_type1"] = ch.Type1;
-			htPostData ["ch_type2"] = ch.Type2;
-			htPostData ["channel_type_ref1"] = ch.ChannelTypeRef1;
-			htPostData ["channel_type_ref2"] = ch.ChannelTypeRef2;
+			htPostData ["name"] = ch.name;
+			htPostData ["ch_cattype"] = (int)ch.ch_cattype;
+			htPostData ["ch_type1"] = ch.ch_type1;
+			htPostData ["ch_type2"] = ch.ch_type2;
+			htPostData ["channel_type_ref1"] = ch.channel_type_ref1;
+			htPostData ["channel_type_ref2"] = ch.channel_type_ref2;
 			
-			htPostData ["code1"] = ch.Code1;
-			htPostData ["param"] = ch.Param;
+			htPostData ["code1"] = ch.name_code;
+			htPostData ["param"] = ch.param;
 			htPostData ["status"] = status;
 
-			if (ch.RecordingDate!=null) htPostData ["date"] = ch.RecordingDate.ToStringDateTime ();
-			if (ch.DateTimeMode!=0) htPostData ["datetime_mode"] = ch.DateTimeMode;
+			if (ch.StartDate!=null) htPostData ["date"] = ch.StartDate.ToStringDateTime ();
+			if (ch.datetime_mode!=0) htPostData ["datetime_mode"] = ch.datetime_mode;
 
 			htPostData ["dt_session"] = dt_session;
 			htPostData ["patient"] = dt_patient;
@@ -637,7 +637,7 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["data_mode"] = data_mode;
 			htPostData ["data_mode1"] = data_mode1;
 			htPostData ["data_chunk_size"] = data_chunk_size;
-			htPostData ["mode"] = ch.Mode;
+			htPostData ["mode"] = ch.mode;
 			htPostData ["no_data"] = no_data;
 			
 			// view_type is fixed at 1, so the channel is always posted as a regular channel.
@@ -661,34 +661,34 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["vsize"] = ch.VSize;
 
 			htPostData ["data_type"] = (int)ch.DataType;
-			htPostData ["data_type1"] = ch.DataType1;
-			htPostData ["data_type2"] = ch.DataType2;
+			htPostData ["data_type1"] = ch.data_type1;
+			htPostData ["data_type2"] = ch.data_type2;
 
-			htPostData ["invalid_value"] = ch.InvalidValue;
-			htPostData ["invalid_min"] = ch.InvalidMin;
-			htPostData ["invalid_max"] = ch.InvalidMax;
+			htPostData ["invalid_value"] = ch.invalid_value;
+			htPostData ["invalid_min"] = ch.invalid_min;
+			htPostData ["invalid_max"] = ch.invalid_max;
 
-			htPostData ["filters_high_pass"] = ch.FiltersHighPass;
-			htPostData ["filters_low_pass"] = ch.FiltersLowPass;
-			htPostData ["filters_notch"] = ch.FiltersNotch;
-			htPostData ["filter1_type"] = ch.Filter1Type;
-			htPostData ["filter2_type"] = ch.Filter2Type;
-			htPostData ["view_filter_type"] = ch.ViewFilterType;
-			htPostData ["average_filter_type"] = ch.AverageFilterType;
-			htPostData ["filter1_settings"] = ch.Filter1Settings;
-			htPostData ["filter2_settings"] = ch.Filter2Settings;
-			htPostData ["view_filter_settings"] = ch.ViewFilterSettings;
-			htPostData ["average_filter_settings"] = ch.AverageFilterSettings;
+			htPostData ["filters_high_pass"] = ch.filters_high_pass;
+			htPostData ["filters_low_pass"] = ch.filters_low_pass;
+			htPostData ["filters_notch"] = ch.filters_notch;
+			htPostData ["filter1_type"] = ch.filter1_type;
+			htPostData ["filter2_type"] = ch.filter2_type;
+			htPostData ["view_filter_type"] = ch.view_filter_type;
+			htPostData ["average_filter_type"] = ch.average_filter_type;
+			htPostData ["filter1_settings"] = ch.filter1_settings;
+			htPostData ["filter2_settings"] = ch.filter2_settings;
+			htPostData ["view_filter_settings"] = ch.view_filter_settings;
+			htPostData ["average_filter_settings"] = ch.average_filter_settings;
 
-			htPostData ["sensor_type"] = ch.SensorType;
-			htPostData ["sensor_type1"] = ch.SensorType;
-			htPostData ["source_type"] = ch.SourceType;
+			htPostData ["sensor_type"] = ch.sensor_type;
+			htPostData ["sensor_type1"] = ch.sensor_type;
+			htPostData ["source_type"] = ch.source_type;
 
-			htPostData ["amplification"] = ch.Amplification;
+			htPostData ["amplification"] = ch.amplification;
 
-			htPostData ["sensor_name"] = ch.SensorName;
-			htPostData ["source_name"] = ch.SourceName;
-			htPostData ["filter_name"] = ch.FilterName;
+			htPostData ["sensor_name"] = ch.sensor_name;
+			htPostData ["source_name"] = ch.source_name;
+			htPostData ["filter_name"] = ch.filter_name;
 
 			htPostData ["xlabel"] = ch.XLabel;
 			htPostData ["ylabel"] = ch.YLabel;
@@ -696,16 +696,16 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["tlabel"] = ch.TLabel;
 			htPostData ["vlabel"] = ch.VLabel;
 
-			htPostData ["xlabel_type"] = (int)ch.XLabelType;
-			htPostData ["ylabel_type"] = (int)ch.YLabelType;
-			htPostData ["zlabel_type"] = (int)ch.ZLabelType;
-			htPostData ["tlabel_type"] = (int)ch.TLabelType;
-			htPostData ["vlabel_type"] = (int)ch.VLabelType;
+			htPostData ["xlabel_type"] = (int)ch.xlabel_type;
+			htPostData ["ylabel_type"] = (int)ch.ylabel_type;
+			htPostData ["zlabel_type"] = (int)ch.zlabel_type;
+			htPostData ["tlabel_type"] = (int)ch.tlabel_type;
+			htPostData ["vlabel_type"] = (int)ch.vlabel_type;
 
-			htPostData ["graph_color"] = ch.GraphColor.ToString ();
+			htPostData ["graph_color"] = ch.graph_color.ToString ();
 			htPostData ["min"] = ch.Min;
 			htPostData ["max"] = ch.Max;
-			htPostData ["bit"] = ch.Bit;
+			htPostData ["bit"] = ch.bit;
 
 			bool compressed = false;
 			if (compress==1 && data!=null) 

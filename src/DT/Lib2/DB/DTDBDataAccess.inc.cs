@@ -192,7 +192,7 @@ namespace GALRALIX.DT.Lib2.DB
 
             if (measurement1.session == null)
             {
-                DTSession _session = await GetSessionAsync(measurement1.session_ID);
+                DTDBSession _session = await GetSessionAsync(measurement1.session_ID);
                 measurement1.session = _session;
                 if (measurement1.session == null)
                 {

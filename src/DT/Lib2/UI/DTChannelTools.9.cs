@@ -901,7 +901,7 @@ namespace GALRALIX.DT.Lib2.UI
                                         ch.LowCutEnabled = true;
                                     }
                                     ch.data2D_Factor = factor2;
-                                    if (ch.ch_name == "F3A2")
+                                    if (ch.name == "F3A2")
                                     {
                                         ch.LowCutEnabled = false;
                                     }
@@ -925,7 +925,7 @@ namespace GALRALIX.DT.Lib2.UI
                                         ch.LowCutEnabled = true;
                                     }
                                     ch.data2D_Factor = factor2;
-                                    if (ch.ch_name == "F3A2")
+                                    if (ch.name == "F3A2")
                                     {
                                         ch.LowCutEnabled = false;
                                     }
@@ -940,7 +940,7 @@ namespace GALRALIX.DT.Lib2.UI
                                 // This channel gets its own fixed ±0.5 scale and colour mode only
                                 // for long views, over 3000 s. The change to sStart and the scale
                                 // also affects the channels processed after it.
-                                if (ch.ch_name == "X1" && this.mMachine.ViewTime * 60.0 > 15.0 * 200.0)
+                                if (ch.name == "X1" && this.mMachine.ViewTime * 60.0 > 15.0 * 200.0)
                                 {
                                     ch.LowCutEnabled = true;
                                     ch.data_2d_MaxSampleCount = (long)(30 * ch.Frequency * 60.0);
@@ -1025,7 +1025,7 @@ namespace GALRALIX.DT.Lib2.UI
                             if (theight > 50)
                                 gv[i].ViewCenterBarValue = 97;
                             gv[i].ViewCenterBarDelta = 3;
-                            gv[i].ViewCenterBarColor = ch.LineColor;
+                            gv[i].ViewCenterBarColor = ch.graph_color;
                         }
 
                         double percent = mMachine.EEG_boundDivisionPercent;
@@ -1096,7 +1096,7 @@ namespace GALRALIX.DT.Lib2.UI
                     }
 
                     if (ch != null)
-                        gv[i].Pen.Color(ch.LineColor);
+                        gv[i].Pen.Color(ch.graph_color);
                     else
                         gv[i].Pen.Color(new DSColorPen(DSColor.White));
 
@@ -1107,12 +1107,12 @@ namespace GALRALIX.DT.Lib2.UI
 
                 // The line-join fields are derived from the invalid value and bound it to at least
                 // 10 and at most −1000.
-                DSColorPen pen = new DSColorPen(ch.LineColor, PenThickness) { LineJoin = Math.Max(ch.invalid_value, 10), LineJoin2 = Math.Min(ch.invalid_value, -1000) };
-                if (ch != null && ch.ch_name == "F3N2")
+                DSColorPen pen = new DSColorPen(ch.graph_color, PenThickness) { LineJoin = Math.Max(ch.invalid_value, 10), LineJoin2 = Math.Min(ch.invalid_value, -1000) };
+                if (ch != null && ch.name == "F3N2")
                 {
                     pen.LineColor = DSColor.Blue;
                 }
-                if (ch != null && ch.ch_name == "F4A1")
+                if (ch != null && ch.name == "F4A1")
                 {
                     pen.LineColor = DSColor.Blue;
                 }

@@ -23,7 +23,7 @@ namespace GALRALIX.DT.Lib2.UI
         /// into gv[0]; any other mode gives each channel its own chart. Vertical ranges are
         /// gathered while placing, then applied to the charts afterwards.
         /// </summary>
-        public async Task<(int camIndex, int gvIndex)> SetGVChannelsX(IList<DSGVCtrl> gv, List<DTChannel> Channels, List<DTChEvent> chMarkers, SetGVChannelsSettings settings = null)
+        public async Task<(int camIndex, int gvIndex)> SetGVChannelsX(IList<DSGVCtrl> gv, List<DTChannel> Channels, DTChannelMarkers chMarkers, SetGVChannelsSettings settings = null)
         {
             // A null channel list, null charts or no charts places nothing and reports (0, 0).
             if (Channels == null || gv == null || gv.Count <= 0) return (0, 0);

@@ -66,6 +66,11 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         public string other4 = "";
         public string param = "";
         public string param1 = "";
+        /// <summary>
+        /// Server record id and the server's processed copies of the texts, as DTDBDataAccess.AddMeasurement writes them back.
+        /// </summary>
+        public long id;
+        public string outputSystemInfo, outputDoctorComment, outputMedicaments, outputSymptoms, outputCollectedData, outputSummary, outputOptions, outputCollectOptions, outputHwOptions;
 
         #endregion
 

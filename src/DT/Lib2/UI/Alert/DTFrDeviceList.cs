@@ -304,7 +304,7 @@ namespace GALRALIX.DT.Lib2.UI.Alert
                 {
                     // Collection opens with a fixed test type, the device serial and this list's
                     // patient ID (0 when no patient filter was set).
-                    int TestType = (int)DTTestType.VitalSigns_NBP_BP_Workout;
+                    int TestType = (int)DTTestType.VitalSign;
 
                     DTDONavItem navitem = new DTDONavItem()
                     {
