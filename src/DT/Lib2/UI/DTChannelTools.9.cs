@@ -955,7 +955,7 @@ namespace GALRALIX.DT.Lib2.UI
 
                             ch.MemorySaveEnableSet(MemorySaveEnable);
                             gv[i].Channel = (ch);
-                            gv[i].ChIndex = (ch.Index);
+                            gv[i].ChIndex = (ch.pos);
                             gv[i].ShowXSecList.AutoSet = ch.AutoMinWidth;
                         }
                         gv[i].VScaleVisible = (ch.AutoVScale2Enabled);

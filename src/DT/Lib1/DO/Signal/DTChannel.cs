@@ -91,6 +91,26 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         public double zoom_max; // обратные единице и ищем приближая к концу
         public bool EnableAutoVStep;
 
+        // How a graph shows the channel (DTChannelTools.SetGVChannels): the vertical scale and its
+        // limits, the normal-range corridor, the 2D colour view (samples kept, loading factor,
+        // colour mode, low cut), the events channel it targets and the picture behind the values.
+        public double VScaleMin;
+        public double VScaleMax;
+        public bool AutoVScale2Enabled;
+        public bool LimitVMin;
+        public double LimitVMinValue;
+        public bool LimitVMax;
+        public double LimitVMaxValue;
+        public double VCorridorMin;
+        public double VCorridorMax;
+        public bool AutoMinWidth;
+        public bool LowCutEnabled;
+        public long data_2d_MaxSampleCount;
+        public double data2D_Factor = 1;
+        public int DefaultColorMode;
+        public int ch_event_target;
+        public object VBitmap;
+
         /// <summary>
         /// The round_value setting is not used by any of the methods in this class.
         /// </summary>
