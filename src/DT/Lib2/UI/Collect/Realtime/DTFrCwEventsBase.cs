@@ -375,7 +375,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         public static DSColor GetAlertColor(IDTEvent alert, int type)
         {
             DSColor backgroundColor = DSColor.Empty;
-            if (alert.Type2 == (int)DTEventType2.Note || alert.Status == (int)EventStatus.Acknowledge || alert.Status == (int)EventStatus.Finalize || alert.Status == (int)EventStatus.Comfirm)
+            if (alert.Type2 == (int)DTEventType2.Note || alert.Status == (int)DTEventStatus.Acknowledge || alert.Status == (int)DTEventStatus.Finalize || alert.Status == (int)DTEventStatus.Comfirm)
             {
                 return backgroundColor;
             }
