@@ -27,7 +27,12 @@ namespace GALRALIX.DT.Lib1.DO
         Closed = 2,
         Silent = 3,
         Cancelled = 4,
+        // The states an alert is done with (DTFrCwEventsBase); no file gives their numbers, so they
+        // take the free ones after Cancelled.
+        Acknowledge = 5,
+        Finalize = 6,
         Rejected = 7,
+        Comfirm = 8,
     }
 
     /// <summary>

@@ -445,11 +445,11 @@ namespace GALRALIX.DT.Lib2.Collect
                                                 n55=BitConverter.ToUInt16(data.data,14+((nb*2)-((j+1)*2))-3);
                                                 n57=BitConverter.ToUInt16(data.data,16+((nb*2)-((j+1)*2))-3);
                                                 // This handles a 16-bit timestamp rollover. For
-                                                // example, n55=100 and n57=65000 give n57=-535, so
-                                                // the interval is 635.
+                                                // example, n55=100 and n57=65000 give n57=-536, so
+                                                // the interval is 636.
                                                 if(n55<n57)
                                                 {
-                                                    n57=n57-65535;
+                                                    n57=n57-65536;
                                                 }
                                                 n55=n55-n57;
                                                 if(n55>0)

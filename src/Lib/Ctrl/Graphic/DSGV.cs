@@ -96,6 +96,25 @@ namespace GALRALIX.Lib.Ctrl.Graphic
             onDataChanged?.Invoke(this, e);
         }
 
+        /// <summary>
+        /// Loads the graph's models from a hashtable (as DTGVCtrl reads its JsonData): each entry of
+        /// "Models" is a model's hashtable, made from its ClassType and added to ModelList.
+        /// </summary>
+        public virtual void FromHashtable(IDSHashtable ht)
+        {
+            if (ht == null || !(ht["Models"] is System.Collections.IList list)) return;
+            if (ModelList == null) ModelList = new DSGVModelCollection();
+            foreach (object o in list)
+            {
+                if (o is IDSHashtable mh && Type.GetType(DSConvert.GetString(mh["ClassType"])) is Type t
+                    && Activator.CreateInstance(t) is DSGVModel m)
+                {
+                    m.FromHashtable(mh);
+                    ModelList.Add(m);
+                }
+            }
+        }
+
         public DSGVModelCollection ModelList { get; set; }
         public DSGVCursor GVCursor { get; set; }
 

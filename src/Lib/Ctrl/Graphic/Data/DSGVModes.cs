@@ -51,6 +51,14 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
         public const int InMiddleX1Y1 = 3;
     }
 
+    /// <summary>
+    /// Labels that float with the values (DTGVCtrl's gauges).
+    /// </summary>
+    public static class GVPaintLabelsMode
+    {
+        public const int Float = 6;
+    }
+
     public static class DSGVCtrlPaintLabelsMode
     {
         public const int FIRST_COLUMN = 4;
