@@ -9,10 +9,12 @@ using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib2.IO.BMF;
+using GALRALIX.Lib.Utils;
 using Xunit;
 
 namespace DT.Tests
 {
+    [Collection("server")]
     public class Lib2DataTests
     {
         // A listener on 127.0.0.1 that answers each request through the test's own function.
@@ -162,11 +164,11 @@ namespace DT.Tests
             var m = new DTMeasurement();
             m.patientinfo = new DTPatientInfo { fname = "Anna", lname = "Berg" };
             m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
-            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
             double[][] values = { new double[] { 800, 810, 790, 805 }, new double[] { 1.5, -2.25, 0, 3 } };
             for (int c = 0; c < 2; c++)
             {
-                var ch = new DTChannel();
+                var ch = new DTChannel { DataType = DSDataType.Double64 };
                 ch.SetSize(values[c].Length);
                 for (int i = 0; i < values[c].Length; i++) ch[i] = values[c][i];
                 ch.frequency = c == 0 ? 1 : 250;

@@ -10,6 +10,7 @@ namespace DT.Tests
 {
 	// The app's server data access (DTDBDataAccess) against the cloud-service stand-in of stubs/Server,
 	// reached through the DBWebServer preference.
+	[Collection("server")]
 	public class ServerTests
 	{
 		static Server.ServerHost Start(string dir)
@@ -79,7 +80,7 @@ namespace DT.Tests
 				var m = new DTMeasurement();
 				m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
 				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
-				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo };
+				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
 				var ch = new DTChannel();
 				ch.SetSize(3);
 				for (int i = 0; i < 3; i++) ch[i] = 800 + i;

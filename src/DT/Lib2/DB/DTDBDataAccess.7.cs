@@ -702,7 +702,7 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["tlabel_type"] = (int)ch.tlabel_type;
 			htPostData ["vlabel_type"] = (int)ch.vlabel_type;
 
-			htPostData ["graph_color"] = ch.graph_color.ToString ();
+			htPostData ["graph_color"] = ch.graph_color?.ToString ();
 			htPostData ["min"] = ch.Min;
 			htPostData ["max"] = ch.Max;
 			htPostData ["bit"] = ch.bit;
