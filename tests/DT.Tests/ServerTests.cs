@@ -4,6 +4,7 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.DB;
+using GALRALIX.Lib.Utils;
 using Xunit;
 
 namespace DT.Tests
@@ -79,7 +80,7 @@ namespace DT.Tests
 				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
 				var m = new DTMeasurement();
 				m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
-				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
+				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest, date = DSDateTime.Now };
 				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
 				var ch = new DTChannel();
 				ch.SetSize(3);
