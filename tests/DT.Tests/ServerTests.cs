@@ -4,12 +4,14 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.DB;
+using GALRALIX.Lib.Utils;
 using Xunit;
 
 namespace DT.Tests
 {
 	// The app's server data access (DTDBDataAccess) against the cloud-service stand-in of stubs/Server,
 	// reached through the DBWebServer preference.
+	[Collection("server")]
 	public class ServerTests
 	{
 		static Server.ServerHost Start(string dir)
@@ -78,8 +80,8 @@ namespace DT.Tests
 				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
 				var m = new DTMeasurement();
 				m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
-				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest };
-				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo };
+				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest, date = DSDateTime.Now };
+				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
 				var ch = new DTChannel();
 				ch.SetSize(3);
 				for (int i = 0; i < 3; i++) ch[i] = 800 + i;
