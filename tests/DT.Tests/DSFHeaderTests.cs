@@ -1,6 +1,9 @@
 using GALRALIX.DT.Lib2.IO.BMF;
 using Xunit;
 
+// The app keeps its preferences and contexts in process-wide singletons, so the test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DT.Tests
 {
     public class DSFHeaderTests
