@@ -547,7 +547,7 @@ namespace Android.Bluetooth.LE
 	}
 
 	/// <summary>Reports each LE device in range (one offering GATT services) that matches the
-	/// filters, once per scan, checking for newcomers every half second until StopScan.</summary>
+	/// filters every half second (as its advertisements come) until StopScan.</summary>
 	public sealed class BluetoothLeScanner : Java.Lang.Object
 	{
 		readonly BluetoothAdapter adapter;
@@ -574,16 +574,14 @@ namespace Android.Bluetooth.LE
 			}
 			Task.Run(async () =>
 			{
-				var seen = new HashSet<BluetoothDevice>();
 				while (!cts.IsCancellationRequested)
 				{
 					foreach (var d in adapter.InRange())
 					{
 						bool le;
 						lock (d.GattServices) le = d.GattServices.Count > 0;
-						if (!le || seen.Contains(d)) continue;
+						if (!le) continue;
 						if (filters != null && filters.Count > 0 && !filters.Any(f => f.Matches(d))) continue;
-						seen.Add(d);
 						if (!cts.IsCancellationRequested) callback.OnScanResult(ScanCallbackType.AllMatches, new ScanResult(d, -60));
 					}
 					try { await Task.Delay(500, cts.Token); } catch (TaskCanceledException) { }

@@ -170,6 +170,8 @@ namespace DT.Tests
 			{
 				var (cm, broker) = await Start(new DTDOCollectOptHW6C(), DTTestType.HRVStressTest);
 				await Record(cm.collect);
+				// The collector builds its signals before it starts the unit (2 s on): wait for the first package.
+				await Until(() => ((DTCollectBase2)cm.collect).Device?.DataSize > 0, 10);
 				await Task.Delay(5000);
 				hw6.Stop();
 				var (m, read) = await Finish(cm, broker);
