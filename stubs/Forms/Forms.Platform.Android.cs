@@ -232,6 +232,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		Xamarin.Forms.Application application;
 		State state;
+		bool resumed;
 
 		protected void LoadApplication(Xamarin.Forms.Application application)
 		{
@@ -240,21 +241,45 @@ namespace Xamarin.Forms.Platform.Android
 			Xamarin.Forms.Application.Current = application;
 			// The platform builds a renderer for each page it shows; here the page is made live
 			// (so alerts raised on it are delivered) and laid out at the screen's size.
+			// A page on the window gets Appearing from its renderer once the activity is resumed.
 			application.DescendantAdded += (s, e) => ShowElement(e.Element);
-			application.ModalPushed += (s, e) => ShowElement(e.Modal);
+			application.ModalPushed += (s, e) => { ShowElement(e.Modal); if (resumed) e.Modal.SendAppearing(); };
+			application.ModalPopped += (s, e) => e.Modal.SendDisappearing();
+			application.PropertyChanging += (s, e) =>
+			{
+				if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage)) application.MainPage?.SendDisappearing();
+			};
 			application.PropertyChanged += (s, e) =>
 			{
-				if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage)) ShowElement(application.MainPage);
+				if (e.PropertyName != nameof(Xamarin.Forms.Application.MainPage)) return;
+				ShowElement(application.MainPage);
+				if (resumed) application.MainPage?.SendAppearing();
 			};
 			ShowElement(application.MainPage);
 			if (state == State.Started) application.SendStart();
 		}
+
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object> navs = new System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object>();
 
 		static void ShowElement(Element e)
 		{
 			if (e == null) return;
 			foreach (var v in new[] { e }.Concat(e.Descendants()).OfType<VisualElement>())
 				v.IsPlatformEnabled = true;
+			// A navigation page's renderer shows the page on top: it appears, the one it covers disappears.
+			foreach (var n in new[] { e }.Concat(e.Descendants()).OfType<NavigationPage>())
+			{
+				if (navs.TryGetValue(n, out _)) continue;
+				navs.Add(n, null);
+				n.Pushed += (s, a) =>
+				{
+					var stack = n.Navigation.NavigationStack;
+					if (stack.Count > 1) stack[stack.Count - 2].SendDisappearing();
+					a.Page.SendAppearing();
+				};
+				n.Popped += (s, a) => { a.Page.SendDisappearing(); n.CurrentPage?.SendAppearing(); };
+				n.PoppedToRoot += (s, a) => n.CurrentPage?.SendAppearing();
+			}
 			if (e is Page p && p.Parent is Xamarin.Forms.Application)
 			{
 				var size = Device.Info.ScaledScreenSize;
@@ -274,6 +299,13 @@ namespace Xamarin.Forms.Platform.Android
 			if (state == State.Created) application?.SendStart();
 			else if (state == State.Restarted) application?.SendResume();
 			state = State.Started;
+		}
+
+		protected override void OnResume()
+		{
+			base.OnResume();
+			resumed = true;
+			application?.MainPage?.SendAppearing();
 		}
 
 		protected override void OnRestart()
