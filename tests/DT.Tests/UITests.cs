@@ -13,7 +13,8 @@ namespace DT.Tests
     /// Home tiles, main menu and the opening of navigation items, for users logged in through the
     /// app's own data access against a local reply of x_user.xml.
     /// </summary>
-    [Collection("UI")]
+    // Application.Current and the main Looper are the process's own, shared with the phone tests: never at the same time
+    [Collection("phone")]
     public class UITests : IDisposable
     {
         // Xamarin.Forms runs on a main Looper thread, started once, as the app's activity starts it.
@@ -102,8 +103,10 @@ namespace DT.Tests
         public Task OpenNavItemOpensEachNavigationType() => OnMain(async () =>
         {
             await LogIn("ann");
+            // the app's own resources (App.xaml) style the main page
+            Application.Current = new GALRALIX.DT.DTMobileApp.App();
             var main = new DTFrMainPage();
-            Application.Current = new Application { MainPage = main };
+            Application.Current.MainPage = main;
             var detail = (DTNavigationPage)main.Detail;
             var root = (DTPageBase)detail.CurrentPage;
 
@@ -138,7 +141,10 @@ namespace DT.Tests
             var opt = new GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptBase { IsSDCard = 1, DataTransferType = 0 };
             MivoNexContext.G().SetSessionAttribute("DTDOCollectOpt", opt);
             var tile = (await DTFrHome.GetNavList(new DTFrHomeList())).Single(t => t.Code == "Transfer");
-            await DTUIHelper.OpenNavItem(DTPageBase.Create(new DTFrHomeList()), tile);
+            // the page is on screen: the platform delivers the alerts raised on it (answered with cancel)
+            var page = DTPageBase.Create(new DTFrHomeList());
+            page.IsPlatformEnabled = true;
+            await DTUIHelper.OpenNavItem(page, tile);
             Assert.Equal(GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION, opt.DataTransferType);
         });
     }
