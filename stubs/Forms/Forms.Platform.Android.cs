@@ -260,6 +260,7 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object> navs = new System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object>();
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<FlyoutPage, object> flyouts = new System.Runtime.CompilerServices.ConditionalWeakTable<FlyoutPage, object>();
 
 		static void ShowElement(Element e)
 		{
@@ -279,6 +280,17 @@ namespace Xamarin.Forms.Platform.Android
 				};
 				n.Popped += (s, a) => { a.Page.SendDisappearing(); n.CurrentPage?.SendAppearing(); };
 				n.PoppedToRoot += (s, a) => n.CurrentPage?.SendAppearing();
+			}
+			// A flyout page's renderer shows its menu and its detail with it; a new detail replaces the old.
+			foreach (var f in new[] { e }.Concat(e.Descendants()).OfType<FlyoutPage>())
+			{
+				if (flyouts.TryGetValue(f, out _)) continue;
+				flyouts.Add(f, null);
+				bool shown = false;
+				f.Appearing += (s, a) => { shown = true; f.Flyout?.SendAppearing(); f.Detail?.SendAppearing(); };
+				f.Disappearing += (s, a) => { shown = false; f.Flyout?.SendDisappearing(); f.Detail?.SendDisappearing(); };
+				f.PropertyChanging += (s, a) => { if (shown && a.PropertyName == nameof(FlyoutPage.Detail)) f.Detail?.SendDisappearing(); };
+				f.PropertyChanged += (s, a) => { if (shown && a.PropertyName == nameof(FlyoutPage.Detail)) f.Detail?.SendAppearing(); };
 			}
 			if (e is Page p && p.Parent is Xamarin.Forms.Application)
 			{
