@@ -28,6 +28,11 @@ namespace GALRALIX.Lib.Utils {
             return DSConvert.ToInt64(o, default_value);
         }
 
+        public static double ToDouble(this object o, double default_value = 0)
+        {
+            return DSConvert.ToDouble(o, default_value);
+        }
+
         public static bool IsEmpty(this String s)
         {
             return DSConvert.IsEmpty(s);
