@@ -9,15 +9,12 @@ namespace GALRALIX.Lib.Adjunct { }
 namespace GALRALIX.Lib.AndroidLib.Ctrl { }
 namespace GALRALIX.Lib.BS { }
 namespace GALRALIX.Lib.BTService { }
-namespace GALRALIX.Lib.Base { }
 namespace GALRALIX.Lib.Base.Socket { }
-namespace GALRALIX.Lib.Collect { }
 namespace GALRALIX.Lib.Collect.Device.Bluetooth { }
 namespace GALRALIX.Lib.Collect.Managing { }
 namespace GALRALIX.Lib.Collections { }
 namespace GALRALIX.Lib.Com.IO { }
 namespace GALRALIX.Lib.Comm { }
-namespace GALRALIX.Lib.Common.App { }
 namespace GALRALIX.Lib.Common.App.DO { }
 namespace GALRALIX.Lib.Core { }
 namespace GALRALIX.Lib.Crypto { }
@@ -35,7 +32,6 @@ namespace GALRALIX.Lib.Ctrl.UI.Action { }
 namespace GALRALIX.Lib.Ctrl.UI.Widgets { }
 namespace GALRALIX.Lib.DA.HW { }
 namespace GALRALIX.Lib.DAL { }
-namespace GALRALIX.Lib.DB { }
 namespace GALRALIX.Lib.DB.Base { }
 namespace GALRALIX.Lib.DB.V2 { }
 namespace GALRALIX.Lib.DB1 { }
@@ -43,16 +39,13 @@ namespace GALRALIX.Lib.DO.Measurement { }
 namespace GALRALIX.Lib.DO.Model { }
 namespace GALRALIX.Lib.DO.Results { }
 namespace GALRALIX.Lib.DSTime { }
-namespace GALRALIX.Lib.Data { }
 namespace GALRALIX.Lib.Data.DM { }
 namespace GALRALIX.Lib.Data.DO { }
 namespace GALRALIX.Lib.Data.TechAL { }
 namespace GALRALIX.Lib.Data.UI { }
 namespace GALRALIX.Lib.Debug { }
-namespace GALRALIX.Lib.Devices { }
 namespace GALRALIX.Lib.Devices.Collect { }
 namespace GALRALIX.Lib.Devices.Sensors.Physiology { }
-namespace GALRALIX.Lib.Document { }
 namespace GALRALIX.Lib.Document.Control { }
 namespace GALRALIX.Lib.Document.Presenter { }
 namespace GALRALIX.Lib.Drawing.Brush { }
@@ -71,7 +64,6 @@ namespace GALRALIX.Lib.Flow { }
 namespace GALRALIX.Lib.Global.Const { }
 namespace GALRALIX.Lib.Global.DO { }
 namespace GALRALIX.Lib.Graph { }
-namespace GALRALIX.Lib.Graphic { }
 namespace GALRALIX.Lib.Graphic.Map { }
 namespace GALRALIX.Lib.Graphics { }
 namespace GALRALIX.Lib.Http { }
@@ -86,8 +78,6 @@ namespace GALRALIX.Lib.MLib { }
 namespace GALRALIX.Lib.MVP { }
 namespace GALRALIX.Lib.Media { }
 namespace GALRALIX.Lib.Misc { }
-namespace GALRALIX.Lib.Model { }
-namespace GALRALIX.Lib.Model.WS { }
 namespace GALRALIX.Lib.Model.WS.UserLogin { }
 namespace GALRALIX.Lib.Models { }
 namespace GALRALIX.Lib.Net { }
@@ -113,7 +103,6 @@ namespace GALRALIX.Lib.Tool.General.TGeneral { }
 namespace GALRALIX.Lib.Tool.Specific.TSpecificP5 { }
 namespace GALRALIX.Lib.Tool.XamarinForms.TXamarinForms { }
 namespace GALRALIX.Lib.To { }
-namespace GALRALIX.Lib.UI { }
 namespace GALRALIX.Lib.UI.Base { }
 namespace GALRALIX.Lib.Util { }
 namespace GALRALIX.Lib.Utility { }

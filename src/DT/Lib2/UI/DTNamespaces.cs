@@ -6,7 +6,6 @@
 namespace DSCommon1 { }
 namespace GALRALIX.DT.Lib2.Ctrl.Collect { }
 namespace GALRALIX.DT.Lib2.Ctrl.Common { }
-namespace GALRALIX.DT.Lib2.Ctrl.Graphic { }
 namespace GALRALIX.DT.Lib2.Ctrl.PieChart { }
 namespace GALRALIX.DT.Lib2.UI.Advice { }
 namespace GALRALIX.DT.Lib2.UI.Base { }
@@ -20,7 +19,6 @@ namespace GALRALIX.DT.Lib2.UI.DTCtrls4.ChartSP { }
 namespace GALRALIX.DT.Lib2.UI.ECG { }
 namespace GALRALIX.DT.Lib2.UI.Gestion.Ellavik { }
 namespace GALRALIX.DT.Lib2.UI.Gestion.Realtime { }
-namespace GALRALIX.DT.Lib2.UI.Graphic { }
 namespace GALRALIX.DT.Lib2.UI.Main { }
 namespace GALRALIX.DT.Lib2.UI.Options { }
 namespace GALRALIX.DT.Lib2.UI.Report { }
@@ -30,7 +28,6 @@ namespace GALRALIX.DT.Lib0.Base { }
 namespace GALRALIX.DT.Lib2.BC { }
 namespace GALRALIX.DT.Lib2.BO { }
 namespace GALRALIX.DT.Lib2.Comm { }
-namespace GALRALIX.DT.Lib2.Common { }
 namespace GALRALIX.DT.Lib2.DAL { }
 namespace GALRALIX.DT.Lib2.DOB { }
 namespace GALRALIX.DT.Lib2.DTControls.Charts { }
@@ -40,7 +37,6 @@ namespace GALRALIX.DT.Lib2.EX { }
 namespace GALRALIX.DT.Lib2.Gestion.Codification { }
 namespace GALRALIX.DT.Lib2.Gestion.Tools.Patient { }
 namespace GALRALIX.DT.Lib2.Mobile.DA.Collect { }
-namespace GALRALIX.DT.Lib2.Model { }
 namespace GALRALIX.DT.Lib2.Quality.DA { }
 namespace GALRALIX.DT.Lib2.Reports { }
 namespace GALRALIX.DT.Lib2.Repository { }
