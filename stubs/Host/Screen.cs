@@ -166,6 +166,13 @@ namespace Host
 				case ItemsView iv:
 					Rows(iv, indent);
 					return;
+				case TableView tv:
+					foreach (var section in tv.Root)
+					{
+						if (!string.IsNullOrEmpty(section.Title)) Add(indent + section.Title, section.Title, null, tv);
+						foreach (var c in section) Cell(c, indent, null);
+					}
+					return;
 				case Xamarin.Forms.Maps.Map m:
 					Add(indent + "[map, " + m.Pins.Count + " pins]", null, null, m);
 					return;
@@ -177,10 +184,10 @@ namespace Host
 		/// <summary>A switch or field without a name of its own is named by the label just before it.</summary>
 		string LastLabel() { return items.LastOrDefault(i => i.Element is Label)?.Text; }
 
-		void Field(string indent, string name, string value, View v)
+		void Field(string indent, string name, string value, Element v)
 		{
 			// An unnamed field takes its name from the label just before it.
-			if (string.IsNullOrEmpty(name)) name = v.AutomationId;
+			if (string.IsNullOrEmpty(name)) name = (v as VisualElement)?.AutomationId;
 			if (string.IsNullOrEmpty(name)) name = LastLabel();
 			var it = Add(indent + name + ": [" + value + "]", null, null, v);
 			it.Field = name;
@@ -201,10 +208,11 @@ namespace Host
 			}
 		}
 
-		void Cell(ListView lv, Cell cell, string indent, Action tap)
+		void Cell(Cell cell, string indent, Action tap)
 		{
 			switch (cell)
 			{
+				case EntryCell en when tap == null: Field(indent, en.Label, en.Text, en); break;
 				case TextCell t: Row(indent, t.Text + (string.IsNullOrEmpty(t.Detail) ? "" : " — " + t.Detail), tap, cell, null); break;
 				case SwitchCell s: Row(indent, s.Text + " <" + (s.On ? "on" : "off") + ">", () => s.On = !s.On, cell, null); break;
 				case EntryCell en: Row(indent, en.Label + ": [" + en.Text + "]", tap, cell, null); break;
@@ -219,7 +227,7 @@ namespace Host
 			{
 				int ii = i;
 				var c = cells[i];
-				Cell(lv, c, indent, () => lv.NotifyRowTapped(ii, c));
+				Cell(c, indent, () => lv.NotifyRowTapped(ii, c));
 			}
 		}
 
@@ -285,6 +293,7 @@ namespace Host
 			switch (it.Element)
 			{
 				case InputView input: input.Text = text; break;
+				case EntryCell cell: cell.Text = text; break;
 				default: throw new ScreenError(it.Field + " takes no typing");
 			}
 		}

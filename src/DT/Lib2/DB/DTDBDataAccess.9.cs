@@ -383,7 +383,7 @@ namespace GALRALIX.DT.Lib2.DB
 				"&annotation_type=" + annotation_type + 
 				"&cat=" + cat + 
 				"&view_type=" + view_type + 
-				"&sdate=" + sdate.GetUrlString() + "&edate=" + edate.GetUrlString();
+				"&sdate=" + sdate?.GetUrlString() + "&edate=" + edate?.GetUrlString();
 			// A max_items of zero or less is replaced by 300, so a request for an unlimited list
 			// still comes back capped at 300 items.
 			cUrl += "&max_items=" + (max_items <= 0 ? 300 : max_items);

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using GALRALIX.DT.Lib2.Ctrl;
+using GALRALIX.DT.Lib2.UI.Alert;
+using Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DT.Tests
+{
+    /// <summary>
+    /// An organisation user's patients and alerts, from the start of the app (the host) against the cloud-service stand-in.
+    /// </summary>
+    [Collection("phone")]
+    public class PatientTests : IDisposable
+    {
+        readonly Server.ServerHost server;
+        readonly HttpClient web = new HttpClient();
+        readonly Phone phone;
+        readonly string patient, alert;
+
+        public PatientTests()
+        {
+            string dir = Directory.CreateTempSubdirectory("dt-patient-server").FullName;
+            File.WriteAllText(Path.Combine(dir, "users.txt"), "org pw 2 34=1&35=1&37=1&38=1&194=1\n");
+            server = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+            // the web portal puts a patient and an alert in
+            patient = Id(Get("x_patient_edit.xml?d_fname=Anna&d_lname=Alpha&d_sex=2&d_weight=61"));
+            alert = Id(Get("x_alert_edit.xml?d_dt_patient=" + patient + "&d_type1=1&d_channel_type=1002&d_alert_value=128&d_alert_units=bpm&d_alert_text=High%20heart%20rate"));
+            phone = new Phone(Directory.CreateTempSubdirectory("dt-patient-phone").FullName, new Dictionary<string, string> { ["DBWebServer"] = server.Url });
+            phone.Start();
+            phone.Do("type E-mail org");
+            phone.Do("type Password pw");
+            phone.Do("tap Login");
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+        }
+
+        string Get(string query)
+        {
+            return web.GetStringAsync(server.Url + query + "&username=org&pass=pw").Result;
+        }
+
+        static string Id(string reply)
+        {
+            return System.Text.RegularExpressions.Regex.Match(reply, " id=\"(\\d+)\"").Groups[1].Value;
+        }
+
+        [Fact]
+        public void ProfileEditSavesTheWeightAndTheDashboardOpensTheMeasurements()
+        {
+            phone.Do("tap menu");
+            phone.Do("tap Persons");
+            phone.Do("tap Anna");
+            Assert.Contains("Weight (kg): [61]", phone.Do("tap Edit"));
+            phone.Do("type \"Weight (kg)\" 64");
+            Assert.Contains("Weight — 64kg", phone.Do("tap Save"));
+            Assert.Contains("<weight>64</weight>", Get("x_patient.xml?id=" + patient));
+            Assert.Contains("=== Measurements", phone.Do("tap Measurements"));
+        }
+
+        [Fact]
+        public void AlertListShowsTheAlertsAndOpensOne()
+        {
+            // no menu item or tile leads here in this product (it needs a telemonitoring or sleep client): the list is opened as its tile would
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
+            {
+                var root = (DTPageBase)((NavigationPage)((FlyoutPage)Application.Current.MainPage).Detail).CurrentPage;
+                await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrAlertList), ParamsString = "OnItemSelectMode=3&PatientID=" + patient });
+            });
+            Assert.Contains("- High heart rate: 128 bpm | Anna Alpha", phone.Do("wait 0"));
+            Assert.Contains("u_alert_view.dhtml?id=" + alert + "&", phone.Do("tap High heart rate"));
+        }
+    }
+}
