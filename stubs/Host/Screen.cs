@@ -1,5 +1,5 @@
 // The phone's screen as text: the page on top and what it shows, in order (title, labels, buttons,
-// entries, switches, pickers, list rows, images by name, web views by address), each line with what
+// entries, switches, pickers, list rows, table cells, images by name, web views by address), each line with what
 // a finger on it does.
 using System;
 using System.Collections;
