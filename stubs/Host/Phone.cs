@@ -41,6 +41,12 @@ namespace Host
 		static void StartMainThread()
 		{
 			if (main != null) return;
+			// A process has one main Looper: where one runs already (a test's), the phone uses it.
+			if (Looper.MainLooper != null)
+			{
+				main = new Handler(Looper.MainLooper);
+				return;
+			}
 			var ready = new ManualResetEventSlim();
 			var t = new Thread(() =>
 			{
