@@ -36,8 +36,25 @@ namespace GALRALIX.DT.Lib2.Ctrl
             if (DoReloadContentOnSelected) IsContentLoaded = false;
         }
 
+        /// <summary>
+        /// A tab without a view of its own shows the view its navigation data names (a report tab:
+        /// NavPageClassType with NavSubPage and ParamsString), put into the tab view's container.
+        /// </summary>
         public virtual async Task OnTabItemLoaded(DTTabView tabView, object sender, EventArgs args)
         {
+            if (!IsContentLoaded && ContentView == null && NavPageClassType != null)
+            {
+                View view = Activator.CreateInstance(NavPageClassType) as View;
+                if (view is DTView)
+                {
+                    string s = ParamsString;
+                    if ((NavSubPage ?? "") != "") s = s + "&SubPage=" + NavSubPage;
+                    ((DTView)view).ParamsString = s;
+                }
+                ContentView = view;
+                ContentViewAutoDispose = true;
+                await tabView.LoadContentView(this, ContentView, 1);
+            }
             IsContentLoaded = true;
         }
 
@@ -45,8 +62,19 @@ namespace GALRALIX.DT.Lib2.Ctrl
         {
         }
 
+        /// <summary>
+        /// A view made from the navigation data is dropped when its tab is left, if the tab reloads
+        /// its content on each selection.
+        /// </summary>
         public virtual async Task OnTabItemUnloaded(DTTabView tabView, object sender, EventArgs args)
         {
+            if (DoReloadContentOnSelected && ContentViewAutoDispose && NavPageClassType != null && ContentView != null)
+            {
+                View view = ContentView;
+                ContentView = null;
+                await tabView.LoadContentView(this, view, 2);
+                (view as IDisposable)?.Dispose();
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -357,7 +357,7 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
                     list.Add(new DTDONavItem
                     {
                         NavPageClassType = typeof(DTReportTabView),
-                        NavSubPage = "ResSleepTest",
+                        NavSubPage = "ResNeuroReactionTest",
                         ParamsString = "TestType=" + ((int)DTTestType.NeuroReaction).ToString() + "&MeasurementID=" + MeasurementID.ToString(),
                         Name = GetText("Neuro Functional Response Test"),
                         ID = (int)DTTestType.NeuroReaction,
