@@ -1,5 +1,5 @@
 // The phone's screen as text: the page on top and what it shows, in order (title, labels, buttons,
-// entries, switches, pickers, list rows, images by name, web views by address), each line with what
+// entries, switches, pickers, list and table rows, images and icon glyphs by name, web views by address), each line with what
 // a finger on it does.
 using System;
 using System.Collections;
@@ -67,7 +67,9 @@ namespace Host
 					foreach (var child in t.Children)
 					{
 						var c = child;
-						s.Add("[tab " + c.Title + (c == t.CurrentPage ? "*" : "") + "]", c.Title, () => t.CurrentPage = c, c);
+						// a tab without a title shows its icon
+						string name = string.IsNullOrEmpty(c.Title) ? ImageName(c.IconImageSource) : c.Title;
+						s.Add("[tab " + name + (c == t.CurrentPage ? "*" : "") + "]", name, () => t.CurrentPage = c, c);
 					}
 				if (e is FlyoutPage f && !f.IsPresented)
 					s.Add("[menu]", "menu", () => f.IsPresented = true, f);
@@ -111,6 +113,14 @@ namespace Host
 			}
 		}
 
+		/// <summary>An icon-font glyph (one character of the private-use area) is shown by the app's name for it.</summary>
+		static string IconName(string text)
+		{
+			if (text == null || text.Length != 1 || text[0] < '\uE000' || text[0] > '\uF8FF') return null;
+			string name = Enum.GetName(typeof(GALRALIX.Lib.Ctrl.DSIconFA4Icon), (int)text[0]);
+			return "[icon " + (name ?? ((int)text[0]).ToString("x4")) + "]";
+		}
+
 		void Walk(Element e, string indent)
 		{
 			if (e is VisualElement ve && !ve.IsVisible) return;
@@ -124,6 +134,7 @@ namespace Host
 					return;
 				case Label l:
 					string text = l.FormattedText != null ? l.FormattedText.ToString() : l.Text;
+					text = IconName(text) ?? text;
 					if (!string.IsNullOrEmpty(text)) Add(indent + text, text, TapOf(l), l);
 					return;
 				case Entry en:
@@ -165,6 +176,9 @@ namespace Host
 					return;
 				case ItemsView iv:
 					Rows(iv, indent);
+					return;
+				case TableView tv:
+					Rows(tv, indent);
 					return;
 				case Xamarin.Forms.Maps.Map m:
 					Add(indent + "[map, " + m.Pins.Count + " pins]", null, null, m);
@@ -220,6 +234,21 @@ namespace Host
 				int ii = i;
 				var c = cells[i];
 				Cell(lv, c, indent, () => lv.NotifyRowTapped(ii, c));
+			}
+		}
+
+		void Rows(TableView tv, string indent)
+		{
+			var model = ((ITableViewController)tv).Model;
+			for (int si = 0; si < tv.Root.Count; si++)
+			{
+				var section = tv.Root[si];
+				if (!string.IsNullOrEmpty(section.Title)) Add(indent + "# " + section.Title, null, null, null);
+				for (int i = 0; i < section.Count; i++)
+				{
+					int ss = si, ii = i;
+					Cell(null, section[i], indent, () => model.RowSelected(ss, ii));
+				}
 			}
 		}
 

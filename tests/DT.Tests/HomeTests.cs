@@ -1,0 +1,83 @@
+using GALRALIX.DT.Lib1.DO.Collect;
+using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.Ctrl;
+using GALRALIX.DT.Lib2.UI;
+using GALRALIX.DT.Lib2.UI.Settings;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DT.Tests
+{
+    /// <summary>
+    /// The settings page and the web pages of the main menu, on the app's main Looper.
+    /// </summary>
+    [Collection("phone")]
+    public class HomeTests
+    {
+        static readonly Lazy<Task> mainThread = new Lazy<Task>(() =>
+        {
+            var ready = new TaskCompletionSource();
+            Android.Content.Context.HostDataFolder = Directory.CreateTempSubdirectory("dt-home").FullName;
+            new Thread(() =>
+            {
+                Android.OS.Looper.PrepareMainLooper();
+                Forms.Init(new Android.App.Activity(), null);
+                ready.SetResult();
+                Android.OS.Looper.Loop();
+            }) { IsBackground = true }.Start();
+            return ready.Task;
+        });
+
+        static async Task OnMain(Func<Task> f)
+        {
+            await mainThread.Value;
+            var done = new TaskCompletionSource();
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
+            {
+                try { await f(); done.SetResult(); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            await done.Task;
+        }
+
+        [Fact]
+        public Task HardwareTypeChosenOnTheSettingsPageIsTheOneTheAppLoads() => OnMain(async () =>
+        {
+            var ctx = MivoNexContext.G();
+            string before = ctx.GetPropString("REGKEY", "", "HW_TYPE", "85");
+            try
+            {
+                var page = new DTFrSettings();
+                await page.SetOptions();
+                var grid = page.FindByName<DTPropertyGrid>("pgProperties");
+                var cell = (DTComboBoxCell)grid.FindName((TableView)grid.Content, grid.ClassId + "_HW_TYPE_Value");
+                cell.SelectedIndex = cell.Items.IndexOf(cell.Items.Cast<DTListItem>().First(i => i.ToString() == "Zephyr Belt Bluetooth"));
+                await page.SaveOptions();
+
+                // the app's start reads the settings back from the preferences
+                ctx.SetSessionAttribute("DTDOCollectOpt", null);
+                ctx.Settings.Load();
+                Assert.IsType<DTDOCollectOptHWZephyr>(ctx.GetSessionAttribute("DTDOCollectOpt"));
+            }
+            finally
+            {
+                // the other tests find the default device again
+                ctx.SetPropString("REGKEY", "", "HW_TYPE", before);
+                ctx.Settings.Load();
+            }
+        });
+
+        [Fact]
+        public Task WebPageOfTheMenuIsOnTheServerOfThePreferences() => OnMain(async () =>
+        {
+            var ctx = MivoNexContext.G();
+            string before = ctx.GetPropString("REGKEY", "", "DBWebServer", "");
+            ctx.SetPropString("REGKEY", "", "DBWebServer", "http://127.0.0.1:9/");
+            // as the menu item "My Account" opens it
+            var view = new DTFrWebView { UrlPage = "u_account", UrlParams = "&" };
+            await view.OnStart(EventArgs.Empty);
+            ctx.SetPropString("REGKEY", "", "DBWebServer", before);
+            Assert.StartsWith("http://127.0.0.1:9/u_account.dhtml?&", ((UrlWebViewSource)view.WebView.Source).Url);
+        });
+    }
+}
