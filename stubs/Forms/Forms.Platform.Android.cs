@@ -261,6 +261,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object> navs = new System.Runtime.CompilerServices.ConditionalWeakTable<NavigationPage, object>();
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<FlyoutPage, object> flyouts = new System.Runtime.CompilerServices.ConditionalWeakTable<FlyoutPage, object>();
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<TabbedPage, object> tabs = new System.Runtime.CompilerServices.ConditionalWeakTable<TabbedPage, object>();
 
 		static void ShowElement(Element e)
 		{
@@ -291,6 +292,17 @@ namespace Xamarin.Forms.Platform.Android
 				f.Disappearing += (s, a) => { shown = false; f.Flyout?.SendDisappearing(); f.Detail?.SendDisappearing(); };
 				f.PropertyChanging += (s, a) => { if (shown && a.PropertyName == nameof(FlyoutPage.Detail)) f.Detail?.SendDisappearing(); };
 				f.PropertyChanged += (s, a) => { if (shown && a.PropertyName == nameof(FlyoutPage.Detail)) f.Detail?.SendAppearing(); };
+			}
+			// A tabbed page's renderer shows the selected tab: a newly selected one appears, the one it replaces disappears.
+			foreach (var t in new[] { e }.Concat(e.Descendants()).OfType<TabbedPage>())
+			{
+				if (tabs.TryGetValue(t, out _)) continue;
+				tabs.Add(t, null);
+				bool shown = false;
+				t.Appearing += (s, a) => shown = true;
+				t.Disappearing += (s, a) => shown = false;
+				t.PropertyChanging += (s, a) => { if (shown && a.PropertyName == nameof(TabbedPage.CurrentPage)) t.CurrentPage?.SendDisappearing(); };
+				t.PropertyChanged += (s, a) => { if (shown && a.PropertyName == nameof(TabbedPage.CurrentPage)) t.CurrentPage?.SendAppearing(); };
 			}
 			if (e is Page p && p.Parent is Xamarin.Forms.Application)
 			{
