@@ -41,6 +41,8 @@ namespace Host
 		static void StartMainThread()
 		{
 			if (main != null) return;
+			// A process has one main thread: where one already runs the main Looper, the app runs on it.
+			if (Looper.MainLooper != null) { main = new Handler(Looper.MainLooper); return; }
 			var ready = new ManualResetEventSlim();
 			var t = new Thread(() =>
 			{

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Android.OS;
 using Devices;
 using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Collect;
@@ -41,13 +40,8 @@ namespace DT.Tests
 			{
 				if (ui != null) return ui;
 				string dir = Directory.CreateTempSubdirectory("dt-devices").FullName;
+				MainThread.Started.Wait();
 				Android.Content.Context.HostDataFolder = dir;
-				if (Looper.MainLooper == null)
-				{
-					var ready = new ManualResetEventSlim();
-					new Thread(() => { Looper.PrepareMainLooper(); ready.Set(); Looper.Loop(); }) { IsBackground = true }.Start();
-					ready.Wait();
-				}
 				var activity = new Android.App.Activity();
 				Xamarin.Forms.Forms.Init(activity, null);
 				DSUIContextWrapper.aContextDefault = activity;

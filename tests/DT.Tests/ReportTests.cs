@@ -13,33 +13,7 @@ namespace DT.Tests
     [Collection("phone")]
     public class ReportTests : IDisposable
     {
-        // Xamarin.Forms runs on the app's main Looper thread: the one already running, or one started here.
-        static readonly Lazy<Task> mainThread = new Lazy<Task>(() =>
-        {
-            if (Android.OS.Looper.MainLooper != null) return Task.CompletedTask;
-            var ready = new TaskCompletionSource();
-            Android.Content.Context.HostDataFolder = Directory.CreateTempSubdirectory("dt-report").FullName;
-            new Thread(() =>
-            {
-                Android.OS.Looper.PrepareMainLooper();
-                Forms.Init(new Android.App.Activity(), null);
-                ready.SetResult();
-                Android.OS.Looper.Loop();
-            }) { IsBackground = true }.Start();
-            return ready.Task;
-        });
-
-        static async Task OnMain(Func<Task> f)
-        {
-            await mainThread.Value;
-            var done = new TaskCompletionSource();
-            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
-            {
-                try { await f(); done.SetResult(); }
-                catch (Exception e) { done.SetException(e); }
-            });
-            await done.Task;
-        }
+        static Task OnMain(Func<Task> f) => MainThread.Run(f);
 
         readonly Server.ServerHost server;
         readonly HttpClient http = new HttpClient();

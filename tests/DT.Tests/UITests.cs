@@ -17,32 +17,7 @@ namespace DT.Tests
     [Collection("phone")]
     public class UITests : IDisposable
     {
-        // Xamarin.Forms runs on a main Looper thread, started once, as the app's activity starts it.
-        static readonly Lazy<Task> mainThread = new Lazy<Task>(() =>
-        {
-            var ready = new TaskCompletionSource();
-            Android.Content.Context.HostDataFolder = Directory.CreateTempSubdirectory("dt-ui").FullName;
-            new Thread(() =>
-            {
-                Android.OS.Looper.PrepareMainLooper();
-                Forms.Init(new Android.App.Activity(), null);
-                ready.SetResult();
-                Android.OS.Looper.Loop();
-            }) { IsBackground = true }.Start();
-            return ready.Task;
-        });
-
-        static async Task OnMain(Func<Task> f)
-        {
-            await mainThread.Value;
-            var done = new TaskCompletionSource();
-            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
-            {
-                try { await f(); done.SetResult(); }
-                catch (Exception e) { done.SetException(e); }
-            });
-            await done.Task;
-        }
+        static Task OnMain(Func<Task> f) => MainThread.Run(f);
 
         readonly Server.ServerHost server;
 
