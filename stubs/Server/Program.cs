@@ -236,7 +236,7 @@ namespace Server
 				if (part == "") continue;
 				int i = part.IndexOf('=');
 				string k = WebUtility.UrlDecode(i < 0 ? part : part.Substring(0, i)), v = i < 0 ? "" : part.Substring(i + 1);
-				bool b64 = k == "login_code" || k == "logincode" || k.EndsWith("data") || k.EndsWith("data_min") || k.EndsWith("data_max");
+				bool b64 = k == "login_code" || k == "logincode" || (k.EndsWith("data") && k != "statdata") || k.EndsWith("data_min") || k.EndsWith("data_max");
 				p[k] = b64 ? Uri.UnescapeDataString(v) : WebUtility.UrlDecode(v);
 			}
 		}
@@ -581,7 +581,7 @@ namespace Server
 		}
 
 		// The result parameters of a measurement come from the statistics it was sent with ("k=v&k=v"): a numeric key
-		// is the parameter number, a numeric value goes to vd and any other to vt.
+		// is the parameter number; the value is the text (vt) that the report shows, and a numeric one is vd too.
 		void Parameters(Row m, User u)
 		{
 			T("measurement_parameter").RemoveAll(x => x["@measurement"] == m["@id"]);
@@ -595,7 +595,7 @@ namespace Server
 				bool num = double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
 				var r = new Row { ["@id"] = (data.NextId++).ToString(), ["@measurement"] = m["@id"], ["@parameter"] = long.TryParse(k, out _) ? k : (++n).ToString(),
 					["@size"] = "1", ["@step"] = "0", ["@parameter_code"] = k, ["@parameter_type"] = num ? "1" : "2", ["@parameter_test"] = m.GetValueOrDefault("test") ?? "0",
-					["@parameter_group"] = "0", ["vd"] = num ? v : "0", ["vt"] = num ? "" : v, ["~user"] = u.Id.ToString() };
+					["@parameter_group"] = "0", ["vd"] = num ? v : "0", ["vt"] = v, ["~user"] = u.Id.ToString() };
 				T("measurement_parameter").Add(r);
 			}
 		}
