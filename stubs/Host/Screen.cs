@@ -1,5 +1,5 @@
 // The phone's screen as text: the page on top and what it shows, in order (title, labels, buttons,
-// entries, switches, pickers, list rows, table cells, images by name, web views by address), each line with what
+// entries, switches, pickers, list and table rows, images and icon glyphs by name, web views by address), each line with what
 // a finger on it does.
 using System;
 using System.Collections;
@@ -67,7 +67,9 @@ namespace Host
 					foreach (var child in t.Children)
 					{
 						var c = child;
-						s.Add("[tab " + c.Title + (c == t.CurrentPage ? "*" : "") + "]", c.Title, () => t.CurrentPage = c, c);
+						// a tab without a title shows its icon
+						string name = string.IsNullOrEmpty(c.Title) ? ImageName(c.IconImageSource) : c.Title;
+						s.Add("[tab " + name + (c == t.CurrentPage ? "*" : "") + "]", name, () => t.CurrentPage = c, c);
 					}
 				if (e is FlyoutPage f && !f.IsPresented)
 					s.Add("[menu]", "menu", () => f.IsPresented = true, f);
@@ -111,6 +113,14 @@ namespace Host
 			}
 		}
 
+		/// <summary>An icon-font glyph (one character of the private-use area) is shown by the app's name for it.</summary>
+		static string IconName(string text)
+		{
+			if (text == null || text.Length != 1 || text[0] < '\uE000' || text[0] > '\uF8FF') return null;
+			string name = Enum.GetName(typeof(GALRALIX.Lib.Ctrl.DSIconFA4Icon), (int)text[0]);
+			return "[icon " + (name ?? ((int)text[0]).ToString("x4")) + "]";
+		}
+
 		void Walk(Element e, string indent)
 		{
 			if (e is VisualElement ve && !ve.IsVisible) return;
@@ -124,6 +134,7 @@ namespace Host
 					return;
 				case Label l:
 					string text = l.FormattedText != null ? l.FormattedText.ToString() : l.Text;
+					text = IconName(text) ?? text;
 					if (!string.IsNullOrEmpty(text)) Add(indent + text, text, TapOf(l), l);
 					return;
 				case Entry en:
@@ -167,11 +178,7 @@ namespace Host
 					Rows(iv, indent);
 					return;
 				case TableView tv:
-					foreach (var section in tv.Root)
-					{
-						if (!string.IsNullOrEmpty(section.Title)) Add(indent + section.Title, section.Title, null, tv);
-						foreach (var c in section) Cell(c, indent, null);
-					}
+					Rows(tv, indent);
 					return;
 				case Xamarin.Forms.Maps.Map m:
 					Add(indent + "[map, " + m.Pins.Count + " pins]", null, null, m);
@@ -208,14 +215,13 @@ namespace Host
 			}
 		}
 
-		void Cell(Cell cell, string indent, Action tap)
+		void Cell(ListView lv, Cell cell, string indent, Action tap)
 		{
 			switch (cell)
 			{
-				case EntryCell en when tap == null: Field(indent, en.Label, en.Text, en); break;
 				case TextCell t: Row(indent, t.Text + (string.IsNullOrEmpty(t.Detail) ? "" : " — " + t.Detail), tap, cell, null); break;
 				case SwitchCell s: Row(indent, s.Text + " <" + (s.On ? "on" : "off") + ">", () => s.On = !s.On, cell, null); break;
-				case EntryCell en: Row(indent, en.Label + ": [" + en.Text + "]", tap, cell, null); break;
+				case EntryCell en: Field(indent, en.Label, en.Text, en); break;
 				case ViewCell v: Row(indent, null, tap, cell, v.View); break;
 			}
 		}
@@ -227,7 +233,22 @@ namespace Host
 			{
 				int ii = i;
 				var c = cells[i];
-				Cell(c, indent, () => lv.NotifyRowTapped(ii, c));
+				Cell(lv, c, indent, () => lv.NotifyRowTapped(ii, c));
+			}
+		}
+
+		void Rows(TableView tv, string indent)
+		{
+			var model = ((ITableViewController)tv).Model;
+			for (int si = 0; si < tv.Root.Count; si++)
+			{
+				var section = tv.Root[si];
+				if (!string.IsNullOrEmpty(section.Title)) Add(indent + "# " + section.Title, null, null, null);
+				for (int i = 0; i < section.Count; i++)
+				{
+					int ss = si, ii = i;
+					Cell(null, section[i], indent, () => model.RowSelected(ss, ii));
+				}
 			}
 		}
 
