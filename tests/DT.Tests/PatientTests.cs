@@ -51,15 +51,18 @@ namespace DT.Tests
         }
 
         [Fact]
-        public void ProfileEditSavesTheWeightAndTheDashboardOpensTheMeasurements()
+        public void ProfileEditSavesTheWeightAndBirthDateAndTheDashboardOpensTheMeasurements()
         {
             phone.Do("tap menu");
             phone.Do("tap Persons");
             phone.Do("tap Anna");
             Assert.Contains("Weight (kg): [61]", phone.Do("tap Edit"));
             phone.Do("type \"Weight (kg)\" 64");
+            phone.Do("pick \"Birth Date\" 06/05/1990");
             Assert.Contains("Weight — 64kg", phone.Do("tap Save"));
-            Assert.Contains("<weight>64</weight>", Get("x_patient.xml?id=" + patient));
+            string saved = Get("x_patient.xml?id=" + patient);
+            Assert.Contains("<weight>64</weight>", saved);
+            Assert.Contains("<birthday>1990-06-05</birthday>", saved);
             Assert.Contains("=== Measurements", phone.Do("tap Measurements"));
         }
 

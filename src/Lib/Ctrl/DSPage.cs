@@ -484,6 +484,14 @@ namespace GALRALIX.Lib.Ctrl
 
             this.IsDestroyed = false;
 
+            // The first appearance loads the page (status 5, then 6) before it starts.
+            if (this.LifecycleStatus < 5)
+            {
+                this.LifecycleStatus = 5;
+                await OnLoad(EventArgs.Empty);
+                this.LifecycleStatus = 6;
+            }
+
             await OnLoaded(sender, e);
 
             #endregion

@@ -146,17 +146,19 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 else if (c is DTDatePickerCell)
                 {
                     DSDateTime d = ((DTDatePickerCell)c).Date;
+                    // The picked date is stored in the form of the property's current value.
+                    object old = items.GetValue(property);
                     if (d != null)
                     {
-                        if (v is DSDateTime)
+                        if (old is DSDateTime || old == null)
                         {
                             v = d;
                         }
-                        else if (v is System.DateTime)
+                        else if (old is System.DateTime)
                         {
                             v = (System.DateTime)d;
                         }
-                        else if (v is string)
+                        else if (old is string)
                         {
                             v = d.ToShortDateString();
                         }
