@@ -258,7 +258,8 @@ namespace GALRALIX.DT.Lib2.Ctrl {
                                 (children).Add((View)xamlItem1);
 
                                 // The normal flags come back only after the child is attached to
-                                // its new parent.
+                                // its new parent and the unload that detaching it posted has run.
+                                DSAsyncHelper.RunOnUIThread(() => {
                                 if (xamlItem1 is DSControl) {
                                     ((DSControl)xamlItem1).IsDestroyed = false;
                                     ((DSControl)xamlItem1).IsDestroyOnUnload = 1;
@@ -272,6 +273,7 @@ namespace GALRALIX.DT.Lib2.Ctrl {
                                     ((DSPage)xamlItem1).IsDestroyed = false;
                                     ((DSPage)xamlItem1).IsDestroyOnUnload = 1;
                                 }
+                                }, xamlItem1);
 
                                 // Removing the child shifts the rest down one place, so the index
                                 // steps back to avoid skipping an item.
