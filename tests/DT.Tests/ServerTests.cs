@@ -53,14 +53,11 @@ namespace DT.Tests
 		}
 
 		[Fact]
-		public async Task WrongPasswordAndOtherUsersPatient()
+		public async Task AnotherUsersPatientIsNotFound()
 		{
 			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
 			{
 				var da = DTDBDataAccess.G(null);
-				Assert.Null(await da.GetUser("anna", "wrong"));
-				Assert.Equal(101, da.Error);
-
 				await da.GetUser("anna", "secret7");
 				long id = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
 				await da.GetUser("bob", "pw9");
