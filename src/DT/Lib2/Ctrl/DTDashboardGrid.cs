@@ -19,6 +19,16 @@ namespace GALRALIX.DT.Lib2.Ctrl
         }
 
         /// <summary>
+        /// A tap on an item's view reports that item.
+        /// </summary>
+        protected override void OnChildAdded(Xamarin.Forms.Element child)
+        {
+            base.OnChildAdded(child);
+            if (child is Xamarin.Forms.View view)
+                view.GestureRecognizers.Add(new Xamarin.Forms.TapGestureRecognizer { Command = new Xamarin.Forms.Command(() => OnItemTapped(view.BindingContext)) });
+        }
+
+        /// <summary>
         /// SelectedItem is set before the event fires, so handlers can read it.
         /// </summary>
         public virtual void OnItemTapped(object item)

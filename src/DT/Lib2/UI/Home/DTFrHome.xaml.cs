@@ -693,12 +693,6 @@ namespace GALRALIX.DT.Lib2.UI.Home
         }
 
 
-        // a tile hands its item to the grid, which raises ItemTapped
-        private void Tile_Tapped(object sender, System.EventArgs e)
-        {
-            pDashboard.OnItemTapped(((BindableObject)sender).BindingContext);
-        }
-
         private async void Dashboard_ItemTapped(object sender, System.EventArgs e)
         {
             // A tap can arrive with no selection or with an item of another type. Both cases are

@@ -488,11 +488,6 @@ namespace GALRALIX.DT.Lib2.UI.Patient
             }
         }
 
-        private void Dashboard_TileTapped(object sender, EventArgs e)
-        {
-            pDashboard.OnItemTapped(((BindableObject)sender).BindingContext);
-        }
-
         private async void Dashboard_ItemTapped(object sender, EventArgs e)
         {
             // Taps without a selected navigation item are ignored.
