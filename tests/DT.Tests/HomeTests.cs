@@ -27,13 +27,14 @@ namespace DT.Tests
                 await page.SetOptions();
                 var grid = page.FindByName<DTPropertyGrid>("pgProperties");
                 var cell = (DTComboBoxCell)grid.FindName((TableView)grid.Content, grid.ClassId + "_HW_TYPE_Value");
-                cell.SelectedIndex = cell.Items.IndexOf(cell.Items.Cast<DTListItem>().First(i => i.ToString() == "Zephyr Belt Bluetooth"));
+                cell.SelectedIndex = cell.Items.IndexOf(cell.Items.Cast<DTListItem>().First(i => i.ToString() == "HW6C"));
                 await page.SaveOptions();
 
                 // the app's start reads the settings back from the preferences
                 ctx.SetSessionAttribute("DTDOCollectOpt", null);
                 ctx.Settings.Load();
-                Assert.IsType<DTDOCollectOptHWZephyr>(ctx.GetSessionAttribute("DTDOCollectOpt"));
+                Assert.Equal("45", ctx.GetPropString("REGKEY", "", "HW_TYPE", ""));
+                Assert.IsType<DTDOCollectOptHW6C>(ctx.GetSessionAttribute("DTDOCollectOpt"));
             }
             finally
             {

@@ -455,6 +455,11 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 				opt = new DTDOCollectOptHW6E();
 				opt.ConnectionType = DTHWConnectionType.BluetoothRF;
 			}
+			else if (hwType == DTHWType.HW6C)
+			{
+				opt = new DTDOCollectOptHW6C();
+				opt.ConnectionType = DTHWConnectionType.BluetoothRF;
+			}
 			else if (hwType == DTHWType.HW6D)
 			{
 				opt = new DTDOCollectOptHW6D();
