@@ -4,6 +4,7 @@ using GALRALIX.DT.Lib1.DO;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.DB;
+using GALRALIX.DT.Lib2.UI;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -20,6 +21,22 @@ namespace DT.Tests
 			var host = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
 			MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", host.Url);
 			return host;
+		}
+
+		// An HRV measurement of Eva Berg: one signal, one channel of three values.
+		static DTMeasurement Measurement()
+		{
+			var m = new DTMeasurement();
+			m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
+			m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest, date = DSDateTime.Now };
+			var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+			var ch = new DTChannel { DataType = DSDataType.UInt16 };
+			ch.SetSize(3);
+			for (int i = 0; i < 3; i++) ch[i] = 800 + i;
+			ch.frequency = 1;
+			sig.AddChannel(ch);
+			m.AddSignal(sig);
+			return m;
 		}
 
 		[Fact]
@@ -75,16 +92,7 @@ namespace DT.Tests
 				var da = DTDBDataAccess.G(null);
 				await da.GetUser("anna", "secret7");
 				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
-				var m = new DTMeasurement();
-				m.patientinfo = new DTPatientInfo { fname = "Eva", lname = "Berg" };
-				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest, date = DSDateTime.Now };
-				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
-				var ch = new DTChannel();
-				ch.SetSize(3);
-				for (int i = 0; i < 3; i++) ch[i] = 800 + i;
-				ch.frequency = 1;
-				sig.AddChannel(ch);
-				m.AddSignal(sig);
+				DTMeasurement m = Measurement();
 
 				DTDBMeasurement saved = await da.AddMeasurement1(pid.ToString(), "", "", m, "D", false, "", "", "", 0);
 				Assert.Equal(0, da.Error);
@@ -93,6 +101,25 @@ namespace DT.Tests
 				// A remote session's log upload (DTCollectBroker, "R") gets the new id back as the text of <result>.
 				DTDBMeasurement log = await da.AddMeasurement1(pid.ToString(), "", "", m, null, "R", false, "", "", "", 0);
 				Assert.True(log.ID > 0);
+			}
+		}
+
+		// A measurement uploaded as the online save uploads it opens again from the cloud (DTMainFrameUtils.DoOpen).
+		[Fact]
+		public async Task UploadedMeasurementOpensWithItsValues()
+		{
+			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				var da = MivoNexContext.G().GetOnlineDataAccess();
+				await da.GetUser("anna", "secret7");
+				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
+				long id = (await da.AddMeasurement1(pid.ToString(), "", "", Measurement(), "D", false, "", "", "", 0)).ID;
+
+				Assert.Equal(1, await new DTMainFrameUtils(null).DoOpen(id));
+				var signal = ((DTSignalContext)MivoNexContext.G().GetAppSessionContext().GetSignalContext(0)).Signal;
+				DTChannel ch = signal.GetChannel(0);
+				Assert.Equal(new double[] { 800, 801, 802 }, new[] { ch[0], ch[1], ch[2] });
+				Assert.Equal(3, (int)ch.GetSize());
 			}
 		}
 	}
