@@ -320,7 +320,8 @@ namespace Server
 			foreach (var kv in p)
 			{
 				string k = Key(table, kv.Key), v = kv.Value;
-				if (k == null || v == "" || v == "0" || v == "-1" || k == "@name" || k == "@code") continue;
+				// A read's compress asks for the form of the data, it picks no records.
+				if (k == null || v == "" || v == "0" || v == "-1" || k == "@name" || k == "@code" || kv.Key == "compress") continue;
 				rows = rows.Where(r => r.TryGetValue(k, out string rv) && rv == v);
 			}
 			string search = p.GetValueOrDefault("search") ?? "";
@@ -534,7 +535,9 @@ namespace Server
 						if (ch == null) return Error(4, "Channel not found.");
 						T("channel_log").Add(last = NewRow("channel_log", u));
 						Apply("channel_log", last, part);
-						foreach (string k in new[] { "measurement@id", "signal@id", "patient@id", "ch_cattype@id" }) if (ch.TryGetValue(k, out string v)) last.TryAdd(k, v);
+						foreach (string k in new[] { "measurement@id", "signal@id", "patient@id", "ch_cattype@id", "mode" }) if (ch.TryGetValue(k, out string v)) last.TryAdd(k, v);
+						// A log is sent without a status or mode (how its samples are laid out): it has its channel's.
+						last["status@id"] = ch["status@id"];
 						last.TryAdd("date", Now());
 					}
 					Save();

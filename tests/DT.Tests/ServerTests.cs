@@ -1,9 +1,14 @@
 using System.IO;
 using System.Threading.Tasks;
 using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Collect;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Lib2.Base;
+using GALRALIX.DT.Lib2.Collect;
 using GALRALIX.DT.Lib2.DB;
+using GALRALIX.DT.Lib2.UI.Collect;
+using GALRALIX.DT.Lib2.UI.Collect.Realtime;
+using GALRALIX.Lib.Ctrl;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -16,7 +21,7 @@ namespace DT.Tests
 	{
 		static Server.ServerHost Start(string dir)
 		{
-			File.WriteAllText(Path.Combine(dir, "users.txt"), "anna secret7 2 37=1&38=1&TEST_HRVStressTest=1&budget_balance=20\nbob pw9 2 38=1\n");
+			File.WriteAllText(Path.Combine(dir, "users.txt"), "anna secret7 2 37=1&38=1&TEST_HRVStressTest=1&budget_balance=20\nbob pw9 2 38=1\ntele pw5 2 156=1\n");
 			var host = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
 			MivoNexContext.G().SetPropString("REGKEY", "", "DBWebServer", host.Url);
 			return host;
@@ -93,6 +98,62 @@ namespace DT.Tests
 				// A remote session's log upload (DTCollectBroker, "R") gets the new id back as the text of <result>.
 				DTDBMeasurement log = await da.AddMeasurement1(pid.ToString(), "", "", m, null, "R", false, "", "", "", 0);
 				Assert.True(log.ID > 0);
+			}
+		}
+
+		// Multi-patient monitoring (HW_TYPE ServerDB) of a remote session the app uploaded ("R"), behind the access-code
+		// gate: the manager builds the connection and the collector, the broker runs it; its device holds the patient
+		// and the session's values (what the patients page shows), and the events tab's alert row names the patient.
+		[Fact]
+		public async Task RemoteSessionReachesTheMultiPatientCollector()
+		{
+			using (var host = Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				var da = MivoNexContext.G().GetOnlineDataAccess();
+				await da.GetUser("tele", "pw5");
+				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Rita", lastname = "Remote" })).ID;
+				var m = new DTMeasurement();
+				m.patientinfo = new DTPatientInfo();
+				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.RemoteSessionTest, date = DSDateTime.Now };
+				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+				var ch = new DTChannel { frequency = 1, ch_cattype = DTChCatType.SPO2 };
+				ch.SetSize(5);
+				for (int i = 0; i < 5; i++) ch[i] = 95 + i;
+				ch.SetSizeC(5); // a remote session sends what its collector holds
+				sig.AddChannel(ch);
+				m.AddSignal(sig);
+				long mid = (await da.AddMeasurement1(pid.ToString(), "", "", m, "R", false, "", "", "", 0)).ID;
+				// the portal raises an alert on the session's channel
+				await new System.Net.Http.HttpClient().GetStringAsync(host.Url + "x_alert_edit.xml?username=tele&pass=pw5&d_dt_measurement=" + mid + "&d_channel=" + ch.DBID + "&d_type2=1&d_alert_text=Low%20SpO2");
+
+				await MainThread.Started;
+				var ui = new DSControl();
+				var cm = new DTCollectManager(ui) { test = DTTestType.RemoteSessionTest, param = new DSHashtable() };
+				cm.collectOpt = cm.collectOptHW1 = new DTDOCollectOptServerDB { ConnectionType = DTHWConnectionType.DBServer };
+				Assert.Equal(1, await cm.SetCollectOptions());
+				Assert.Equal(1, await cm.SetCollectOptions1());
+				Assert.Equal(1, await cm.CreateConnections());
+				Assert.Equal(1, await cm.DoCollectRealTimeInit());
+				var collect = (DTCollectMultiDB)cm.collect;
+				DTCollectEventArgs alert = null;
+				collect.EventChanged += (s, e) => alert ??= e as DTCollectEventArgs;
+				var broker = new DTCollectBroker(ui) { Collect = collect };
+				await broker.DoCollectStart();
+				for (int t = 0; t < 300 && alert == null; t++) await Task.Delay(100);
+
+				var device = (DTHWMultiDBDevice)collect.Device;
+				Assert.Equal(mid, device.resultID);
+				Assert.Equal("Rita Remote", device.S.patientinfo.fname + " " + device.S.patientinfo.lname);
+				Assert.Equal(97, device.channels_info.channel["spo2"][2]);
+				await MainThread.Run(async () =>
+				{
+					// the patient's tile and the alert row
+					Assert.Equal("99%", (await DTFrCwMultiPatientsBase.UpdateDeviceWidget(new DTFrDODeviceValues(), device, collect)).sSpO2);
+					var events = new DTFrCwEvents { DataList = new System.Collections.Generic.List<DTFrDOEventItems>() };
+					await events.collect_EventChanged(collect, alert);
+					Assert.Equal("Rita Remote", events.DataList[0].Text2);
+				});
+				await broker.CollectStop();
 			}
 		}
 	}

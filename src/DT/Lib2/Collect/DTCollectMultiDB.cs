@@ -555,7 +555,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     DTCollectEventArgs e = new DTCollectEventArgs();
                                     e.alert = alert_last;
                                     e.alerts = device.channels_info.alerts;
-                                    e.o1 = device;
+                                    e.device = device;
                                     OnEventChanged(e);
                                 }
                                 eventRefreshLast = DSDateTime.NowTicks();

@@ -322,6 +322,7 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["patient"] = dt_patient;
 			htPostData ["test"] = (int)test;
 			htPostData ["type"] = type;
+			htPostData ["status"] = status;
 			htPostData ["hw"] = hw;
 			htPostData ["nbchannels"] = nbchannels;
 			htPostData ["duration"] = duration;
