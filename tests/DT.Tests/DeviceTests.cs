@@ -291,5 +291,116 @@ namespace DT.Tests
 			}
 			finally { belt.Leave(); }
 		}
+
+		// The app on the host phone (stubs/Host), logged in as demo, with a cloud-service stand-in of its own that holds
+		// the patient Dana Demo; the phone's data folder stands in for that of Phone() until Dispose.
+		sealed class Cloud : IDisposable
+		{
+			public Server.ServerHost server;
+			public readonly Host.Phone app;
+			public readonly string dir = Directory.CreateTempSubdirectory("dt-cloud").FullName, patient;
+			readonly string before = Android.Content.Context.HostDataFolder;
+			public static readonly string users = Path.Combine(AppContext.BaseDirectory, "users.txt");
+
+			public Cloud()
+			{
+				Phone();
+				server = Server.Program.Start(0, dir, users);
+				patient = System.Text.RegularExpressions.Regex.Match(Get("x_patient_edit.xml?d_fname=Dana&d_lname=Demo&d_sex=2"), " id=\"(\\d+)\"").Groups[1].Value;
+				app = new Host.Phone(Path.Combine(dir, "phone"), new Dictionary<string, string> { ["DBWebServer"] = server.Url });
+				app.Start();
+				app.Do("type E-mail demo");
+				app.Do("type Password demo1234");
+				app.Do("tap Login");
+			}
+
+			public string Get(string query) => new System.Net.Http.HttpClient().GetStringAsync(server.Url + query + "&username=demo&pass=demo1234").Result;
+
+			public Task Shows(string text) => Until(() => app.Do("wait 0").Contains(text), 30);
+
+			// bOK, then DoCollectSave on the main thread with the app as the manager's screen.
+			public async Task<int> Save(DTCollectManager cm, DTCollectBroker broker)
+			{
+				await broker.CollectStop();
+				await Until(() => !broker.IsCollectRuning(), 20);
+				Assert.Equal(1, await cm.DoCollectRealTimeFinish());
+				cm.SetDSContext((IDSUIContext)Xamarin.Forms.Application.Current);
+				int res = 0;
+				await MainThread.Run(async () => res = await cm.DoCollectSave()).WaitAsync(TimeSpan.FromMinutes(1));
+				return res;
+			}
+
+			public void Dispose()
+			{
+				server.Dispose();
+				Android.Content.Context.HostDataFolder = before;
+			}
+		}
+
+		// With the cloud setting DoCollectSave saves through DTSaveOnline: the patient is picked on the Persons page, and the
+		// measurement goes to the server with its signal (in the BMF it uploads) and shows in the app's measurement list.
+		[Fact]
+		public async Task BeltRecordingSavedOnline()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:04", "HRM Belt 4");
+			belt.Enter();
+			using var cloud = new Cloud();
+			try
+			{
+				// saveType 3, as DoCollectInit leaves it past the gate.
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 3 }, DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				double[] rr = { 812, 790, 1004, 955 };
+				await belt.Play(rr);
+				await Task.Delay(700);
+				var saving = cloud.Save(cm, broker);
+				await cloud.Shows("=== Persons");
+				cloud.app.Do("tap Dana Demo");
+				Assert.Equal(1, await saving);
+
+				string id = cm.measurements[0].measurementinfo.DBID;
+				Assert.Contains("<patient id=\"" + cloud.patient + "\"", cloud.Get("x_measurement.xml?id=" + id));
+				var bmf = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
+				Assert.Equal(rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray(), Values(Channel(bmf, DTChCatType.RR)));
+				Assert.Contains("- HRV Health Assessment |", cloud.app.Do("tap Measurements"));
+			}
+			finally { belt.Leave(); }
+		}
+
+		// A measurement DTSaveOnline can't upload is kept as <lname><fname>_Y_M_D_H_M_<test>_onl.bmf; once the server is back,
+		// DTMainFrameUtils.ProcessOnlineOfflinePendingFiles uploads it and drops the _onl mark.
+		[Fact]
+		public async Task OnlineSaveLeftPendingIsUploadedLater()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:05", "HRM Belt 5");
+			belt.Enter();
+			using var cloud = new Cloud();
+			try
+			{
+				// Dana is the patient of the recording, as the options frame hands her on; saveType 2 saves online.
+				var opt = new DTDOCollectOptHWBluetoothLEBelt { saveType = 2, param = new DSHashtable() };
+				opt.param["patientinfo"] = new DTPatientInfo { fname = "Dana", lname = "Demo", patient_code = cloud.patient };
+				var (cm, broker) = await Start(opt, DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				await belt.Play(new[] { 812.0, 790, 1004 });
+				await Task.Delay(700);
+				int port = new Uri(cloud.server.Url).Port;
+				cloud.server.Dispose();
+				var saving = cloud.Save(cm, broker);
+				await cloud.Shows("Retry?");
+				cloud.app.Do("answer No");
+				Assert.Equal(-2, await saving);
+				string file = Directory.GetFiles(cloud.dir, "DemoDana_*_onl.bmf", SearchOption.AllDirectories).Single();
+
+				cloud.server = Server.Program.Start(port, cloud.dir, Cloud.users);
+				var uploading = MainThread.Run(() => new GALRALIX.DT.Lib2.UI.DTMainFrameUtils((IDSUIContext)Xamarin.Forms.Application.Current).ProcessOnlineOfflinePendingFiles());
+				await cloud.Shows("File Info");
+				cloud.app.Do("answer OK");
+				await uploading.WaitAsync(TimeSpan.FromMinutes(1));
+				Assert.True(File.Exists(file.Replace("_onl.bmf", ".bmf")));
+				Assert.Contains("<patient id=\"" + cloud.patient + "\"", cloud.Get("x_measurement.xml?"));
+			}
+			finally { belt.Leave(); }
+		}
 	}
 }
