@@ -533,7 +533,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             }
             if (patientinfo.age <= 0)
             {
-                if (patientinfo.BirthDay != null)
+                if (patientinfo.BirthDay?.DateTime > DateTime.MinValue)
                 {
                     if (measurementinfo.date == null || measurementinfo.date.Year < 2001 || measurementinfo.date.Year > 2040)
                     {
