@@ -163,9 +163,19 @@ namespace DT.Tests
 			try
 			{
 				var (cm, broker) = await Start(new DTDOCollectOptHW6C(), DTTestType.HRVStressTest);
-				await Record(cm.collect);
-				// The collector builds its signals before it starts the unit (2 s on): wait for the first package.
-				await Until(() => ((DTCollectBase2)cm.collect).Device?.DataSize > 0, 10);
+				// The unit's data reaches the collector before recording; the frame's Start (bCollect) does
+				// nothing until it has, then the collector rebuilds its signals for the recording.
+				var c = (DTCollectBase2)cm.collect;
+				await Until(() => c.DataSize > 0, 10);
+				var before = c.Device.S;
+				await MainThread.Run(async () =>
+				{
+					// the app's own resources (App.xaml) style the frame
+					Xamarin.Forms.Application.Current = new GALRALIX.DT.DTMobileApp.App();
+					using var frame = new DTFrCollectFrame { Collect = c };
+					await frame.bCollect_Click(frame, EventArgs.Empty);
+				});
+				await Until(() => c.Device.S != before, 10);
 				await Task.Delay(5000);
 				hw6.Stop();
 				var (m, read) = await Finish(cm, broker);
