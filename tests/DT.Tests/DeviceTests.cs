@@ -280,60 +280,41 @@ namespace DT.Tests
 		[Fact]
 		public async Task UnsavedRecordingIsRestoredToTheServer()
 		{
-			// The phone's view on a live page, which shows the message boxes: the restore question is answered
-			// Yes, the upload error's Retry No.
-			var app = Xamarin.Forms.Application.Current;
-			var page = new Xamarin.Forms.ContentPage { Content = (Xamarin.Forms.View)Phone(), IsPlatformEnabled = true };
-			Xamarin.Forms.Application.Current = new Xamarin.Forms.Application { MainPage = page };
-			Xamarin.Forms.MessagingCenter.Subscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(this, Xamarin.Forms.Page.AlertSignalName, (p, a) => a.SetResult(a.Message.Contains("restore")));
-			string dir = Directory.CreateTempSubdirectory("dt-restore").FullName, users = Path.Combine(dir, "users.txt");
-			File.WriteAllText(users, "ann pw 2 15=1&38=1\n");
-			var server = Server.Program.Start(0, dir, users);
-			var ctx = MivoNexContext.G();
-			ctx.SetPropString("REGKEY", "", "DBWebServer", server.Url);
-			ctx.SetPropString("ATTR", "", "CLOUD_ONLINE_MODE", "Y");
-			var belt = new HeartRateBelt("C0:11:22:33:44:04", "HRM Belt 4");
+			var belt = new HeartRateBelt("C0:11:22:33:44:06", "HRM Belt 6");
 			belt.Enter();
+			using var cloud = new Cloud();
 			try
 			{
-				// Logged in as the login page does it; a patient without a birth date.
-				ctx.SetPropString("VAL", "", "LOGIN_USERNAME", "ann");
-				ctx.SetPropString("VAL", "", "LOGIN_PASSWORD", "pw");
-				Assert.Equal(1, await GALRALIX.DT.Lib2.Utils.DTOnline.G(ctx).OnlineConnect());
-				var da = ctx.GetOnlineDataAccess();
-				long pid = (await da.AddPatient(new GALRALIX.DT.Lib2.DB.DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
-				var pi = new DTPatientInfo { fname = "Eva", lname = "Berg", DBID = pid.ToString() };
-				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 3, param = new DSHashtable { ["patientinfo"] = pi } }, DTTestType.PhysicalActivity);
+				// Dana, who has no birth date, is the workout's patient; the frame keeps the recording in its temp file.
+				var opt = new DTDOCollectOptHWBluetoothLEBelt { saveType = 3, param = new DSHashtable() };
+				opt.param["patientinfo"] = new DTPatientInfo { fname = "Dana", lname = "Demo", DBID = cloud.patient };
+				var (cm, broker) = await Start(opt, DTTestType.PhysicalActivity);
 				await Record(cm.collect);
 				await belt.Play(new[] { 800.0, 820, 790 });
 				await Task.Delay(700);
-				await broker.CollectStop();
-				await Until(() => !broker.IsCollectRuning(), 20);
 				Assert.Equal(1, await broker.SignalsDataTempSave(false));
-				Assert.Equal(1, await cm.DoCollectRealTimeFinish());
+				int port = new Uri(cloud.server.Url).Port;
+				cloud.server.Dispose();
+				var saving = cloud.Save(cm, broker);
+				await cloud.Shows("Internet Connection Error");
+				cloud.app.Do("answer OK");
+				await cloud.Shows("Retry?");
+				cloud.app.Do("answer No");
+				Assert.Equal(-2, await saving);
 
-				// The manager's steps run on the main thread, as the collect frame calls them.
-				int saved = 0, restored = 0;
-				server.Dispose();
-				await MainThread.Run(async () => saved = await cm.DoCollectSave());
-				Assert.Equal(-2, saved);
-				server = Server.Program.Start(new Uri(server.Url).Port, dir, users);
-				await MainThread.Run(async () => restored = await new DTCollectManager(Phone()).DoCollectSetUp());
+				cloud.server = Server.Program.Start(port, cloud.dir, Cloud.users);
+				int restored = 0;
+				var restoring = MainThread.Run(async () => restored = await new DTCollectManager((IDSUIContext)Xamarin.Forms.Application.Current).DoCollectSetUp());
+				await cloud.Shows("restore");
+				cloud.app.Do("answer Yes");
+				await restoring.WaitAsync(TimeSpan.FromMinutes(1));
 				Assert.Equal(-100, restored);
 				Assert.Null(await DTCollectBroker.SignalsDataTempGetList());
-				var m = Assert.Single(await da.GetMeasurements(0, 3, 0, 0, 0, pid, 0, 0, 0, 0, 0, "", null, null, 10));
-				var read = await new DTFileRead(Path.Combine(dir, "files", "m" + m.ID + "_report_file_bmf.bmf")).ReadBMF();
+				string id = System.Text.RegularExpressions.Regex.Match(cloud.Get("x_measurement.xml?"), "<measurement id=\"(\\d+)\"").Groups[1].Value;
+				var read = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
 				Assert.Equal(new[] { 819.0, 840, 809 }, Values(Channel(read, DTChCatType.RR)));
 			}
-			finally
-			{
-				belt.Leave();
-				server.Dispose();
-				ctx.SetPropString("ATTR", "", "CLOUD_ONLINE_MODE", "N");
-				Xamarin.Forms.MessagingCenter.Unsubscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.AlertArguments>(this, Xamarin.Forms.Page.AlertSignalName);
-				page.Content = null;
-				Xamarin.Forms.Application.Current = app;
-			}
+			finally { belt.Leave(); }
 		}
 
 		[Fact]
