@@ -64,11 +64,12 @@ namespace DT.Tests
 			}
 		}
 
-		// DoCollect after DoCollectInit: options, connections and collectors, then the broker started as
+		// DoCollect after DoCollectInit: options, connections, the patient and collectors, then the broker started as
 		// DTFrCollectFrameBase.OnStart does, waiting until every collector runs.
-		static async Task<(DTCollectManager cm, DTCollectBroker broker)> Start(DTDOCollectOptBase opt, DTTestType test)
+		static async Task<(DTCollectManager cm, DTCollectBroker broker)> Start(DTDOCollectOptBase opt, DTTestType test, DTPatientInfo patient = null)
 		{
 			var cm = new DTCollectManager(Phone());
+			cm.patientinfo = patient;
 			cm.test = test;
 			cm.test1 = 1;
 			cm.param = new DSHashtable();
@@ -77,6 +78,7 @@ namespace DT.Tests
 			Assert.Equal(1, await cm.SetCollectOptions());
 			Assert.Equal(1, await cm.SetCollectOptions1());
 			Assert.Equal(1, await cm.CreateConnections());
+			Assert.Equal(1, await cm.SetUpPatientProfile());
 			Assert.Equal(1, await cm.DoCollectRealTimeInit());
 			var broker = new DTCollectBroker(Phone());
 			broker.Collect = (DTCollectBase2)cm.collect;
@@ -285,14 +287,11 @@ namespace DT.Tests
 			using var cloud = new Cloud();
 			try
 			{
-				// Dana, who has no birth date, is the workout's patient; the frame keeps the recording in its temp file.
-				var opt = new DTDOCollectOptHWBluetoothLEBelt { saveType = 3, param = new DSHashtable() };
-				opt.param["patientinfo"] = new DTPatientInfo { fname = "Dana", lname = "Demo", DBID = cloud.patient };
-				var (cm, broker) = await Start(opt, DTTestType.PhysicalActivity);
+				// Dana, the patient of the home page, is the workout's patient.
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 3 }, DTTestType.PhysicalActivity, await cloud.Patient());
 				await Record(cm.collect);
 				await belt.Play(new[] { 800.0, 820, 790 });
 				await Task.Delay(700);
-				Assert.Equal(1, await broker.SignalsDataTempSave(false));
 				int port = new Uri(cloud.server.Url).Port;
 				cloud.server.Dispose();
 				var saving = cloud.Save(cm, broker);
@@ -310,7 +309,9 @@ namespace DT.Tests
 				await restoring.WaitAsync(TimeSpan.FromMinutes(1));
 				Assert.Equal(-100, restored);
 				Assert.Null(await DTCollectBroker.SignalsDataTempGetList());
-				string id = System.Text.RegularExpressions.Regex.Match(cloud.Get("x_measurement.xml?"), "<measurement id=\"(\\d+)\"").Groups[1].Value;
+				string list = cloud.Get("x_measurement.xml?");
+				string id = System.Text.RegularExpressions.Regex.Match(list, "<measurement id=\"(\\d+)\"").Groups[1].Value;
+				cloud.NamesDana(list);
 				var read = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
 				Assert.Equal(new[] { 819.0, 840, 809 }, Values(Channel(read, DTChCatType.RR)));
 			}
@@ -358,7 +359,7 @@ namespace DT.Tests
 			{
 				Phone();
 				server = Server.Program.Start(0, dir, users);
-				patient = System.Text.RegularExpressions.Regex.Match(Get("x_patient_edit.xml?d_fname=Dana&d_lname=Demo&d_sex=2"), " id=\"(\\d+)\"").Groups[1].Value;
+				patient = System.Text.RegularExpressions.Regex.Match(Get("x_patient_edit.xml?d_fname=Dana&d_lname=Demo&d_sex=2&d_birthday=1980-05-01"), " id=\"(\\d+)\"").Groups[1].Value;
 				app = new Host.Phone(Path.Combine(dir, "phone"), new Dictionary<string, string> { ["DBWebServer"] = server.Url });
 				app.Start();
 				app.Do("type E-mail demo");
@@ -370,11 +371,22 @@ namespace DT.Tests
 
 			public Task Shows(string text) => Until(() => app.Do("wait 0").Contains(text), 30);
 
-			// bOK, then DoCollectSave on the main thread with the app as the manager's screen.
+			// Dana as DTUIHelper.OpenNavItem hands the patient of the home page to the manager.
+			public async Task<DTPatientInfo> Patient() => (await MivoNexContext.G().GetOnlineDataAccess().GetPatient(0, 2, long.Parse(patient))).DoCopyTo(new DTPatientInfo());
+
+			// The measurement names Dana, and her record on the server keeps her name and birth date.
+			public void NamesDana(string measurement)
+			{
+				Assert.Contains("<patient id=\"" + patient + "\" name=\"Dana Demo\"", measurement);
+				Assert.Contains("<firstname>Dana</firstname><lastname>Demo</lastname><sex>2</sex><birthday>1980-05-01</birthday>", Get("x_patient.xml?id=" + patient));
+			}
+
+			// bOK (the frame keeps the recording in its temp file), then DoCollectSave on the main thread with the app as the manager's screen.
 			public async Task<int> Save(DTCollectManager cm, DTCollectBroker broker)
 			{
 				await broker.CollectStop();
 				await Until(() => !broker.IsCollectRuning(), 20);
+				Assert.Equal(1, await broker.SignalsDataTempSave(false));
 				Assert.Equal(1, await cm.DoCollectRealTimeFinish());
 				cm.SetDSContext((IDSUIContext)Xamarin.Forms.Application.Current);
 				int res = 0;
@@ -389,8 +401,8 @@ namespace DT.Tests
 			}
 		}
 
-		// With the cloud setting DoCollectSave saves through DTSaveOnline: the patient is picked on the Persons page, and the
-		// measurement goes to the server with its signal (in the BMF it uploads) and shows in the app's measurement list.
+		// With the cloud setting DoCollectSave saves through DTSaveOnline: the measurement goes to the server for the patient of
+		// the home page, with its signal (in the BMF it uploads), and shows in the app's measurement list.
 		[Fact]
 		public async Task BeltRecordingSavedOnline()
 		{
@@ -400,18 +412,15 @@ namespace DT.Tests
 			try
 			{
 				// saveType 3, as DoCollectInit leaves it past the gate.
-				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 3 }, DTTestType.HRVStressTest);
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 3 }, DTTestType.HRVStressTest, await cloud.Patient());
 				await Record(cm.collect);
 				double[] rr = { 812, 790, 1004, 955 };
 				await belt.Play(rr);
 				await Task.Delay(700);
-				var saving = cloud.Save(cm, broker);
-				await cloud.Shows("=== Persons");
-				cloud.app.Do("tap Dana Demo");
-				Assert.Equal(1, await saving);
+				Assert.Equal(1, await cloud.Save(cm, broker));
 
 				string id = cm.measurements[0].measurementinfo.DBID;
-				Assert.Contains("<patient id=\"" + cloud.patient + "\"", cloud.Get("x_measurement.xml?id=" + id));
+				cloud.NamesDana(cloud.Get("x_measurement.xml?id=" + id));
 				var bmf = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
 				Assert.Equal(rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray(), Values(Channel(bmf, DTChCatType.RR)));
 				Assert.Contains("- HRV Health Assessment |", cloud.app.Do("tap Measurements"));
@@ -430,9 +439,7 @@ namespace DT.Tests
 			try
 			{
 				// Dana is the patient of the recording, as the options frame hands her on; saveType 2 saves online.
-				var opt = new DTDOCollectOptHWBluetoothLEBelt { saveType = 2, param = new DSHashtable() };
-				opt.param["patientinfo"] = new DTPatientInfo { fname = "Dana", lname = "Demo", patient_code = cloud.patient };
-				var (cm, broker) = await Start(opt, DTTestType.HRVStressTest);
+				var (cm, broker) = await Start(new DTDOCollectOptHWBluetoothLEBelt { saveType = 2 }, DTTestType.HRVStressTest, new DTPatientInfo { fname = "Dana", lname = "Demo", patient_code = cloud.patient });
 				await Record(cm.collect);
 				await belt.Play(new[] { 812.0, 790, 1004 });
 				await Task.Delay(700);

@@ -4149,7 +4149,9 @@ namespace GALRALIX.DT.Lib2.UI.Collect
                         signal_key = GetSignalsDataTempKey(measurement.measurementinfo);
 
                     DTFileWrite fwrite = new DTFileWrite(await SignalsDataTempGetFile(signal_key));
-                    await fwrite.WriteBMF(measurement);
+                    // The temp file is a backup: its data are written without WriteBMF, which would
+                    // make its path the measurement's own file name.
+                    await fwrite.WriteFileData(await DTFileWrite.MeasurementToBMF(measurement));
                     return signal_key;
                 }
                 catch (Exception e)
@@ -4192,7 +4194,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
                 {
 
                     DTFileRead fread = new DTFileRead(await SignalsDataTempGetFile(signal_key));
-                    DTMeasurement measurement = await fread.ReadBMF();
+                    DTMeasurement measurement = await DTFileRead.MeasurementFromBMF(await fread.ReadFileData());
                     if (measurement == null) return null;
                     return measurement;
                 }

@@ -1996,6 +1996,10 @@ namespace GALRALIX.DT.Lib2.UI.Collect
 		//-------------------------------------------------------------------------
 		public virtual async Task<Int32> SetUpPatientProfile()
 		{
+			// The collectors take the patient of the new signals from param; the secondary
+			// devices share this param.
+			if (collectOpt.param == null) collectOpt.param = new DSHashtable();
+			collectOpt.param["patientinfo"] = patientinfo;
 			return 1;
 
 		}
