@@ -361,9 +361,12 @@ namespace DT.Tests
 				patient = System.Text.RegularExpressions.Regex.Match(Get("x_patient_edit.xml?d_fname=Dana&d_lname=Demo&d_sex=2"), " id=\"(\\d+)\"").Groups[1].Value;
 				app = new Host.Phone(Path.Combine(dir, "phone"), new Dictionary<string, string> { ["DBWebServer"] = server.Url });
 				app.Start();
+				// the welcome page shows the login page after a moment of its own
+				Assert.True(SpinWait.SpinUntil(() => app.Do("wait 0").Contains("E-mail: ["), 30000));
 				app.Do("type E-mail demo");
 				app.Do("type Password demo1234");
 				app.Do("tap Login");
+				Assert.True(SpinWait.SpinUntil(() => app.Do("wait 0").Contains("[menu]"), 30000));
 			}
 
 			public string Get(string query) => new System.Net.Http.HttpClient().GetStringAsync(server.Url + query + "&username=demo&pass=demo1234").Result;
@@ -414,7 +417,8 @@ namespace DT.Tests
 				Assert.Contains("<patient id=\"" + cloud.patient + "\"", cloud.Get("x_measurement.xml?id=" + id));
 				var bmf = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
 				Assert.Equal(rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray(), Values(Channel(bmf, DTChCatType.RR)));
-				Assert.Contains("- HRV Health Assessment |", cloud.app.Do("tap Measurements"));
+				cloud.app.Do("tap Measurements");
+				await cloud.Shows("- HRV Health Assessment |");
 			}
 			finally { belt.Leave(); }
 		}

@@ -38,9 +38,20 @@ namespace DT.Tests
 
         void LogIn(string user)
         {
+            // the welcome page shows the login page after a moment of its own
+            Shows("E-mail: [");
             phone.Do("type E-mail " + user);
             phone.Do("type Password pw");
             phone.Do("tap Login");
+            Shows("[menu]");
+        }
+
+        // The screen once it shows text: a page that waits on the server may still be filling in when the phone's main thread falls quiet.
+        string Shows(string text)
+        {
+            string screen = null;
+            Assert.True(SpinWait.SpinUntil(() => (screen = phone.Do("wait 0")).Contains(text), 30000), "the screen never showed " + text + ":\n" + screen);
+            return screen;
         }
 
         public void Dispose()
@@ -64,15 +75,20 @@ namespace DT.Tests
             LogIn("org");
             phone.Do("tap menu");
             phone.Do("tap Persons");
+            Shows("- Anna Alpha");
             phone.Do("tap Anna");
-            Assert.Contains("Weight (kg): [61]", phone.Do("tap Edit"));
+            Shows("Weight — 61kg");
+            phone.Do("tap Edit");
+            Shows("Weight (kg): [61]");
             phone.Do("type \"Weight (kg)\" 64");
             phone.Do("pick \"Birth Date\" 06/05/1990");
-            Assert.Contains("Weight — 64kg", phone.Do("tap Save"));
+            phone.Do("tap Save");
+            Shows("Weight — 64kg");
             string saved = Get("x_patient.xml?id=" + patient);
             Assert.Contains("<weight>64</weight>", saved);
             Assert.Contains("<birthday>1990-06-05</birthday>", saved);
-            Assert.Contains("=== Measurements", phone.Do("tap Measurements"));
+            phone.Do("tap Measurements");
+            Shows("=== Measurements");
         }
 
         [Fact]
@@ -85,8 +101,9 @@ namespace DT.Tests
                 var root = (DTPageBase)((NavigationPage)((FlyoutPage)Application.Current.MainPage).Detail).CurrentPage;
                 await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrAlertList), ParamsString = "OnItemSelectMode=3&PatientID=" + patient });
             });
-            Assert.Contains("- High heart rate: 128 bpm | Anna Alpha", phone.Do("wait 0"));
-            Assert.Contains("u_alert_view.dhtml?id=" + alert + "&", phone.Do("tap High heart rate"));
+            Shows("- High heart rate: 128 bpm | Anna Alpha");
+            phone.Do("tap High heart rate");
+            Shows("u_alert_view.dhtml?id=" + alert + "&");
         }
 
         [Fact]
@@ -101,7 +118,9 @@ namespace DT.Tests
             LogIn("dist");
             phone.Do("tap menu");
             phone.Do("tap Reports");
-            string screen = phone.Do("tap North");
+            Shows("North");
+            phone.Do("tap North");
+            string screen = Shows("North Pat");
             Assert.Contains("=== Measurements", screen);
             Assert.Contains("North Pat", screen);
             Assert.DoesNotContain("South Pat", screen);
@@ -115,8 +134,7 @@ namespace DT.Tests
             phone.Do("tap Logout");
             phone.Do("tap Logout");
             // the welcome page shows the login page after a moment; that logs in by itself when both fields are stored
-            string screen = phone.Do("wait 1");
-            Assert.Contains("E-mail: []", screen);
+            string screen = Shows("E-mail: []");
             Assert.Contains("Password: []", screen);
             Assert.Contains(" status=\"2\"", Get("x_user_clientdevice.xml?device_token=tok1"));
         }

@@ -12,8 +12,10 @@ namespace DT.Tests
         public void TheStartShowsTheLoginPage()
         {
             var phone = new Phone(Path.Combine(Path.GetTempPath(), "dt-start-" + Path.GetRandomFileName()), new Dictionary<string, string>());
-            string screen = phone.Start();
-            Assert.Contains("E-mail: [", screen);
+            phone.Start();
+            // the welcome page shows the login page after a moment of its own
+            string screen = null;
+            Assert.True(SpinWait.SpinUntil(() => (screen = phone.Do("wait 0")).Contains("E-mail: ["), 30000), screen);
             Assert.Contains("Password: [", screen);
             Assert.Contains("Login", screen);
             phone.Do("sleep");
