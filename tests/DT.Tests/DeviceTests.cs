@@ -362,17 +362,12 @@ namespace DT.Tests
 				patient = System.Text.RegularExpressions.Regex.Match(Get("x_patient_edit.xml?d_fname=Dana&d_lname=Demo&d_sex=2&d_birthday=1980-05-01"), " id=\"(\\d+)\"").Groups[1].Value;
 				app = new Host.Phone(Path.Combine(dir, "phone"), new Dictionary<string, string> { ["DBWebServer"] = server.Url });
 				app.Start();
-				// the welcome page shows the login page after a moment of its own
-				Assert.True(SpinWait.SpinUntil(() => app.Do("wait 0").Contains("E-mail: ["), 30000));
-				app.Do("type E-mail demo");
-				app.Do("type Password demo1234");
-				app.Do("tap Login");
-				Assert.True(SpinWait.SpinUntil(() => app.Do("wait 0").Contains("[menu]"), 30000));
+				app.LogIn("demo", "demo1234");
 			}
 
 			public string Get(string query) => new System.Net.Http.HttpClient().GetStringAsync(server.Url + query + "&username=demo&pass=demo1234").Result;
 
-			public Task Shows(string text) => Until(() => app.Do("wait 0").Contains(text), 30);
+			public Task Shows(string text) => Task.Run(() => app.Shows(text));
 
 			// Dana as DTUIHelper.OpenNavItem hands the patient of the home page to the manager.
 			public async Task<DTPatientInfo> Patient() => (await MivoNexContext.G().GetOnlineDataAccess().GetPatient(0, 2, long.Parse(patient))).DoCopyTo(new DTPatientInfo());

@@ -36,24 +36,6 @@ namespace DT.Tests
             phone.Start();
         }
 
-        void LogIn(string user)
-        {
-            // the welcome page shows the login page after a moment of its own
-            Shows("E-mail: [");
-            phone.Do("type E-mail " + user);
-            phone.Do("type Password pw");
-            phone.Do("tap Login");
-            Shows("[menu]");
-        }
-
-        // The screen once it shows text: a page that waits on the server may still be filling in when the phone's main thread falls quiet.
-        string Shows(string text)
-        {
-            string screen = null;
-            Assert.True(SpinWait.SpinUntil(() => (screen = phone.Do("wait 0")).Contains(text), 30000), "the screen never showed " + text + ":\n" + screen);
-            return screen;
-        }
-
         public void Dispose()
         {
             server.Dispose();
@@ -72,38 +54,38 @@ namespace DT.Tests
         [Fact]
         public void ProfileEditSavesTheWeightAndBirthDateAndTheDashboardOpensTheMeasurements()
         {
-            LogIn("org");
+            phone.LogIn("org", "pw");
             phone.Do("tap menu");
             phone.Do("tap Persons");
-            Shows("- Anna Alpha");
+            phone.Shows("- Anna Alpha");
             phone.Do("tap Anna");
-            Shows("Weight — 61kg");
+            phone.Shows("Weight — 61kg");
             phone.Do("tap Edit");
-            Shows("Weight (kg): [61]");
+            phone.Shows("Weight (kg): [61]");
             phone.Do("type \"Weight (kg)\" 64");
             phone.Do("pick \"Birth Date\" 06/05/1990");
             phone.Do("tap Save");
-            Shows("Weight — 64kg");
+            phone.Shows("Weight — 64kg");
             string saved = Get("x_patient.xml?id=" + patient);
             Assert.Contains("<weight>64</weight>", saved);
             Assert.Contains("<birthday>1990-06-05</birthday>", saved);
             phone.Do("tap Measurements");
-            Shows("=== Measurements");
+            phone.Shows("=== Measurements");
         }
 
         [Fact]
         public void AlertListShowsTheAlertsAndOpensOne()
         {
-            LogIn("org");
+            phone.LogIn("org", "pw");
             // no menu item or tile leads here in this product (it needs a telemonitoring or sleep client): the list is opened as its tile would
             new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(async () =>
             {
                 var root = (DTPageBase)((NavigationPage)((FlyoutPage)Application.Current.MainPage).Detail).CurrentPage;
                 await DTUIHelper.OpenNavItem(root, new DTDONavItem { NavPageClassType = typeof(DTFrAlertList), ParamsString = "OnItemSelectMode=3&PatientID=" + patient });
             });
-            Shows("- High heart rate: 128 bpm | Anna Alpha");
+            phone.Shows("- High heart rate: 128 bpm | Anna Alpha");
             phone.Do("tap High heart rate");
-            Shows("u_alert_view.dhtml?id=" + alert + "&");
+            phone.Shows("u_alert_view.dhtml?id=" + alert + "&");
         }
 
         [Fact]
@@ -115,12 +97,12 @@ namespace DT.Tests
                 string p = Id(Get("x_patient_edit.xml?d_fname=" + org + "&d_lname=Pat&d_dt_organization=" + o, "dist"));
                 Get("x_measurement_add.xml?test=3&dt_patient=" + p + "&dt_organization=" + o, "dist");
             }
-            LogIn("dist");
+            phone.LogIn("dist", "pw");
             phone.Do("tap menu");
             phone.Do("tap Reports");
-            Shows("North");
+            phone.Shows("North");
             phone.Do("tap North");
-            string screen = Shows("North Pat");
+            string screen = phone.Shows("North Pat");
             Assert.Contains("=== Measurements", screen);
             Assert.Contains("North Pat", screen);
             Assert.DoesNotContain("South Pat", screen);
@@ -129,12 +111,12 @@ namespace DT.Tests
         [Fact]
         public void LogoutDeregistersThePhoneAndForgetsTheLogin()
         {
-            LogIn("org");
+            phone.LogIn("org", "pw");
             phone.Do("tap menu");
             phone.Do("tap Logout");
             phone.Do("tap Logout");
             // the welcome page shows the login page after a moment; that logs in by itself when both fields are stored
-            string screen = Shows("E-mail: []");
+            string screen = phone.Shows("E-mail: []");
             Assert.Contains("Password: []", screen);
             Assert.Contains(" status=\"2\"", Get("x_user_clientdevice.xml?device_token=tok1"));
         }
@@ -142,7 +124,7 @@ namespace DT.Tests
         [Fact]
         public void NewPushTokenIsRegisteredAndAMessageIsNotified()
         {
-            LogIn("org");
+            phone.LogIn("org", "pw");
             var push = new DTFirebaseMessagingService();
             push.OnNewToken("tok2");
             Assert.Equal("tok2", MivoNexContext.G().GetPropString("REGKEY", "", "DEVICE_TOKEN", ""));

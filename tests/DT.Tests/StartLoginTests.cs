@@ -14,8 +14,7 @@ namespace DT.Tests
             var phone = new Phone(Path.Combine(Path.GetTempPath(), "dt-start-" + Path.GetRandomFileName()), new Dictionary<string, string>());
             phone.Start();
             // the welcome page shows the login page after a moment of its own
-            string screen = null;
-            Assert.True(SpinWait.SpinUntil(() => (screen = phone.Do("wait 0")).Contains("E-mail: ["), 30000), screen);
+            string screen = phone.Shows("E-mail: [");
             Assert.Contains("Password: [", screen);
             Assert.Contains("Login", screen);
             phone.Do("sleep");
