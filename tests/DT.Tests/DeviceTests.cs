@@ -88,11 +88,15 @@ namespace DT.Tests
 			return (cm, broker);
 		}
 
-		// bCollect: recording starts when each collector has rebuilt its signals for it.
+		// bCollect: as the frame's Start, Status 1 is set only once the collector's loop runs, which takes the status it
+		// then holds as the one to change from. The frame waits for DataSize > 0, which only the loop sets; before any
+		// data, the belt's loop stamps each device (DataDeviceLast) and the Zephyr's counts its empty reads (m).
+		// Recording starts when each collector has rebuilt its signals for it.
 		static async Task Record(params DTCollectBase[] collects)
 		{
 			foreach (DTCollectBase2 c in collects.Where(c => c != null))
 			{
+				await Until(() => c.DataSize > 0 || c.Devices?.Cast<DTHWCollectDevice>().Any(d => d.DataDeviceLast > 0 || d is DTCollectHWZephyrDevice { m: > 0 }) == true, 20);
 				var before = c.Device?.S;
 				c.Status = 1;
 				await Until(() => c.Device?.S != null && c.Device.S != before, 10);
