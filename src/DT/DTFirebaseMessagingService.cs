@@ -68,7 +68,7 @@ namespace GALRALIX.DT
         // This method is used to handle FCM messages.
         void SendNotification(string messageBody, IDictionary<string, string> data)
         {
-            var intent = new Intent();
+            var intent = new Intent(this, typeof(DTMainActivity));
             intent.AddFlags(ActivityFlags.ClearTop);
             if (data != null)
             {
