@@ -274,8 +274,8 @@ namespace GALRALIX.DT.Lib1.DO
         /// <summary>
         /// Qms_F_ and Qms_G_ values follow a pattern: the last digit encodes the action, with 1
         /// Create, 2 Approve, 3 EditAll, 4 Review, 5 ViewAll, 7 View, 8 Edit and 9 CreateActivity.
-        /// The digits before it encode the area. For example, 11301 is QMS Create and 11389 would
-        /// be ProjectTask's slot.
+        /// The digits before it encode the area. For example, 11301 is QMS Create and 11389 is
+        /// ProjectTask CreateActivity.
         /// </summary>
         Qms_F_QMS_Create = 11301,
         Qms_F_QMS_Approve = 11302,
@@ -404,7 +404,7 @@ namespace GALRALIX.DT.Lib1.DO
         Qms_F_ProjectTask_Test = 11386,
         Qms_F_ProjectTask_View = 11387,
         Qms_F_ProjectTask_Edit = 11388,
-        Qms_F_ProjectTask_CreateActivity = 11379,
+        Qms_F_ProjectTask_CreateActivity = 11389,
         Qms_F_Supplier_Create = 11391,
         Qms_F_Supplier_Approve = 11392,
         Qms_F_Supplier_EditAll = 11393,
