@@ -439,10 +439,9 @@ namespace GALRALIX.DT.Lib1.DO.Results
 
                 if(res != null)
                 {
-                    // Segment 31 is written under the Arm-Left code, the same code as segment 32,
-                    // so the body totals and the left arm share item codes. GetResultData keeps
-                    // only the later one.
-                    data = ToXMLBIASegment(testCode + "-BIA-Arm-Left", output_mode, res, step, data, patientinfo, measurementinfo, GetText("Body"), 31, 2);
+                    // Segment 31 is written under its own Body code, so the body totals and the
+                    // left arm keep separate item codes.
+                    data = ToXMLBIASegment(testCode + "-BIA-Body", output_mode, res, step, data, patientinfo, measurementinfo, GetText("Body"), 31, 2);
                     data = ToXMLBIASegment(testCode + "-BIA-Arm-Left", output_mode, res, step, data, patientinfo, measurementinfo, GetText("Arms") + ": " + GetText("Left"), 32, 2);
                     data = ToXMLBIASegment(testCode + "-BIA-Arm-Right", output_mode, res, step, data, patientinfo, measurementinfo, GetText("Arms") + ": " + GetText("Right"), 33, 2);
                     data = ToXMLBIASegment(testCode + "-BIA-Legs-Left", output_mode, res, step, data, patientinfo, measurementinfo, GetText("Legs") + ": " + GetText("Left"), 34, 2);
@@ -2599,7 +2598,7 @@ namespace GALRALIX.DT.Lib1.DO.Results
                     data = AddItem(output_mode, data, testCode, catCode + "Duration_Shortest_Time", 1, catTitle + "Duration Shortest Time", step, res.Duration_Shortest_Time.ToString(), "s");
                     data = AddItem(output_mode, data, testCode, catCode + "Duration_Average", 1, catTitle + "Duration Average", step, res.Duration_Average.ToString(), "s");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Max", 1, catTitle + "Max Level", step, res.Param_Max.ToString(), "");
-                    data = AddItem(output_mode, data, testCode, catCode + "Level_Min", 1, catTitle + "Min Level", step, res.Param_Max.ToString(), "");
+                    data = AddItem(output_mode, data, testCode, catCode + "Level_Min", 1, catTitle + "Min Level", step, res.Param_Min.ToString(), "");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Average", 1, catTitle + "Average Level", step, res.Param_Average.ToString(), "");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Total", 1, catTitle + "Total Level", step, res.Param_Total.ToString(), "");
                 }
@@ -2898,7 +2897,7 @@ namespace GALRALIX.DT.Lib1.DO.Results
                     data = AddItem(output_mode, data, testCode, catCode + "Duration_Shortest_Time", 1, catTitle + "Duration Shortest Time", step, System.Math.Round(res.Duration_Shortest_Time, 3).ToString(), "s");
                     data = AddItem(output_mode, data, testCode, catCode + "Duration_Average", 1, catTitle + "Duration Average", step, System.Math.Round(res.Duration_Average, 3).ToString(), "s");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Max", 1, catTitle + "Max Level", step, res.Param_Max.ToString(), "");
-                    data = AddItem(output_mode, data, testCode, catCode + "Level_Min", 1, catTitle + "Min Level", step, res.Param_Max.ToString(), "");
+                    data = AddItem(output_mode, data, testCode, catCode + "Level_Min", 1, catTitle + "Min Level", step, res.Param_Min.ToString(), "");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Average", 1, catTitle + "Average Level", step, res.Param_Average.ToString(), "");
                     data = AddItem(output_mode, data, testCode, catCode + "Level_Total", 1, catTitle + "Total Level", step, res.Param_Total.ToString(), "");
                 }
