@@ -48,11 +48,11 @@ public class DTDOHRVBiofeedbackResult : DTDOHRVBiofeedbackResultBase
 				{
 					if (i == 0)
 					{
-						curve += o.RelaxCurve?[i]?.RelaxIndex;
+						curve += o.RelaxCurve?[i]?.RelaxIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else
 					{
-						curve = curve + "," + o.RelaxCurve?[i]?.RelaxIndex;
+						curve = curve + "," + o.RelaxCurve?[i]?.RelaxIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 				// The item count passed is the array length, not the number of filled slots.

@@ -3264,11 +3264,11 @@ namespace GALRALIX.DT.Lib1.DO.Results
                         }
                         if (i == 0)
                         {
-                            v.Append(tmp);
+                            v.Append(tmp.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {
-                            v.Append("," + tmp.ToString());
+                            v.Append("," + tmp.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
 
@@ -3301,11 +3301,11 @@ namespace GALRALIX.DT.Lib1.DO.Results
                         }
                         if (i == 0)
                         {
-                            v.Append(tmp);
+                            v.Append(tmp.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {
-                            v.Append("," + tmp.ToString());
+                            v.Append("," + tmp.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
 
@@ -3359,11 +3359,11 @@ namespace GALRALIX.DT.Lib1.DO.Results
                     {
                         if (i == 0)
                         {
-                            v.Append(paramValue[i]);
+                            v.Append(paramValue[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {
-                            v.Append("," + paramValue[i].ToString());
+                            v.Append("," + paramValue[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
                     data = AddItem(output_mode, data, testCode, paramCode, 4, name, step, v.ToString(), paramUnits, paramComment, paramValue.Length);

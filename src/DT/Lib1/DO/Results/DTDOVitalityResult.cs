@@ -100,11 +100,11 @@ public class DTDOVitalityResult : DTDOHRVResultBase1
 				{
 					if (i == 0)
 					{
-						curve += o.training[0, i];
+						curve += o.training[0, i].ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else
 					{
-						curve = curve + "," + o.training[0, i];
+						curve = curve + "," + o.training[0, i].ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 				dssb = DTDOResultXML.AddItem(output_mode, dssb, testCode, "CURVE", 4, "FitnessCurve", step, curve ?? "", "", "", o.training.GetLength(1), null);
