@@ -63,10 +63,9 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             RScale.V = ch.VStart;
             RScale.VScale =ch.VStep;
             InvalidValue =ch.invalid_value;
-            // InvalidMax takes the channel's invalid_min and InvalidMin takes invalid_max; the
-            // names are crossed, so code reading these two properties gets the opposite bound.
-            InvalidMax = ch.invalid_min;
-            InvalidMin = ch.invalid_max;
+            // InvalidMax takes the channel's invalid_max and InvalidMin takes invalid_min.
+            InvalidMax = ch.invalid_max;
+            InvalidMin = ch.invalid_min;
             // Min and Max are stored in raw units, undoing the channel's V offset and step.
             // Example: Min 10, VStart 2, VStep 0.5 gives (10 - 2) / 0.5 = 16. A VStep of zero
             // divides by zero.
@@ -593,10 +592,10 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             RScale.V = ch.VStart;
             RScale.VScale = ch.VStep;
             InvalidValue = ch.invalid_value;
-            // As in the non-trend class, invalid_min and invalid_max land in the crossed
+            // As in the non-trend class, invalid_min and invalid_max land in the matching
             // properties.
-            InvalidMax = ch.invalid_min;
-            InvalidMin = ch.invalid_max;
+            InvalidMax = ch.invalid_max;
+            InvalidMin = ch.invalid_min;
             Min = (ch.Min - ch.VStart) / ch.VStep;
             Max = (ch.Max - ch.VStart) / ch.VStep;
             RScale.XLabel = ch.XLabel;

@@ -67,8 +67,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             RScale.VScale = ch.VStep;
 
             InvalidValue = ch.invalid_value;
-            InvalidMax = ch.invalid_min;
-            InvalidMin = ch.invalid_max;
+            InvalidMax = ch.invalid_max;
+            InvalidMin = ch.invalid_min;
 
             // Converted to raw sample units: (physical - VStart) / VStep.
             Min = (ch.Min - ch.VStart) / ch.VStep;
