@@ -68,8 +68,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             RScale.VScale = ch.VStep;
 
             InvalidValue = ch.invalid_value;
-            InvalidMax = ch.invalid_min;
-            InvalidMin = ch.invalid_max;
+            InvalidMax = ch.invalid_max;
+            InvalidMin = ch.invalid_min;
 
             // Min and Max are stored as raw sample values, not physical ones. With VStart 10,
             // VStep 0.5 and ch.Min 12, Min becomes 4. A VStep of zero gives infinity or NaN.
@@ -312,14 +312,14 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         }
 
         /// <summary>
-        /// The getter recomputes from the channel on every read, so a cached dataXSize never goes
-        /// stale. Stored 100 with dataXScale 2 gives 50.
+        /// The getter recomputes from the channel on every read while one is attached, so a cached
+        /// dataXSize never goes stale. Stored 100 with dataXScale 2 gives 50.
         /// </summary>
         public override long DataXSize
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataXSize = (long)(dataCH.GetSize(0) / dataXScale);
                 }
@@ -338,7 +338,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataYSize = dataCH.GetLength(1);
                 }

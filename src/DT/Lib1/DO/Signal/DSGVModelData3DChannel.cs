@@ -265,7 +265,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataXSize = (long)(dataCH.GetSize(0) / dataXScale);
                 }
@@ -282,7 +282,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataYSize = dataCH.GetLength(1);
                 }
@@ -302,7 +302,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataZSize = dataCH.GetLength(2);
                 }
