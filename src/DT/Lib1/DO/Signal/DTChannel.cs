@@ -1178,8 +1178,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             DTChannel channel = this;
             r += "<channel>\n";
             r += "<index>" + id + "</index>" +
-                    "<name>" + channel.name + "</name>" +
-                    "<name_code>" + channel.name_code + "</name_code>" +
+                    "<name>" + System.Security.SecurityElement.Escape(channel.name) + "</name>" +
+                    "<name_code>" + System.Security.SecurityElement.Escape(channel.name_code) + "</name_code>" +
                     "<mode>" + channel.mode + "</mode>" +
                     "<type>" + (int)channel.ch_cattype + "</type>" +
                     "<type1>" + channel.ch_type1 + "</type1>" +
@@ -1199,27 +1199,27 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                     "<group>" + channel.group + "</group>" +
                     "<XStep>" + channel.XStep + "</XStep>" +
                     "<XStart>" + channel.XStart + "</XStart>" +
-                    "<XLabel>" + channel.XLabel + "</XLabel>" +
+                    "<XLabel>" + System.Security.SecurityElement.Escape(channel.XLabel) + "</XLabel>" +
                     "<xlabel_type>" + (int)channel.xlabel_type + "</xlabel_type>" +
                     "<XSize>" + channel.XSize + "</XSize>" +
                     "<YStep>" + channel.YStep + "</YStep>" +
                     "<YStart>" + channel.YStart + "</YStart>" +
-                    "<YLabel>" + channel.YLabel + "</YLabel>" +
+                    "<YLabel>" + System.Security.SecurityElement.Escape(channel.YLabel) + "</YLabel>" +
                     "<ylabel_type>" + (int)channel.ylabel_type + "</ylabel_type>" +
                     "<YSize>" + channel.YSize + "</YSize>" +
                     "<ZStep>" + channel.ZStep + "</ZStep>" +
                     "<ZStart>" + channel.ZStart + "</ZStart>" +
-                    "<ZLabel>" + channel.ZLabel + "</ZLabel>" +
+                    "<ZLabel>" + System.Security.SecurityElement.Escape(channel.ZLabel) + "</ZLabel>" +
                     "<zlabel_type>" + (int)channel.zlabel_type + "</zlabel_type>" +
                     "<ZSize>" + channel.ZSize + "</ZSize>" +
                     "<TStep>" + channel.TStep + "</TStep>" +
                     "<TStart>" + channel.TStart + "</TStart>" +
-                    "<TLabel>" + channel.TLabel + "</TLabel>" +
+                    "<TLabel>" + System.Security.SecurityElement.Escape(channel.TLabel) + "</TLabel>" +
                     "<tlabel_type>" + (int)channel.tlabel_type + "</tlabel_type>" +
                     "<TSize>" + channel.TSize + "</TSize>" +
                     "<VStep>" + channel.VStep + "</VStep>" +
                     "<VStart>" + channel.VStart + "</VStart>" +
-                    "<VLabel>" + channel.VLabel + "</VLabel>" +
+                    "<VLabel>" + System.Security.SecurityElement.Escape(channel.VLabel) + "</VLabel>" +
                     "<vlabel_type>" + (int)channel.vlabel_type + "</vlabel_type>" +
                     "<VSize>" + channel.VSize + "</VSize>" +
                     "<Min>" + channel.Min + "</Min>" +
@@ -1240,8 +1240,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                     "<sensor_type1>" + channel.sensor_type1 + "</sensor_type1>" +
                     "<source_type>" + channel.source_type + "</source_type>" +
                     "<amplification>" + channel.amplification + "</amplification>\n";
-            // The storage writes its own XML inside the channel element. Text fields are
-            // concatenated without escaping.
+            // The storage writes its own XML inside the channel element. Name and label fields
+            // are escaped; other text fields are concatenated as they are.
             r += channel.data.ToXML();
             r += "</channel>\n";
             return (string)r;
