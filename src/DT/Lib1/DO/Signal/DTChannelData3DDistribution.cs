@@ -389,13 +389,13 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             lock (thisLock)
             {
-                // The number of rows copied is the smaller of the stored and target lengths, both
-                // counted including the offset. Rows below the offset come from the offset
+                // The number of rows copied is the smaller of the stored length including the
+                // offset and the target length. Rows below the offset come from the offset
                 // handling, the rest from the array shifted by the offset.
                 long nl = values.GetLength(0) + offset;
-                if ((a.GetLength(0) + offset) < nl)
+                if (a.GetLength(0) < nl)
                 {
-                    nl = a.GetLength(0) + offset;
+                    nl = a.GetLength(0);
                 }
 
                 long nl1 = values.GetLength(1);
@@ -463,9 +463,9 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             lock (thisLock)
             {
                 long nl = values.GetLength(0) + offset;
-                if ((a.GetLength(0) + offset) < nl)
+                if (a.GetLength(0) < nl)
                 {
-                    nl = a.GetLength(0) + offset;
+                    nl = a.GetLength(0);
                 }
 
                 long nl1 = values.GetLength(1);
@@ -537,9 +537,9 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             lock (thisLock)
             {
                 long nl = values.GetLength(0) + offset;
-                if ((a.GetLength(0) + offset) < nl)
+                if (a.GetLength(0) < nl)
                 {
-                    nl = a.GetLength(0) + offset;
+                    nl = a.GetLength(0);
                 }
 
                 long nl1 = values.GetLength(1);
@@ -1192,11 +1192,10 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         public Array CopyToArray(T[,,] a)
         {
             long nl = values.GetLength(0) + offset;
-            // The row limit is taken from the total element count of the target, not its first
-            // extent.
-            if (a.Length < nl)
+            // The row limit is taken from the first extent of the target.
+            if (a.GetLength(0) < nl)
             {
-                nl = a.Length;
+                nl = a.GetLength(0);
             }
 
             double nl1 = GetSizeY();
