@@ -101,7 +101,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 d = (ushort)(object)value;
             else if (typeof(T) == typeof(byte))
                 d = (byte)(object)value;
-            else if (typeof(T) == typeof(IDSData))
+            else if (typeof(IDSData).IsAssignableFrom(typeof(T)))
             {
                 // For boxed data samples, the numeric value comes from the wrapper's own GetValue.
                 d = ((IDSData)(object)value).GetValue();
