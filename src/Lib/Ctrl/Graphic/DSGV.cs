@@ -107,7 +107,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
             foreach (object o in list)
             {
                 if (o is IDSHashtable mh && Type.GetType(DSConvert.GetString(mh["ClassType"])) is Type t
-                    && Activator.CreateInstance(t) is DSGVModel m)
+                    && typeof(DSGVModel).IsAssignableFrom(t) && Activator.CreateInstance(t) is DSGVModel m)
                 {
                     m.FromHashtable(mh);
                     ModelList.Add(m);

@@ -669,7 +669,9 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 try
                 {
-                    p = (DTChannelDataBase)System.Activator.CreateInstance(System.Type.GetType(stype));
+                    System.Type t = System.Type.GetType(stype);
+                    if (t != null && typeof(DTChannelDataBase).IsAssignableFrom(t))
+                        p = (DTChannelDataBase)System.Activator.CreateInstance(t);
                 } catch { p = null; }
             }
             if (p != null) p.FromHashtable(ht);
