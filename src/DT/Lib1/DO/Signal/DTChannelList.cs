@@ -302,7 +302,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                     if (ch == null) continue;
                     // Indexes are scaled by the ratio of frequencies. With a first channel at 100
                     // Hz and this one at 50 Hz, f is 0.5, so sample 10 reads index 5.
-                    double f = freq / ch.frequency;
+                    double f = ch.frequency / freq;
                     for (long j = from; j < to; j++)
                     {
                         // Out-of-range and invalid samples become invalid_value, and the
@@ -345,7 +345,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 {
                     DTChannel ch = chs[i];
                     if (ch == null) continue;
-                    double f = freq / ch.frequency;
+                    double f = ch.frequency / freq;
                     for (long j = from; j < to; j++)
                     {
                         long jj = (long)(j * f);
@@ -449,7 +449,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 DTChannel ch = chs[i];
                 if (ch == null) continue;
-                double f = freq / ch.frequency;
+                double f = ch.frequency / freq;
                 long jj = (long)(at * f);
                 if (jj < 0 || jj >= ch.Size)
                 {
@@ -500,20 +500,12 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             if (ch_list_template != null)
             {
                 // A neuro channel list template produces a neuro list carrying the same
-                // ChSettings. FromChannelList receives the still-empty new list, not the
-                // template's channels.
+                // ChSettings; the template's channels are then copied into it like any other.
                 if (ch_list_template is GALRALIX.DT.Proc.Neuro.DTnChannelList && !(ret is GALRALIX.DT.Proc.Neuro.DTnChannelList))
                 {
                     //handle neurosignal case
-                    if (copy_channels)
-                    {
-                        ret = GALRALIX.DT.Proc.Neuro.DTnChannelList.FromChannelList(ret, ((GALRALIX.DT.Proc.Neuro.DTnChannelList)ch_list_template).ChSettings);
-                    }
-                    else
-                    {
-                        ret = new GALRALIX.DT.Proc.Neuro.DTnChannelList() { ChSettings = ((GALRALIX.DT.Proc.Neuro.DTnChannelList)ch_list_template).ChSettings };
-                    }
-                } else
+                    ret = new GALRALIX.DT.Proc.Neuro.DTnChannelList() { ChSettings = ((GALRALIX.DT.Proc.Neuro.DTnChannelList)ch_list_template).ChSettings };
+                }
                 if (copy_channels)
                 {
                     for (int i = 0; i < ch_list_template.Count; i++)
