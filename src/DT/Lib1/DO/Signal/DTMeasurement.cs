@@ -433,7 +433,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
 			DSStringBuilder xml = "";
 			DTMeasurement m = (DTMeasurement)this;
 			xml = xml + "<measurement>\n";
-			xml = xml + "<index>"+id.ToString()+"</index><name>"+m.name+"</name><type>"+
+			xml = xml + "<index>"+id.ToString()+"</index><name>"+System.Security.SecurityElement.Escape(m.name)+"</name><type>"+
 				m.type.ToString()+"</type><size>"+m.Size.ToString()+"</size><status>"+
 				m.status.ToString()+"</status>\n";
 			if (do_xml_info && measurementinfo != null) xml = xml + measurementinfo.ToXML(); 

@@ -385,8 +385,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
 			DSStringBuilder xml = "";
 			DTSignal sig = (DTSignal)this;
 			xml = xml + "<signal>\n";
-			// Name and other values are concatenated unescaped into the XML text.
-			xml = xml + "<index>"+id.ToString()+"</index><name>"+sig.name+"</name><type>"+
+			// The name is escaped; the other values are numbers.
+			xml = xml + "<index>"+id.ToString()+"</index><name>"+System.Security.SecurityElement.Escape(sig.name)+"</name><type>"+
 				sig.type.ToString()+"</type><size>"+sig.GetChannelCount().ToString()+"</size><status>"+
 				sig.status.ToString()+"</status>\n";
 			// Info blocks are written only when do_xml_info is true and the object exists.
