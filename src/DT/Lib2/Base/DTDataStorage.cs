@@ -39,11 +39,16 @@ namespace GALRALIX.DT.Lib2.Base
         {
             DTDataStorage dtData = new DTDataStorage(c);
 
-            // Without loadIfNotloaded data stays null; Get creates it lazily and fileName keeps
-            // its default "dt_data".
+            if (file != null)
+            {
+                dtData.fileName = file;
+            }
+
+            // Without loadIfNotloaded data stays null; Get creates it lazily and fileName is the
+            // given file or its default "dt_data".
             if (loadIfNotloaded)
             {
-                dtData.data = DSAsyncHelper.RunSyncNewThread(async () => await dtData.Load(file));
+                dtData.data = DSAsyncHelper.RunSyncNewThread(async () => await dtData.Load(dtData.fileName));
             }
 
             return dtData;
