@@ -819,10 +819,10 @@ namespace GALRALIX.DT.Lib2.Base
                     str = GetText("Respiration Leaks");
                     channel_type = 1081;
                 }
-                else if (ch_type1 == 11L || ch_type1 == 1083L)
+                else if (ch_type1 == 11L || ch_type1 == 1082L)
                 {
                     str = GetText("Tidal Volume");
-                    channel_type = 1083;
+                    channel_type = 1082;
                 }
                 else if (ch_type1 == 12L || ch_type1 == 1088L)
                 {
