@@ -439,8 +439,8 @@ namespace GALRALIX.DT.Lib2.Base
                         }
                         
                         // Loading a measurement also switches the patient to the measurement's
-                        // owner; a null patient_obj makes this cast throw.
-                        PatientObj = await GetPatientObj((long) ((DTDBMeasurement) MeasurementObj)?.patient_obj?.ID);
+                        // owner; a null patient_obj keeps the current patient.
+                        PatientObj = await GetPatientObj(((DTDBMeasurement) MeasurementObj)?.patient_obj?.ID ?? 0);
                     }
                     else
                     {
@@ -601,7 +601,7 @@ namespace GALRALIX.DT.Lib2.Base
                         
                         // Loading an alert also switches the patient to the alert's owner, which
                         // may in turn drop a measurement of another patient.
-                        PatientObj = await GetPatientObj((long) ((DTDBAlert) AlertObj)?.patient_obj?.ID);
+                        PatientObj = await GetPatientObj(((DTDBAlert) AlertObj)?.patient_obj?.ID ?? 0);
                     }
                     else
                     {
