@@ -581,7 +581,7 @@ namespace GALRALIX.DT.Lib2.Base
 						{
 							text = (user.report_advisor ?? "");
 						}
-						else if (user != null && user.organisation != "")
+						else if (user != null && user.organisation != null && user.organisation != "")
 						{
 							text = user.organisation;
 						}
@@ -725,8 +725,8 @@ namespace GALRALIX.DT.Lib2.Base
 					if (text2 == null || text2 == "")
 					{
 						// When no target directory is stored, it is derived from the assembly
-						// name. The result always ends in a backslash unless it is empty or null.
-						text2 = System.IO.Path.GetDirectoryName(typeof(DTProperties).GetTypeInfo().Assembly.FullName);
+						// location. The result always ends in a backslash unless it is empty or null.
+						text2 = System.IO.Path.GetDirectoryName(typeof(DTProperties).GetTypeInfo().Assembly.Location);
 					}
 					if (text2 != null && text2.Length > 0 && text2[text2.Length - 1] != '\\')
 					{
