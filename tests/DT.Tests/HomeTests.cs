@@ -45,6 +45,26 @@ namespace DT.Tests
         });
 
         [Fact]
+        public void HW8DataTransferTypeIsKeptAfterARestart()
+        {
+            var ctx = MivoNexContext.G();
+            string before = ctx.GetPropString("REGKEY", "", "HW_TYPE", "85");
+            try
+            {
+                ctx.Settings.SaveHardwareOptions(1, new DTDOCollectOptHW8 { DataTransferType = GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION });
+                ctx.SetSessionAttribute("DTDOCollectOpt", null);
+                ctx.Settings.Load();
+                var opt = Assert.IsType<DTDOCollectOptHW8>(ctx.GetSessionAttribute("DTDOCollectOpt"));
+                Assert.Equal(GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION, opt.DataTransferType);
+            }
+            finally
+            {
+                ctx.SetPropString("REGKEY", "", "HW_TYPE", before);
+                ctx.Settings.Load();
+            }
+        }
+
+        [Fact]
         public Task WebPageOfTheMenuIsOnTheServerOfThePreferences() => OnMain(async () =>
         {
             var ctx = MivoNexContext.G();

@@ -55,7 +55,7 @@ namespace GALRALIX.DT.Lib2.Base
             // The primary type is read from "HW_TYPE". This is the key SaveHardwareOptions(1, ...)
             // writes, because modeString "HW_" plus "TYPE" gives "HW_TYPE". If the stored value
             // does not parse, ToInt returns 0, which the check below catches.
-            GALRALIX.DT.Lib1.DO.Collect.DTHWType hwType = GetHWType(GALRALIX.Lib.Utils.DSConvert.ToInt(GetPropString("HW_TYPE", "85"), 0));
+            GALRALIX.DT.Lib1.DO.Collect.DTHWType hwType = GetHWType(GALRALIX.Lib.Utils.DSConvert.ToInt(GetPropString("HW_TYPE", "0"), 0));
 
             // This falls back to the older key "HWTYPE" when "HW_TYPE" holds no positive type.
             // Values stored before the prefixed key existed are still picked up this way.
@@ -1028,7 +1028,7 @@ namespace GALRALIX.DT.Lib2.Base
                     SetPropString(modeString + "TYPE", "43");
                     SetPropString(modeString + "DURATION", (opt.duration).ToString());
                     SetPropString(modeString + "TEST", ((int)opt.test).ToString());
-                    SetPropString(modeString + "DataTransferType", "0");
+                    SetPropString(modeString + "DataTransferType", (opt.DataTransferType).ToString());
 
                     SetPropString(modeString + "HW8_COM", ((GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptHW8)opt).commPort.ToString());
                     SetPropString(modeString + "HW8_FREQUENCY", ((GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptHW8)opt).frequency.ToString());
