@@ -85,6 +85,7 @@ namespace GALRALIX.DT.Lib2.Base
 						return -1000;
 					}
 				}
+				else measurement = null;
 				// Success needs a non-empty measurement with a non-null first signal; otherwise
 				// -4.
 				if (measurement != null && measurement.GetSize() > 0 && measurement[0] != null) {
