@@ -400,7 +400,11 @@ namespace GALRALIX.DT.Lib2.Base
                 {
                     DTChannel ch = sig.GetChannel(i) as DTChannel;
 
-                    // A channel that is not a DTChannel reaches this call as null.
+                    // A channel that is not a DTChannel is left out of the result.
+                    if (ch == null)
+                    {
+                        continue;
+                    }
                     DTChannel RR = GetRR(ch, sig.test);
 
                     dsr.AddChannel(RR, false);
