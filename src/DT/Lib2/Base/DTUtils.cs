@@ -930,7 +930,7 @@ namespace GALRALIX.DT.Lib2.Base
 
         /// <summary>
         /// Offline, the whole category list is rewritten. A new template (ID 0) gets a random ID
-        /// from 100 to 255, which is not checked against existing IDs.
+        /// from 100 to 255, stepped upward past any ID already in the list.
         /// </summary>
         public async Task<DTDBTextTemplate> TextTemplatesSave(long TemplateCatID, DTDBTextTemplate template)
         {
@@ -949,6 +949,7 @@ namespace GALRALIX.DT.Lib2.Base
                 if (template.ID == 0)
                 {
                     template.ID = DSConvert.Random(100,255);
+                    while (TextTemplateIdUsed(lst, template)) template.ID++;
                     lst.Add(template);
                 }
                 else
@@ -978,6 +979,16 @@ namespace GALRALIX.DT.Lib2.Base
 
             return template;
         }
+        private static bool TextTemplateIdUsed(IList<DTDBTextTemplate> lst, DTDBTextTemplate template)
+        {
+            for (int i = 0; i < lst.Count; i++)
+            {
+                DTDBTextTemplate t = (DTDBTextTemplate)lst[i];
+                if (t != null && t != template && t.id == template.id) return true;
+            }
+            return false;
+        }
+
         public async Task<IList<DTDBTextTemplate>> TextTemplatesList(long TemplateCatID)
         {
             DTDBDataAccess dataAccess = this.GetAppContext().GetOnlineDataAccess();
