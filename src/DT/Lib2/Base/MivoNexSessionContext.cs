@@ -776,7 +776,7 @@ namespace GALRALIX.DT.Lib2.Base
                         {
                             // count grows for each measurement that differs from the first one. A
                             // value of 1 means every context came from the same measurement.
-                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo && measurement.test != sc.Measurement.test)
+                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo)
                             {
                                 count++;
                             }
@@ -805,7 +805,7 @@ namespace GALRALIX.DT.Lib2.Base
 
                         if (sc.Measurement != null)
                         {
-                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo && measurement.test != sc.Measurement.test)
+                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo)
                             {
                                 count++;
                             }
@@ -830,7 +830,7 @@ namespace GALRALIX.DT.Lib2.Base
 
                         if (sc.Measurement != null)
                         {
-                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo && measurement.test != sc.Measurement.test)
+                            if (measurement == null || measurement != sc.Measurement && measurement.measurementinfo != sc.Measurement.measurementinfo)
                             {
                                 count++;
                             }
