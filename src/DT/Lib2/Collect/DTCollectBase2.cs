@@ -72,7 +72,7 @@ namespace GALRALIX.DT.Lib2.Collect
 		    if (Devices == null)
 		        Devices = new DTHWCollectDeviceArrayList();
 
-            if (ind == Devices.Count || Devices.Count == 0)
+            if (ind < 0 || ind == Devices.Count || Devices.Count == 0)
             {
                 Devices.Add(s);
                 ActiveDeviceCode = s.Code;
