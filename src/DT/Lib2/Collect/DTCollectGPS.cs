@@ -269,6 +269,7 @@ namespace GALRALIX.DT.Lib2.Collect
 					if (count < 15 && read_res == -1)
 					{
 						count++;
+						await DSAsyncHelper.SleepAsync(200);
 					}
 					else
 					{
