@@ -292,7 +292,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     sig.GetChannel((long)2).VStep = 1024.0 / 1024.0;
                     sig.GetChannel((long)2).Min = 0;
                     sig.GetChannel((long)2).Max = 1024;
-                    sig.GetChannel((long)2).DataType = DSDataType.UInt10;
+                    sig.GetChannel((long)2).DataType = DSDataType.UInt16;
                 }
                 else {
                     sig.GetChannel((long)2).VStep = 1024.0 / 256.0;
