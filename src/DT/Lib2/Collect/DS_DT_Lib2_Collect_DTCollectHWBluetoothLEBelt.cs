@@ -395,11 +395,11 @@ namespace GALRALIX.DT.Lib2.Collect
 
         /// <summary>
         /// Disconnect errors are swallowed so that every device is still released and marked
-        /// disconnected. Devices must not be null when this is called.
+        /// disconnected.
         /// </summary>
         public async System.Threading.Tasks.Task<int> CloseConnections()
         {
-            for (int k = 0; k < Devices.Count; k++)
+            for (int k = 0; Devices != null && k < Devices.Count; k++)
             {
                 var d = GetDevice(k);
                 if (GetDevice(k) != null && GetDevice(k).Conn!=null)

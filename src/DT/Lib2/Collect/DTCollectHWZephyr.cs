@@ -642,7 +642,7 @@ namespace GALRALIX.DT.Lib2.Collect
         /// </summary>
         public async System.Threading.Tasks.Task<int> CloseConnections()
         {
-            for(int i=0;i<Devices.Count;i++)
+            for(int i=0;Devices!=null&&i<Devices.Count;i++)
             {
                 if(GetDevice(i)!=null&&GetDevice(i).Conn!=null)
                 {
