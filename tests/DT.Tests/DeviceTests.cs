@@ -247,6 +247,25 @@ namespace DT.Tests
 			finally { hxm.Leave(); }
 		}
 
+		// Silent while recording: after 20 empty reads in a row the strap's data is lost, and the collector ends with
+		// error 107, which the manager reports as a data input error.
+		[Fact]
+		public async Task ZephyrHxMFallsSilentError107()
+		{
+			var hxm = new ZephyrHxM("00:07:80:00:00:09", "HXM012346");
+			hxm.Enter();
+			try
+			{
+				var (cm, broker) = await Start(new DTDOCollectOptHWZephyr(), DTTestType.HRVStressTest);
+				await Record(cm.collect);
+				await hxm.Play(new[] { 800, 820, 790 });
+				await Until(() => !broker.IsCollectRuning(), 30);
+				Assert.Equal(107, cm.collect.Error);
+				Assert.Equal(-107, await cm.DoCollectRealTimeFinish());
+			}
+			finally { hxm.Leave(); }
+		}
+
 		[Fact]
 		public async Task GpsPositionsOfAWorkout()
 		{

@@ -315,7 +315,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     // null as on failure.
                     var ms = ProcessSignal(GetDevice(0), GetDevice(0).S,collectOpt);
                     if (ms != null) { GetDevice(0).Signals = ms.signals; }
-                    else { if (Devices != null) { Devices.DisposeAndClear(); } Devices = null; }
+                    else { await CloseConnections(); if (Devices != null) { Devices.DisposeAndClear(); } Devices = null; }
                 }
                 OnFinishChanged(new EventArgs());
                 await CloseConnections();

@@ -624,6 +624,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                     else
                     {
+                        await CloseConnections();
                         Devices = null;
                     }
                 }

@@ -355,13 +355,9 @@ namespace GALRALIX.DT.Lib2.Collect
                                 res=ReceiveFrame(device.Conn,device.ConnDevice,ref data,ref cmd,64,timeout);
                             }
 
-                            // Every failed read only increments m. A frame that parses resets m to
-                            // 0.
+                            // A failed read increments m, and later failures mark data as lost. A
+                            // frame that parses resets m to 0.
                             if(device.m<20&&res==-1)
-                            {
-                                device.m++;
-                            }
-                            else if(res<0)
                             {
                                 device.m++;
                             }
@@ -564,11 +560,15 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                     else
                     {
+                        await CloseConnections();
                         Devices=null;
                     }
                 }
                 OnFinishChanged(EventArgs.Empty);
-                await CloseConnections();
+                if(Devices!=null)
+                {
+                    await CloseConnections();
+                }
                 return Devices;
             }
 
