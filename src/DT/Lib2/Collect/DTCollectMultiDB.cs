@@ -414,8 +414,10 @@ namespace GALRALIX.DT.Lib2.Collect
                 {
                     //start
                     DSLog.Log(DSLog.LogFilter.Low, this, "DoCollect", "2");
+                    var prev_devices = Devices;
                     Devices = new DTHWMultiDeviceArrayList();
-                    list = await RefreshDevices(hwConn, Devices, true, false);
+                    list = await RefreshDevices(hwConn, prev_devices, true, false);
+                    prev_devices?.DisposeAndClear();
                     if (list == null || list.Count <= 0)
                     {
                         DSLog.Log(DSLog.LogFilter.Low, this, "DoCollect", "3");
