@@ -343,7 +343,8 @@ namespace GALRALIX.DT.Lib2.Collect
                                                     }
                                                     device.HW.patient_obj = new_device.HW.patient_obj;
 
-                                                    new_device.HW.patient_obj.DoCopyTo(patientinfo1);
+                                                    if (new_device.HW.patient_obj != null)
+                                                        new_device.HW.patient_obj.DoCopyTo(patientinfo1);
                                                 }
 
                                                 // The patient settings string is parsed as key=value
