@@ -64,8 +64,19 @@ namespace GALRALIX.DT.Lib2.Collect
                 if (device.channels_info.channel["ecg_aVR"] != null)
                 {
                     device.channels_info.channel["ecg_aVR"].SetSizeC(device.channels_info.channel["ecg_I"].SizeC);
-                    // aVR gets no mid-scale offset, unlike the other derived leads.
-                    device.channels_info.channel["ecg_aVR"][kkIndex, 0, 0, 0] = -(device.channels_info.channel["ecg_I"][kkIndex, 0, 0, 0] + device.channels_info.channel["ecg_II"][kkIndex, 0, 0, 0]) / 2;
+                    int pow = 0;
+                    if (device.channels_info.channel["ecg_aVR"].data_type == DSDataType.Byte)
+                        pow = 256;
+                    if (device.channels_info.channel["ecg_aVR"].data_type == DSDataType.UInt10)
+                        pow = 1024;
+                    if (device.channels_info.channel["ecg_aVR"].data_type == DSDataType.UInt12)
+                        pow = 4096;
+                    if (device.channels_info.channel["ecg_aVR"].data_type == DSDataType.UInt16)
+                        pow = 65536;
+                    if (device.channels_info.channel["ecg_aVR"].data_type == DSDataType.UInt24 || device.channels_info.channel["ecg_aVR"].data_type == DSDataType.Int32)
+                        pow = 16777216;
+                    // aVR is the negated mean of I and II; adding the full scale re-centres it at mid-range.
+                    device.channels_info.channel["ecg_aVR"][kkIndex, 0, 0, 0] = pow - (device.channels_info.channel["ecg_I"][kkIndex, 0, 0, 0] + device.channels_info.channel["ecg_II"][kkIndex, 0, 0, 0]) / 2;
                 }
                 if (device.channels_info.channel["ecg_aVL"] != null)
                 {
@@ -212,10 +223,8 @@ namespace GALRALIX.DT.Lib2.Collect
                     // channels × 2 bits = 24 bits → 24/8+1 = 4, then minus 1 = 3 bytes; 5 channels
                     // × 1 bit → 5/8+1 = 1 byte.
                     res = ((cg.nb_channels * csize) / 8) + 1;
-                    // This list covers only 8, 16, 24, 32 and 64 bits. Other multiples of 8 (40,
-                    // 48, 56) keep the extra byte, so the header length comes out one byte longer
-                    // for them.
-                    if ((cg.nb_channels * csize) == 8 || (cg.nb_channels * csize) == 16 || (cg.nb_channels * csize) == 24 || (cg.nb_channels * csize) == 32 || (cg.nb_channels * csize) == 64)
+                    // Any exact multiple of 8 bits drops the extra byte.
+                    if ((cg.nb_channels * csize) % 8 == 0)
                         res--;
                     if (data.Count >= res && (signal.Size >= cg.nb_channels))
                     {

@@ -532,10 +532,10 @@ namespace GALRALIX.DT.Lib2.Collect
                 // for types 4 and 5), rounded up to whole bytes. For example, 5 channels at 1 bit
                 // gives 5/8+1 = 1 byte, and 7 channels at 2 bits gives 14/8+1 = 2 bytes.
                 header_size = (cg_nbChannels * headerb / 8) + 1;
-                // When the bit count is an exact multiple of 8 from this list, the +1 above would
+                // When the bit count is an exact multiple of 8, the +1 above would
                 // add a spare byte, so it is taken back. For example, 8 channels at 1 bit gives
                 // 8/8+1-1 = 1 byte, and 16 bits gives 2 bytes.
-                if (cg_nbChannels * headerb == 8 || cg_nbChannels * headerb == 16 || cg_nbChannels * headerb == 24 || cg_nbChannels * headerb == 32 || cg_nbChannels * headerb == 64) header_size--;
+                if ((cg_nbChannels * headerb) % 8 == 0) header_size--;
             }
             // Every size set above counts payload only. The header is added here, so the
             // records-per-packet step below must subtract it again.
