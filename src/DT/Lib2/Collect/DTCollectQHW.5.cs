@@ -423,8 +423,8 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
             }
 
-            // An ID of -1 marks a group as unused. Groups 1 to 3 become active, with ID 1, only
-            // when their channel count is above zero. Every step below skips a group whose ID is
+            // An ID of -1 marks a group as unused. Groups 1 to 3 become active, each with its own
+            // number as ID, only when their channel count is above zero. Every step below skips a group whose ID is
             // below zero.
             device.cg1.channelgroup_id = -1;
             device.cg1.frequency = 0;
@@ -486,7 +486,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 device.cg2.package_type = package_type;
                 device.cg2.records_per_package = records_per_pck;
                 device.cg2.record_size = record_size;
-                device.cg2.channelgroup_id = 1;
+                device.cg2.channelgroup_id = 2;
             }
 
             device.cg3.channelgroup_id = -1;
@@ -519,7 +519,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 device.cg3.records_per_package = records_per_pck;
                 device.cg3.record_size = record_size;
 
-                device.cg3.channelgroup_id = 1;
+                device.cg3.channelgroup_id = 3;
 
             }
 
