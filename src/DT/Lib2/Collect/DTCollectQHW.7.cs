@@ -645,9 +645,9 @@ namespace GALRALIX.DT.Lib2.Collect
                         }
                         ch.param += "LPFilter=" + collectOpt.PPG_LPF.ToString() + "&HPFilter=" + collectOpt.PPG_HPF.ToString() + "&NotchFilter=" + collectOpt.PowerFilter.ToString();
 
-                        ch.filters_low_pass = collectOpt.PPG_LPF;
-                        ch.filters_high_pass = collectOpt.PPG_HPF;
-                        ch.filters_notch = collectOpt.PowerFilter;
+                        ch.filters_low_pass = DTQHWProtocol.GetPPG_LPF(collectOpt.PPG_LPF);
+                        ch.filters_high_pass = DTQHWProtocol.GetPPG_HPF(collectOpt.PPG_HPF);
+                        ch.filters_notch = DTQHWProtocol.GetPowerFilter(collectOpt.PowerFilter);
                     }
 
                     ch = AddChannel(ch, "pl_2", sig, ht_channels_info, group);
@@ -689,9 +689,9 @@ namespace GALRALIX.DT.Lib2.Collect
                         }
                         ch.param += "LPFilter=" + collectOpt.PPG_LPF.ToString() + "&HPFilter=" + collectOpt.PPG_HPF.ToString() + "&NotchFilter=" + collectOpt.PowerFilter.ToString();
 
-                        ch.filters_low_pass = collectOpt.PPG_LPF;
-                        ch.filters_high_pass = collectOpt.PPG_HPF;
-                        ch.filters_notch = collectOpt.PowerFilter;
+                        ch.filters_low_pass = DTQHWProtocol.GetPPG_LPF(collectOpt.PPG_LPF);
+                        ch.filters_high_pass = DTQHWProtocol.GetPPG_HPF(collectOpt.PPG_HPF);
+                        ch.filters_notch = DTQHWProtocol.GetPowerFilter(collectOpt.PowerFilter);
                     }
 
                     ch = AddChannel(ch, "pl_3", sig, ht_channels_info, group);
