@@ -421,10 +421,10 @@ namespace GALRALIX.DT.Lib2.Collect
                                                 // When packets were skipped, kksize is advanced by
                                                 // the missing records so later samples land at their
                                                 // true positions; e.g. last id 10, new id 13, 8
-                                                // records per package gives kksize += 24.
+                                                // records per package gives kksize += 16.
                                                 if (CorrectIfMissedPckNumber && cg.pk_number > 0 && pck_id - cg.pk_number > 1)
                                                 {
-                                                    long mis = pck_id - cg.pk_number;
+                                                    long mis = pck_id - cg.pk_number - 1;
                                                     device.kksize = device.kksize + mis * cg.records_per_package;
                                                 }
                                                 DecodePackade(data, device, device.S, ref device.kksize, (byte)channelgroup_index, cg, pck_id, force_response_off);
