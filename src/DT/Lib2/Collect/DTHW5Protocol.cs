@@ -128,10 +128,11 @@ namespace GALRALIX.DT.Lib2.Collect {
             frame.cmd = (byte)cmd;
             byte xor = hwD.data[frame.frameSize + 1];
             ulong sum = 0;
-            // The sum is computed over the payload, but it is not compared with the received
-            // checksum byte, so a mismatch still returns the frame.
+            // The sum is computed over the payload and compared with the received checksum byte;
+            // a mismatch returns null.
             for (int i = 1; i < frame.frameSize + 1; i++) sum += hwD.data[i];
             sum = sum & 0xff;
+            if ((byte)sum != xor) return null;
             //-----
             DTHWData hwD2 = new DTHWData();
             hwD2.size = (uint)hwD.size - 2;
@@ -182,6 +183,7 @@ namespace GALRALIX.DT.Lib2.Collect {
             ulong sum = 0;
             for (int i = 1; i < frame.frameSize + 1; i++) sum += hwD.data[i];
             sum = sum & 0xff;
+            if ((byte)sum != xor) return null;
             //-----
             DTHWData hwD2 = new DTHWData();
             hwD2.size = (uint)hwD.size - 2;
