@@ -84,6 +84,8 @@ namespace Android.Bluetooth
 
 		public bool StartDiscovery() { return IsEnabled; }
 
+		public bool CancelDiscovery() { return IsEnabled; }
+
 		public BluetoothDevice GetRemoteDevice(string address)
 		{
 			return InRange().FirstOrDefault(d => string.Equals(d.Address, address, StringComparison.OrdinalIgnoreCase))

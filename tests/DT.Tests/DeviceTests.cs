@@ -266,6 +266,32 @@ namespace DT.Tests
 			finally { hxm.Leave(); }
 		}
 
+		// A link closed by CloseConnection keeps the device's address; reconnecting opens that device again, not
+		// another paired one.
+		[Fact]
+		public async Task BluetoothReconnectOpensTheSameDevice()
+		{
+			var first = new ZephyrHxM("00:07:80:00:00:0A", "HXM000010");
+			var second = new ZephyrHxM("00:07:80:00:00:0B", "HXM000011");
+			first.Enter();
+			second.Enter();
+			try
+			{
+				var conn = new DTHWBluetoothRFConnect();
+				var d = (DTHWBTDevice)await conn.Connect("HXM000010");
+				d.CloseConnection();
+				Assert.Equal(1, await conn.ReconnectDevice(d));
+				Assert.Equal(first.Device.Address, d.Code);
+				Assert.True(first.IsLinked);
+				Assert.False(second.IsLinked);
+			}
+			finally
+			{
+				first.Leave();
+				second.Leave();
+			}
+		}
+
 		[Fact]
 		public async Task GpsPositionsOfAWorkout()
 		{

@@ -258,6 +258,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
             try
             {
+                (adapter ?? BluetoothAdapter.DefaultAdapter)?.CancelDiscovery();
                 device.mmSocket.Connect();
                 device.inStream = device.mmSocket.InputStream;
                 device.outStream = device.mmSocket.OutputStream;
@@ -310,10 +311,23 @@ namespace GALRALIX.DT.Lib2.Collect
                     //如果连接没有建连，那么手动建连
                     if (device.Device == null)
                     {
-                        // An empty name matches any bonded device, so the last one enumerated is
-                        // taken.
-                        string pin = "";
-                        BluetoothDevice dv = await GetConnect(pin);
+                        BluetoothDevice dv = null;
+                        if (!string.IsNullOrEmpty(device.Code))
+                        {
+                            // A stored address is looked up directly.
+                            BluetoothAdapter adap = adapter ?? BluetoothAdapter.DefaultAdapter;
+                            if (adap != null)
+                            {
+                                dv = adap.GetRemoteDevice(device.Code);
+                            }
+                        }
+                        else
+                        {
+                            // An empty name matches any bonded device, so the last one enumerated is
+                            // taken.
+                            string pin = "";
+                            dv = await GetConnect(pin);
+                        }
                         if (dv != null)
                         {
                             device.Device = dv;
