@@ -98,7 +98,7 @@ namespace GALRALIX.DT.Lib2.Collect {
 			// Values below 1 return at once without sleeping.
 			if(milliseconds < 1)
 				return 1;
-			System.Threading.Thread.Sleep(milliseconds);
+			await Task.Delay(milliseconds);
 			return 1;
 		}
 		public static int
