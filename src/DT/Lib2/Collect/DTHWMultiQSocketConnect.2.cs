@@ -528,6 +528,7 @@ namespace GALRALIX.DT.Lib2.Collect
 			while (device.IsConnectionLocked > 0) await DSAsyncHelper.SleepAsync(100);
 			device.IsConnectionLocked++;
 
+			try
 			{
 				if (device.Conn == null)
 				{
@@ -614,6 +615,12 @@ namespace GALRALIX.DT.Lib2.Collect
 
 					}
 				}
+			}
+			catch
+			{
+				device.IsConnectionLocked--;
+				_locker.Release();
+				throw;
 			}
 
 			device.IsConnectionLocked--;
@@ -782,13 +789,22 @@ namespace GALRALIX.DT.Lib2.Collect
 			while (device.IsConnectionLocked > 0) await DSAsyncHelper.SleepAsync(100);
 			device.IsConnectionLocked++;
 
-			if (device.Conn != null)
+			try
 			{
-				//USE or ONLY DISCONNECT THE COMMAND CHANNEL
-				await device.Conn.Disconnect();
-				await device.Conn.UnInitialize();
-                device.Conn = null;
-                device.ConnDevice = null;
+				if (device.Conn != null)
+				{
+					//USE or ONLY DISCONNECT THE COMMAND CHANNEL
+					await device.Conn.Disconnect();
+					await device.Conn.UnInitialize();
+					device.Conn = null;
+					device.ConnDevice = null;
+				}
+			}
+			catch
+			{
+				device.IsConnectionLocked--;
+				_locker.Release();
+				throw;
 			}
 
 			device.qhwSocket = null;
