@@ -169,12 +169,9 @@ namespace GALRALIX.DT.Lib2.Collect
                     // Two bits per channel. For example 10 channels give 20/8+1 = 3, and 16
                     // channels give 32/8+1-1 = 4.
                     groupSignalStatusSize = channelsCount * 2 / 8 + 1;
-                    switch (channelsCount)
+                    switch (channelsCount % 4)
                     {
-                        case 16:
-                        case 32:
-                        case 48:
-                        case 64:
+                        case 0:
                             groupSignalStatusSize--;
                             break;
 
@@ -311,15 +308,16 @@ namespace GALRALIX.DT.Lib2.Collect
                     // channels at 2 bits give 20/8+1 = 3 bytes, while 16 channels at 1 bit give
                     // 16/8+1-1 = 2 bytes.
                     status_count = channelsCount * bitsSize / 8 + 1;
-                    // The decrement covers only the listed exact multiples of 8. A product of 40,
-                    // 48 or 56 keeps the extra byte here, unlike the size computed for the
-                    // mismatched-size case above.
+                    // The decrement covers only the listed exact multiples of 8.
                     switch (channelsCount * bitsSize)
                     {
                         case 8:
                         case 16:
                         case 24:
                         case 32:
+                        case 40:
+                        case 48:
+                        case 56:
                         case 64:
                             status_count--;
                             break;
