@@ -1288,7 +1288,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
             // For each slot of the step, every channel in groups below 10 or in groups 20 and 21
             // is grown to that slot's length at its own rate.
-            for (int i = 0; i < arrDataSize; i = i + stepDecode)
+            for (int i = (int)((arrDataSize - 1) % stepDecode); i < arrDataSize; i = i + stepDecode)
             {
                 for (int ch_i = 0; ch_i < sig.Size; ch_i++)
                 {
