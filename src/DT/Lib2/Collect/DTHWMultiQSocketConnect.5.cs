@@ -375,8 +375,8 @@ namespace GALRALIX.DT.Lib2.Collect
         }
 
         /// <summary>
-        /// Moves the pending alarms into alerts, leaving out any already there by the same DBID or
-        /// by the same Date, ChannelType and AlertSetting. The pending list is detached first, so
+        /// Moves the pending alarms into alerts, leaving out any already there by the same DBID and
+        /// Date or by the same Date, ChannelType and AlertSetting. The pending list is detached first, so
         /// each alarm is offered only once, even when -2 is returned. Returns the number added,
         /// with the last one added and its date as outputs.
         /// </summary>
@@ -397,7 +397,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 int found = 0;
                 for (int j = 0; j < alerts.Count; j++)
                 {
-                    if (alerts[j] != null && alerts[j] != null && alerts[j].DBID == item.DBID)
+                    if (alerts[j] != null && alerts[j] != null && alerts[j].DBID == item.DBID && alerts[j].Date == item.Date)
                     {
                         found++;
                         break;
