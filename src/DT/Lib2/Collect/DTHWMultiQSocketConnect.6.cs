@@ -178,10 +178,9 @@ namespace GALRALIX.DT.Lib2.Collect
                 device.channels_info.Clear();
             }
 
-            // The main channel is validated whenever c is 0 or more, but the other channels only
-            // when they are above 0. Either way, both bounds are inclusive, so 0.0001 and 10000
-            // themselves pass.
-            if (cs.c >= 0)
+            // Each channel is validated only when its setting is above 0. Both bounds are
+            // inclusive, so 0.0001 and 10000 themselves pass.
+            if (cs.c > 0)
             {
                 if (cs.f < 0.0001 || cs.f > 10000) return null;
             }
@@ -555,7 +554,7 @@ namespace GALRALIX.DT.Lib2.Collect
             }
             #endregion
             #region Pleath
-            if (collectOpt.chPPG > 0)
+            if (collectOpt == null || collectOpt.chPPG > 0)
             {
                 if (IsDeviceSetting(device, "chPPG"))
                 {
@@ -647,7 +646,7 @@ namespace GALRALIX.DT.Lib2.Collect
             // Fixed at 1, so the EMG type lookup never depends on the device or the options.
             int ms2 = 1;
             #region EEG
-            if (collectOpt.chEEG > 0)
+            if (collectOpt == null || collectOpt.chEEG > 0)
             {
                 if (IsDeviceSetting(device, "chEEG"))
                 {
@@ -817,7 +816,7 @@ namespace GALRALIX.DT.Lib2.Collect
             }
             #endregion
             #region EMG
-            if (collectOpt.chEMG > 0)
+            if (collectOpt == null || collectOpt.chEMG > 0)
             {
                 if (IsDeviceSetting(device, "chEMG"))
                 {

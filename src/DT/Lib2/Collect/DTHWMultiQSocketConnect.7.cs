@@ -41,7 +41,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 if (collectOpt != null)
                     hwType = collectOpt.DeviceType;
 
-                if (collectOpt.chResp > 0 && IsDeviceSetting(device, "chResp"))
+                if ((collectOpt == null || collectOpt.chResp > 0) && IsDeviceSetting(device, "chResp"))
                 {
                     int[] channel_respContainer = { 25, 26, 27, 28, 29, 30, 114, 115, 116, 117, 96 };
                     int[] channel_frontRespContainer = { 25, 26, 27, 28, 29, 30, 114, 115, 116, 117 };
@@ -249,7 +249,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //Heart Rate
-                if (collectOpt.chHRCalc > 0 && IsDeviceSetting(device, "chHRCalc") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chHRCalc > 0) && IsDeviceSetting(device, "chHRCalc") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
 
                     int[] channel_HR = { 35, 36, 37 };
@@ -299,7 +299,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //SPO2
-                if (collectOpt.chSPO2 > 0 && IsDeviceSetting(device, "chSPO2"))
+                if ((collectOpt == null || collectOpt.chSPO2 > 0) && IsDeviceSetting(device, "chSPO2"))
                 {
                     int[] channel_SPO2 = { 35, 36, 37, 48, 50 };
                     if (cs.IsCh(channel_SPO2))
@@ -349,7 +349,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //Skin Temperature
-                if (collectOpt.chTemperature > 0 && IsDeviceSetting(device, "chTemperature") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chTemperature > 0) && IsDeviceSetting(device, "chTemperature") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_Temperature = { 35, 36, 37 };
                     if (cs.IsCh(channel_Temperature))
@@ -397,7 +397,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //Battery
-                if (collectOpt.chBattery > 0 && IsDeviceSetting(device, "chBattery") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chBattery > 0) && IsDeviceSetting(device, "chBattery") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_Battery = { 35, 36, 37 };
                     if (cs.IsCh(channel_Battery))
@@ -471,7 +471,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //Body_position
-                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chSleep > 0) && IsDeviceSetting(device, "chSleep") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_Sleep = { 37 };
 
@@ -511,7 +511,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //Accelerometer
-                if (collectOpt.chAccelerometer > 0 && IsDeviceSetting(device, "chAccelerometer") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chAccelerometer > 0) && IsDeviceSetting(device, "chAccelerometer") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_Accelerometer = { 36 };
 
@@ -548,7 +548,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //GPS Longitude
-                if (collectOpt.chGPS > 0 && IsDeviceSetting(device, "chGPS") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chGPS > 0) && IsDeviceSetting(device, "chGPS") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_GPS = { 36 };
 
@@ -584,7 +584,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //GPS Latitude
-                if (collectOpt.chGPS > 0 && IsDeviceSetting(device, "chGPS") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chGPS > 0) && IsDeviceSetting(device, "chGPS") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     int[] channel_GPS = { 36 };
 
@@ -619,7 +619,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
                 // Effort belts depend on the chSleep setting and run only in VitalSign or Sleep
                 // tests, not on the telemonitoring check.
-                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep"))
+                if ((collectOpt == null || collectOpt.chSleep > 0) && IsDeviceSetting(device, "chSleep"))
                 {
                     if (test == DTTestType.VitalSign || test == DTTestType.Sleep)
                     {
@@ -648,7 +648,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep"))
+                if ((collectOpt == null || collectOpt.chSleep > 0) && IsDeviceSetting(device, "chSleep"))
                 {
                     if (test == DTTestType.VitalSign || test == DTTestType.Sleep)
                     {

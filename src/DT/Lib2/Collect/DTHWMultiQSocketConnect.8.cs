@@ -33,7 +33,7 @@ namespace GALRALIX.DT.Lib2.Collect
             if (device != null)
             {
 
-                if (collectOpt.chECGEvents > 0 && IsDeviceSetting(device, "chECGEvents") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chECGEvents > 0) && IsDeviceSetting(device, "chECGEvents") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     if (channels?["ecg"] != null)
                     {
@@ -64,7 +64,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chEEG > 0 && IsDeviceSetting(device, "chEEG") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chEEG > 0) && IsDeviceSetting(device, "chEEG") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     if (channels?["eeg"] != null)
                     {
@@ -93,7 +93,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chSleep > 0 && IsDeviceSetting(device, "chSleep") && test == Lib1.DO.DTTestType.Sleep)
+                if ((collectOpt == null || collectOpt.chSleep > 0) && IsDeviceSetting(device, "chSleep") && test == Lib1.DO.DTTestType.Sleep)
                 {
                     if (channels?["respiration"] != null)
                     {
@@ -168,7 +168,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chEWS > 0 && IsDeviceSetting(device, "chEWS") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chEWS > 0) && IsDeviceSetting(device, "chEWS") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     DTChannel chE1 = new DTChannel
                     {
@@ -195,7 +195,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
 
                 //ICG ch
-                if (collectOpt.chCoSv > 0 && IsDeviceSetting(device, "chCoSv") && cs.IsCh(25, 26, 27, 28, 29, 30, 96) && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chCoSv > 0) && IsDeviceSetting(device, "chCoSv") && cs.IsCh(25, 26, 27, 28, 29, 30, 96) && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     if (channels?["respiration_impedance"] != null)
                     {
@@ -325,7 +325,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
                 // The flag must equal exactly 19. Other positive values do not enable the
                 // calculated blood pressure, unlike the "> 0" checks used for the other features.
-                if (collectOpt.chBP == 19 && IsDeviceSetting(device, "chBP") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chBP == 19) && IsDeviceSetting(device, "chBP") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     if (channels?["pl"] != null)
                     {
@@ -376,7 +376,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
 
-                if (collectOpt.chResp > 0 && IsDeviceSetting(device, "chResp") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chResp > 0) && IsDeviceSetting(device, "chResp") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     //add respiration_calcimp
                     if (!cs.IsCh(25, 26, 27, 28, 29, 30, 96, 114, 115, 116, 117))
@@ -447,7 +447,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
                 // HRV channels need no source check here. They are added whenever the gates pass,
                 // even when no ECG channel exists.
-                if (collectOpt.chHRV > 0 && IsDeviceSetting(device, "chHRV") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chHRV > 0) && IsDeviceSetting(device, "chHRV") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     //hrv
                     DTChannel chE1 = new DTChannel();
@@ -597,7 +597,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     chE1 = AddChannel(chE1, "hrv_relax", sig, channels, replaceIfExist);
                 }
 
-                if (collectOpt.chQRS > 0 && IsDeviceSetting(device, "chQRS") && DTQHWChannelTools.IsTelemonitoringTest(test))
+                if ((collectOpt == null || collectOpt.chQRS > 0) && IsDeviceSetting(device, "chQRS") && DTQHWChannelTools.IsTelemonitoringTest(test))
                 {
                     if (channels?["ecg"] != null)
                     {
