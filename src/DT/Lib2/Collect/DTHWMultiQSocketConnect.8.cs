@@ -344,10 +344,11 @@ namespace GALRALIX.DT.Lib2.Collect
                                    0, 30, 250, 0, 1, 1);
                             chE1.ch_cattype = DTChCatType.BloodPressure;
                             chE1.zoom_min = 50.0;
-                            // If no bp_sys channel exists yet, the calculated channel acts as
-                            // systolic. Otherwise it is typed as diastolic. This check must run
-                            // before the registration below, which fills bp_sys.
-                            if (channels?["bp_sys"] == null)
+                            // If no bp_sys channel exists yet, or bp_sys is already the calculated
+                            // systolic channel, the calculated channel acts as systolic. Otherwise
+                            // it is typed as diastolic. This check must run before the
+                            // registration below, which fills bp_sys.
+                            if (channels?["bp_sys"] == null || (channels["bp_sys"] as DTChannel)?.ch_type1 == (int)DTQHWBPChTypes_2.BPSys_Calc)
                                 chE1.ch_type1 = (int)DTQHWBPChTypes_2.BPSys_Calc;
                             else
                                 chE1.ch_type1 = (int)DTQHWBPChTypes_2.BPDia_Calc;
