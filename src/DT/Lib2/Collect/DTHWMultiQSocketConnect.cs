@@ -176,16 +176,28 @@ namespace GALRALIX.DT.Lib2.Collect
 			// The semaphore serializes senders on this connector, and the busy wait below also
 			// waits for any other holder of the device's connection lock before writing.
 			await _locker.WaitAsync();
-			while (device.IsConnectionLocked > 0)
+			try
 			{
-				await DSAsyncHelper.SleepAsync(100);
+				while (device.IsConnectionLocked > 0)
+				{
+					await DSAsyncHelper.SleepAsync(100);
+				}
+				device.IsConnectionLocked++;
+				// If this call throws, the device lock counter and the semaphore are still released
+				// before the exception propagates.
+				try
+				{
+					await device.qhwSocket.cmSetSensorValue(1, 49, bdata);
+				}
+				finally
+				{
+					device.IsConnectionLocked--;
+				}
 			}
-			device.IsConnectionLocked++;
-			// If this call throws, neither the device lock counter nor the semaphore is released,
-			// and later sends on this connector will block.
-			await device.qhwSocket.cmSetSensorValue(1, 49, bdata);
-			device.IsConnectionLocked--;
-			_locker.Release();
+			finally
+			{
+				_locker.Release();
+			}
 
 			return 1;
 		}
