@@ -69,11 +69,13 @@ namespace GALRALIX.DT.Lib2.Collect
         {
             // Queues are cleared before being dropped; whoever shares the same queue instances
             // sees them emptied.
+            lock (write_locker)
             if (write_queue != null)
             {
                 write_queue.Clear();
                 write_queue = null;
             }
+            lock (read_locker)
             if (read_queue != null)
             {
                 read_queue.Clear();
