@@ -104,8 +104,8 @@ namespace GALRALIX.DT.Lib2.Collect
 
         /// <summary>
         /// A NetworkStream cannot report its length, so it gives only 1 (data waiting) or -1
-        /// (none); other streams give the unread byte count, e.g. Length 100 at Position 40 gives
-        /// 60.
+        /// (none); other non-seekable streams give 1; seekable streams give the unread byte count,
+        /// e.g. Length 100 at Position 40 gives 60.
         /// </summary>
         public virtual int GetAvailableBytesToRead()
         {
@@ -115,6 +115,8 @@ namespace GALRALIX.DT.Lib2.Collect
                     return -1;
                 return 1;
             }
+            if (InStream != null && !InStream.CanSeek)
+                return 1;
             if (InStream != null)
                 return (int)(InStream.Length - InStream.Position);
             return -1;
