@@ -44,13 +44,15 @@ namespace GALRALIX.DT.Lib2.Collect
 				if ((DTHWMultiQSocketConnect.ClientAddr ?? "") == "")
 					DTHWMultiQSocketConnect.ClientAddr = DSConvert.Random(0, 10).ToString() + DSConvert.Random(0, 10).ToString() + DSConvert.Random(0, 10).ToString() + DSConvert.Random(0, 10).ToString();
 
-				string Pass = "";
+				string Pass = device.SecurityKey ?? "";
 				// The key is padded or cut to exactly six characters because the device echoes a
 				// fixed six-byte field compared with it.
 				if (Pass.Length > 6)
 					Pass = Pass.Substring(0, 6);
 				else if (Pass == "")
 					Pass = "      ";
+				else if (Pass.Length == 1)
+					Pass += "     ";
 				else if (Pass.Length == 2)
 					Pass += "    ";
 				else if (Pass.Length == 3)
