@@ -47,6 +47,23 @@ namespace DT.Tests
             Assert.Equal(-6, qhw.cmReceiveFrame1(decoded).ret);
         }
 
+        [Fact]
+        public void QhwChannelRecordsReadBackWhatWasWritten()
+        {
+            var a = new DTQHWChannel { name = "ecg_lead_II", VLabel = "mV", XLabel = "s", YLabel = "", ZLabel = "", TLabel = "", VStart = -5, VStep = 0.5, Max = 40 };
+            var b = new DTQHWChannel { name = "pl", VLabel = "%", YLabel = "", ZLabel = "", TLabel = "", VStep = 2, Max = 100 };
+            // Two records one after the other, as a channel group's metadata carries them.
+            var buffer = new List<byte>(a.GetData());
+            buffer.AddRange(b.GetData());
+
+            var a1 = new DTQHWChannel();
+            var b1 = new DTQHWChannel();
+            a1.SetData(buffer, 0);
+            b1.SetData(buffer, DTQHWProtocol.ToUInt16(buffer, 0));
+            Assert.Equal(("ecg_lead_II", "mV", -5.0, 0.5, 40.0), (a1.name, a1.VLabel, a1.VStart, a1.VStep, a1.Max));
+            Assert.Equal(("pl", "%", 2.0, 100.0), (b1.name, b1.VLabel, b1.VStep, b1.Max));
+        }
+
         static DTCollectHWBluetoothLEBeltDevice NewBelt(out DTCollectHWBluetoothLEBelt belt)
         {
             belt = new DTCollectHWBluetoothLEBelt(null);

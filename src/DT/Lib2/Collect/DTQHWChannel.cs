@@ -55,7 +55,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
             // Returns -1 for a null or short buffer. Otherwise it returns the position just after
             // the last field read, so a caller can chain records in one buffer.
-            if(bdata1 == null || bdata1.Count<45)
+            if(bdata1 == null || bdata1.Count<45 || bdata1.Count < offset + 3)
             {
                 return -1;
             }
@@ -78,6 +78,10 @@ namespace GALRALIX.DT.Lib2.Collect
             // returns offset + 3, just past the header.
             if (data_type11 == 1)
             {
+                if (bdata.Length < offset + 63)
+                {
+                    return -1;
+                }
                 
                 ch_cattype = BitConverter.ToUInt16(bdata, offseta);
                 offseta += 2;
@@ -135,7 +139,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 // Both the buffer and the declared record size must allow for the extended part.
                 // Otherwise the Y, Z and T labels, the name, the V, Y and Z axis fields, and the
                 // sizes keep their previous values.
-                if (bdata.Length>= 132 && recsize>=132)
+                if (bdata.Length>= offset + 147 && recsize>=132)
                 {
                     YLabel = DSConvert.GetUTF8String(bdata, offseta, 8);
                     offseta += 8;
@@ -197,7 +201,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
         /// <summary>
         /// Writes the record in the same field order that SetData reads. The header always declares
-        /// size 132 and type 1.
+        /// size 147 and type 1.
         /// </summary>
         public IList<byte> GetData(IList<byte> bdata = null, int offset = 0)
         {
@@ -205,8 +209,8 @@ namespace GALRALIX.DT.Lib2.Collect
             IList<byte> btmp = null;
             byte data_type = 1;
 
-            UInt32 lensize = 132;
-            // With no buffer given, a new 132-byte array is used and writing starts at the given
+            UInt32 lensize = 147;
+            // With no buffer given, a new 147-byte array is used and writing starts at the given
             // offset. A buffer the caller supplies must have room from the offset onward.
             if (bdata == null)
             {
@@ -295,9 +299,9 @@ namespace GALRALIX.DT.Lib2.Collect
             bdata[bca++] = (byte)reserve;
             bdata[bca++] = (byte)amplification;
 
-            // A label is written as its UTF-8 bytes, cut to at most 8, followed by one zero byte.
-            // It therefore takes between 1 and 9 bytes, and every later field moves with it. For
-            // example, "mV" takes 3 bytes.
+            // A label is written as its UTF-8 bytes, cut to at most 8, and padded with zero bytes
+            // to a fixed 8-byte field, so every later field stays at a fixed position. For
+            // example, "mV" takes 8 bytes.
             btmp = Encoding.UTF8.GetBytes(VLabel);
             for (int i = 0; i < btmp.Count; i++)
             {
@@ -307,7 +311,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 bdata[bca++] = btmp[i];
             }
-            bdata[bca++] = (byte)(0);
+            for (int i = btmp.Count; i < 8; i++) bdata[bca++] = (byte)(0);
 
 
             btmp = Encoding.UTF8.GetBytes(YLabel);
@@ -319,7 +323,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 bdata[bca++] = btmp[i];
             }
-            bdata[bca++] = (byte)(0);
+            for (int i = btmp.Count; i < 8; i++) bdata[bca++] = (byte)(0);
 
             btmp = Encoding.UTF8.GetBytes(ZLabel);
             for (int i = 0; i < btmp.Count; i++)
@@ -330,7 +334,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 bdata[bca++] = btmp[i];
             }
-            bdata[bca++] = (byte)(0);
+            for (int i = btmp.Count; i < 8; i++) bdata[bca++] = (byte)(0);
 
 
             btmp = Encoding.UTF8.GetBytes(TLabel);
@@ -342,21 +346,21 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 bdata[bca++] = btmp[i];
             }
-            bdata[bca++] = (byte)(0);
+            for (int i = btmp.Count; i < 8; i++) bdata[bca++] = (byte)(0);
 
 
 
-            // The name goes through the same 8-byte cap and zero terminator as the labels.
-            btmp = Encoding.UTF8.GetBytes(name);
+            // The name is cut to at most 32 bytes and padded with zero bytes to its fixed 32-byte field.
+            btmp = Encoding.UTF8.GetBytes(name ?? "");
             for (int i = 0; i < btmp.Count; i++)
             {
-                if (i >= 8)
+                if (i >= 32)
                 {
                     break;
                 }
                 bdata[bca++] = btmp[i];
             }
-            bdata[bca++] = (byte)(0);
+            for (int i = btmp.Count; i < 32; i++) bdata[bca++] = (byte)(0);
 
 
             btmp = BitConverter.GetBytes((float)VStart);
