@@ -501,11 +501,11 @@ namespace GALRALIX.DT.Lib2.Collect
 				{
 					result = GetChannel(chGroup, hwType, index, data_type, "pl_2", DTChCatType.PL, 2);
 				}
-				if (index == 2)
+				if (index == 3)
 				{
 					result = GetChannel(chGroup, hwType, index, data_type, "pl_3", DTChCatType.PL, 3);
 				}
-				if (index == 3)
+				if (index == 4)
 				{
 					// Unlike the groups above, this one uses a three-way choice: 17 gives
 					// pressure, 16 gives temperature, and anything else gives impedance. Only one
