@@ -21,6 +21,14 @@ namespace DT.Tests
                 while (n < d.size && bytes.Count > 0) d.data[n++] = bytes.Dequeue();
                 return n;
             }
+            // What the phone sent, byte by byte.
+            public readonly List<byte> Sent = new List<byte>();
+            public override int Send(IDTHWDevice d, IDTHWData data)
+            {
+                var b = (DTHWData)data;
+                for (int i = 0; i < b.size; i++) Sent.Add(b.data[i]);
+                return (int)b.size;
+            }
         }
 
         [Fact]
@@ -62,6 +70,18 @@ namespace DT.Tests
             b1.SetData(buffer, DTQHWProtocol.ToUInt16(buffer, 0));
             Assert.Equal(("ecg_lead_II", "mV", -5.0, 0.5, 40.0), (a1.name, a1.VLabel, a1.VStart, a1.VStep, a1.Max));
             Assert.Equal(("pl", "%", 2.0, 100.0), (b1.name, b1.VLabel, b1.VStep, b1.Max));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task QhwProfileBirthDateReadsBackAsSaved()
+        {
+            var conn = new ByteStreamConnect();
+            var qhw = new DTQHWProtocol(conn, "");
+            await qhw.cmSetProfileLevel0(1, 0xF2, 1, 60, 180, 1, 40, 80, 180, 1985, 4, 23, 7, "Ann", "Lee");
+            // The profile follows the 7 header bytes, the profile id and the level.
+            var profile = qhw.cmGetProfileLevel0(conn.Sent.GetRange(9, conn.Sent.Count - 10));
+            Assert.Equal((1985, 4, 23), (profile.b_year, profile.b_month, profile.b_day));
+            Assert.Equal("Ann", profile.fname);
         }
 
         static DTCollectHWBluetoothLEBeltDevice NewBelt(out DTCollectHWBluetoothLEBelt belt)

@@ -92,10 +92,10 @@ namespace GALRALIX.DT.Lib2.Collect
             plevel0.age = bdata[4 + offset];
             plevel0.weight = bdata[5 + offset];
             plevel0.height = bdata[6 + offset];
-            // The read order here is month at byte 7 and day at byte 8. cmSetProfileLevel0 writes
-            // day at byte 7 and month at byte 8, so the two methods do not mirror each other.
-            plevel0.b_month = bdata[7 + offset];
-            plevel0.b_day = bdata[8 + offset];
+            // The read order here is day at byte 7 and month at byte 8, matching the order that
+            // cmSetProfileLevel0 writes.
+            plevel0.b_day = bdata[7 + offset];
+            plevel0.b_month = bdata[8 + offset];
             // The year is sent as an offset from 1900 in a single byte, so only 1900 to 2155
             // round-trip. For example, a byte value of 85 gives 1985.
             plevel0.b_year = bdata[9 + offset] + 1900;
@@ -844,14 +844,24 @@ namespace GALRALIX.DT.Lib2.Collect
             }
             catch (Exception)
             {
+                try
+                {
+                    await conn.Disconnect();
+                }
+                catch (Exception)
+                {
+                }
+                await conn.UnInitialize();
                 result.status = -1;
                 return result;
             }
 
             await conn.UnInitialize();
-            // Status is forced to 1 after a successful probe, replacing the status that
-            // GetDeviceInfo set.
-            result.status = 1;
+            // A positive status from GetDeviceInfo is normalised to 1; an error status is kept.
+            if (result.status > 0)
+            {
+                result.status = 1;
+            }
             return result;
         }
 

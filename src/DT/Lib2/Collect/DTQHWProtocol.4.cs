@@ -140,6 +140,12 @@ namespace GALRALIX.DT.Lib2.Collect {
 				await conn.Disconnect();
 			}
 			catch (Exception) {
+				try {
+					await conn.Disconnect();
+				}
+				catch (Exception) {
+				}
+				await conn.UnInitialize();
 				r.status = -1;
 				return r;
 			}
