@@ -153,7 +153,8 @@ namespace GALRALIX.DT.Lib2.Collect {
 			// UnInitialize is reached on the normal path only after Disconnect. The early-return
 			// paths above call it themselves.
 			await conn.UnInitialize();
-			r.status = 1;
+			if (r.status > 0)
+				r.status = 1;
 			return r;
 		}
 
