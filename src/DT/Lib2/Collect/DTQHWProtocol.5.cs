@@ -274,7 +274,7 @@ namespace GALRALIX.DT.Lib2.Collect
             DTQHWFrequencyType type = DTQHWFrequencyType.Uncnown;
             // Comparisons are exact on doubles, so a value such as 99.9 matches nothing and falls
             // back to F200. The one-per-minute rate also accepts common rounded forms of 1/60
-            // (0.16 to 0.1667), because those may arrive already rounded.
+            // (0.016 to 0.01667), because those may arrive already rounded.
             if (value == 100) type = DTQHWFrequencyType.F100;
             else if (value == 200) type = DTQHWFrequencyType.F200;
             else if (value == 400) type = DTQHWFrequencyType.F400;
@@ -304,7 +304,7 @@ namespace GALRALIX.DT.Lib2.Collect
             else if (value == 0.25) type = DTQHWFrequencyType.F0_25;
             else if (value == 0.5) type = DTQHWFrequencyType.F0_5;
 
-            else if (value == 1.0 / 60.0 || value == 0.16 || value == 0.17 || value == 0.166 || value == 0.167 || value == 0.1666 || value == 0.1667) type = DTQHWFrequencyType.F0_Min;
+            else if (value == 1.0 / 60.0 || value == 0.016 || value == 0.017 || value == 0.0166 || value == 0.0167 || value == 0.01666 || value == 0.01667) type = DTQHWFrequencyType.F0_Min;
             else if (value == 0.1) type = DTQHWFrequencyType.F0_1;
             else if (value == 0.05) type = DTQHWFrequencyType.F0_05;
             else
