@@ -56,6 +56,18 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void QhwPackageWithAChangedPayloadCharacterIsRefused()
+        {
+            var cmd = new DTQHWDataFrame(1, "", "", 0, 1, 3, new byte[] { 1, 2, 3 });
+            cmd.GetFrame(out IList<byte> bytes);
+            var package = DTQHWProtocol.B64EncodePackage(bytes, 1);
+            // One Base64 character of the payload changed on the way: still valid Base64, other bytes.
+            package[6] = (byte)(package[6] == 'A' ? 'B' : 'A');
+            Assert.Null(DTQHWProtocol.B64DecodePackage(package, 0, package.Count, out int error));
+            Assert.Equal(4, error);
+        }
+
+        [Fact]
         public void QhwChannelRecordsReadBackWhatWasWritten()
         {
             var a = new DTQHWChannel { name = "ecg_lead_II", VLabel = "mV", XLabel = "s", YLabel = "", ZLabel = "", TLabel = "", VStart = -5, VStep = 0.5, Max = 40 };

@@ -544,7 +544,7 @@ namespace GALRALIX.DT.Lib2.Collect
                 cg_record_size = 8 * cg_nbChannels;
             else if (bits == 32)
                 cg_record_size = 4 * cg_nbChannels;
-            else if (bits == 24)
+            else if (bits == 20 || bits == 24)
                 cg_record_size = 3 * cg_nbChannels;
             else if (bits == 10 || bits == 12 || bits == 16)
                 cg_record_size = 2 * cg_nbChannels;
@@ -869,6 +869,15 @@ namespace GALRALIX.DT.Lib2.Collect
                 if (buflen - 9 != lenb)
                 {
                     error = 3;
+                    return null;
+                }
+
+                int check_sum = 0;
+                for (int i = index + 1; i < index + buflen - 3; i++)
+                    check_sum += buffer[i];
+                if (check_sum % 256 != checkb)
+                {
+                    error = 4;
                     return null;
                 }
 
