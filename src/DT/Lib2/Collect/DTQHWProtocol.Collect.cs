@@ -337,12 +337,12 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 else if (device.deviceType?.IndexOf("HW4") >= 0)
                     dtype = DT.Lib1.DO.Collect.DTHWType.HW4;
-                else if (device.deviceType?.IndexOf("HW4") >= 0 && device.deviceSN?.IndexOf("10U") >= 0)
+                else if (device.deviceType?.IndexOf("HW10") >= 0 && device.deviceSN?.IndexOf("10U") >= 0)
                 {
                     dtype = DT.Lib1.DO.Collect.DTHWType.HW10T;
                     dtype1 = 4;
                 }
-                else if (device.deviceType?.IndexOf("HW4") >= 0 && device.deviceSN?.IndexOf("10T") >= 0)
+                else if (device.deviceType?.IndexOf("HW10") >= 0 && device.deviceSN?.IndexOf("10T") >= 0)
                 {
                     dtype = DT.Lib1.DO.Collect.DTHWType.HW10T;
                     dtype1 = 3;
