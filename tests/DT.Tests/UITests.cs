@@ -109,6 +109,21 @@ namespace DT.Tests
             Assert.IsType<DTFrMeasurementList>(((DTPageBase)((NavigationPage)main.Detail).CurrentPage).ContentView);
         });
 
+        // a layout of the app's own markup (DTView.LoadXaml reads it through DSXamlReader)
+        [Fact]
+        public Task MarkupWithAStyledRootACommentAndAWrapPanelLoadsWhole() => OnMain(async () =>
+        {
+            Application.Current = new GALRALIX.DT.DTMobileApp.App();
+            var root = (StackLayout)await DSXamlReader.Load(
+                "<StackLayout Style='{StaticResource DTNavigationBarStyle}'>" +
+                "<ContentView><!-- the title --><Label Text='Title'/></ContentView>" +
+                "<DSWrapPanel><Label Text='A'/><Label Text='B'/></DSWrapPanel>" +
+                "</StackLayout>");
+            Assert.Equal(Color.FromHex("#2052A3"), root.BackgroundColor);
+            Assert.Equal("Title", ((Label)((ContentView)root.Children[0]).Content).Text);
+            Assert.Equal(new[] { "A", "B" }, ((Layout<View>)root.Children[1]).Children.Select(c => ((Label)c).Text));
+        });
+
         [Fact]
         public Task TransferTileAsksTheCollectForATransferAfterCollection() => OnMain(async () =>
         {

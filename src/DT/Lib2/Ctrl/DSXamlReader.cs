@@ -36,7 +36,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
 
         /// <summary>
         /// Parses the markup text and loads its root element with no parent, so percentage sizes
-        /// and Style on the root have no parent to read from.
+        /// on the root have no parent to read from.
         /// </summary>
         public static async Task<VisualElement> Load(string xaml)
         {
@@ -184,9 +184,9 @@ namespace GALRALIX.DT.Lib2.Ctrl
                         if (xnl2 != null && xnl2.Count > 0)
                         {
                             // A Layout<View> takes every inner node as a child, in document order.
-                            // Any other host holds a single view, so only the first inner node is
-                            // loaded and the loop stops with break. Later siblings are then never
-                            // read, not even their attributes.
+                            // Any other host holds a single view, so only the first inner node that
+                            // loads as a view is kept and the loop stops with break. Later siblings
+                            // are then never read, not even their attributes.
                             if (ve is Layout<View>)
                             {
                                 for (int i2 = 0; i2 < xnl2.Count; i2++)
@@ -198,7 +198,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                             }
                             else
                             {
-                                content = await Load(xnl2[0], ve);
+                                for (int i2 = 0; i2 < xnl2.Count && content == null; i2++) { content = await Load(xnl2[i2], ve); }
                                 break;
                             }
                         }
@@ -207,7 +207,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                     {
                         // A child written directly under the host, without a ".Content" wrapper,
                         // follows the same rule: a Layout<View> gets every child added, and a
-                        // single-content host keeps the first one and stops.
+                        // single-content host keeps the first view and stops.
                         if (ve is Layout<View>) 
                         {
                             VisualElement c =  await Load(xn, ve);                            
@@ -216,7 +216,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                         else 
                         { 
                             content = await Load(xn, ve); 
-                            break;
+                            if (content != null) { break; }
                         }
                     }
                 }
@@ -288,6 +288,19 @@ namespace GALRALIX.DT.Lib2.Ctrl
             }
         }
 
+        private static Style FindStyle(Xamarin.Forms.Element start, string key)
+        {
+            for (Xamarin.Forms.Element e = start; e != null; e = e.Parent)
+            {
+                VisualElement v = e as VisualElement;
+                object o;
+                if (v != null && v.Resources != null && v.Resources.TryGetValue(key, out o) && o is Style) { return (Style)o; }
+            }
+            object a;
+            if (Xamarin.Forms.Application.Current != null && Xamarin.Forms.Application.Current.Resources != null && Xamarin.Forms.Application.Current.Resources.TryGetValue(key, out a) && a is Style) { return (Style)a; }
+            return null;
+        }
+
         public async Task<VisualElement> SetBaseCtrl(VisualElement ve, DSHashtable attr, VisualElement parent, XmlNode xmlNode)
         {
             if (ve == null) { return null; }
@@ -329,7 +342,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                         else if (key == "HeightRequest" || key == "Height") { view.HeightRequest = DSConvert.ToDouble(val, 0); }
                         else if (key == "WidthPercentageRequest" || key == "WidthPercentage") { if (parent != null && parent.Width > 0) { view.WidthRequest = parent.Width * DSConvert.ToDouble(val, 0); } else if (parent != null) { view.WidthRequest = parent.WidthRequest * DSConvert.ToDouble(val, 0); } }
                         else if (key == "HeightPercentageRequest" || key == "HeightPercentage") { if (parent != null && parent.Height > 0) { view.HeightRequest = parent.Height * DSConvert.ToDouble(val, 0); } else if (parent != null) { view.HeightRequest = parent.HeightRequest * DSConvert.ToDouble(val, 0); } }
-                        else if (key == "Style") { string s = (val ?? "").Replace("{StaticResource ", "").Replace("{Resource ", "").Replace("{DynamicResource ", "").Replace("}", ""); view.Style = (Style)parent.Resources[s]; }
+                        else if (key == "Style") { string s = (val ?? "").Replace("{StaticResource ", "").Replace("{Resource ", "").Replace("{DynamicResource ", "").Replace("}", ""); Style st = FindStyle(parent, s); if (st != null) { view.Style = st; } }
                         else if (key == "CompressedLayout" || key == "CompressedLayout.IsHeadless") { CompressedLayout.SetIsHeadless(view, DSConvert.ToBool(val)); }
                         else if (key == "TabIndex") { }
 
@@ -973,6 +986,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
 
         public async Task<VisualElement> SetDSWrapPanel(VisualElement ve, DSHashtable attr, VisualElement parent, XmlNode xmlNode)
         {
+            if (ve == null) { ve = new FlexLayout() { Wrap = FlexWrap.Wrap }; }
             ve = await SetBaseLayout(ve, attr, parent, xmlNode);
             ve = await SetDSCtrlBase(ve, attr, parent, xmlNode);
             return ve;
