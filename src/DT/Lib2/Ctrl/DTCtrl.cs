@@ -264,13 +264,18 @@ namespace GALRALIX.DT.Lib2.Ctrl
 		protected virtual async Task OnRefreshing(object sender, EventArgs e)
 		{
 			// Guards against a second refresh starting while one is awaited; the flag is cleared
-			// only after DoRefreshing returns, so an exception there leaves it set and blocks
-			// later refreshes.
+			// once DoRefreshing finishes, whether it returns or throws.
 			if (isRefreshingInProcess)
 				return;
 			isRefreshingInProcess = true;
-			await DoRefreshing();
-			isRefreshingInProcess = false;
+			try
+			{
+				await DoRefreshing();
+			}
+			finally
+			{
+				isRefreshingInProcess = false;
+			}
 		}
 
 		protected virtual async void OnItemTapped1(object sender, EventArgs e)

@@ -158,8 +158,14 @@ namespace GALRALIX.DT.Lib2.Ctrl
             return;
         isRefreshingInProcess = true;
 
-        await DoRefreshing();
-        isRefreshingInProcess = false;
+        try
+        {
+            await DoRefreshing();
+        }
+        finally
+        {
+            isRefreshingInProcess = false;
+        }
     }
 
         protected virtual async void OnItemTapped1(object sender, EventArgs e)

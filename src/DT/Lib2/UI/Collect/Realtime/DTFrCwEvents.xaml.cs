@@ -313,8 +313,14 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             if (isRefreshingInProcess)
                 return;
             isRefreshingInProcess = true;
-            await DoRefreshing();
-            isRefreshingInProcess = false;
+            try
+            {
+                await DoRefreshing();
+            }
+            finally
+            {
+                isRefreshingInProcess = false;
+            }
         }
 
         protected virtual bool CheckLastTaped()

@@ -566,8 +566,14 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             // Drops a pull-to-refresh that arrives while an earlier one is still running.
             if (isRefreshingInProcess) return;
             isRefreshingInProcess = true;
-            await DoRefreshing();
-            isRefreshingInProcess = false;
+            try
+            {
+                await DoRefreshing();
+            }
+            finally
+            {
+                isRefreshingInProcess = false;
+            }
         }
 
         protected virtual bool CheckLastTaped()
