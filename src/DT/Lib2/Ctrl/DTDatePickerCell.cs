@@ -47,7 +47,6 @@ namespace GALRALIX.DT.Lib2.Ctrl
             {
                 if (datePicker == null) return null;
                 var d = datePicker.Date;
-                if (d == null) return null;
                 return (GALRALIX.Lib.Utils.DSDateTime)d;
             }
             set
