@@ -97,7 +97,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
             }
             else if ((XmlData != null && XmlData != "") || (DynamicValue != null && DynamicValue != ""))
             {
-                string s = XmlData;
+                string s = XmlData ?? "";
                 // Escaped angle brackets and single quotes are normalized before the nodes are
                 // parsed.
                 string sAux = " " + s.Replace("&lt;", "<").Replace("&gt;", ">").Replace("'", "\"") + " ";
