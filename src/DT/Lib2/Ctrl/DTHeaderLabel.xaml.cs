@@ -20,7 +20,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
     }
 
     /// <summary>
-    /// The propertyChanging callback routes bound values through the Text setter, so HeaderLabel is
+    /// The propertyChanging callback copies bound values to HeaderLabel, so HeaderLabel is
     /// updated too.
     /// </summary>
     public
@@ -31,7 +31,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
         declaringType: typeof ( DTHeaderLabel ) ,
         defaultValue: string.Empty ,
         defaultBindingMode: BindingMode.TwoWay ,
-        propertyChanging:(d,oldValue,newValue)=>((DTHeaderLabel)d).Text = (string)newValue) ;
+        propertyChanging:(d,oldValue,newValue)=>((DTHeaderLabel)d).HeaderLabel.Text = (string)newValue) ;
 
     public
     string Text
@@ -52,7 +52,12 @@ static BindableProperty IconFA4Property =
         declaringType: typeof ( DTHeaderLabel ) ,
         defaultValue: DSIconFA4Icon.Empty ,
         defaultBindingMode: BindingMode.TwoWay ,
-        propertyChanging: ( d , oldValue , newValue ) => ((DTHeaderLabel)d).IconFA4 = (DSIconFA4Icon)newValue ) ;
+        propertyChanging: ( d , oldValue , newValue ) =>
+        {
+          var ctrl = (DTHeaderLabel)d ;
+          ctrl.HeaderIcon.Text = DSIconFA4.GetIconStr ( (DSIconFA4Icon)newValue ) ;
+          ctrl.HeaderIcon.Style = (Style)DSUIHelper.GetResourcesStyle ( ctrl , "DTHeaderLabelIconStyle" ) ;
+        } ) ;
 
     public
     DSIconFA4Icon IconFA4
