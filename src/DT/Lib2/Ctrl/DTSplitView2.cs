@@ -165,8 +165,9 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 MainContainer.VerticalOptions = LayoutOptions.FillAndExpand;
                 grid.Children.Add(MainContainer);
 
+                double drawerLength = DrawerLength;
                 DrawerContainer = new DSContentView();
-                DrawerContainer.WidthRequest = DrawerLength;
+                DrawerContainer.WidthRequest = drawerLength;
                 DrawerContainer.HorizontalOptions = LayoutOptions.Start;
                 DrawerContainer.VerticalOptions = LayoutOptions.FillAndExpand;
                 DrawerContainer.IsVisible = false;
