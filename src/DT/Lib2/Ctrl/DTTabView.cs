@@ -217,7 +217,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 }
                 else if (TabBar is Xamarin.Forms.ListView)
                 {
-                    ((Xamarin.Forms.ListView)TabBar).ItemsSource = value;
+                    ((Xamarin.Forms.ListView)TabBar).ItemsSource = NavItems;
                 }
             }
         }
@@ -589,7 +589,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
             int count = 0;
             for (int i = 0; i < NavItems.Count; i++)
             {
-                if (NavItems[i].Visible)
+                if (NavItems[i] != null && NavItems[i].Visible)
                 {
                     ret.Add(NavItems[i]);
                     count++;
@@ -919,7 +919,14 @@ namespace GALRALIX.DT.Lib2.Ctrl
                             // 更新内部内容
                             await this.DoItemSelected(_NavItem, _NavItem.IsSelected);
                         }
-                        lastSelectedIndex = i;
+                        if (status)
+                        {
+                            lastSelectedIndex = i;
+                        }
+                        else if (lastSelectedIndex == i)
+                        {
+                            lastSelectedIndex = -1;
+                        }
                     }
                 }
             }
@@ -968,7 +975,14 @@ namespace GALRALIX.DT.Lib2.Ctrl
                             }
                             await this.DoItemSelected(NavItems[i], NavItems[i].IsSelected);
                         }
-                        lastSelectedIndex = i;
+                        if (status)
+                        {
+                            lastSelectedIndex = i;
+                        }
+                        else if (lastSelectedIndex == i)
+                        {
+                            lastSelectedIndex = -1;
+                        }
                     }
                     else
                     {
@@ -1082,7 +1096,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
             int ret = 0;
             for (int i = 0; i < NavItems.Count; i++)
             {
-                if (NavItems[i].Visible)
+                if (NavItems[i] != null && NavItems[i].Visible)
                 {
                     NavItems[i].Visible = false;
                     NavItems[i].NotifyPropertyChanged();
@@ -1115,7 +1129,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
             int ret = 0;
             for (int i = 0; i < NavItems.Count; i++)
             {
-                if (NavItems[i].Visible == false)
+                if (NavItems[i] != null && NavItems[i].Visible == false)
                 {
                     NavItems[i].Visible = true;
                     NavItems[i].NotifyPropertyChanged();
