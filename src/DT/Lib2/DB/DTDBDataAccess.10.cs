@@ -564,7 +564,7 @@ namespace GALRALIX.DT.Lib2.DB
                 sXML += "&device_module1=" + measurement1.measurementinfo.devicecode;
                 sXML += "&start_date_ch1=" + measurement1.measurementinfo.date.GetUrlString();
                 sXML += "&end_date_ch1=" + measurement1.measurementinfo.date.AddSeconds(measurement1.measurementinfo.duration).GetUrlString();
-                sXML += "&measurement_secs=" + measurement1.measurementinfo.duration.ToString();
+                sXML += "&measurement_secs=" + GetString(measurement1.measurementinfo.duration);
             }
             if (measurement2 != null)
             {
@@ -574,7 +574,7 @@ namespace GALRALIX.DT.Lib2.DB
                 sXML += "&end_date_ch2=" + measurement2.measurementinfo.date.AddSeconds(measurement2.measurementinfo.duration).GetUrlString();
                 // If channel 2 has a positive duration, a second measurement_secs field is
                 // appended after channel 1's value.
-                if (measurement2.measurementinfo.duration > 0) sXML += "&measurement_secs=" + measurement2.measurementinfo.duration.ToString();
+                if (measurement2.measurementinfo.duration > 0) sXML += "&measurement_secs=" + GetString(measurement2.measurementinfo.duration);
             }
 
             sXML += "&device_sn=" + Engine.PhoneInfo.ID;

@@ -48,9 +48,9 @@ namespace GALRALIX.DT.Lib2.DB
             // If there is no current user, the value after '=' is empty rather than the call
             // failing.
             ps += "&client_timeregion=" + GetUserSync()?.timeregion.ToString();
-            ps += "&duration=" + duration.ToString();
+            ps += "&duration=" + duration.ToString(System.Globalization.CultureInfo.InvariantCulture);
             ps += "&data_mode1=" + data_mode1.ToString();
-            ps += "&data_chunk_duration=" + data_chunk_duration.ToString();
+            ps += "&data_chunk_duration=" + data_chunk_duration.ToString(System.Globalization.CultureInfo.InvariantCulture);
             // The name is appended without URL encoding, unlike the channel name in
             // ChannelAddAsync.
             ps += "&name=" + name;
@@ -222,11 +222,11 @@ namespace GALRALIX.DT.Lib2.DB
             ps += "&zstep=" + GetString(ch.ZStep);
             ps += "&zsize=" + GetString(ch.ZSize);
             ps += "&tstart=" + GetString(ch.TStart);
-            ps += "&tstep=" + GetString(ch.ZStep);
-            ps += "&tsize=" + GetString(ch.ZSize);
+            ps += "&tstep=" + GetString(ch.TStep);
+            ps += "&tsize=" + GetString(ch.TSize);
             ps += "&vstart=" + GetString(ch.VStart);
-            ps += "&vstep=" + GetString(ch.ZStep);
-            ps += "&vsize=" + GetString(ch.ZSize);
+            ps += "&vstep=" + GetString(ch.VStep);
+            ps += "&vsize=" + GetString(ch.VSize);
             ps += "&invalid_value=" + GetString(ch.invalid_value);
             ps += "&invalid_min=" + GetString(ch.invalid_min);
             ps += "&invalid_max=" + GetString(ch.invalid_max);
