@@ -321,7 +321,7 @@ namespace GALRALIX.DT.Lib2.DB
                                 }
                             }
 
-                            if (dataMode1 == 2 && chunk_size > 60 * channel.frequency)
+                            if (dataMode1 == 2 && channel.ch_cattype != DTChCatType.RR && channel.ch_cattype != DTChCatType.RR1 && channel.frequency > 4 && chunk_size > 60 * channel.frequency)
                             {
                                 chunk_size = (int)(60 * channel.frequency); //min
                             }
@@ -989,12 +989,13 @@ namespace GALRALIX.DT.Lib2.DB
 
                     if (uploadAccVideoType == 2 || uploadAccVideoType == 3)
                     {
-                        // The channel list is swapped for an empty one while the video file is
-                        // written. The original list is restored, with the video appended at the
+                        // The channel list is swapped for one holding only the video channel while
+                        // the video file is written. The original list is restored, with the video appended at the
                         // end, so the video channel's position may change.
                         var list = measurement.signals[0].Channels;
 
                         measurement.signals[0].Channels = new DTChannelList();
+                        measurement.signals[0].Channels.Add(videoCh);
 
                         // Type 2 uploads the video as a measurement file. It falls back to type 3
                         // (a local file named after the measurement ID) when no file can be
