@@ -142,6 +142,29 @@ namespace DT.Tests
             Assert.Equal(-1, list[1].duration);
         }
 
+        // A procedure as the app stores it with a measurement (GetXMLByTestProcedure, steps written for type1 3) reads
+        // back with its steps, and a field the procedure leaves out is not taken from a step.
+        [Fact]
+        public void ProcedureWithStepsReadsBackWithItsSteps()
+        {
+            var p = new DTDBTestProcedure { id = 4, name = "Stress", type1 = 3, title = "Stress test" };
+            p.steps_list = new DSArrayList<DTDBTestProcedure>
+            {
+                new DTDBTestProcedure { id = 41, name = "Rest", title = "Rest", description = "Sit still", duration = 60 },
+                new DTDBTestProcedure { id = 42, name = "Stand", title = "Stand", duration = 120 },
+            };
+            string x = new DTDBDataAccess(null).GetXMLByTestProcedure(p, 0, 3);
+
+            DTDBTestProcedure r = DTDBDataAccess.GetTestProcedureByXML(null, ref x);
+            Assert.Equal("Stress test", r.title);
+            Assert.Equal("", r.description);
+            Assert.Equal(0, r.duration);
+            Assert.Equal(new long[] { 41, 42 }, new[] { r.steps_list[0].ID, r.steps_list[1].ID });
+            Assert.Equal(2, r.steps_list.Count);
+            Assert.Equal("Sit still", r.steps_list[0].description);
+            Assert.Equal(120, r.steps_list[1].duration);
+        }
+
         [Fact]
         public async Task DataStorageReadsBackWhatItSaved()
         {

@@ -195,6 +195,17 @@ namespace GALRALIX.DT.Lib2.DB
                 item = new DTDBTestProcedure();
             }
             
+            // Element fields are read only from the part before the first nested step, so a parent
+            // without a field does not take a step's value. The search starts at 1 so that a step
+            // element does not find its own tag.
+            int xhpos = 0;
+            string xhead = xdata;
+            string xfirst = GetNode("step", ref xdata, 1, 0, out xhpos);
+            if (xfirst != null && xfirst.Length > 0)
+            {
+                xhead = xdata.Substring(0, xhpos);
+            }
+
             // Fields absent from the element come back as the converter's defaults.
             // GetXMLByTestProcedure leaves out zero and empty values, so after a round trip those
             // read back as defaults.
@@ -204,106 +215,106 @@ namespace GALRALIX.DT.Lib2.DB
             
             item.id = DSConvert.ToInt64(GetParam("id", ref xdata));
 
-            item.type = DSConvert.ToInt(GetNodeParam("type", "id", ref xdata));
-            item.type1 = DSConvert.ToInt(GetNodeParam("type1", "id", ref xdata));
+            item.type = DSConvert.ToInt(GetNodeParam("type", "id", ref xhead));
+            item.type1 = DSConvert.ToInt(GetNodeParam("type1", "id", ref xhead));
            
-            item.status = DSConvert.ToInt(GetNodeParam("status", "id", ref xdata));
+            item.status = DSConvert.ToInt(GetNodeParam("status", "id", ref xhead));
             
-            item.cdate = GetDateTime(GetNodeContent("cdate", ref xdata));
+            item.cdate = GetDateTime(GetNodeContent("cdate", ref xhead));
 
-            item.user = DSConvert.ToInt64(GetNodeParam("user", "id", ref xdata));
-            item.cuser = DSConvert.ToInt64(GetNodeParam("cuser", "id", ref xdata));
-            item.duser = DSConvert.ToInt64(GetNodeParam("duser", "id", ref xdata));
+            item.user = DSConvert.ToInt64(GetNodeParam("user", "id", ref xhead));
+            item.cuser = DSConvert.ToInt64(GetNodeParam("cuser", "id", ref xhead));
+            item.duser = DSConvert.ToInt64(GetNodeParam("duser", "id", ref xhead));
             
-            item.description = GetNodeContent("description", ref xdata);
+            item.description = GetNodeContent("description", ref xhead);
             
-            item.title = GetNodeContent("title", ref xdata);
+            item.title = GetNodeContent("title", ref xhead);
 
             // A category object is created only for a positive id, so cat_obj stays null when
             // there is no category or its id is 0.
-            if (DSConvert.ToInt(GetNodeParam("cat", "id", ref xdata)) > 0)
+            if (DSConvert.ToInt(GetNodeParam("cat", "id", ref xhead)) > 0)
             {
                 DTDBTestProcedure cat_obj = new DTDBTestProcedure();
                 
-                cat_obj.id = DSConvert.ToInt64(GetNodeParam("cat", "id", ref xdata));
+                cat_obj.id = DSConvert.ToInt64(GetNodeParam("cat", "id", ref xhead));
                 
-                cat_obj.name = GetNodeParam("cat", "name", ref xdata);
+                cat_obj.name = GetNodeParam("cat", "name", ref xhead);
                
                 item.cat_obj = cat_obj;
             }
 
-            if (DSConvert.ToInt(GetNodeParam("cat1", "id", ref xdata)) > 0)
+            if (DSConvert.ToInt(GetNodeParam("cat1", "id", ref xhead)) > 0)
             {
                 DTDBTestProcedure cat_obj = new DTDBTestProcedure();
 
-                cat_obj.id = DSConvert.ToInt64(GetNodeParam("cat1", "id", ref xdata));
+                cat_obj.id = DSConvert.ToInt64(GetNodeParam("cat1", "id", ref xhead));
 
-                cat_obj.name = GetNodeParam("cat1", "name", ref xdata);
+                cat_obj.name = GetNodeParam("cat1", "name", ref xhead);
 
                 item.cat1_obj = cat_obj;
             }
 
-            item.start_time = DSConvert.ToDouble(GetNodeContent("start_time", ref xdata));
+            item.start_time = DSConvert.ToDouble(GetNodeContent("start_time", ref xhead));
 
-            item.duration = DSConvert.ToDouble(GetNodeContent("duration", ref xdata));
+            item.duration = DSConvert.ToDouble(GetNodeContent("duration", ref xhead));
             
-            item.delay = DSConvert.ToDouble(GetNodeContent("delay", ref xdata));
+            item.delay = DSConvert.ToDouble(GetNodeContent("delay", ref xhead));
             
-            item.delay2 = DSConvert.ToDouble(GetNodeContent("delay2", ref xdata));
+            item.delay2 = DSConvert.ToDouble(GetNodeContent("delay2", ref xhead));
 
-            item.text = GetNodeContent("text", ref xdata);
+            item.text = GetNodeContent("text", ref xhead);
             
-            item.text2 = GetNodeContent("text2", ref xdata);
+            item.text2 = GetNodeContent("text2", ref xhead);
             
-            item.text_color = GetNodeContent("text_color", ref xdata);
+            item.text_color = GetNodeContent("text_color", ref xhead);
             
-            item.text2_color = GetNodeContent("text2_color", ref xdata);
+            item.text2_color = GetNodeContent("text2_color", ref xhead);
 
-            item.graph_color = GetNodeContent("graph_color", ref xdata);
+            item.graph_color = GetNodeContent("graph_color", ref xhead);
 
-            item.bg_color = GetNodeContent("bg_color", ref xdata);
+            item.bg_color = GetNodeContent("bg_color", ref xhead);
             
-            item.alert_type = DSConvert.ToInt(GetNodeContent("alert_type", ref xdata));
+            item.alert_type = DSConvert.ToInt(GetNodeContent("alert_type", ref xhead));
 
-            item.sound = GetNodeContent("sound", ref xdata);
+            item.sound = GetNodeContent("sound", ref xhead);
             
-            item.video = GetNodeContent("video", ref xdata);
+            item.video = GetNodeContent("video", ref xhead);
 
-            item.image = GetNodeContent("image", ref xdata);
+            item.image = GetNodeContent("image", ref xhead);
 
-            item.order = DSConvert.ToInt(GetNodeContent("order", ref xdata));
+            item.order = DSConvert.ToInt(GetNodeContent("order", ref xhead));
             
-            item.view_order = DSConvert.ToInt(GetNodeContent("view_order", ref xdata));
+            item.view_order = DSConvert.ToInt(GetNodeContent("view_order", ref xhead));
 
-            item.procedure_type = DSConvert.ToInt(GetNodeContent("procedure_type", ref xdata));
-            item.stimulation_type = DSConvert.ToInt(GetNodeContent("stimulation_type", ref xdata));
+            item.procedure_type = DSConvert.ToInt(GetNodeContent("procedure_type", ref xhead));
+            item.stimulation_type = DSConvert.ToInt(GetNodeContent("stimulation_type", ref xhead));
 
 
-            item.bp_measurement = DSConvert.ToInt(GetNodeContent("bp_measurement", ref xdata));
+            item.bp_measurement = DSConvert.ToInt(GetNodeContent("bp_measurement", ref xhead));
 
             item.read_only = false;
 
             // Both "Y" and "1" count as true. This writer emits "Y", while the template writer
             // emits "1".
-            if (GetNodeContent("read_only", ref xdata) == "Y" || GetNodeContent("read_only", ref xdata) == "1")
+            if (GetNodeContent("read_only", ref xhead) == "Y" || GetNodeContent("read_only", ref xhead) == "1")
             {
                 item.read_only = true;
             }
             
-            item.action = DSConvert.ToInt(GetNodeParam("action", "id", ref xdata));
+            item.action = DSConvert.ToInt(GetNodeParam("action", "id", ref xhead));
             
-            item.params0 = GetNodeContent("params0", ref xdata);
+            item.params0 = GetNodeContent("params0", ref xhead);
             
-            item.params1 = GetNodeContent("params1", ref xdata);
+            item.params1 = GetNodeContent("params1", ref xhead);
             
-            item.action_params = GetNodeContent("action_params", ref xdata);
+            item.action_params = GetNodeContent("action_params", ref xhead);
             
             // Steps are parsed last and use the same cursor scheme as the list loop, but the
             // offset comes back through the out parameter, so this static method does not touch
             // xmlnode_position.
             var list = new DSArrayList<DTDBTestProcedure>();
             
-            int xpos0 = 0;
+            int xpos0 = 1;
             int xpos = 0;
             string xdata1 = GetNode("step", ref xdata, xpos0, 0, out xpos);
 
