@@ -144,9 +144,10 @@ namespace GALRALIX.DT.Lib2.DB
             // missing node leaves it false.
             item.read_only = false;
             if (GetNodeContent("read_only", ref xdata) == "Y") item.read_only = true;
-            // The node read here is named params. The writer below emits params0, so the name
-            // pairing differs between the two directions.
-            item.params0 = GetNodeContent("params", ref xdata);
+            // The writer below emits params0, while other replies may carry params, so params0 is
+            // read first and params is used when it is missing or empty.
+            item.params0 = GetNodeContent("params0", ref xdata);
+            if (string.IsNullOrEmpty(item.params0)) item.params0 = GetNodeContent("params", ref xdata);
             item.params1 = GetNodeContent("params1", ref xdata);
             return item;
         }
