@@ -230,6 +230,8 @@ namespace GALRALIX.DT.Lib2.DB
 			s += "&sdate=" + sdate;
 			s += "&edate=" + edate;
 			s += "&dt_patient=" + dt_patient;
+			s += "&dt_organization=" + dt_organization;
+			s += "&dt_department=" + dt_department;
 			s += "&dt_report=" + dt_report;
 			s += "&type=" + type;
 			s += "&page=" + page;
@@ -923,23 +925,26 @@ namespace GALRALIX.DT.Lib2.DB
 								DTDBSignal dbSignal = null;
 							   
 								// Server signals are paired with file signals by position. If the
-								// server list is shorter, dbSignal stays null here, yet the lines
-								// that follow read its fields before any null check.
+								// server list is shorter, dbSignal stays null here and the file's
+								// own signal values are kept.
 								if (dbSignals.Count > i && dbSignals[i] != null)
 									dbSignal = dbSignals[i];
 
 								var signal = bmeasurement[i];
 								signal.patientinfo = bmeasurement.patientinfo;
 								signal.measurementinfo = bmeasurement.measurementinfo;
-								signal.test = dbSignal.test;
-								signal.test1 = dbSignal.test1;
-								signal.test2 = dbSignal.test2;
-
 								if (signal.signalinfo == null)
 									signal.signalinfo = new DTSignalInfo();
-								signal.signalinfo.duration = dbSignal.duration;
-								signal.signalinfo.date = GetDTUtils().GetDate(dbSignal.date, dbSignal.datetime_mode);
-								signal.signalinfo.DateTimeMode = 1;
+								if (dbSignal != null)
+								{
+									signal.test = dbSignal.test;
+									signal.test1 = dbSignal.test1;
+									signal.test2 = dbSignal.test2;
+
+									signal.signalinfo.duration = dbSignal.duration;
+									signal.signalinfo.date = GetDTUtils().GetDate(dbSignal.date, dbSignal.datetime_mode);
+									signal.signalinfo.DateTimeMode = 1;
+								}
 
                                 // Events are loaded only for telemonitoring tests, and only when
                                 // the caller wants data loaded.
