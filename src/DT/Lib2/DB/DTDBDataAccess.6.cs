@@ -725,7 +725,7 @@ namespace GALRALIX.DT.Lib2.DB
 
 			// When no range was set, fixed ranges are used per category. Otherwise the observed
 			// raw extremes are scaled with the server's VStep and VStart. If nothing valid was
-			// seen, c_min and c_max keep their sentinel extremes.
+			// seen, no range is set.
 			if(ch.Min == 0 && ch.Max == 0)
             {
                 if (ch.ch_cattype == DTChCatType.ECG)
@@ -743,7 +743,7 @@ namespace GALRALIX.DT.Lib2.DB
                     ch.Min = 300;
                     ch.Max = 1600;
                 }
-                else
+                else if (c_min <= c_max)
                 {
                     ch.Min = c_min * dtChannel.VStep + dtChannel.VStart;
                     ch.Max = c_max * dtChannel.VStep + dtChannel.VStart;
