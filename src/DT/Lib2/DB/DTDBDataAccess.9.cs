@@ -643,6 +643,7 @@ namespace GALRALIX.DT.Lib2.DB
 				"&type=" + type + "&status=" + status + 
 				"&channel_type=" + channel_type + "&dt_parameter=" + dt_parameter + 
 				"&dt_patient=" + dt_patient + "&template=" + template + 
+				"&dt_session=" + dt_session + 
 				"&mode=" + mode + "&type1=" + type1 + 
 				"&view_type=" + view_type;
 
