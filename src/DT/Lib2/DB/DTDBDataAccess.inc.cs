@@ -695,6 +695,7 @@ namespace GALRALIX.DT.Lib2.DB
                 if (chl1 != null)
                 {
                     chl1 = chl1.child;
+                    if (chl1 == null) return null;
                 }
 
                 if (chl1 == null)
@@ -712,6 +713,7 @@ namespace GALRALIX.DT.Lib2.DB
                 {
                     chlog1 = null;
                     chl1 = measurement1.GetChannel(code);
+                    if (chl1 == null) return null;
 
                     if (chl1 is DTSignal)
                     {
