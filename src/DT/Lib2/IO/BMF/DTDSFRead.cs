@@ -619,7 +619,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
 						measurementinfo.date = (DSDateTime)new DateTime(year1, month1, day1, hour1, minute1, 0);
 
-						patientinfo.mrn = s1;
+						s1 = patientinfo.mrn;
 					}
 				}
 				else
