@@ -215,5 +215,53 @@ namespace DT.Tests
                 for (int i = 0; i < values[c].Length; i++) Assert.Equal(values[c][i], ch[i], 6);
             }
         }
+
+        [Fact]
+        public void WavKeepsEachChannelOfInterleaved24BitSamples()
+        {
+            int[][] values = { new[] { 1, -2, 300000, -8388608 }, new[] { -5, 70000, 0, 8388607 } };
+            var d = new System.IO.MemoryStream();
+            var w = new System.IO.BinaryWriter(d);
+            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + 24); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(8000); w.Write(8000 * 6); w.Write((short)6); w.Write((short)24);
+            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(24);
+            for (int i = 0; i < 4; i++)
+                for (int c = 0; c < 2; c++)
+                    w.Write(BitConverter.GetBytes(values[c][i]), 0, 3);
+
+            Assert.True(DTFileRead.MeasurementFromWAV(d.ToArray(), out DTMeasurement m) > 0);
+
+            DTSignal s = m.GetSignal(0);
+            Assert.Equal(2, (int)s.GetChannelCount());
+            for (int c = 0; c < 2; c++)
+                for (int i = 0; i < 4; i++) Assert.Equal(values[c][i], s.GetChannel(c)[i]);
+        }
+
+        [Fact]
+        public void WfdbFormat212KeepsNegativeSamplesAndChannelKinds()
+        {
+            string hea = "rec 3 250 2\nrec.dat 212 200 12 0 0 0 0 I\nrec.dat 212 200 12 0 0 0 0 SpO2\nrec.dat 212 200 12 0 0 0 0 Light\n";
+            int[][] values = { new[] { -5, 100 }, new[] { 7, -2048 }, new[] { -1, 2047 } };
+            // Format 212 packs two 12-bit samples in three bytes, in frame order.
+            var flat = new System.Collections.Generic.List<int>();
+            for (int i = 0; i < 2; i++) for (int c = 0; c < 3; c++) flat.Add(values[c][i] & 0xFFF);
+            var data = new System.Collections.Generic.List<byte>();
+            for (int k = 0; k < flat.Count; k += 2)
+            {
+                data.Add((byte)flat[k]);
+                data.Add((byte)((flat[k] >> 8) | ((flat[k + 1] >> 8) << 4)));
+                data.Add((byte)flat[k + 1]);
+            }
+
+            Assert.True(DTFileRead.MeasurementFromWFDB(hea, data.ToArray(), out DTMeasurement m) > 0);
+
+            DTSignal s = m.GetSignal(0);
+            for (int c = 0; c < 3; c++)
+                for (int i = 0; i < 2; i++) Assert.Equal(values[c][i], s.GetChannel(c)[i]);
+            Assert.Equal(DTChCatType.ECG, s.GetChannel(0).ch_cattype);
+            Assert.Equal(2, s.GetChannel(0).ch_type1);
+            Assert.Equal(DTChCatType.SPO2, s.GetChannel(1).ch_cattype);
+            Assert.Equal(DTChCatType.Light, s.GetChannel(2).ch_cattype);
+        }
     }
 }

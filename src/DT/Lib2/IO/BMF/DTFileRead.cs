@@ -292,7 +292,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 				DTChannel channel = s1.GetChannel(i);
 				if (dim_dig_max[i]-dim_dig_min[i]>0 && channel.Max-channel.Min>0)
 				{
-					channel.VStart=0;
+					channel.VStart=channel.Min - dim_dig_min[i] * (channel.Max - channel.Min) / (dim_dig_max[i] - dim_dig_min[i]);
 					channel.VStep=(channel.Max - channel.Min) / (dim_dig_max[i] - dim_dig_min[i]);
 				}
 				else
@@ -311,9 +311,9 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 				int dim_size_in_rec =DSConvert.ToInt(s.Substring(start, 8).Trim());
 				if (dim_size_in_rec < 0) return null;
 				DTChannel channel = s1.GetChannel(i);
-				channel.frequency=dim_size_in_rec/nduration;
+				channel.frequency=(double)dim_size_in_rec/nduration;
 				channel.XStart=0;
-				channel.XStep=nduration/channel.frequency;
+				channel.XStep=1.0/channel.frequency;
 				channel.XLabel="s";
 				channel.initData((int)Math.Min((long)nrecords * dim_size_in_rec, (long)available_samples));
 				channel.DataType = DSDataType.Int16;
@@ -332,7 +332,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 				{
 					DTChannel chan=s1.GetChannel(i);
 					// For each record they are first the channel 1 data, next the channel 2 data, up to the last channel.
-					int ndig=(int)(nduration * chan.frequency);
+					int ndig=(int)Math.Round(nduration * chan.frequency);
 					for (int k=0; k<ndig; k++)
 					{
 						if (data.Length<start+2) break;
@@ -1139,13 +1139,15 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 						double d=0;
 						for (int j1=0; j1<n; j1++)
 						{
-							j=j1;
+							j=j1*wav_header.nchannels;
 							if (f==1)
 							{
 								//signed
 								if (b>4) d=BitConverter.ToDouble(data, start + b * j);
 								else
-								if (b>2) d=(double)BitConverter.ToInt32(data, start + b * j);
+								if (b>3) d=(double)BitConverter.ToInt32(data, start + b * j);
+								else
+								if (b>2) d=(double)(data[start + b * j] | (data[start + b * j + 1] << 8) | ((sbyte)data[start + b * j + 2] << 16));
 								else
 								if (b>1) d=(double)BitConverter.ToInt16(data, start + b * j);
 								else
@@ -1167,7 +1169,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 							sitem[j1] = d;
 						}
 						//
-						start = start + b * j;
+						start = start + b;
 					}
 					//
 				}
@@ -1410,6 +1412,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 							}
 							//
 							l = BitConverter.ToUInt16(xba, 0);
+							if (l>=2048) l=l-4096;
 							//
 							((DTChannel)chs[j1])[i] = l;
 						}
@@ -1827,7 +1830,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 			if(ch_type1 <= 0) { ss = "F4"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=28; } }
 			if(ch_type1 <= 0) { ss = "C4"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=29; } }
 			if(ch_type1 <= 0) { ss = "P4"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=30; } }
-			if(ch_type1 <= 0) { ss = "O2"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=31; } }
+			if(ch_type1 <= 0 && ch_cattype != (int)DTChCatType.SPO2) { ss = "O2"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=31; } }
 			if(ch_type1 <= 0) { ss = "F8"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=32; } }
 			if(ch_type1 <= 0) { ss = "T4"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=33; } }
 			if(ch_type1 <= 0) { ss = "T6"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.EEG; ch_type1=34; } }
@@ -1894,7 +1897,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 			if(ch_type1 <= 0) { ss = "MLIII"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=4; } }
 			if(ch_type1 <= 0) { ss = "II"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=3; } }
 			if(ch_type1 <= 0) { ss = "MLII"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=3; } }
-			if(ch_type1 <= 0) { ss = "I"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=2; } }
+			if(ch_type1 <= 0) { ss = "I"; if(s == ss || s.EndsWith(" " + ss)) { ch_cattype = (int)DTChCatType.ECG; ch_type1=2; } }
 			if(ch_type1 <= 0) { ss = "MLI"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=2; } }
 			if(ch_type1 <= 0) { ss = "aVF"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=5; } }
 			if(ch_type1 <= 0) { ss = "aVL"; if(s.IndexOf(ss) >= 0) { ch_cattype = (int)DTChCatType.ECG; ch_type1=6; } }
