@@ -217,6 +217,37 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void EdfKeepsChannelsAndRateOfARecordOfTwoSeconds()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo { fname = "Anna", lname = "Berg" };
+            m.measurementinfo = new DTMeasurementInfo { date = new DSDateTime(2024, 3, 5, 10, 20, 0, 0) };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+            double[][] values = { new double[] { 1, 2, 3, 4, 5 }, null, new double[] { -7, 8, -9, 10, -11 } };
+            for (int c = 0; c < 3; c++)
+            {
+                var ch = new DTChannel { DataType = DSDataType.Int16, name = "ch" + c, frequency = 2.5, XStep = 0.4, Min = -100, Max = 100 };
+                if (values[c] != null)
+                {
+                    ch.SetSize(values[c].Length);
+                    for (int i = 0; i < values[c].Length; i++) ch[i] = values[c][i];
+                }
+                sig.AddChannel(ch);
+            }
+            m.AddSignal(sig);
+
+            DTMeasurement r = DTFileRead.MeasurementFromEDF(DTFileWrite.MeasurementToEDF(m));
+
+            DTSignal rs = r.GetSignal(0);
+            Assert.Equal(2, (int)rs.GetChannelCount());
+            DTChannel last = rs.GetChannel(1);
+            Assert.Equal("ch2", last.name);
+            Assert.Equal(2.5, last.frequency);
+            Assert.Equal(0.4, last.XStep, 9);
+            for (int i = 0; i < 5; i++) Assert.Equal(values[2][i], last[i]);
+        }
+
+        [Fact]
         public void WavKeepsEachChannelOfInterleaved24BitSamples()
         {
             int[][] values = { new[] { 1, -2, 300000, -8388608 }, new[] { -5, 70000, 0, 8388607 } };

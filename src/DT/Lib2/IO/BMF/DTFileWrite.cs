@@ -131,6 +131,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                 return -2;
             // Write errors are not caught here and reach the caller.
             fileStream.Write(file_data, 0, file_data.Length);
+            fileStream.Flush();
             CloseStream();
             return 1;
         }
@@ -189,7 +190,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             int size = 0;
             // The header starts with the 8-character version field.
             String h = ToFixStringSize("0", 8);
-            if (measurement[0].patientinfo != null && measurement[0].measurementinfo != null)
+            if (measurement.patientinfo != null && measurement.measurementinfo != null)
             {
                 DTMeasurement m = measurement;
                 String s = m.patientinfo.fname + "_" + m.patientinfo.lname;
@@ -243,10 +244,16 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                 }
                 else
                     h += ToFixStringSize("", 8);
-                // This counts the signal's channels including null or empty ones, while the
-                // per-channel blocks below skip those, so the count can exceed the number of
-                // labels written.
-                h += ToFixStringSize(s.Size + "", 4);
+                // This counts only the channels that the per-channel blocks below keep, skipping
+                // null or empty ones.
+                int kept = 0;
+                for (int i = 0; i < s.GetChannelCount(); i++)
+                {
+                    var c = s.GetChannel(i);
+                    if (c != null && c.GetSize(0) > 0)
+                        kept++;
+                }
+                h += ToFixStringSize(kept + "", 4);
                 // Each header field is written for every channel in turn before the next field
                 // starts, so all these loops must keep the same skip rule to stay aligned.
                 for (int i = 0; i < s.GetChannelCount(); i++)
