@@ -1633,22 +1633,31 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                             {
                                 IDSData dataValue = dataMain_dataObj[j, 0, 0];
                                 ch.SetObj(dataValue, start + j);
-                                if(dataValue == null)
+                                if (dataValue != null)
                                 {
-                                    continue;
+                                    value = dataValue.GetValue(0, 0);
+                                    if (!ch.IsInvalidValue(value))
+                                    {
+                                        if (min > value)
+                                        {
+                                            min = value;
+                                        }
+                                        if (max < value)
+                                        {
+                                            max = value;
+                                        }
+                                    }
                                 }
-                                value = dataValue.GetValue(0, 0);
-                                if (ch.IsInvalidValue(value))
+                                if (ch.mode == 4)
                                 {
-                                    continue;
-                                }
-                                if (min > value)
-                                {
-                                    min = value;
-                                }
-                                if (max < value)
-                                {
-                                    max = value;
+                                    if (j < arr_length_min)
+                                    {
+                                        ch.SetObj(dataMin_dataObj[j, 0, 0], start + j, 1);
+                                    }
+                                    if (j < arr_length_max)
+                                    {
+                                        ch.SetObj(dataMax_dataObj[j, 0, 0], start + j, 2);
+                                    }
                                 }
                                 continue;
                             }
@@ -1686,6 +1695,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                                 {
                                     IDSData dataValue = dataMin_dataObj[j, 0, 0];
                                     ch.SetObj(dataValue, start + j, 1);
+                                    if (j < arr_length_max)
+                                    {
+                                        ch.SetObj(dataMax_dataObj[j, 0, 0], start + j, 2);
+                                    }
                                     continue;
                                 }
                                 if (ch.data_type == DSDataType.Byte)
@@ -2996,6 +3009,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                                             if (jj == (nb1 - 1))
                                             {
                                                 chunkSize1 = (int)(channel.Size - (long)(jj * chunkDuration * channel.frequency));
+                                                if (chunkSize1 < 0)
+                                                {
+                                                    chunkSize1 = 0;
+                                                }
                                             }
                                             ht_block_channel = AddQJsonInt64(ht_block_channel, "size", chunkSize1);
 
