@@ -111,12 +111,12 @@ namespace GALRALIX.DT.Lib2.IO.MRI
                 // 65536 rescale target.
                 if (do_row_data || data_rescale_to_size == 256 || data_rescale_to_size == 65536)
                 {
-                    // Branch order settles overlaps. Datatype 2 or a 256 target wins first, so
-                    // datatype 2 with a 65536 target still gets byte storage, and a 256 target
-                    // gives byte storage for any datatype. The 4294967296 and 16777216 targets
-                    // reach their branches only when do_row_data is set, since otherwise the outer
-                    // test admits only 256 and 65536.
-                    if (datatype == 2 || data_rescale_to_size == 256)
+                    // Branch order settles overlaps. Datatype 2 without a 65536 target, or a 256
+                    // target, wins first, so datatype 2 with a 65536 target gets ushort storage,
+                    // and a 256 target gives byte storage for any datatype. The 4294967296 and
+                    // 16777216 targets reach their branches only when do_row_data is set, since
+                    // otherwise the outer test admits only 256 and 65536.
+                    if ((datatype == 2 && data_rescale_to_size != 65536) || data_rescale_to_size == 256)
                     {
                         da = new DSArray<byte>(page, 0, 1, 1, autosize, nx, ny, nz);
                     }
@@ -182,7 +182,7 @@ namespace GALRALIX.DT.Lib2.IO.MRI
                 // kept.
                 if (do_row_data || data_rescale_to_size == 256 || data_rescale_to_size == 65536)
                 {
-                    if (datatype == 2 || data_rescale_to_size == 256)
+                    if ((datatype == 2 && data_rescale_to_size != 65536) || data_rescale_to_size == 256)
                     {
                         da = new DSArray<byte>(page, 0, 1, 1, autosize, nx, ny, nz, dim);
                     }
