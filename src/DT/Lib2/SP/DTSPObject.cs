@@ -137,9 +137,12 @@ namespace GALRALIX.DT.Lib2.SP
         }
       }
 
-      // Clears the pending single-signal set so the next Process(data, signal) call starts a new
-      // set.
-      this.processingInDataArray = null;
+      // In Entire mode, clears the pending single-signal set so the next Process(data, signal) call
+      // starts a new set.
+      if (this.processType == DTSPProcessType.Entire)
+      {
+        this.processingInDataArray = null;
+      }
 
       this.OnInChanged(new DTSPEvent1Args(dataArray));
       // Per-signal events go over the whole passed array, which may be longer than NBInSignals,
