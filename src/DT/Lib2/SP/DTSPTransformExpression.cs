@@ -90,8 +90,8 @@ namespace GALRALIX.DT.Lib2.SP
                 }
                 else if (type == DTSPTransformExpressionType.XOR)
                 {
-                  // XOR keeps the running value and ignores the later input.
-                  n = inter;
+                  // XOR combines the running value with the later input.
+                  n = new DTSPBool(inter.BoolVal ^ o.BoolVal);
                 }
                 else if (type == DTSPTransformExpressionType.AND1)//达到满足效果的才会有
                 {
@@ -133,7 +133,7 @@ namespace GALRALIX.DT.Lib2.SP
                 }
                 // Logic results replace the running value directly; arithmetic results are
                 // converted to the integer type of the operands, and for any other mix such as two
-                // doubles the running value is not updated.
+                // doubles the result is taken as it is.
                 if (type == DTSPTransformExpressionType.AND ||
                   type == DTSPTransformExpressionType.OR ||
                   type == DTSPTransformExpressionType.XOR)
@@ -175,6 +175,10 @@ namespace GALRALIX.DT.Lib2.SP
                   else if (inter is DTSPByte && o is DTSPBool)
                   {
                     inter = new DTSPByte(n.ByteVal);
+                  }
+                  else
+                  {
+                    inter = n;
                   }
                 }
               }
