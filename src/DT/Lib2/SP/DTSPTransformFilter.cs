@@ -122,11 +122,13 @@ namespace GALRALIX.DT.Lib2.SP
           firFilter.SetFilterType(4);
         firFilter.SetRate(rate);
         // The FIR order is forced to be even, which gives an odd number of taps. The change is
-        // written back to the field, so Order reports the adjusted value. The ring buffers above
-        // were already sized with the order before this bump. Example: order 7 becomes 8, while
-        // the buffers still have length 8.
+        // written back to the field, so Order reports the adjusted value. The ring buffers are
+        // sized again below with the adjusted order. Example: order 7 becomes 8, and the buffers
+        // get length 9.
         if ((order % 2) != 0)
           order++;
+        buffer = new double[order + 1];
+        buffer1 = new double[order + 1];
         firFilter.SetOrder(order);
         firFilter.SetFreq1(bandLow);
         firFilter.SetFreq2(bandHigh);
