@@ -251,7 +251,7 @@ namespace GALRALIX.DT.Lib2.SP
     /// <summary>
     /// Spectrum period.
     /// </summary>
-    [System.ComponentModel.DefaultValue(0)]
+    [System.ComponentModel.DefaultValue(64)]
     public int Period
     {
       get
