@@ -144,7 +144,7 @@ namespace GALRALIX.DT.Lib2.SP
           if (processPos < period)
             curPer = processPos + 1;
           else
-            curPer = (int)period;
+            curPer = System.Math.Max((int)period, 1);
           // In MANUAL mode the comparison uses the running average once more than one sample has
           // been seen, rather than the raw sample.
           if (period > 1)
@@ -171,9 +171,11 @@ namespace GALRALIX.DT.Lib2.SP
         {
           curValO = curValIn;
           // A passing sample raises the pass fraction with the same running weighting. A failing
-          // sample leaves it unchanged, so the rate never decays on a fail.
+          // sample lowers it with the same weighting.
           curOutPassPercent = (currentOutPassPercent * (curPer - 1) + 1) / curPer;
         }
+        else
+          curOutPassPercent = (currentOutPassPercent * (curPer - 1)) / curPer;
         currentInVal = data.GetDoubleVal(i);
         currentOutVal = curValO;
         currentOutPassFail = flag;
