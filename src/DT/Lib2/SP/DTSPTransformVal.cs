@@ -183,11 +183,11 @@ namespace GALRALIX.DT.Lib2.SP
 						}
 						else if (type1 == DTSPTransformValType1.DIV)
 						{
-							// Sums the absolute change to the next older sample in the window, so
+							// Sums the absolute change to the next newer sample in the window, so
 							// a window of n samples gives n-1 changes.
 							if (bp > 0)
 							{
-								val += System.Math.Abs(val1 - buffer[(buffer.Length * 4 + bufferPos - bp - 1) % buffer.Length]);
+								val += System.Math.Abs(val1 - buffer[(buffer.Length * 4 + bufferPos - bp + 1) % buffer.Length]);
 							}
 							currentDiv = val;
 						}
@@ -204,7 +204,7 @@ namespace GALRALIX.DT.Lib2.SP
 							// mean.
 							if (bp > 0)
 							{
-								double tmpd1 = val1 - buffer[(buffer.Length * 4 + bufferPos - bp - 1) % buffer.Length];
+								double tmpd1 = val1 - buffer[(buffer.Length * 4 + bufferPos - bp + 1) % buffer.Length];
 								val += tmpd1 * tmpd1;
 							}
 						}
