@@ -767,7 +767,7 @@ namespace GALRALIX.DT.Lib2.SP.Value
 			{
 				for (int i = 0; i < GetSize(); i++)
 				{
-					copy.SetValue(i, GetValue(i).Copy());
+					copy.SetValue(i, GetValue(i) == null ? null : GetValue(i).Copy());
 				}
 			}
 			DTSPValue[] Tmpvalues1 = values1;
