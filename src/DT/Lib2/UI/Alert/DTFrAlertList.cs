@@ -267,6 +267,7 @@ namespace GALRALIX.DT.Lib2.UI.Alert
                 {
                     var nMessage = nDataAccess.ErrorString + " (" + nDataAccess.Error.ToString() + ")";
                     string nErrorTitle = this.GetText("Error");
+                    await DSMessageBox.Show(this, nMessage, nErrorTitle, DSDialogBoxButtons.OK);
 
                     return -1;
                 }
@@ -351,7 +352,7 @@ namespace GALRALIX.DT.Lib2.UI.Alert
                                     nDO.Text = nChannelName + ": " + DTFrCwEventsBase.GetAlertValue(nObj, 1);
                                 }
                                 nDO.Text2 = nPatientName;
-                                nDO.Text3 = nObj.Date;
+                                nDO.Text3 = nDate;
                                 nDO.Selected = false;
 
                                 nDO.SeverityLevel = nObj.SeverityLevel;

@@ -195,6 +195,7 @@ namespace GALRALIX.DT.Lib2.UI.Patient
                 {
                     string str = dataAccess.ErrorString + " (" + dataAccess.Error + ")";
                     string capt = GetText("Error");
+                    await DSMessageBox.Show(this, str, capt, DSDialogBoxButtons.OK);
 
                     return -1;
                 }
