@@ -248,7 +248,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect
                 DTTabItemControl tabItemControl = (DTTabItemControl)tabItem?.ContentView;
                 if (tabItemControl?.Content is DTFrCwBase)
                     return (DTFrCwBase)tabItemControl?.Content;
-                return (DTFrCwBase)tabItemControl?.Content;
+                return null;
             }
             return null;
         }
