@@ -193,10 +193,13 @@ namespace GALRALIX.DT.Lib2.UI.Collect
         {
             get
             {
-                // Throws an invalid-cast exception if SelectedItem holds anything other than a
-                // list item; the setter stores the measurement itself, so a value set there reads
-                // back only through this cast.
-                return ((DTFrDOMeasurementListItem)this.SelectedItem)?.MeasurementObj;
+                // Returns the measurement of the selected list item; the setter stores the
+                // measurement itself, so a value set there is returned as it is.
+                if (this.SelectedItem is DTFrDOMeasurementListItem listItem)
+                {
+                    return listItem.MeasurementObj;
+                }
+                return this.SelectedItem as IDTMeasurement;
             }
             set
             {
