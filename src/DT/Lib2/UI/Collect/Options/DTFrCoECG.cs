@@ -37,7 +37,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Options
 			DSArrayListString items = new DSArrayListString();
 			// List order is 30 s, 1, 5, 15 min, matching durationIndex 0..3 and the seconds
 			// written in GetOptions.
-			items.Add("30 " + GetText("min."));
+			items.Add("30 " + GetText("sec."));
 			items.Add("1 " + GetText("min."));
 			items.Add("5 " + GetText("min."));
 			items.Add("15 " + GetText("min."));
