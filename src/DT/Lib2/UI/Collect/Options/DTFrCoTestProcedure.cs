@@ -77,7 +77,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Options
 					// not list positions.
 					if ((test_procedures[i] != null) && (((DTDBTestProcedure)test_procedures[i]).Steps != null) && (((DTDBTestProcedure)test_procedures[i]).Steps.Count > 0))
 					{
-						items[k] = ((DTDBTestProcedure)test_procedures[i]).Name;
+						items.Add(((DTDBTestProcedure)test_procedures[i]).Name);
 						k++;
 					}
 				}
