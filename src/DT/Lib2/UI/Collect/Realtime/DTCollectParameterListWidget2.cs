@@ -861,9 +861,9 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                               DeviceType == DTHWType.HW9E ||
                               DeviceType == DTHWType.HW9S3)
                                {
-                                   // Cardiac output, stroke volume, TFC and SVRI all use the same
-                                   // 0 to 100 exclusive-lower gate. Values outside it clear the
-                                   // item with null.
+                                   // Cardiac output, stroke volume and TFC use the same 0 to 100
+                                   // exclusive-lower gate, and SVRI needs only a positive value.
+                                   // Values outside the gate clear the item with null.
                                    double dv = device.channels_info.last_value["cardiac_output"];
                                    if (dv > 0 && dv <= 100)
                                    {
@@ -916,7 +916,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                               DeviceType == DTHWType.HW9S3)
                                {
                                    double dv = device.channels_info.last_value["SVRI"];
-                                   if (dv > 0 && dv <= 100)
+                                   if (dv > 0)
                                    {
                                        SetItemValue2("SVRI", 1, 1, GetText("SVRI"), Math.Round(dv, 0).ToString(), "dyn s m2/cm5", "", 3, DTChCatType.ICG, 10);
                                    }
