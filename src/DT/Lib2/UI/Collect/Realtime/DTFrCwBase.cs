@@ -495,7 +495,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
 		public double GetTime(DTCDevice cDevice, double ds)
 		{
 			// It reads the options of the main session only, whichever device is passed in.
-			if (collect.CollectOptions == null || cDevice == null)
+			if (collect?.CollectOptions == null || cDevice == null)
 			{
 				return 0;
 			}
