@@ -3,6 +3,13 @@ using GALRALIX.DT.Lib2.Ctrl;
 using GALRALIX.DT.Lib2.UI;
 using GALRALIX.DT.Lib2.UI.Home;
 using GALRALIX.DT.Lib2.UI.Open;
+using GALRALIX.DT.Lib2.UI.Collect;
+using GALRALIX.DT.Lib2.UI.Collect.Realtime;
+using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Signal;
+using GALRALIX.Lib.Ctrl.Graphic;
+using GALRALIX.Lib.Ctrl.Graphic.Data;
+using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Ctrl;
 using Xamarin.Forms;
 using Xunit;
@@ -136,6 +143,50 @@ namespace DT.Tests
             page.IsPlatformEnabled = true;
             await DTUIHelper.OpenNavItem(page, tile);
             Assert.Equal(GALRALIX.DT.Lib2.UI.Collect.DTTypes.DATA_TRANSFER_AFTER_COLLECTION, opt.DataTransferType);
+        });
+
+        // The live channels view of a device on the QHW collector; SetChannel fills a graph as SetChannels does.
+        static DTFrCwChannelsBase LiveView(DTSignal sig)
+        {
+            var qhw = new GALRALIX.DT.Lib2.Collect.DTCollectQHW(null) { CollectOptions = new GALRALIX.DT.Lib1.DO.Collect.DTDOCollectOptBase() };
+            var dev = new GALRALIX.DT.Lib2.Collect.DTHWCollectDevice { S = sig };
+            return new DTFrCwChannelsBase { collect = qhw, activeCDevice = new DTCDevice { D = dev } };
+        }
+
+        static DTChannel Channel(DTChCatType type, double vstart, double vstep, double raw)
+        {
+            var ch = new DTChannel(100) { ch_cattype = type, VStart = vstart, VStep = vstep, Min = -1000, Max = 1000 };
+            ch.SetSizeC(100);
+            for (int i = 0; i < 100; i++) ch[i] = raw;
+            return ch;
+        }
+
+        // Units set to imperial on the settings page: a temperature channel of 30 C + raw * 0.01 shows 36.5 C as 97.7 F,
+        // on its scale and in its value.
+        [Fact]
+        public Task LiveTemperatureShowsInFahrenheit() => OnMain(async () =>
+        {
+            var ctx = MivoNexContext.G();
+            ctx.SetPropString("REGKEY", "", "UNITS", "1");
+            ctx.SetSessionAttribute("UNITS", "1");
+            try
+            {
+                var sig = new DTSignal { measurementinfo = new DTMeasurementInfo() };
+                var view = LiveView(sig);
+                var g = new DSGVCtrl();
+                view.GV = new[] { g };
+                await view.SetChannel(g, Channel(DTChCatType.Temperature, 30, 0.01, 650), sig, sig.measurementinfo, 1, 1);
+                view.collect_DataChanged_Channel(g, 0, 100, 1, false);
+
+                var data = (DSGVModelData1D)((DSGVModel1D)g.GV.ModelList[0]).Data;
+                Assert.Equal(97.7, 650 * data.RScale.VScale + data.RScale.V, 6);
+                Assert.EndsWith(": 97.7F", g.Text);
+            }
+            finally
+            {
+                ctx.SetPropString("REGKEY", "", "UNITS", "0");
+                ctx.SetSessionAttribute("UNITS", "0");
+            }
         });
     }
 }

@@ -328,8 +328,10 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                     DSGVCtrl gv1 = gv[i2];
                     // GV - channels without data - skip channel
                     if (gv1 == null || gv1.GV == null || gv1.GV.ch == null || gv1.GV.ModelList.Count <= 0) {
-                        gv1.Visible = false;
-                        gv1.Enabled = false;
+                        if (gv1 != null) {
+                            gv1.Visible = false;
+                            gv1.Enabled = false;
+                        }
                         i2 += 1;
                         continue;
                     }
@@ -428,8 +430,10 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                         DSGVCtrl gv1 = gv[i2];
                         // GV - channels without data - skip channel
                         if (gv1 == null || gv1.GV == null || gv1.GV.ch == null || gv1.GV.ModelList.Count <= 0) {
-                            gv1.Visible = false;
-                            gv1.Enabled = false;
+                            if (gv1 != null) {
+                                gv1.Visible = false;
+                                gv1.Enabled = false;
+                            }
                             i2 += 1;
                             continue;
                         }
@@ -1042,12 +1046,12 @@ public class DTFrCwChannelsBase : DTFrCwBase {
         data.Max = (ch.Max - ch.VStart) / ch.VStep;
         data.RScale.XLabel = ch.XLabel;
         data.RScale.VLabel = ch.VLabel;
-        // With units set to 1, temperature is shown in Fahrenheit by scaling VScale by 9/5 and
-        // adding 32 to the offset.
+        // With units set to 1, temperature is shown in Fahrenheit by scaling VScale and the offset
+        // by 9/5 and adding 32 to the offset.
         if (ch.ch_cattype == DTChCatType.Temperature && GetAppContext().Properties.GetUnits() == 1) {
             data.RScale.VLabel = "F";
             data.RScale.VScale = data.RScale.VScale * 9 / 5;
-            data.RScale.V = data.RScale.V + 32;
+            data.RScale.V = data.RScale.V * 9 / 5 + 32;
         }
         gvi.Text = "";
         gvi.Text2 = "";
@@ -2001,17 +2005,17 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                                     round_value = ch.round_value;
                                 }
                                 if (ch.round_value != -2) {
-                                    // The Fahrenheit readout converts the physical value: value *
-                                    // VStep * 1.8 + VStart + 32.
+                                    // The Fahrenheit readout converts the physical value: (value *
+                                    // VStep + VStart) * 1.8 + 32.
                                     if (ch.ch_cattype == DTChCatType.Temperature && GetAppContext().Properties.GetUnits() == 1) {
                                         if (collect is DTCollectMultiDB || collect is DTCollectMultiQSocket) {
                                             gvi.Text += ": F";
                                             if (valueOld != 0) {
-                                                gvi.Text2 = Math.Round(valueOld * ch.VStep * 1.8 + ch.VStart + 32, round_value).ToString();
+                                                gvi.Text2 = Math.Round((valueOld * ch.VStep + ch.VStart) * 1.8 + 32, round_value).ToString();
                                             }
                                         } else {
                                             if (valueOld != 0) {
-                                                gvi.Text = gvi.Text + ": " + Math.Round(valueOld * ch.VStep * 1.8 + ch.VStart + 32, round_value).ToString() + "F";
+                                                gvi.Text = gvi.Text + ": " + Math.Round((valueOld * ch.VStep + ch.VStart) * 1.8 + 32, round_value).ToString() + "F";
                                             }
                                         }
                                     } else {
