@@ -239,6 +239,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
         public override async Task collect_DeviceChanged(object sender, EventArgs e)
         {
             await base.collect_DeviceChanged(sender, e);
+            dataSizeRRLast = 1;
             // A device change restarts the percentage counters and the score. The counters are
             // cleared before the close check, so they are zeroed even while the screen is closing.
             RelaxCoherence1 = 0;
@@ -262,13 +263,15 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                 lRelaxationScore.Text = "--";
             preRelax = 0;
 
-            // Rebuilds the chart, which clears its 1000 points. The point index nbRe is not reset
-            // here, so later bars continue from the old index.
+            // Rebuilds the chart, which clears its 1000 points. The point index nbRe is reset
+            // with it, so later bars start from the first point.
+            nbRe = 0;
             await SetGV2();
         }
         public override async Task collect_StatusChanged(object sender, EventArgs e)
         {
             await base.collect_StatusChanged(sender, e);
+            dataSizeRRLast = 1;
             RelaxCoherence1 = 0;
             RelaxCoherence2 = 0;
             RelaxCoherence3 = 0;
