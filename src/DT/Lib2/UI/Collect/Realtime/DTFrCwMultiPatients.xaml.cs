@@ -370,7 +370,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                         {
                             DataList[k].IsSelected = true;
                             this.SelectedID = DataList[k].Device.Code;
-                            break;
+                            continue;
                         }
                     }
                     if (DataList[k] != null) DataList[k].IsSelected = false;
@@ -399,7 +399,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                             {
                                 DataList[k].IsSelected = true;
                                 this.SelectedID = DataList[k].Device.Code;
-                                break;
+                                continue;
                             }
                         }
                         if (DataList[k] != null) DataList[k].IsSelected = false;
