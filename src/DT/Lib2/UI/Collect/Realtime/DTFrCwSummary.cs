@@ -39,6 +39,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             lSpeedMax = GetXamlItem(this, "lSpeedMax") as GALRALIX.DT.Lib2.Ctrl.DTWidgetView;
             lCalories = GetXamlItem(this, "lCalories") as GALRALIX.DT.Lib2.Ctrl.DTWidgetView;
             lAltitude = GetXamlItem(this, "lAltitude") as GALRALIX.DT.Lib2.Ctrl.DTWidgetView;
+            lCaloriesTotal = GetXamlItem(this, "lCaloriesTotal") as GALRALIX.DT.Lib2.Ctrl.DTWidgetView;
             lText = GetXamlItem(this, "lText") as Label;
 
             if (lPulse != null)
@@ -98,9 +99,10 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             // not in background mode.
             if (Enabled & Visible && !GetAppContext().BackgroundTaskStatus && (DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - collect_DataChanged_Last2) >= 1.0))
             {
+                double tElapsedS = collect_DataChanged_Last2 > 0 ? DSDateTime.GetTimeSpanSeconds(DSDateTime.NowTicks() - collect_DataChanged_Last2) : 0d;
                 collect_DataChanged_Last2 = DSDateTime.NowTicks();
 
-                if (lPulse != null || lCalories != null)
+                if (lPulse != null || lCalories != null || lCaloriesTotal != null)
                 {
                     if ((int)(((CDevice.D.DataSize - CDevice.LastBit) * 1000.0) / CDevice.ChPrimary.frequency) < 6000)
                     {
@@ -121,6 +123,8 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                             // give kcal/h. For example, 2.5 per minute shows as 150 kcal/h.
                             if (lCalories != null)
                                 lCalories.Text = Math.Round(GetEnergy(CDevice.S, (double)(60000 / RR)) * 60, 2).ToString() + " kcal/h";
+                            if (collect.Status == DSCollectStatus.COLLECTING)
+                                tCaloriesTotal += GetEnergy(CDevice.S, (double)(60000 / RR)) * tElapsedS / 60d;
                             if ((60000 / RR) > tPulseMax)
                                 tPulseMax = (60000 / RR);
                         }
@@ -146,6 +150,8 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                             lPulseMax.Text = tPulseMax + "";
                         }
                     }
+                    if (lCaloriesTotal != null)
+                        lCaloriesTotal.Text = Math.Round(tCaloriesTotal, 2).ToString() + " kcal";
                 }
 
                 if ((lDistance != null && lDistance.Visible) || (lAltitude != null && lAltitude.Visible) || (lSpeed != null && lSpeed.Visible) || (lSpeedMax != null && lSpeedMax.Visible))
