@@ -235,7 +235,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     else
                     {
                         lTemperature.Text = d.sTemperature ?? "";
-                        lTemperature.Visible = true;
+                        if (CDevice?.Test != DTTestType.Sleep) lTemperature.Visible = true;
                     }
                 }
 
@@ -248,7 +248,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     else
                     {
                         lBP.Text = d.sBP ?? "";
-                        lBP.Visible = true;
+                        if (CDevice?.Test != DTTestType.Sleep) lBP.Visible = true;
                     }
                 }
 
@@ -274,7 +274,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     else
                     {
                         lEWS.Text = d.sEWS ?? "";
-                        lEWS.Visible = true;
+                        if (CDevice?.Test != DTTestType.Sleep) lEWS.Visible = true;
                     }
                 }
 
@@ -300,7 +300,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
                     else
                     {
                         lQTc.Text = d.sQTc ?? "";
-                        lQTc.Visible = true;
+                        if (CDevice?.Test != DTTestType.Sleep) lQTc.Visible = true;
                     }
                 }
 
