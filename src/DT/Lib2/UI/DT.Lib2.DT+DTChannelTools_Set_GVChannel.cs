@@ -41,10 +41,10 @@ namespace GALRALIX.DT.Lib2.UI
                     return;
             if (ch == null)
                 return;
-            // A view of 0 or -1 means the whole channel. For example, a channel of 3000 samples
-            // gives view = 3000, counted from start.
+            // A view of 0 or -1 means the rest of the channel from start. For example, a channel
+            // of 3000 samples with start 1000 gives view = 2000, counted from start.
             if (view == 0 || view == -1)
-                view = (int)ch.GetSize();
+                view = (int)ch.GetSize() - start;
 
             // Old models are removed first so that repeated calls do not stack series on the same
             // chart.
@@ -607,7 +607,7 @@ namespace GALRALIX.DT.Lib2.UI
                     gvNavModel1D.GBrush2 = null;
 
                     gvNavModel1D.Graph3D = true;
-                    gvNavModel1D.GBrushes = GMain.GBrushes;
+                    gvNavModel1D.GBrushes = GMain.GBrushes ?? GetGV2DBrushsColors(2, 256);
 
                     gvNavModel1D.DrawingMode = DSGVModelDrawingMode2D.Image;
                     gvNavModel1D.Graph3DDepth = 1.0 / 3;
@@ -694,8 +694,8 @@ namespace GALRALIX.DT.Lib2.UI
 
                 double min = mData1D.Max;
                 double max = mData1D.Min;
-                // The 2D scan counts zeros in the range, unlike the 1D scan. Because there is no
-                // empty-data reset here, an invalid-only window keeps the swapped seeds.
+                // The 2D scan counts zeros in the range, unlike the 1D scan. An invalid-only
+                // window collapses the range to 0..0, as on the 1D path.
                 if (ch.data_type != DSDataType.DSData)
                 {
                     if (mData1D.Min == mData1D.Max)
@@ -722,6 +722,11 @@ namespace GALRALIX.DT.Lib2.UI
                             if (data_save_type != 2)
                                 mData1D[data_start + i, j, 0, 0] = v1;
                         }
+                }
+                if (max < min)
+                {
+                    max = 0;
+                    min = 0;
                 }
                 if (mData1D.Min != mData1D.Max)
                 {

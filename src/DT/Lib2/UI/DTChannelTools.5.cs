@@ -71,8 +71,8 @@ namespace GALRALIX.DT.Lib2.UI
                 }
             }
             // sStart and sView are in X units and are converted to sample indices. For example,
-            // 12.5 s at XStep 0.005 gives index 2500. 0 and -1 mean "from the beginning" or "whole
-            // channel", and -2 means SizeC.
+            // 12.5 s at XStep 0.005 gives index 2500. 0 and -1 mean "from the beginning" or "the
+            // rest of the channel from the start", and -2 means SizeC.
             int iStart = (int)(sStart / ch.XStep);
             if (sStart == 0 || sStart == -1)
             {
@@ -81,7 +81,7 @@ namespace GALRALIX.DT.Lib2.UI
             int iView = (int)(sView / ch.XStep);
             if (sView == 0 || sView == -1)
             {
-                iView = (int)ch.GetSize(0);
+                iView = (int)ch.GetSize(0) - iStart;
             }
             if (sView == -2)
             {
