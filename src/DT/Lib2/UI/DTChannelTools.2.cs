@@ -73,23 +73,22 @@ namespace GALRALIX.DT.Lib2.UI {
                 // A caller-supplied positive step always wins; the channel's XStep is read only
                 // when the argument is zero or negative.
                 if (xstep <= 0) {
-                    if (gv?.GV?.ch != null) {
+                    if (gv?.GV?.ch is DTChannel) {
                         xstep = ((DTChannel)gv.GV.ch).XStep;
                     }
                 }
                 // The second view gets its own step because the two views can show channels
                 // sampled at different rates; the same time then lands at a different x in each.
                 if (xstep1 <= 0) {
-                    if (gv1?.GV?.ch != null) {
+                    if (gv1?.GV?.ch is DTChannel) {
                         xstep1 = ((DTChannel)gv1.GV.ch).XStep;
                     }
                 }
 
-                // Only negative steps are forced to 1 here; a step of exactly 0 passes through
-                // when neither view has a DTChannel, and every x coordinate below is a division by
-                // that step.
-                if (xstep < 0) xstep = 1;
-                if (xstep1 < 0) xstep1 = 1;
+                // Steps that are still zero or negative are forced to 1 here, because every x
+                // coordinate below is a division by that step.
+                if (xstep <= 0) xstep = 1;
+                if (xstep1 <= 0) xstep1 = 1;
 
                 // Alpha 40 keeps procedure bands translucent so the signal stays readable
                 // underneath.
