@@ -55,7 +55,7 @@ namespace GALRALIX.DT.Lib2.UI
                 return;
             // xSize comes in axis units and is converted to a sample count. For example, xSize 10
             // with XStep 0.002 gives 5000 samples. A value of -1, a negative count or one longer
-            // than the channel means the whole channel.
+            // than the channel means the rest of the channel from the start position.
             double xSize1 = xSize / ch.XStep;
             if (xSize == -1)
                 xSize1 = ch.GetSize(0);
@@ -67,6 +67,8 @@ namespace GALRALIX.DT.Lib2.UI
                 startSrc = 0;
             if ((xSize1 < 0) || (xSize1 > ch.GetSize(0)))
                 xSize1 = ch.GetSize(0);
+            if (startSrc + xSize1 > ch.GetSize(0))
+                xSize1 = Math.Max(0, ch.GetSize(0) - startSrc);
             // SaveMemory 1 copies samples into the model. SaveMemory 2 makes the model read
             // straight from the channel. Copying stops above 720000 samples, or when the caller
             // asks for it. The limit is 72000 for mode 2 and 7200 for mode 3. DSData channels are
