@@ -907,6 +907,7 @@ namespace GALRALIX.DT.Lib2.UI
                 if (data_st_mode != 2)
                 {
                     Data3.DataYSize = (long)ch.GetSizeY();
+                    Data3.DataZSize = (long)ch.GetSizeZ();
                     Data3.DataXSize = iView;
 
                     start1 = 0;
