@@ -161,6 +161,22 @@ namespace DT.Tests
             return ch;
         }
 
+        // Two columns of graphs where one slot holds no graph (its create hook gave none): the four channels are all shown.
+        [Fact]
+        public Task LiveChannelsGridPlacesEveryChannelPastAnEmptySlot() => OnMain(async () =>
+        {
+            var sig = new DTSignal { measurementinfo = new DTMeasurementInfo() };
+            var view = LiveView(sig);
+            var gv = new DSGVCtrl[] { new DSGVCtrl(), null, new DSGVCtrl(), new DSGVCtrl(), new DSGVCtrl() };
+            foreach (var g in gv.Where(g => g != null))
+                await view.SetChannel(g, Channel(DTChCatType.ECG, 0, 1, 100), sig, sig.measurementinfo, 1, 1);
+            view.GV = gv;
+
+            await view.OnResizeGraphics(gv, gv.Length, new DSRectangle(0, 0, 400, 400), null, true, true, DTChannelsArrangeMode.Columns2);
+
+            Assert.All(gv.Where(g => g != null), g => Assert.True(g.Visible));
+        });
+
         // Units set to imperial on the settings page: a temperature channel of 30 C + raw * 0.01 shows 36.5 C as 97.7 F,
         // on its scale and in its value.
         [Fact]

@@ -280,7 +280,7 @@ namespace GALRALIX.DT.Lib2.UI {
                     }
                     for(int l = 0; l < nby; l++) {
                         for(int m = 0; m < nbc_h; m++) {
-                            if(gv.Count <= i) {
+                            if(gv.Count <= i || nbc <= i) {
                                 i++;
                                 continue;
                             }
@@ -293,6 +293,7 @@ namespace GALRALIX.DT.Lib2.UI {
                                     gv1.Visible = false;
                                     gv1.Enabled = false;
                                 }
+                                m--;
                                 i++;
                                 continue;
                             }
@@ -356,7 +357,7 @@ namespace GALRALIX.DT.Lib2.UI {
             }
             // At this point i is one past the last view examined. Only views that ended up shown
             // are re-laid out.
-            for(int l = 0; l < i; l++) {
+            for(int l = 0; l < i && l < gv.Count; l++) {
                 if(gv[l]?.GV != null && gv[l].Visible && gv[l].Enabled) {
 
                     gv[l].InvalidateLayout();
@@ -364,7 +365,7 @@ namespace GALRALIX.DT.Lib2.UI {
             }
             // Views beyond those examined are hidden, so a view left over from an earlier larger
             // layout does not stay on screen.
-            for(int l = i; l < gv.Count; l++) {
+            for(int l = Math.Min(i, nbc); l < gv.Count; l++) {
                 if(gv[l] != null) {
                     gv[l].Enabled = false;
                     gv[l].Visible = false;

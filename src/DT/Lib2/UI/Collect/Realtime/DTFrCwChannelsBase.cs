@@ -423,7 +423,7 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                 for (int i = 0; i < RowsNB; i++) {
                     for (int j = 0; j < ColumnsNB; j++) {
                         // GV - channels without GV - skip channel
-                        if (i2 >= gv?.Count) {
+                        if (i2 >= gv?.Count || i2 >= nbChannels1) {
                             i2 += 1;
                             continue;
                         }
@@ -434,6 +434,7 @@ public class DTFrCwChannelsBase : DTFrCwBase {
                                 gv1.Visible = false;
                                 gv1.Enabled = false;
                             }
+                            j -= 1;
                             i2 += 1;
                             continue;
                         }
@@ -490,7 +491,7 @@ public class DTFrCwChannelsBase : DTFrCwBase {
             }
         }
         // Every graph past the last one laid out is hidden and disabled.
-        for (int i = i2; i < gv?.Count; i++) {
+        for (int i = Math.Min(i2, nbChannels1); i < gv?.Count; i++) {
             if (gv[i] != null) {
                 gv[i].Enabled = false;
                 gv[i].Visible = false;
