@@ -230,7 +230,7 @@ namespace GALRALIX.DT.Lib2.UI
                             {
                                 // Only positions that chBits covers are copied. Display samples
                                 // past its size keep tag 0.
-                                if (i < chBits.GetSize())
+                                if (i + ch_x_offset < chBits.GetSize())
                                 {
                                     // ch_x_offset shifts the read position when the display shows
                                     // a window that starts inside a longer channel.
@@ -277,7 +277,7 @@ namespace GALRALIX.DT.Lib2.UI
                     {
                         for (int i = 0; i < mData.DataSize; i++)
                         {
-                            if (i < chBits.GetSize())
+                            if (i + ch_x_offset < chBits.GetSize())
                             {
                                 mData.SetRawValue1(i, chBits[i + ch_x_offset]);
                             }
@@ -399,7 +399,7 @@ namespace GALRALIX.DT.Lib2.UI
                             {
                                 for (int i = 0; i < mData.DataSize; i++)
                                 {
-                                    if (i < chBits.GetSize())
+                                    if (i + ch_x_offset < chBits.GetSize())
                                     {
                                         mData.SetRawValue1(i, chBits[i + ch_x_offset]);
                                     }
@@ -448,7 +448,7 @@ namespace GALRALIX.DT.Lib2.UI
                         {
                             for (int i = 0; i < mData.DataSize; i++)
                             {
-                                if (i < chBits.GetSize())
+                                if (i + ch_x_offset < chBits.GetSize())
                                 {
                                     mData.SetRawValue1(i, chBits[i + ch_x_offset]);
                                 }
