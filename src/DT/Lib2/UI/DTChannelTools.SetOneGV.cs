@@ -313,7 +313,7 @@ namespace GALRALIX.DT.Lib2.UI
             }
             // After the last chart in a stacked mode, gvIndex becomes a count of charts (last
             // index + 1).
-            if (OneGVViewMode > 0 && chCount > 0) gvIndex++;
+            if (OneGVViewMode > 0 && chCount > 0 && gvIndex < gv.Count) gvIndex++;
             if (gvIndex > 1 || OneGVViewMode > 0)
             {
                 // An inverted range means no data was seen; it is reset to 0..0 so no infinite
