@@ -161,6 +161,8 @@ namespace GALRALIX.DT.Lib2.UI.Home
                         this.lError.Text = dataAccess.Error.ToString() + ": " + dataAccess.ErrorString;
                         this.lError.IsVisible = true;
                     }
+                    if (this.cbRememberPassword.IsChecked != true)
+                        this.SetPropString("VAL", "", "LOGIN_PASSWORD", "");
                     return;
                 }
                 if (res == -1)
@@ -222,6 +224,8 @@ namespace GALRALIX.DT.Lib2.UI.Home
             }
             else // Offline
             {
+                if (this.cbRememberPassword.IsChecked != true)
+                    this.SetPropString("VAL", "", "LOGIN_PASSWORD", "");
                 if (await this.GetAppContext().IsRegistered() <= 0)
                 {
                     await DSMessageBox.Show(this, this.GetText("Software has not been registered."));
