@@ -193,7 +193,7 @@ namespace GALRALIX.DT.Lib2.UI.Layout
 							// or after the last. It runs before currentWidth and currentHeight are
 							// updated, so it is placed from the previous item's box: type 1 is the
 							// horizontal gap after it, and type 2 is the row gap below it.
-							if (navItem.DesiredLocation.X == 0 && navItem.DesiredLocation.Y == 0 && current_i != 0 && current_i != count - 1) {
+							if (navItem.DesiredLocation.X == 0 && navItem.DesiredLocation.Y == 0 && current_i != 0) {
 								if (currentLeft != left) {
 									DSRectangle space = new DSRectangle(currentLeft + currentWidth, currentTop, ContentItemsSpace.Width * gscale, currentHeight);
 									OnPaintItemsSpace(g, ClientRectangle, ref space, 1);
