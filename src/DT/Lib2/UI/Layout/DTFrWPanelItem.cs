@@ -237,9 +237,9 @@ namespace GALRALIX.DT.Lib2.UI.Layout
         public virtual DSSize GetContentSize(DSGraphicsBase g, DTFrWPanelBase Parent)
         {
             double w = 0, h = 0;
-            w += BorderSize.X + BorderSize.X1;
+            if (BorderSize != null) w += BorderSize.X + BorderSize.X1;
             w += ContentPadding.X + ContentPadding.X1;
-            h += BorderSize.Y + BorderSize.Y1;
+            if (BorderSize != null) h += BorderSize.Y + BorderSize.Y1;
             h += ContentPadding.Y + ContentPadding.Y1;
             if (Picture != null)
             {
