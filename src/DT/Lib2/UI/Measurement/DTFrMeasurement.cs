@@ -127,8 +127,9 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
                     // that no list was bound.
                     if (MeasurementObj == null || GetPatientContext()?.Error != null)
                     {
-                        string msg = GetPatientContext().Error.ErrorString + " (" + GetPatientContext().Error.Error.ToString() + ")";
+                        var error = GetPatientContext()?.Error;
                         string caption = GetText("Error");
+                        string msg = error != null ? error.ErrorString + " (" + error.Error.ToString() + ")" : caption;
                         await DSMessageBox.Show(this, msg, caption, DSDialogBoxButtons.OK);
                         await Close();
                         return -1;
