@@ -139,11 +139,12 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
                     // touching UI or showing a dialog on a destroyed view.
                     if (IsDestroyed) return -1;
 
-                    // The "?." only shields the condition. If MeasurementObj is null while the
-                    // context reports no Error, the message line below still dereferences Error.
+                    // If MeasurementObj is null while the context reports no Error, the message
+                    // falls back to a generic text.
                     if (MeasurementObj == null || GetPatientContext()?.Error != null)
                     {
-                        string message = GetPatientContext().Error.ErrorString + " (" + GetPatientContext().Error.Error.ToString() + ")";
+                        var error = GetPatientContext()?.Error;
+                        string message = error != null ? error.ErrorString + " (" + error.Error.ToString() + ")" : GetText("Error");
                         string title = GetText("Error");
                         await DSMessageBox.Show(this, message, title, DSDialogBoxButtons.OK);
                         await Close();
