@@ -80,7 +80,10 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
             {
                 // The data is fetched before the layout is loaded, so the XAML can bind to a
                 // populated MeasurementObj.
-                await this.DoRefreshing();
+                if (await this.DoRefreshing() < 0)
+                {
+                    return;
+                }
                 await this.LoadUI();
                 this.IsViewLoaded = 2;
             }
@@ -109,8 +112,9 @@ namespace GALRALIX.DT.Lib2.UI.Measurement
                         // error; the user sees the message and the screen closes.
                         if (this.MeasurementObj == null || this.GetPatientContext()?.Error != null)
                         {
-                            String s = this.GetPatientContext().Error.ErrorString + " (" + this.GetPatientContext().Error.Error.ToString() + ")";
+                            var err = this.GetPatientContext()?.Error;
                             String title = this.GetText("Error");
+                            String s = err != null ? err.ErrorString + " (" + err.Error.ToString() + ")" : title;
                             await DSMessageBox.Show(this, s, title, DSDialogBoxButtons.OK);
                             await this.Close();
                             return -1;
