@@ -476,7 +476,7 @@ namespace GALRALIX.DT.Lib2.UI.Patient
                 {
                     // DoRefreshing fetches only while PatientObj is null, so clearing it is what
                     // makes the edited data load again.
-                    if (PatientID > 0)
+                    if (PatientID > 0 && GetAppSettingInt("Cloud") > 0)
                         PatientObj = null;
 
                     await DoRefreshing();
