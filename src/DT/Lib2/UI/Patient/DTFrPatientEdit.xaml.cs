@@ -135,8 +135,9 @@ namespace GALRALIX.DT.Lib2.UI.Patient
 
                 //----------
                 bOK.Text = GetText("Save");
-                // The handler is attached only on the first build, because later starts skip this
-                // block.
+                // The handler is detached first, so a rebuild on a later start does not attach it
+                // twice.
+                bOK.Clicked -= bOK_Clicked;
                 bOK.Clicked += bOK_Clicked;
 
                 bOK.Visible = !ReadOnly;
@@ -458,11 +459,11 @@ namespace GALRALIX.DT.Lib2.UI.Patient
                     GetPatientContext().Clear();
                     GetPatientContext().PatientID = PatientID;
                 }
-
-                //----------
-                DialogResult = DSDialogBoxResult.OK;
-                await Close();
             }
+
+            //----------
+            DialogResult = DSDialogBoxResult.OK;
+            await Close();
 
             //----------
             return 1;
