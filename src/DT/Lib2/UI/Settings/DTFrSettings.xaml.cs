@@ -126,11 +126,10 @@ namespace GALRALIX.DT.Lib2.UI.Settings
 			{
 				properties["HWRemoteAutoSendSocketServer"] = false;
 			}
-			// GPS and pause-if-background are read with ToInt, but SaveOptions stores them as Y or
-			// N. A stored Y or N does not parse as a number, so ToInt returns its fallback of 0
-			// and these rows show as off after the first save.
-			properties["HW_HWREMOTE_GPS"] = ToInt(GetPropString("REGKEY", "", "HW_HWREMOTE_GPS", "1"), 0);
-			properties["HWRemotePauseIfBackground"] = ToInt(GetPropString("REGKEY", "", "HWRemotePauseIfBackground", "1"), 0);
+			// GPS and pause-if-background are stored by SaveOptions as Y or N, so they are read
+			// back as flags.
+			properties["HW_HWREMOTE_GPS"] = GetPropBool("REGKEY", "", "HW_HWREMOTE_GPS", "1");
+			properties["HWRemotePauseIfBackground"] = GetPropBool("REGKEY", "", "HWRemotePauseIfBackground", "1");
 			
 			if (GetPropBool("REGKEY", "", "CollectUIRefreshDelay", "0"))
 			{
