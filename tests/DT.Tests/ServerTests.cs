@@ -7,6 +7,7 @@ using GALRALIX.DT.Lib2.Base;
 using GALRALIX.DT.Lib2.Collect;
 using GALRALIX.DT.Lib2.DB;
 using GALRALIX.DT.Lib2.UI;
+using GALRALIX.DT.Lib2.Utils;
 using GALRALIX.DT.Lib2.UI.Collect;
 using GALRALIX.DT.Lib2.UI.Collect.Realtime;
 using GALRALIX.Lib.Ctrl;
@@ -106,6 +107,27 @@ namespace DT.Tests
 				// A remote session's log upload (DTCollectBroker, "R") gets the new id back as the text of <result>.
 				DTDBMeasurement log = await da.AddMeasurement1(pid.ToString(), "", "", m, null, "R", false, "", "", "", 0);
 				Assert.True(log.ID > 0);
+			}
+		}
+
+		// The offline save's upload of the beat intervals (DTSaveOffline, DTOnline.SendSignalsRR) files them under the
+		// measurement's patient.
+		[Fact]
+		public async Task RRUploadIsFiledUnderThePatientOfTheMeasurement()
+		{
+			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				// offline: nobody is logged in, the upload goes under the account of the preferences
+				var ctx = MivoNexContext.G();
+				await ctx.GetOnlineDataAccess().LogOut();
+				ctx.SetPropString("REGKEY", "", "ONLINE_LOGIN_USERNAME", "anna");
+				ctx.SetPropString("REGKEY", "", "ONLINE_LOGIN_PASSWORT", "secret7");
+				string url = await DTOnline.G(null).SendSignalsRR("", "", Measurement(), null);
+				Assert.Contains("u_result.dhtml?id=", url);
+				var da = DTDBDataAccess.G(null);
+				await da.GetUser("anna", "secret7");
+				var patients = await da.GetPatients(0, 1, 0, 1, 0, 0, 0, 0, 0, 0, "", 10, "name");
+				Assert.Equal("Berg", Assert.Single(patients).lastname);
 			}
 		}
 

@@ -38,6 +38,8 @@ namespace GALRALIX.DT.Lib2.Utils
 			// Builds a second measurement of the same size holding RR values derived from each
 			// sample, then uploads that instead of the raw signal.
 			DTMeasurement rr = new DTMeasurement((int)measurement.GetSize());
+			rr.patientinfo = measurement.patientinfo;
+			rr.measurementinfo = measurement.measurementinfo;
 			DTSignalRRContext cr = new DTSignalRRContext(UIC, measurement, 0);
 			for (int i = 0; i < measurement.GetSize(); i++)
 				rr[i] = cr.GetRR(measurement[i]);
