@@ -78,5 +78,19 @@ namespace DT.Tests
             Assert.InRange(q.PRint, 130, 200);
             Assert.InRange(q.QT, 380, 450);
         }
+
+        // Without a profile VO2max the activity result takes the table estimate, whose bands run
+        // in five-year steps: at the same training level a 27-year-old sits between 22 and 32.
+        [Fact]
+        public void VO2maxEstimateUsesTheAgeBandOfTheTable()
+        {
+            var pa = new DTCaPhysicalActivity(null);
+            double at22 = pa.GetVO2max(22, 1, 4, 80, 175);
+            double at27 = pa.GetVO2max(27, 1, 4, 80, 175);
+            double at32 = pa.GetVO2max(32, 1, 4, 80, 175);
+
+            Assert.InRange(at27, at32, at22);
+            Assert.True(at27 > at32);
+        }
     }
 }
