@@ -73,7 +73,7 @@ namespace GALRALIX.DT.Proc.Ca
                 double val = ev.ParamValue;
 
                 //minmax
-                if (p.EventCount == 0 || val > v.Max)
+                if (v.Count == 0 || val > v.Max)
                 {
                     // The first event seeds Max and Min even when later values would not beat the
                     // defaults.
@@ -81,7 +81,7 @@ namespace GALRALIX.DT.Proc.Ca
                     v.Max_Time = ev.Time;
                 }
 
-                if (p.EventCount == 0 || val < v.Min)
+                if (v.Count == 0 || val < v.Min)
                 {
                     v.Min = val;
                     v.Min_Time = ev.Time;
@@ -251,7 +251,7 @@ namespace GALRALIX.DT.Proc.Ca
             ev.Offset = 0;
             if (measurementDate != null)
             {
-                ev.Date = measurementDate.AddSeconds(res.StartTime + startTime + ev.Time + ev.Offset);
+                ev.Date = measurementDate.AddSeconds(res.StartTime + ev.Time + ev.Offset);
             }
             ev.DateTimeMode = datetime_mode;
             ev.Status = 1;
@@ -403,7 +403,7 @@ namespace GALRALIX.DT.Proc.Ca
                 // The sample index is n * pd_step * frequency. For example, with step 1 and 250
                 // samples per second, slot n starts at sample 250n.
                 idx = (int)(n * pd_step * ch.frequency);
-                if (idx > ch.Size)
+                if (idx >= ch.Size)
                 {
                     break;
                 }
@@ -448,7 +448,7 @@ namespace GALRALIX.DT.Proc.Ca
                     {
                         if (n < 0) { continue; }
 
-                        if (idx + i > ch.Size)
+                        if (idx + i >= ch.Size)
                         {
                             break;
                         }
