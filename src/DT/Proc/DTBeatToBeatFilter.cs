@@ -611,7 +611,7 @@ namespace GALRALIX.DT.Proc
         /// <summary>
         /// Filters a range of a list sample by sample. It returns null for empty input, a length of
         /// 0 or less, or a start at or beyond the end. When output is null, a new array of length
-        /// is allocated and writes start at 0 instead of input_start_index.
+        /// plus out_offset is allocated and writes start at 0 instead of input_start_index.
         /// </summary>
         public virtual IList<double> Calculate(long input_start_index, IList<double> input, long length, out int filter_offset, long in_offset = 0, bool auto_apply_filter_offset = false, IList<double> output = null, long out_offset = 0)
         {
@@ -623,7 +623,7 @@ namespace GALRALIX.DT.Proc
             long start_index2 = input_start_index;
             if (output == null)
             {
-                output = new double[length];
+                output = new double[length + out_offset];
                 start_index2 = 0;
             }
             double v1 = 0;

@@ -334,7 +334,7 @@ namespace GALRALIX.DT.Proc
             // from the input position.
             if (output == null)
             {
-                output = new double[length];
+                output = new double[length + out_offset];
                 output_start_index = 0;
             }
 

@@ -259,7 +259,7 @@ namespace GALRALIX.DT.Proc
             long __start = input_start_index;
             if (output == null)
             {
-                output = new double[length];
+                output = new double[length + out_offset];
                 __start = 0;
             }
             // Overlapping windows written back into the same list would read already-filtered
