@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GALRALIX.DT.Proc;
 using GALRALIX.DT.Proc.Maths;
 using Xunit;
 
@@ -21,6 +22,22 @@ namespace DT.Tests
 
             for (int i = 1000; i < n; i++)
                 Assert.InRange(data[i] - Math.Sin(2 * Math.PI * 5 * i / fs), -0.05, 0.05);
+        }
+
+        // The continuous engine scores EWS in mode 3 (DTHRContinuesEngine.Init_EWS). A heart rate
+        // of 41 lies in the mild 41-50 band and scores as 45 does.
+        [Fact]
+        public void EWSScoresAHeartRateOf41InTheMildBand()
+        {
+            double Score(double hr)
+            {
+                var ews = new DTEWSEngine(null);
+                ews.Initialize(3);
+                return ews.CalculateEWS(DateTime.UtcNow, 0, hr, 98, 37, 16, 120, 0, 0, 0, 0, 0);
+            }
+
+            Assert.True(Score(45) > 0);
+            Assert.Equal(Score(45), Score(41));
         }
     }
 }

@@ -354,7 +354,7 @@ namespace GALRALIX.DT.Proc
                 max_factor = 3;
                 total_score += 3;
             }
-            else if (hr > 41 && hr <= 50 && max_factor < 3)
+            else if (hr > 40 && hr <= 50 && max_factor < 3)
             {
                 number_factor++;
                 if (max_factor < 1) max_factor = 1;
@@ -547,7 +547,7 @@ namespace GALRALIX.DT.Proc
                 if (max_factor < 1) max_factor = 1;
                 total_score += 1;
             }
-            else if (respiration_rate > 21 && respiration_rate <= 30)//EWS 4 diff
+            else if (respiration_rate > 20 && respiration_rate <= 30)//EWS 4 diff
             {
                 number_factor++;
                 if (max_factor < 2) max_factor = 2;
@@ -566,7 +566,7 @@ namespace GALRALIX.DT.Proc
                 if (max_factor < 2) max_factor = 2;
                 total_score += 2;
             }
-            else if (hr > 41 && hr <= 50)//EWS 4 diff
+            else if (hr > 40 && hr <= 50)//EWS 4 diff
             {
                 number_factor++;
                 if (max_factor < 1) max_factor = 1;
@@ -603,7 +603,7 @@ namespace GALRALIX.DT.Proc
                 if (max_factor < 2) max_factor = 2;
                 total_score += 2;
             }
-            else if (bp_sys > 81 && bp_sys <= 100)//EWS 4 diff
+            else if (bp_sys > 80 && bp_sys <= 100)//EWS 4 diff
             {
                 number_factor++;
                 if (max_factor < 1) max_factor = 1;
