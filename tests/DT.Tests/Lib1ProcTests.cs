@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Proc;
 using GALRALIX.DT.Proc.Maths;
 using Xunit;
@@ -38,6 +39,20 @@ namespace DT.Tests
 
             Assert.True(Score(45) > 0);
             Assert.Equal(Score(45), Score(41));
+        }
+
+        // The collectors build their IIR filters from the coefficient tables
+        // (DTQFilterCreator.GetFilterIIR): the 1 Hz low-pass at 100 Hz passes a steady level unchanged.
+        [Fact]
+        public void TableLowPassKeepsASteadyLevel()
+        {
+            IDTQFilter flt = DTQFilterCreator.GetFilterIIR(2, new DTChannel(10) { frequency = 100 }, 1);
+
+            double y = 0;
+            for (int i = 0; i < 3000; i++)
+                y = flt.Calculate(5, i, out _);
+
+            Assert.Equal(5, y, 3);
         }
     }
 }

@@ -98,10 +98,8 @@ namespace GALRALIX.DT.Proc
                     }
                     else
                     {
-                        // For a notch at 60 with a sampling rate outside the table, the method
-                        // returns all nulls at once. It does not fall back to a designed filter,
-                        // even when filter_order is 4 or more.
-                        return (null, null, null, null);
+                        // For a notch at 60 with a sampling rate outside the table, cA and cB stay
+                        // null so the design paths below build the filter.
                     }
                 }
 
@@ -160,9 +158,8 @@ namespace GALRALIX.DT.Proc
                     }
                     else
                     {
-                        // For a notch at 50, an unlisted sampling rate also returns all nulls here
-                        // instead of falling back to a designed filter.
-                        return (null, null, null, null);
+                        // For a notch at 50, an unlisted sampling rate also leaves cA and cB null
+                        // so the design paths below build the filter.
                     }
                 }
             }
@@ -194,9 +191,9 @@ namespace GALRALIX.DT.Proc
                         cA[2] = 0.956543676511203;
 
                         cB = new double[3];
-                        cB[0] = 0.241359049041961;
-                        cB[1] = 0.482718098083923;
-                        cB[2] = 0.241359049041961;
+                        cB[0] = 0.000241359049041961;
+                        cB[1] = 0.000482718098083923;
+                        cB[2] = 0.000241359049041961;
                     }
 
                     if (sample_frequency == 200)
@@ -539,7 +536,8 @@ namespace GALRALIX.DT.Proc
             {
                 if (filter_order > 4)
                 {
-                    (double[] lp_c_A, double[] lp_c_B) = GetFilterIIRCeff(filter_type, fc, filter_order);
+                    // The fc tables hold fourth-order filters only, so higher orders are designed.
+                    double[] lp_c_A = null, lp_c_B = null;
 
                     if (lp_c_A == null)
                     {
