@@ -353,6 +353,8 @@ namespace GALRALIX.DT.Proc
 						icg_last_beat = ich;
 						continue;
 					}
+					double beat_samples = ich - icg_last_beat;
+					icg_last_beat = ich;
 
 					double window_0_2 = ich + window_0;
 					double window = window_0_2 - 0.04 * frequency;
@@ -367,20 +369,20 @@ namespace GALRALIX.DT.Proc
 
 					left_minimal_value = double.MaxValue;
 					int min_int = (int)(window - 0.1 * frequency);
-					while (ich < window_0_2)
+					while (min_int < window_0_2)
 					{
 						double val = channel_icg2[min_int];
 						if (val < left_minimal_value)
 						{
 							left_minimal_value = val;
 						}
-						ich++;
+						min_int++;
 					}
 					if (left_minimal_value >= 0)
 						continue;
 
 					first_maximum = (int)(window);
-					while (ich < window_0_2+0.35*frequency)
+					while (first_maximum < window_0_2+0.35*frequency)
 					{
 						double val = channel_icg2[first_maximum];
 						if (val > 0)
@@ -389,13 +391,13 @@ namespace GALRALIX.DT.Proc
 							left_maximum = first_maximum;
 							break;
 						}
-						ich++;
+						first_maximum++;
 					}
 
 					right_maximal_value = double.MinValue;
 					int k_ds = 0;
 					int l=left_maximum;
-					while (ich < left_maximum + 0.2 * frequency)
+					while (l < left_maximum + 0.2 * frequency)
 					{
 						double val = channel_icg2[l];
 						if (val > right_maximal_value)
@@ -409,7 +411,7 @@ namespace GALRALIX.DT.Proc
 						}
 						if(k_ds > 5)
 							break;
-						ich++;
+						l++;
 					}
 					if (right_maximal_value <= 0)
 						continue;
@@ -418,7 +420,7 @@ namespace GALRALIX.DT.Proc
 
 					k_ds = 0;
 					int k = right_minimum;
-					while (ich < right_minimum + 0.6 * frequency)
+					while (k < right_minimum + 0.6 * frequency)
 					{
 						double val = channel_icg2[k];
 
@@ -434,7 +436,7 @@ namespace GALRALIX.DT.Proc
 
 						if(k_ds > 5)
 							break;
-						ich++;
+						k++;
 					}
 					if (right_minimal_value >= 0)
 						continue;
@@ -442,7 +444,7 @@ namespace GALRALIX.DT.Proc
 					double right_maximum_50perc = double.MinValue;
 					k_ds = 0;
 					int m=right_maximum;
-					while (ich < right_maximum + 0.4 * frequency)
+					while (m < right_maximum + 0.4 * frequency)
 					{
 						double val = channel_icg2[m];
 						if (val > right_maximum_50perc)
@@ -453,7 +455,7 @@ namespace GALRALIX.DT.Proc
 						}
 						if(k_ds > 5)
 							break;
-						ich++;
+						m++;
 					}
 					if (right_maximal_value <= 0)
 						continue;
@@ -474,7 +476,7 @@ namespace GALRALIX.DT.Proc
 
 					// Beats per minute from the sample gap. At 250 Hz, 200 samples is 800 ms,
 					// which gives 75 bpm.
-					double HR = 60000 / ((ich - icg_last_beat ) * 1000 / frequency);
+					double HR = 60000 / ((beat_samples) * 1000 / frequency);
 
 
 
@@ -808,7 +810,7 @@ namespace GALRALIX.DT.Proc
 								// Only a foot after the ECG beat gives a positive transit time.
 								if (min > 0 && min > i)
 								{
-									double height = PatienInfo.height;
+									double height = PatienInfo != null ? PatienInfo.height : 0;
 									if (height <= 0)
 										height = 172;
 
