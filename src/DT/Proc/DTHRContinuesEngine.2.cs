@@ -197,7 +197,7 @@ namespace GALRALIX.DT.Proc
 
 			// Backlog is capped at SignalOffLimit seconds. After a long gap only the most recent
 			// stretch is processed.
-			if (((((size - last_index)) / channels_info.channel["icg"].frequency) > SignalOffLimit))
+			if (SignalOffLimit > 0 && ((((size - last_index)) / channels_info.channel["icg"].frequency) > SignalOffLimit))
 			{
 				last_index = (int)(size - (channels_info.channel["icg"].frequency) * SignalOffLimit);
 			}
@@ -760,7 +760,7 @@ namespace GALRALIX.DT.Proc
 			// found again.
 			int first_index = (int)(size - (2000.0 / (1000 / channel_ecg_bits.frequency)));
 
-			if ((((buff_size - first_index) / channels_info.channel["ecg"].frequency) > SignalOffLimit))
+			if (SignalOffLimit > 0 && (((buff_size - first_index) / channels_info.channel["ecg"].frequency) > SignalOffLimit))
             {
                 first_index = (int)(buff_size - (channels_info.channel["ecg"].frequency) * SignalOffLimit);
             }

@@ -112,9 +112,8 @@ namespace GALRALIX.DT.Proc
                 mult1 = channels_info.channel["respiration_rate"].frequency / channels_info.channel["ecg"].frequency;
             }
 
-            // If respiration_rate has the same rate as ch_frequency, mult2 stays at 1 /
-            // ch_frequency and does not become 1.
-            double mult2 = 1 / ch_frequency;
+            // If respiration_rate has the same rate as ch_frequency, mult2 stays at 1.
+            double mult2 = 1;
 
             if (channels_info.channel["respiration_rate"] != null && channels_info.channel["respiration_rate"].frequency != ch_frequency)
             {
@@ -261,12 +260,11 @@ namespace GALRALIX.DT.Proc
                 {
                     if (!ContinuesMode)
                     {
-                        // This expiry sets last_value["respiration"]. The value written to the
-                        // channel below is last_value["respiration_calcimp"], which this branch
-                        // does not change.
+                        // This expiry sets last_value["respiration_calcimp"], which is the value
+                        // written to the channel below.
                         if ((i * mult - channels_info.last_realdata_index["respiration_calcimp"]) > expire_time_respiration * channels_info.channel["respiration_calcimp"].frequency)
                         {
-                            channels_info.last_value["respiration"] = 0;
+                            channels_info.last_value["respiration_calcimp"] = 0;
                         }
                     }
                     // Every ECG sample, beat or not, writes the held value at the scaled index.
@@ -693,9 +691,8 @@ namespace GALRALIX.DT.Proc
 
             // Goes back 4 samples, so the detector can revisit beats near the previous end.
             int i_pos = (int)(new_size1 - 4);
-            // SignalOffLimit is not checked to be above 0 here. When it is 0, any non-empty range
-            // moves i_pos to new_size, and the start is then clamped only at 0.
-            if ((new_size - i_pos) / channels_info.channel["ecg"].frequency > SignalOffLimit)
+            // SignalOffLimit applies only when it is above 0. The start is then clamped at 0.
+            if (SignalOffLimit > 0 && (new_size - i_pos) / channels_info.channel["ecg"].frequency > SignalOffLimit)
             {
                 i_pos = (int)(new_size - channels_info.channel["ecg"].frequency * SignalOffLimit);
             }
@@ -811,7 +808,7 @@ namespace GALRALIX.DT.Proc
             // Goes back 4 samples so that peaks near the previous boundary are revisited. The same
             // rules as for the ECG marks apply.
             int i_pos = (int)(new_size1 - 4);
-            if ((new_size - i_pos) / channels_info.channel["pl"].frequency > SignalOffLimit)
+            if (SignalOffLimit > 0 && (new_size - i_pos) / channels_info.channel["pl"].frequency > SignalOffLimit)
             {
                 i_pos = (int)(new_size - channels_info.channel["pl"].frequency * SignalOffLimit);
             }

@@ -85,7 +85,7 @@ namespace GALRALIX.DT.Proc
 
             // Caps the backlog at SignalOffLimit seconds so a long gap does not reprocess the
             // whole history. Only the most recent stretch is recomputed.
-            if ((data_size - i) / channel_rr_fs > SignalOffLimit)
+            if (SignalOffLimit > 0 && (data_size - i) / channel_rr_fs > SignalOffLimit)
             {
                 i = (int)(data_size - channel_rr_fs * SignalOffLimit);
             }
@@ -559,7 +559,7 @@ namespace GALRALIX.DT.Proc
                 // re-read.
                 int last_index = (int)(last_calcualte_index1 - 1);
 
-                if ((data_size - last_index) / channels_info.channel["event"].frequency > SignalOffLimit)
+                if (SignalOffLimit > 0 && (data_size - last_index) / channels_info.channel["event"].frequency > SignalOffLimit)
                 {
                     last_index = (int)(data_size - channels_info.channel["event"].frequency * SignalOffLimit);
                 }
@@ -682,7 +682,7 @@ namespace GALRALIX.DT.Proc
                 // boundary is not missed.
                 int ticks_buffer_offset = (int)(last_calcualte_index11 - 3);
 
-                if ((data_size - ticks_buffer_offset) / channels_info.channel["ecg"].frequency > SignalOffLimit)
+                if (SignalOffLimit > 0 && (data_size - ticks_buffer_offset) / channels_info.channel["ecg"].frequency > SignalOffLimit)
                 {
                     ticks_buffer_offset = (int)(data_size - channels_info.channel["ecg"].frequency * SignalOffLimit);
                 }
@@ -1040,7 +1040,7 @@ namespace GALRALIX.DT.Proc
                 // this is 100/4 = 25 samples plus 3, i.e. 28.
                 int ttt1 = (int)(last_calcualte_index1 - 100 / (1000.0 / channels_info.channel["eeg"].frequency) - 3);
 
-                if ((data_size - ttt1) / channels_info.channel["eeg"].frequency > SignalOffLimit)
+                if (SignalOffLimit > 0 && (data_size - ttt1) / channels_info.channel["eeg"].frequency > SignalOffLimit)
                 {
                     ttt1 = (int)(data_size - channels_info.channel["eeg"].frequency * SignalOffLimit);
                 }

@@ -47,7 +47,7 @@ namespace GALRALIX.DT.Proc
                 int start_index = (int)(calculated_size - (100 / (1000.0 / frequency)) - 3);//100 milliseconds
 
                 //if channel is much longer than SignalOffLimit
-                if ((channel_size - start_index)/frequency > SignalOffLimit) {
+                if (SignalOffLimit > 0 && (channel_size - start_index)/frequency > SignalOffLimit) {
                     start_index = (int)(channel_size - frequency * SignalOffLimit);
                 }
 

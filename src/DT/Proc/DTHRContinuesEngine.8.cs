@@ -88,7 +88,7 @@ namespace GALRALIX.DT.Proc
             // If the restart point lies more than SignalOffLimit seconds behind the end, skip
             // ahead. For example, at 4 Hz with 300 s, processing resumes 1200 samples before the
             // end.
-            if ((ChannelRealWidth - rrPos) / ch_main_freq > SignalOffLimit)
+            if (SignalOffLimit > 0 && (ChannelRealWidth - rrPos) / ch_main_freq > SignalOffLimit)
             {
                 rrPos = (int)(ChannelRealWidth - (ch_main_freq * SignalOffLimit));
             }
