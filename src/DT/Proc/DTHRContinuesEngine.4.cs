@@ -54,6 +54,7 @@ namespace GALRALIX.DT.Proc
                 // previous end is seen again. The result is clamped at 0.
                 lasti = channels_info.last_update_index["qrs"] - 2;
                 if (lasti < 0) lasti = 0;
+                if (TimeStart > 0 && lasti * channel_ecg_bits.XStep < TimeStart) lasti = (TimeStart * frec_mod) / channel_ecg_bits.XStep;
             }
             // If the backlog is longer than SignalOffLimit seconds, only the most recent
             // SignalOffLimit seconds are processed, so one call stays bounded after a long gap.
@@ -350,7 +351,7 @@ namespace GALRALIX.DT.Proc
                 // calls is caught. At 500 Hz this is 125 + 3 = 128 samples back. The start is then
                 // limited to SignalOffLimit seconds and clamped at 0.
                 int start_offset = (int)(lasti - (250 / (1000 / channel_ecg_bits.frequency)) - 3);
-                if ((vsize - start_offset) / channels_info.channel["ecg"].frequency > SignalOffLimit)
+                if (SignalOffLimit > 0 && (vsize - start_offset) / channels_info.channel["ecg"].frequency > SignalOffLimit)
                 {
                     start_offset = (int)(vsize - channels_info.channel["ecg"].frequency * SignalOffLimit);
                 }
@@ -437,7 +438,7 @@ namespace GALRALIX.DT.Proc
                 if (TimeStart > 0 && lasti * channel_pl_bits.XStep < TimeStart) lasti = TimeStart / channel_pl_bits.XStep;
                 // Same 250 ms + 3 samples overlap as the ECG branch.
                 int start_offset = (int)(lasti - (250 / (1000 / channel_pl_bits.frequency)) - 3);
-                if ((vsize - start_offset) / channels_info.channel["pl"].frequency > SignalOffLimit)
+                if (SignalOffLimit > 0 && (vsize - start_offset) / channels_info.channel["pl"].frequency > SignalOffLimit)
                 {
 
                     start_offset = (int)(vsize - channels_info.channel["pl"].frequency * SignalOffLimit);
