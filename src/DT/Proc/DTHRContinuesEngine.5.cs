@@ -151,7 +151,7 @@ namespace GALRALIX.DT.Proc
                     {
                         cwt_length = rrarray.Length;
                         cwt_d = new DTChannelData2D();
-                        cwt_total_s = DTMainMath.MakeCWT1(dtch, 0, cwt_length, 4, 1, dtch.frequency, 0, freq_min, freq_max, freq_res, cwt_d);
+                        cwt_total_s = DTMainMath.MakeCWT1(dtch, cwt_index0, cwt_length, 4, 1, dtch.frequency, 0, freq_min, freq_max, freq_res, cwt_d);
 
                         // A non-positive total from MakeCWT1 means the transform failed. The
                         // per-window FFT path is then used instead.
@@ -925,7 +925,7 @@ namespace GALRALIX.DT.Proc
                         // position.
                         int index_ee = (int)(i * events_cicle_time_step_coeficient - channels_info.channel["ecg_events"].frequency * 4);
 
-                        channels_info.channel["ecg_events"][index_ee] = channels_info.last_value["ecg_events"];
+                        if (index_ee >= 0) channels_info.channel["ecg_events"][index_ee] = channels_info.last_value["ecg_events"];
                     }
 
                 }
