@@ -65,13 +65,12 @@ namespace GALRALIX.DT.Proc
                         // k2 is the number of samples this channel has per base sample. Samples j
                         // run from i*k2 up to, but not including, (i+1)*k2. For spo2 at 1 Hz
                         // against a 25 Hz base, k2 = 0.04, so index j changes only once every 25
-                        // base steps. In those steps, (int)start < end is still true, and the same
-                        // sample is fed again.
+                        // base steps. Starting at the ceiling of start feeds each sample only once.
                         double k2 = CalcDivide(channels_info.channel[ch].frequency, frequency);
                         double start = i * k2;
                         double end = (i + 1) * k2;
                         var filter = filters[ch + "_apnea"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter != null)
@@ -90,7 +89,7 @@ namespace GALRALIX.DT.Proc
                         double end = (i + 1) * k2;
                         var filter1 = filters[ch + "_rate"];
                         var filter2 = filters[ch + "_rate2"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter1 != null)
@@ -116,7 +115,7 @@ namespace GALRALIX.DT.Proc
                         var filter2 = filters[ch + "_rate2"];
                         var filter3 = filters[ch + "_apnea"];
                         var filter4 = filters[ch + "_apnea2"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter1 != null)
@@ -156,7 +155,7 @@ namespace GALRALIX.DT.Proc
                         var filter2 = filters[ch + "_rate2"];
                         var filter3 = filters[ch + "_apnea"];
                         var filter4 = filters[ch + "_apnea2"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter1 != null)
@@ -193,7 +192,7 @@ namespace GALRALIX.DT.Proc
                         var filter2 = filters[ch + "_rate2"];
                         var filter3 = filters[ch + "_apnea"];
                         var filter4 = filters[ch + "_apnea2"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter1 != null)
@@ -227,7 +226,7 @@ namespace GALRALIX.DT.Proc
                         double start = i * k2;
                         double end = (i + 1) * k2;
                         var filter1 = filters[ch + "_apnea"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter1 != null)
@@ -245,7 +244,7 @@ namespace GALRALIX.DT.Proc
                         double start = i * k2;
                         double end = (i + 1) * k2;
                         var filter_average = filters[ch + "_average"];
-                        for (int j = (int)start; j < end; j++)
+                        for (int j = (int)Math.Ceiling(start); j < end; j++)
                         {
                             last_Value = channels_info.channel[ch][j];
                             if (filter_average != null)
