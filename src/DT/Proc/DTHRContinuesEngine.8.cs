@@ -41,8 +41,8 @@ namespace GALRALIX.DT.Proc
                 k1 = channels_info.channel["sleep_stage"].frequency / ch_main_freq;
             }
 
-            double k2 = k1;
-            // k2 does the same for the HRV outputs. It defaults to k1, not 1, when hrv_tp is
+            double k2 = 1;
+            // k2 does the same for the HRV outputs. It defaults to 1 when hrv_tp is
             // absent or has the same frequency.
             if (channels_info.channel["hrv_tp"] != null && channel_hr != null && channels_info.channel["hrv_tp"].frequency != ch_main_freq)
             {
@@ -123,7 +123,7 @@ namespace GALRALIX.DT.Proc
                     ch2_size = rr_array.Length;
                     CWT_result_rr = new DTChannelData2D();
 
-                    cwt_k = DTMainMath.MakeCWT1(rrchannel, 0, ch2_size, 4, 1, rrchannel.frequency, 0, freq_start1, freq_end1, step, CWT_result_rr);
+                    cwt_k = DTMainMath.MakeCWT1(rrchannel, pos, ch2_size, 4, 1, rrchannel.frequency, 0, freq_start1, freq_end1, step, CWT_result_rr);
                     // A non-positive scale from the transform marks a failed CWT. Each step then
                     // falls back to a per-window FFT.
                     if (cwt_k <= 0) CWT_result_rr = null;
