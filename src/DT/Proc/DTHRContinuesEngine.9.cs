@@ -87,6 +87,9 @@ namespace GALRALIX.DT.Proc
                 chrr2.Min = (double)300;
                 chrr2.Max = (double)2000;
 
+                chrr2.StartDate = startDate;
+                chrr2.datetime_mode = datetime_mode;
+
                 chrr2 = AddChannel(chrr2, "rr", signal, channels, replaceIfExist);
             }
 
