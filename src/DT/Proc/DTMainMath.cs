@@ -1034,7 +1034,7 @@ namespace GALRALIX.DT.Proc
                     val = 0;
                     for (int j = (int)(i * binsize); j < (int)((i + 1) * binsize); j++)
                     {
-                        val = spec_data[1 + (int)(i * binsize)];
+                        val += spec_data[1 + j];
                     }
                     if (binsize != (int)binsize) // If not an integer
                     {
@@ -2915,6 +2915,7 @@ namespace GALRALIX.DT.Proc
 
 
 			var output_1 = cwt.CwtTrans((IList<double>)input, frequency, true, 0, 0);
+			if (output != null)
 			for (int i = 0; i < brN; i++)
 			{
 				output[i] = output_1[i];
