@@ -88,6 +88,7 @@ namespace GALRALIX.DT.Proc
             qFilter1.OutMax2 = this.OutMax2;
 
             qFilter1.FastMode = this.FastMode;
+            qFilter1.DataTimeOut = this.DataTimeOut;
             return qFilter1;
         }
 
@@ -176,7 +177,7 @@ namespace GALRALIX.DT.Proc
             // tested first, so it wins when both are exceeded.
             if (MaxDiff2 > 0)
             {
-                if (filter_index > 0)
+                if (filter_index > 1)
                 {
                     if (LastOutputValue != invalid_value)
                     {
@@ -189,7 +190,7 @@ namespace GALRALIX.DT.Proc
             }
             if (MaxDiff > 0)
             {
-                if (filter_index > 0)
+                if (filter_index > 1)
                 {
                     if (LastOutputValue != invalid_value)
                     {
@@ -317,6 +318,7 @@ namespace GALRALIX.DT.Proc
             }
 
             IList<double> input_1 = input;
+            long input_index_base = input_start_index;
             // For large channels without auto step, the values are copied into an array once, so
             // the loop avoids per-element channel access. The indices are reset because the copy
             // begins at the start position.
@@ -329,7 +331,7 @@ namespace GALRALIX.DT.Proc
                 in_offset = 0;
             }
 
-            long output_start_index = input_start_index;
+            long output_start_index = input_index_base;
             // A new output array is indexed from zero, while a caller-supplied array is indexed
             // from the input position.
             if (output == null)
@@ -351,7 +353,7 @@ namespace GALRALIX.DT.Proc
                         output[(int)(output_start_index + i + out_offset)] = input_value;
                     }
 
-                    input_value = this.Calculate(input_value, input_start_index + i, out filter_offset);
+                    input_value = this.Calculate(input_value, input_index_base + i, out filter_offset);
 
                     if (auto_apply_filter_offset)
                     {
