@@ -8,8 +8,8 @@ namespace GALRALIX.DT.Proc
 {
     /// <summary>
     /// One or two cascaded direct-form IIR stages, worked on values shifted by AjustVStart. CopyTo
-    /// shares the coefficient and buffer arrays instead of copying them, so the source and the copy
-    /// share filter state.
+    /// shares the coefficient arrays but copies the buffer arrays, so the source and the copy
+    /// keep separate filter state.
     /// </summary>
     public class DTQFilterIIR : DTQFilterBase
     {
@@ -205,13 +205,13 @@ namespace GALRALIX.DT.Proc
 
             qFilter1.CoefA = this.CoefA;
             qFilter1.CoefB = this.CoefB;
-            qFilter1.BufX = this.BufX;
-            qFilter1.BufY = this.BufY;
+            qFilter1.BufX = (double[])this.BufX?.Clone();
+            qFilter1.BufY = (double[])this.BufY?.Clone();
 
             qFilter1.CoefA2 = this.CoefA2;
             qFilter1.CoefB2 = this.CoefB2;
-            qFilter1.BufX2 = this.BufX2;
-            qFilter1.BufY2 = this.BufY2;
+            qFilter1.BufX2 = (double[])this.BufX2?.Clone();
+            qFilter1.BufY2 = (double[])this.BufY2?.Clone();
 
             return qFilter1;
         }
