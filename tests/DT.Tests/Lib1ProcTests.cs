@@ -54,5 +54,18 @@ namespace DT.Tests
 
             Assert.Equal(5, y, 3);
         }
+
+        // The despike filter with its default settings runs a channel past its warm-up.
+        [Fact]
+        public void DespikeWithDefaultsRunsPastTheWarmUp()
+        {
+            var data = new double[20];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = i % 5;
+
+            IList<double> output = new DTQFilterSpike().Calculate(0, data, data.Length, out _);
+
+            Assert.Equal(data, output);
+        }
     }
 }

@@ -94,7 +94,7 @@ namespace GALRALIX.DT.Proc
             double arg_2 = input_value;
             if (buffer_index - 2 < 0)
             {
-                arg_2 = buffer[buffer_index - 2 + SpikeDurationMax];
+                arg_2 = buffer[((buffer_index - 2) % SpikeDurationMax + SpikeDurationMax) % SpikeDurationMax];
             }
             else
             {
