@@ -225,7 +225,7 @@ namespace GALRALIX.DT.Proc
                 output[(int)(__start + i)] = GetValueOut(-(SpectrumSize - 1) + i);
             }
 
-            return (null, input_last_index, __start, SpectrumSize);
+            return (output, input_last_index, __start, SpectrumSize);
         }
 
         /// <summary>
@@ -272,8 +272,8 @@ namespace GALRALIX.DT.Proc
                     input_old[i] = input[(int)(input_start_index + in_offset + i)];
                 }
                 input = input_old;
-                __start = 0;
-                in_offset = 0;
+                __start = input_start_index;
+                in_offset = -input_start_index;
             }
 
             double[] d_in = new double[SpectrumSize];
@@ -413,6 +413,7 @@ namespace GALRALIX.DT.Proc
                         // -1 marks an empty neighbour side. A valid power average is never
                         // negative.
                         spec_f_av = -1;
+                        spec_f_pl = -1;
                     }
                     k_c = 0;
                     double spec_t_av = 0;
@@ -438,6 +439,7 @@ namespace GALRALIX.DT.Proc
                     else
                     {
                         spec_t_av = -1;
+                        spec_t_pl = -1;
                     }
 
                     k_c = 0;
@@ -542,7 +544,7 @@ namespace GALRALIX.DT.Proc
                 if (FilterType1 == (int)DTSignalUtils.FilterCType.BANDPASS)
                 {
                     i_add_f = ft_;
-                    i_add_t = SpectrumSize;
+                    i_add_t = SpectrumSize / 2 + 1;
                     ft_ = ff_;
                     ff_ = 0;
                 }
@@ -561,7 +563,7 @@ namespace GALRALIX.DT.Proc
                         spec_imag[i1] = spec_imag[i1] * prognoz + av_to + av_incr_i * (i1 - ff_);
                         // Mirror bins are scaled too, so the spectrum stays conjugate-symmetric
                         // and the inverse stays real. Bin 0 has no mirror.
-                        if (i1 != 0)
+                        if (i1 != 0 && SpectrumSize - i1 != i1)
                         {
                             spec_real[SpectrumSize - i1] = spec_real[SpectrumSize - i1] * prognoz + av_from + av_incr_r * (i1 - ff_);
                             spec_imag[SpectrumSize - i1] = spec_imag[SpectrumSize - i1] * prognoz + av_to + av_incr_i * (i1 - ff_);
