@@ -295,7 +295,7 @@ namespace GALRALIX.DT.Proc
                                         // Near the end of the block, the raw sample is also
                                         // written unshifted, so the tail holds data once the lag
                                         // moves filtered values back.
-                                        if (filter_offset_value > 0 && dt_index > (length - filter_offset_value))
+                                        if (filter_offset_value > 0 && dt_index >= (length - filter_offset_value))
                                             channel_output[input_index_start + dt_index + out_offset] = input_value[i];
                                     }
                             }
@@ -333,7 +333,7 @@ namespace GALRALIX.DT.Proc
                                     if (length > filter_offset_value)
                                         for (long dt_index = (length - filter_offset_value); dt_index < length; dt_index ++)
                                         {
-                                            channel_output[(int)(input_index_start + dt_index  + out_offset)] = channel_input[(int)(dt_index + in_offset)];
+                                            channel_output[(int)(input_index_start + dt_index  + out_offset)] = channel_input[(int)(input_index_start + dt_index + in_offset)];
                                         }
                             }
                         }
