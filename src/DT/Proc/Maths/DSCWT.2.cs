@@ -7,7 +7,7 @@ namespace GALRALIX.DT.Proc.Maths
     {
 
         LINEAR_SCALE = 0,
-        LOG_SCALE = 0
+        LOG_SCALE = 1
     }
 
     //* Mother Wavelet

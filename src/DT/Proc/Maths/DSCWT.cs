@@ -452,7 +452,7 @@ namespace GALRALIX.DT.Proc.Maths
                 // gives (10+0.5-1)/0.5 = 19.
                 return (int)((MaxFreq + FreqInterval - MinFreq) / FreqInterval);
             }
-            if (ScaleType == DSCWTScaleType.LINEAR_SCALE)
+            if (ScaleType == DSCWTScaleType.LOG_SCALE)
             {
                 return (int)((Math.Log(MaxFreq) + FreqInterval - Math.Log(MinFreq)) / FreqInterval);
             }
