@@ -347,7 +347,7 @@ namespace GALRALIX.DT.Proc.Maths
                     // When trimmed, the loop jumps straight to the first index within
                     // PrecisionSize of x and stops past the window, skipping taps already known to
                     // be near zero.
-                    if (i < x - PrecisionSize) i = x - (PrecisionSize - 1);
+                    if (i < x - (PrecisionSize - 1)) i = x - (PrecisionSize - 1);
                     if (i >= PrecisionSize + x) break;
                 }
                 sum_re += pReal[SignalSize-1-x+i] * pData[i];
