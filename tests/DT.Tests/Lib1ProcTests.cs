@@ -67,5 +67,19 @@ namespace DT.Tests
 
             Assert.Equal(data, output);
         }
+
+        // Window type 2 of the spectrum (DSFIRFilters.Window) starts at 0 and gives finite weights.
+        [Fact]
+        public void SpectrumWindowTwoGivesFiniteWeights()
+        {
+            var data = new double[16];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = 1;
+
+            DTMainMath.MakeSpectrumWindow(16, 2, 0, data, null);
+
+            Assert.Equal(0, data[0]);
+            Assert.All(data, w => Assert.InRange(w, 0, 1));
+        }
     }
 }

@@ -108,9 +108,9 @@ namespace GALRALIX.DT.Proc.Maths
                         wcc = Math.Sin(wc);
                         weigth[i] = 1 - wcc / (Math.PI - wc) + 4 * (_N - i) / (_N * Math.PI);
                     }
-                    // Index 1, not 0, is forced to zero. At i = 0, wc is 0 and sin/wc gives NaN,
-                    // and index 0 keeps that value.
-                    weigth[1] = 0;
+                    // Index 0 is forced to zero, its limit value. At i = 0, wc is 0 and sin/wc gives NaN,
+                    // so index 0 does not keep that value.
+                    weigth[0] = 0;
                     break;
 
 
@@ -391,11 +391,12 @@ namespace GALRALIX.DT.Proc.Maths
             IList<double> weight = Window(ref _beta, deltaw, ref N, UON, win);
             double[] h = new double[N];
             // The loop steps by two and writes h[i+1] and h[i+2]. For N even, the last pass writes
-            // h[N], so the loop needs N odd to stay in bounds.
+            // only h[i+1], so the loop stays in bounds.
             for (int i = 0; i < N - 1; i += 2)
             {
-                h[i + 1] = -(weight[i + 1]) / (Math.PI * Math.PI * (i - _beta) * (i - _beta));
-                h[i + 2] = (weight[i + 2]) / (Math.PI * Math.PI * (i + 1 - _beta) * (i + 1 - _beta));
+                h[i + 1] = -(weight[i + 1]) / (Math.PI * Math.PI * (i + 1 - _beta) * (i + 1 - _beta));
+                if (i + 2 < N)
+                    h[i + 2] = (weight[i + 2]) / (Math.PI * Math.PI * (i + 2 - _beta) * (i + 2 - _beta));
             }
             h[_beta] = 0;
             return h;
@@ -415,14 +416,13 @@ namespace GALRALIX.DT.Proc.Maths
 
             IList<double> weight = Window(ref _beta, deltaw, ref N, UON, win);
             double[] h = new double[N];
-            // This writes h[i+1] from the parity of i - _beta, so the taps are shifted one place
-            // from the index that was tested.
-            for (int i = 0; i < N - 1; i++)
+            // This writes h[i] from the parity of i - _beta, at the same index that was tested.
+            for (int i = 0; i < N; i++)
             {
                 if (Math.Abs(i - _beta) % 2 != 0)
-                    h[i + 1] = 2 * (weight[i + 1]) / (Math.PI * (i - _beta));
+                    h[i] = 2 * (weight[i]) / (Math.PI * (i - _beta));
                 else
-                    h[i + 1] = 0;
+                    h[i] = 0;
             }
             h[_beta] = 0;
             return h;
@@ -573,18 +573,19 @@ namespace GALRALIX.DT.Proc.Maths
 
                 DTFFT.FFT_FFT(Nu, 1, sf1, sf2);          //IFFT
 
-                for (i = 0; i < Nu; i++)                 //取输出数据
+                for (i = 0; i < L; i++)                 //取输出数据
                 {
                     if (count2 + i < N)
                     {
-                        // This reads sf1[i + M] while i goes up to Nu - 1, and count1 is never
-                        // advanced between blocks.
-                        output[count2 + i] = sf1[i + M];
+                        // This reads the L valid samples sf1[M - 1] to sf1[Nu - 1], and count1
+                        // advances by L between blocks.
+                        output[count2 + i] = sf1[i + M - 1];
                     }
                 }
 
                 // Each block takes outputs L places further along.
                 count2 += L;
+                count1 += L;
             }
             return 1;
         }
