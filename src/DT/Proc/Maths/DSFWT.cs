@@ -162,7 +162,7 @@ namespace GALRALIX.DT.Proc.Maths
                         j = 0 - j;
 
                     if (j >= LoBandSize)
-                        j = j - 2 - (int)(j - LoBandSize);
+                        j = LoBandSize - 2 - (int)(j - LoBandSize);
 
                     LoData += tH[k + thZ] * pFwtSpectrum[j];
                 }
@@ -175,7 +175,7 @@ namespace GALRALIX.DT.Proc.Maths
                         j = 0 - j;
 
                     if (j >= LoBandSize)
-                        j = j - 2 - (int)(j - LoBandSize);
+                        j = LoBandSize - 2 - (int)(j - LoBandSize);
 
                     HiData += tG[k + tgZ] * pFwtSpectrum[j];
                 }
@@ -236,7 +236,7 @@ namespace GALRALIX.DT.Proc.Maths
                         j = 0 - j;
 
                     if (j >= LoBandSize)
-                        j = j - 2 - (int)(j - LoBandSize);
+                        j = LoBandSize - 2 - (int)(j - LoBandSize);
 
                     // The even and odd filter taps give the even and odd outputs, which upsamples
                     // by two while filtering.
@@ -257,7 +257,7 @@ namespace GALRALIX.DT.Proc.Maths
                         j = 0 - j;
 
                     if (j >= LoBandSize)
-                        j = j - 2 - (int)(j - LoBandSize);
+                        j = LoBandSize - 2 - (int)(j - LoBandSize);
 
                     if (2 * k >= -gZ && 2 * k < gL - gZ)
                         LoData += G[2 * k + gZ] * pTmpSpectrum[pHiData + j];
