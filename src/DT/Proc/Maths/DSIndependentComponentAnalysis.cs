@@ -50,10 +50,9 @@ namespace GALRALIX.DT.Proc.Maths
 
         public override double[][] Transform(double[][] data)
         {
-            // The base call's result is discarded. With Demix null, the next line throws instead
-            // of falling back.
+            // Falls back to the base transform when there is no learned Demix or no data.
             if (this.Demix == null || data == null)
-                base.Transform(data);
+                return base.Transform(data);
             return this.Demix.Transform(data);
         }
         /// <summary>
