@@ -35,12 +35,12 @@ namespace GALRALIX.DT.Proc.Maths
         }
 
         /// <summary>
-        /// The base result is discarded. With Demix null, this throws at the next line.
+        /// Falls back to the base PCA when no Demix is set or the data is null.
         /// </summary>
         public override double[][] Transform(double[][] data)
         {
             if (this.Demix == null || data == null)
-                base.Transform(data);
+                return base.Transform(data);
 
             return this.Demix.Transform(data);
         }
