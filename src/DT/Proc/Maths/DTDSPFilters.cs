@@ -56,13 +56,13 @@ namespace GALRALIX.DT.Proc.Maths
             k3 = 4.0 * fk3 * fk3 * fk3;
             double k4;
             k4 = -fk3 * fk3 * fk3 * fk3;
-            // Every output is scaled by an extra 0.5 % gain.
+            // The input is scaled by an extra 0.5 % gain.
             double alpha = 1.005;
             // Starting at 4 leaves the first four outputs at zero, so the output begins with a
             // four-sample gap before the filter settles.
             for (i = 4; i < greate_lenght; i++)
             {
-                Y[i] = (X[i] * fk3a + Y[i - 1] * k1 + Y[i - 2] * k2 + Y[i - 3] * k3 + Y[i - 4] * k4) * alpha;
+                Y[i] = X[i] * fk3a * alpha + Y[i - 1] * k1 + Y[i - 2] * k2 + Y[i - 3] * k3 + Y[i - 4] * k4;
             }
             MoveArr(dest, Y, lenght);
             Delete_Arrs();
@@ -251,10 +251,10 @@ namespace GALRALIX.DT.Proc.Maths
 
             MoveArr(X, source, lenght);
 
-            // Running sum that inverts Delta1 up to the constant Y[0]=0. The input's first sample
-            // is never added.
+            // Running sum that inverts Delta1 up to the constant Y[0]=0. Each difference is added
+            // to the previous output.
             for (int i = 0; i < lenght; i++)
-                Y[i + 1] = Y[i] + X[i + 1];
+                Y[i + 1] = Y[i] + X[i];
 
             MoveArr(dest, Y, lenght);
 
