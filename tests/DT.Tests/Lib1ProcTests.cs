@@ -81,5 +81,23 @@ namespace DT.Tests
             Assert.Equal(0, data[0]);
             Assert.All(data, w => Assert.InRange(w, 0, 1));
         }
+
+        // The real-input spectrum (DSSpectrumType.Real, DTFFT.FFTA_Real) of one sine period over 64
+        // samples: -32i at bin 1, +32i at bin 63, 0 elsewhere.
+        [Fact]
+        public void RealSpectrumOfOneSinePeriodHasOnlyTheFirstBin()
+        {
+            double[] x = new double[64], re = new double[64], im = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = Math.Sin(2 * Math.PI * n / 64);
+
+            DTMainMath.MakeSpectrum1(x, null, 0, 64, (int)DSSpectrumType.Real, 0, false, null, re, im);
+
+            for (int k = 0; k < 64; k++)
+            {
+                Assert.Equal(0, re[k], 9);
+                Assert.Equal(k == 1 ? -32 : k == 63 ? 32 : 0, im[k], 9);
+            }
+        }
     }
 }

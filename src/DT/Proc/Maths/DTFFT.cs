@@ -1028,13 +1028,13 @@ namespace GALRALIX.DT.Proc.Maths
         // Обрабатывать реальную часть Re и мнимую часть Im и получить составной фазовый угол Phase
         public static double FFT_Phase(double Re, double Im)
         {
-            double Phase = Math.Atan2(Im, Re);
-            // Atan2 already returns (-π, π]. Left-half-plane angles are then shifted by ±π. For
-            // example, Re = -1 and Im = 1 give 3π/4 + π = 7π/4. When Im = 0 the value is left
-            // unchanged.
+            double Phase = Re < 0 ? Math.Atan(Im / Re) : Math.Atan2(Im, Re);
+            // In the left half-plane Atan returns (-π/2, π/2), and the angle is then shifted by
+            // ±π into (-π, π]. For example, Re = -1 and Im = 1 give -π/4 + π = 3π/4. When Im = 0
+            // the shift gives π.
             if (Re < 0)
             {
-                if (Im > 0)
+                if (Im >= 0)
                     Phase = Phase + Math.PI;
                 if (Im < 0)
                     Phase = Phase - Math.PI;
@@ -1051,11 +1051,11 @@ namespace GALRALIX.DT.Proc.Maths
         /// <param name="XImag"></param>
         public static void FFTA_Real(int NumPoints, int Inverse, IList<double> XReal, IList<double> XImag)
         {
-            // The tables are built for the full NumPoints before NumPoints is halved below.
+            // The tables are built for the half length used by the complex transform below.
             IList<double> FFTASinTbl = new double[NumPoints];
             IList<double> FFTACosTbl = new double[NumPoints];
 
-            FFTA_FFTr2b_MakeSinCosTable(NumPoints, FFTASinTbl, FFTACosTbl);
+            FFTA_FFTr2b_MakeSinCosTable(NumPoints / 2, FFTASinTbl, FFTACosTbl);
 
             int NumberOfTwoBits = 0;
 
@@ -2333,9 +2333,9 @@ namespace GALRALIX.DT.Proc.Maths
                 for (i = 0; i < Num; i++)
                 {
                     Re[i] = Re[i] / Num;
-                    // The imaginary part is negated together with the 1/N scale on the inverse
-                    // path.
-                    Im[i] = -Im[i] / Num;
+                    // The imaginary part is scaled by 1/N on the inverse path, like the real
+                    // part.
+                    Im[i] = Im[i] / Num;
                 }
             }
         }
@@ -2427,10 +2427,10 @@ namespace GALRALIX.DT.Proc.Maths
             {
                 for (int i = 0; i < NumPoints >> 1; i++)
                 {
-                    ORe[i] = Re[i] * (NumPoints >> 1) / i;
-                    OIm[i] = Im[i] * (NumPoints >> 1) / i;
-                    ORe[NumPoints - i - 1] = Re[NumPoints - i - 1] * (NumPoints >> 1) / i;
-                    OIm[NumPoints - i - 1] = Im[NumPoints - i - 1] * (NumPoints >> 1) / i;
+                    ORe[i] = i == 0 ? 0 : Re[i] * (NumPoints >> 1) / i;
+                    OIm[i] = i == 0 ? 0 : Im[i] * (NumPoints >> 1) / i;
+                    ORe[NumPoints - i - 1] = i == 0 ? 0 : Re[NumPoints - i - 1] * (NumPoints >> 1) / i;
+                    OIm[NumPoints - i - 1] = i == 0 ? 0 : Im[NumPoints - i - 1] * (NumPoints >> 1) / i;
                 }
             }
 
@@ -2452,11 +2452,11 @@ namespace GALRALIX.DT.Proc.Maths
             if (NumPoints > 0)
                 mean1 = Re[StartPoint];
 
-            // The result is a running blend over NumPoints samples starting at StartPoint, so Re
+            // The result is a running mean over NumPoints samples starting at StartPoint, so Re
             // and Re1 must hold StartPoint + NumPoints values.
             for (int m = 0; m < NumPoints; m++)
             {
-                mean1 = (double)(mean1 * (NumPoints - 1) + Re[m + StartPoint]) / NumPoints;
+                mean1 += (Re[m + StartPoint] - mean1) / (m + 1);
             }
 
             double mean2 = 0;
@@ -2465,7 +2465,7 @@ namespace GALRALIX.DT.Proc.Maths
 
             for (int m = 0; m < NumPoints; m++)
             {
-                mean2 = (double)(mean2 * (NumPoints - 1) + Re1[m + StartPoint]) / NumPoints;
+                mean2 += (Re1[m + StartPoint] - mean2) / (m + 1);
             }
 
             // Изменить задержку, Задержка слева 0-MaxDelay, Задержка справа 0 ~ MaxDelay
@@ -2662,7 +2662,7 @@ namespace GALRALIX.DT.Proc.Maths
             double[] imag = null;
 
             if (Im != null)
-                imag = (double[])DSConvert.CopyArrayTo(Im, new double[Im.Count], true);
+                imag = (double[])DSConvert.CopyArrayTo(Im, new double[size], true);
             else
                 imag = new double[size];
 
