@@ -118,8 +118,9 @@ namespace GALRALIX.DT.Proc.Neuro {
       // before anything else has touched the table.
       var locs = GetEEGSensorLocations();
       // The lookup uses the code returned by CheckChType1, before the remapping below. The remap
-      // chain therefore only runs for codes that already have an entry in the table.
-      if(locs[ch_type1.ToString()] != null) {
+      // chain runs for codes that already have an entry in the table and for the remapped codes.
+      if(locs[ch_type1.ToString()] != null
+         || (ch_type1 >= 203 && ch_type1 <= 243 && ch_type1 != 225 && ch_type1 != 240)) {
         // Codes from 203 upward are folded onto table keys that share a location. Several codes
         // land on the same key: 206, 214 and 241 all become 16, and 222, 242 and 243 all become
         // 31. 225 and 240 have no case here and keep their own value.
