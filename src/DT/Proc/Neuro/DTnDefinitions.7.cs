@@ -1078,7 +1078,6 @@ namespace GALRALIX.DT.Proc.Neuro
                 || ch_type1 == 238
                 || ch_type1 == 239
                 || ch_type1 == 242
-                || ch_type1 == 1240
                 || ch_type1 == 1449
                 || ch_type1 == 1450
                 || ch_type1 == 1454
@@ -1136,7 +1135,6 @@ namespace GALRALIX.DT.Proc.Neuro
                 || ch_type1 == 232
                 || ch_type1 == 236
                 || ch_type1 == 237
-                || ch_type1 == 206
                 || ch_type1 == 1444
                 || ch_type1 == 1447
                 || ch_type1 == 1448
@@ -1145,7 +1143,6 @@ namespace GALRALIX.DT.Proc.Neuro
                 || ch_type1 == 1453
                 || ch_type1 == 1457
                 || ch_type1 == 1458
-                || ch_type1 == 1227
             )
             {
                 // Same override as in IsEEGLeft. 35, 36, 37 and 41 inside 27–42, and 1216, 1217
