@@ -2,6 +2,7 @@ using System;
 using GALRALIX.DT.Lib1.DO.Results;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Proc.Ca;
+using GALRALIX.DT.Proc.Neuro;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -47,6 +48,19 @@ namespace DT.Tests
             for (int i = 0; i < 3; i++)
                 for (int j = 0; j < 4; j++)
                     Assert.Equal(i * 10 + j, r.GetValue(i, j));
+        }
+
+        // A neuro test procedure is kept in measurementinfo.testprocedure as the JSON of its table
+        // (DTCollectBrokerTestSetting) and rebuilt with FromObject: a playback step stays playback.
+        [Fact]
+        public void TestProcedureKeepsThePlaybackSoundModeOfItsSteps()
+        {
+            var tp = new DTnTestProcedure();
+            tp.Items.Add(new DTnTestStep { Sound = "beep.wav", SoundOutMode = 1 });
+
+            var back = (DTnTestProcedure)DTnTestStepBase.FromObject(DSJson.ToJsonString(tp.ToHashtable()));
+
+            Assert.Equal(1, ((DTnTestStep)back.Items[0]).SoundOutMode);
         }
 
         // The live ECG parameters (QRS, PR, QT) come from DTCaECG.ProcessQRS on the beat the

@@ -90,9 +90,8 @@ namespace GALRALIX.DT.Proc.Neuro
             {
                 ht["Sound"] = Sound;
             }
-            // Modes 0 and 1 are not saved and read back as 0, so a playback mode of 1 is lost
-            // after a round trip.
-            if (SoundOutMode > 1)
+            // Mode 0 is not saved and reads back as 0.
+            if (SoundOutMode > 0)
             {
                 ht["SoundOutMode"] = SoundOutMode;
             }
