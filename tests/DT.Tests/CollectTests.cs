@@ -21,6 +21,14 @@ namespace DT.Tests
                 while (n < d.size && bytes.Count > 0) d.data[n++] = bytes.Dequeue();
                 return n;
             }
+            // What the phone sent, byte by byte.
+            public readonly List<byte> Sent = new List<byte>();
+            public override int Send(IDTHWDevice d, IDTHWData data)
+            {
+                var b = (DTHWData)data;
+                for (int i = 0; i < b.size; i++) Sent.Add(b.data[i]);
+                return (int)b.size;
+            }
         }
 
         [Fact]
@@ -45,6 +53,47 @@ namespace DT.Tests
 
             decoded[decoded.Count - 2] ^= 0x40;
             Assert.Equal(-6, qhw.cmReceiveFrame1(decoded).ret);
+        }
+
+        [Fact]
+        public void QhwPackageWithAChangedPayloadCharacterIsRefused()
+        {
+            var cmd = new DTQHWDataFrame(1, "", "", 0, 1, 3, new byte[] { 1, 2, 3 });
+            cmd.GetFrame(out IList<byte> bytes);
+            var package = DTQHWProtocol.B64EncodePackage(bytes, 1);
+            // One Base64 character of the payload changed on the way: still valid Base64, other bytes.
+            package[6] = (byte)(package[6] == 'A' ? 'B' : 'A');
+            Assert.Null(DTQHWProtocol.B64DecodePackage(package, 0, package.Count, out int error));
+            Assert.Equal(4, error);
+        }
+
+        [Fact]
+        public void QhwChannelRecordsReadBackWhatWasWritten()
+        {
+            var a = new DTQHWChannel { name = "ecg_lead_II", VLabel = "mV", XLabel = "s", YLabel = "", ZLabel = "", TLabel = "", VStart = -5, VStep = 0.5, Max = 40 };
+            var b = new DTQHWChannel { name = "pl", VLabel = "%", YLabel = "", ZLabel = "", TLabel = "", VStep = 2, Max = 100 };
+            // Two records one after the other, as a channel group's metadata carries them.
+            var buffer = new List<byte>(a.GetData());
+            buffer.AddRange(b.GetData());
+
+            var a1 = new DTQHWChannel();
+            var b1 = new DTQHWChannel();
+            a1.SetData(buffer, 0);
+            b1.SetData(buffer, DTQHWProtocol.ToUInt16(buffer, 0));
+            Assert.Equal(("ecg_lead_II", "mV", -5.0, 0.5, 40.0), (a1.name, a1.VLabel, a1.VStart, a1.VStep, a1.Max));
+            Assert.Equal(("pl", "%", 2.0, 100.0), (b1.name, b1.VLabel, b1.VStep, b1.Max));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task QhwProfileBirthDateReadsBackAsSaved()
+        {
+            var conn = new ByteStreamConnect();
+            var qhw = new DTQHWProtocol(conn, "");
+            await qhw.cmSetProfileLevel0(1, 0xF2, 1, 60, 180, 1, 40, 80, 180, 1985, 4, 23, 7, "Ann", "Lee");
+            // The profile follows the 7 header bytes, the profile id and the level.
+            var profile = qhw.cmGetProfileLevel0(conn.Sent.GetRange(9, conn.Sent.Count - 10));
+            Assert.Equal((1985, 4, 23), (profile.b_year, profile.b_month, profile.b_day));
+            Assert.Equal("Ann", profile.fname);
         }
 
         static DTCollectHWBluetoothLEBeltDevice NewBelt(out DTCollectHWBluetoothLEBelt belt)

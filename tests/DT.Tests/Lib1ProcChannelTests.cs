@@ -2,6 +2,7 @@ using System;
 using GALRALIX.DT.Lib1.DO.Results;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.DT.Proc.Ca;
+using GALRALIX.DT.Proc.Neuro;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -49,6 +50,19 @@ namespace DT.Tests
                     Assert.Equal(i * 10 + j, r.GetValue(i, j));
         }
 
+        // A neuro test procedure is kept in measurementinfo.testprocedure as the JSON of its table
+        // (DTCollectBrokerTestSetting) and rebuilt with FromObject: a playback step stays playback.
+        [Fact]
+        public void TestProcedureKeepsThePlaybackSoundModeOfItsSteps()
+        {
+            var tp = new DTnTestProcedure();
+            tp.Items.Add(new DTnTestStep { Sound = "beep.wav", SoundOutMode = 1 });
+
+            var back = (DTnTestProcedure)DTnTestStepBase.FromObject(DSJson.ToJsonString(tp.ToHashtable()));
+
+            Assert.Equal(1, ((DTnTestStep)back.Items[0]).SoundOutMode);
+        }
+
         // The live ECG parameters (QRS, PR, QT) come from DTCaECG.ProcessQRS on the beat the
         // detector marked. A synthetic beat at 500 Hz: P top 160 ms before R, QRS from -40 to
         // +40 ms, T top 300 ms after R.
@@ -77,6 +91,20 @@ namespace DT.Tests
             Assert.InRange(q.QRS, 50, 90);
             Assert.InRange(q.PRint, 130, 200);
             Assert.InRange(q.QT, 380, 450);
+        }
+
+        // Without a profile VO2max the activity result takes the table estimate, whose bands run
+        // in five-year steps: at the same training level a 27-year-old sits between 22 and 32.
+        [Fact]
+        public void VO2maxEstimateUsesTheAgeBandOfTheTable()
+        {
+            var pa = new DTCaPhysicalActivity(null);
+            double at22 = pa.GetVO2max(22, 1, 4, 80, 175);
+            double at27 = pa.GetVO2max(27, 1, 4, 80, 175);
+            double at32 = pa.GetVO2max(32, 1, 4, 80, 175);
+
+            Assert.InRange(at27, at32, at22);
+            Assert.True(at27 > at32);
         }
     }
 }

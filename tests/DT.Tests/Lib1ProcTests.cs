@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using GALRALIX.DT.Lib1.DO.Signal;
+using GALRALIX.DT.Proc;
 using GALRALIX.DT.Proc.Maths;
 using Xunit;
 
@@ -21,6 +23,81 @@ namespace DT.Tests
 
             for (int i = 1000; i < n; i++)
                 Assert.InRange(data[i] - Math.Sin(2 * Math.PI * 5 * i / fs), -0.05, 0.05);
+        }
+
+        // The continuous engine scores EWS in mode 3 (DTHRContinuesEngine.Init_EWS). A heart rate
+        // of 41 lies in the mild 41-50 band and scores as 45 does.
+        [Fact]
+        public void EWSScoresAHeartRateOf41InTheMildBand()
+        {
+            double Score(double hr)
+            {
+                var ews = new DTEWSEngine(null);
+                ews.Initialize(3);
+                return ews.CalculateEWS(DateTime.UtcNow, 0, hr, 98, 37, 16, 120, 0, 0, 0, 0, 0);
+            }
+
+            Assert.True(Score(45) > 0);
+            Assert.Equal(Score(45), Score(41));
+        }
+
+        // The collectors build their IIR filters from the coefficient tables
+        // (DTQFilterCreator.GetFilterIIR): the 1 Hz low-pass at 100 Hz passes a steady level unchanged.
+        [Fact]
+        public void TableLowPassKeepsASteadyLevel()
+        {
+            IDTQFilter flt = DTQFilterCreator.GetFilterIIR(2, new DTChannel(10) { frequency = 100 }, 1);
+
+            double y = 0;
+            for (int i = 0; i < 3000; i++)
+                y = flt.Calculate(5, i, out _);
+
+            Assert.Equal(5, y, 3);
+        }
+
+        // The despike filter with its default settings runs a channel past its warm-up.
+        [Fact]
+        public void DespikeWithDefaultsRunsPastTheWarmUp()
+        {
+            var data = new double[20];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = i % 5;
+
+            IList<double> output = new DTQFilterSpike().Calculate(0, data, data.Length, out _);
+
+            Assert.Equal(data, output);
+        }
+
+        // Window type 2 of the spectrum (DSFIRFilters.Window) starts at 0 and gives finite weights.
+        [Fact]
+        public void SpectrumWindowTwoGivesFiniteWeights()
+        {
+            var data = new double[16];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = 1;
+
+            DTMainMath.MakeSpectrumWindow(16, 2, 0, data, null);
+
+            Assert.Equal(0, data[0]);
+            Assert.All(data, w => Assert.InRange(w, 0, 1));
+        }
+
+        // The real-input spectrum (DSSpectrumType.Real, DTFFT.FFTA_Real) of one sine period over 64
+        // samples: -32i at bin 1, +32i at bin 63, 0 elsewhere.
+        [Fact]
+        public void RealSpectrumOfOneSinePeriodHasOnlyTheFirstBin()
+        {
+            double[] x = new double[64], re = new double[64], im = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = Math.Sin(2 * Math.PI * n / 64);
+
+            DTMainMath.MakeSpectrum1(x, null, 0, 64, (int)DSSpectrumType.Real, 0, false, null, re, im);
+
+            for (int k = 0; k < 64; k++)
+            {
+                Assert.Equal(0, re[k], 9);
+                Assert.Equal(k == 1 ? -32 : k == 63 ? 32 : 0, im[k], 9);
+            }
         }
     }
 }

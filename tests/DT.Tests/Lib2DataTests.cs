@@ -142,6 +142,29 @@ namespace DT.Tests
             Assert.Equal(-1, list[1].duration);
         }
 
+        // A procedure as the app stores it with a measurement (GetXMLByTestProcedure, steps written for type1 3) reads
+        // back with its steps, and a field the procedure leaves out is not taken from a step.
+        [Fact]
+        public void ProcedureWithStepsReadsBackWithItsSteps()
+        {
+            var p = new DTDBTestProcedure { id = 4, name = "Stress", type1 = 3, title = "Stress test" };
+            p.steps_list = new DSArrayList<DTDBTestProcedure>
+            {
+                new DTDBTestProcedure { id = 41, name = "Rest", title = "Rest", description = "Sit still", duration = 60 },
+                new DTDBTestProcedure { id = 42, name = "Stand", title = "Stand", duration = 120 },
+            };
+            string x = new DTDBDataAccess(null).GetXMLByTestProcedure(p, 0, 3);
+
+            DTDBTestProcedure r = DTDBDataAccess.GetTestProcedureByXML(null, ref x);
+            Assert.Equal("Stress test", r.title);
+            Assert.Equal("", r.description);
+            Assert.Equal(0, r.duration);
+            Assert.Equal(new long[] { 41, 42 }, new[] { r.steps_list[0].ID, r.steps_list[1].ID });
+            Assert.Equal(2, r.steps_list.Count);
+            Assert.Equal("Sit still", r.steps_list[0].description);
+            Assert.Equal(120, r.steps_list[1].duration);
+        }
+
         [Fact]
         public async Task DataStorageReadsBackWhatItSaved()
         {
@@ -191,6 +214,85 @@ namespace DT.Tests
                 Assert.Equal(c == 0 ? 1 : 250, ch.frequency);
                 for (int i = 0; i < values[c].Length; i++) Assert.Equal(values[c][i], ch[i], 6);
             }
+        }
+
+        [Fact]
+        public void EdfKeepsChannelsAndRateOfARecordOfTwoSeconds()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo { fname = "Anna", lname = "Berg" };
+            m.measurementinfo = new DTMeasurementInfo { date = new DSDateTime(2024, 3, 5, 10, 20, 0, 0) };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+            double[][] values = { new double[] { 1, 2, 3, 4, 5 }, null, new double[] { -7, 8, -9, 10, -11 } };
+            for (int c = 0; c < 3; c++)
+            {
+                var ch = new DTChannel { DataType = DSDataType.Int16, name = "ch" + c, frequency = 2.5, XStep = 0.4, Min = -100, Max = 100 };
+                if (values[c] != null)
+                {
+                    ch.SetSize(values[c].Length);
+                    for (int i = 0; i < values[c].Length; i++) ch[i] = values[c][i];
+                }
+                sig.AddChannel(ch);
+            }
+            m.AddSignal(sig);
+
+            DTMeasurement r = DTFileRead.MeasurementFromEDF(DTFileWrite.MeasurementToEDF(m));
+
+            DTSignal rs = r.GetSignal(0);
+            Assert.Equal(2, (int)rs.GetChannelCount());
+            DTChannel last = rs.GetChannel(1);
+            Assert.Equal("ch2", last.name);
+            Assert.Equal(2.5, last.frequency);
+            Assert.Equal(0.4, last.XStep, 9);
+            for (int i = 0; i < 5; i++) Assert.Equal(values[2][i], last[i]);
+        }
+
+        [Fact]
+        public void WavKeepsEachChannelOfInterleaved24BitSamples()
+        {
+            int[][] values = { new[] { 1, -2, 300000, -8388608 }, new[] { -5, 70000, 0, 8388607 } };
+            var d = new System.IO.MemoryStream();
+            var w = new System.IO.BinaryWriter(d);
+            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + 24); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(8000); w.Write(8000 * 6); w.Write((short)6); w.Write((short)24);
+            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(24);
+            for (int i = 0; i < 4; i++)
+                for (int c = 0; c < 2; c++)
+                    w.Write(BitConverter.GetBytes(values[c][i]), 0, 3);
+
+            Assert.True(DTFileRead.MeasurementFromWAV(d.ToArray(), out DTMeasurement m) > 0);
+
+            DTSignal s = m.GetSignal(0);
+            Assert.Equal(2, (int)s.GetChannelCount());
+            for (int c = 0; c < 2; c++)
+                for (int i = 0; i < 4; i++) Assert.Equal(values[c][i], s.GetChannel(c)[i]);
+        }
+
+        [Fact]
+        public void WfdbFormat212KeepsNegativeSamplesAndChannelKinds()
+        {
+            string hea = "rec 3 250 2\nrec.dat 212 200 12 0 0 0 0 I\nrec.dat 212 200 12 0 0 0 0 SpO2\nrec.dat 212 200 12 0 0 0 0 Light\n";
+            int[][] values = { new[] { -5, 100 }, new[] { 7, -2048 }, new[] { -1, 2047 } };
+            // Format 212 packs two 12-bit samples in three bytes, in frame order.
+            var flat = new System.Collections.Generic.List<int>();
+            for (int i = 0; i < 2; i++) for (int c = 0; c < 3; c++) flat.Add(values[c][i] & 0xFFF);
+            var data = new System.Collections.Generic.List<byte>();
+            for (int k = 0; k < flat.Count; k += 2)
+            {
+                data.Add((byte)flat[k]);
+                data.Add((byte)((flat[k] >> 8) | ((flat[k + 1] >> 8) << 4)));
+                data.Add((byte)flat[k + 1]);
+            }
+
+            Assert.True(DTFileRead.MeasurementFromWFDB(hea, data.ToArray(), out DTMeasurement m) > 0);
+
+            DTSignal s = m.GetSignal(0);
+            for (int c = 0; c < 3; c++)
+                for (int i = 0; i < 2; i++) Assert.Equal(values[c][i], s.GetChannel(c)[i]);
+            Assert.Equal(DTChCatType.ECG, s.GetChannel(0).ch_cattype);
+            Assert.Equal(2, s.GetChannel(0).ch_type1);
+            Assert.Equal(DTChCatType.SPO2, s.GetChannel(1).ch_cattype);
+            Assert.Equal(DTChCatType.Light, s.GetChannel(2).ch_cattype);
         }
     }
 }

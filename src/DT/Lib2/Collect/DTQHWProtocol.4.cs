@@ -140,6 +140,12 @@ namespace GALRALIX.DT.Lib2.Collect {
 				await conn.Disconnect();
 			}
 			catch (Exception) {
+				try {
+					await conn.Disconnect();
+				}
+				catch (Exception) {
+				}
+				await conn.UnInitialize();
 				r.status = -1;
 				return r;
 			}
@@ -147,7 +153,8 @@ namespace GALRALIX.DT.Lib2.Collect {
 			// UnInitialize is reached on the normal path only after Disconnect. The early-return
 			// paths above call it themselves.
 			await conn.UnInitialize();
-			r.status = 1;
+			if (r.status > 0)
+				r.status = 1;
 			return r;
 		}
 

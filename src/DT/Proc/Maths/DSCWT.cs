@@ -347,7 +347,7 @@ namespace GALRALIX.DT.Proc.Maths
                     // When trimmed, the loop jumps straight to the first index within
                     // PrecisionSize of x and stops past the window, skipping taps already known to
                     // be near zero.
-                    if (i < x - PrecisionSize) i = x - (PrecisionSize - 1);
+                    if (i < x - (PrecisionSize - 1)) i = x - (PrecisionSize - 1);
                     if (i >= PrecisionSize + x) break;
                 }
                 sum_re += pReal[SignalSize-1-x+i] * pData[i];
@@ -452,7 +452,7 @@ namespace GALRALIX.DT.Proc.Maths
                 // gives (10+0.5-1)/0.5 = 19.
                 return (int)((MaxFreq + FreqInterval - MinFreq) / FreqInterval);
             }
-            if (ScaleType == DSCWTScaleType.LINEAR_SCALE)
+            if (ScaleType == DSCWTScaleType.LOG_SCALE)
             {
                 return (int)((Math.Log(MaxFreq) + FreqInterval - Math.Log(MinFreq)) / FreqInterval);
             }

@@ -67,8 +67,8 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             RScale.VScale = ch.VStep;
 
             InvalidValue = ch.invalid_value;
-            InvalidMax = ch.invalid_min;
-            InvalidMin = ch.invalid_max;
+            InvalidMax = ch.invalid_max;
+            InvalidMin = ch.invalid_min;
 
             // Converted to raw sample units: (physical - VStart) / VStep.
             Min = (ch.Min - ch.VStart) / ch.VStep;
@@ -265,7 +265,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataXSize = (long)(dataCH.GetSize(0) / dataXScale);
                 }
@@ -282,7 +282,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataYSize = dataCH.GetLength(1);
                 }
@@ -302,7 +302,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                if (dataType == DSDataType.ChData)
+                if (dataType == DSDataType.ChData && dataCH != null)
                 {
                     dataZSize = dataCH.GetLength(2);
                 }
