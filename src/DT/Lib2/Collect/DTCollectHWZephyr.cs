@@ -565,10 +565,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     }
                 }
                 OnFinishChanged(EventArgs.Empty);
-                if(Devices!=null)
-                {
-                    await CloseConnections();
-                }
+                await CloseConnections();
                 return Devices;
             }
 

@@ -296,9 +296,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 object o;
                 if (v != null && v.Resources != null && v.Resources.TryGetValue(key, out o) && o is Style) { return (Style)o; }
             }
-            object a;
-            if (Xamarin.Forms.Application.Current != null && Xamarin.Forms.Application.Current.Resources != null && Xamarin.Forms.Application.Current.Resources.TryGetValue(key, out a) && a is Style) { return (Style)a; }
-            return null;
+            return GALRALIX.Lib.Ctrl.DSUIHelper.GetResourcesStyle(null, key) as Style;
         }
 
         public async Task<VisualElement> SetBaseCtrl(VisualElement ve, DSHashtable attr, VisualElement parent, XmlNode xmlNode)
