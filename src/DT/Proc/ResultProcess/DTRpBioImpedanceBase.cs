@@ -252,10 +252,10 @@ namespace GALRALIX.DT.Proc.ResultProcess
                 // Diffusion is overwritten with the resistance change across the averaged window,
                 // divided by the full curve length. Example: 50 to 60 ohms over 1000 samples gives
                 // 0.01.
-                if (l.Count > avst)
+                if (l.Count - avend > avst && l[l.Count - avend - 1] != null && l[avst] != null)
                 {
-                    // Only the start index is checked here. A curve with avst < Count <= avst +
-                    // avend makes the end index fall before avst.
+                    // Both indices lie inside the curve, the end index is not before avst, and
+                    // both samples are present.
                     reCV.Diffusion = ((DTDOBioImpedanceResultBase)l[(l.Count - avend - 1)]).Resistance - ((DTDOBioImpedanceResultBase)l[avst]).Resistance;
                     reCV.Diffusion = reCV.Diffusion / l.Count;
                 }
