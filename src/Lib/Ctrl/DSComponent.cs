@@ -49,12 +49,12 @@ namespace GALRALIX.Lib.Ctrl
         }
 
         /// <summary>
-        /// The finalizer calls Dispose, so an override of Dispose(bool) may run twice: once
-        /// explicitly and once at collection.
+        /// The finalizer calls Dispose(false); an explicit Dispose suppresses finalization, so an
+        /// override of Dispose(bool) runs once.
         /// </summary>
         ~DSComponent()
         {
-            Dispose();
+            Dispose(false);
         }
 
         protected virtual void Dispose(bool disposing)
@@ -64,6 +64,7 @@ namespace GALRALIX.Lib.Ctrl
         public virtual void Dispose()
         {
             Dispose(true);
+            GC.SuppressFinalize(this);
         }
         public DSCtrlManager GetDefaultCtrlManager()
         {
