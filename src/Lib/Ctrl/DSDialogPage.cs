@@ -73,6 +73,10 @@ namespace GALRALIX.Lib.Ctrl
             {
                 await nav.PushModalAsync(new DSNavigationPage(this));
             }
+            else
+            {
+                IsModal = false;
+            }
             if (IsModal)
             {
                 // The semaphore starts at 1, so the first wait passes at once and the second
