@@ -100,7 +100,7 @@ namespace GALRALIX.Lib.Ctrl
                 InvalidatePaintRequested = false;
                 return;
             }
-            if (EnableOnPaintEvent != 1) { InvalidatePaintRequested = false; return; }
+            if (EnableOnPaintEvent != 1) { InvalidatePaintRequested = false; InvalidatePaintInProcess1 = false; return; }
             if (!InvalidatePaintRequested) { InvalidatePaintRequested = false; return; }
             InvalidatePaintRequested = false;
 
