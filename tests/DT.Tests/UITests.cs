@@ -131,6 +131,22 @@ namespace DT.Tests
             Assert.Equal(new[] { "A", "B" }, ((Layout<View>)root.Children[1]).Children.Select(c => ((Label)c).Text));
         });
 
+        // A view kept on unload (as the live collect views keep themselves) inside a view that is disposed:
+        // the kept view and what it holds stay alive.
+        [Fact]
+        public Task DisposingAViewLeavesAKeptViewWhole() => OnMain(() =>
+        {
+            var inner = new DSView();
+            var kept = new DSView { IsDestroyOnUnload = 0, Content = new StackLayout { Children = { inner } } };
+            var outer = new DSView { Content = new StackLayout { Children = { kept } } };
+
+            outer.Dispose();
+
+            Assert.False(kept.IsDestroyed);
+            Assert.False(inner.IsDestroyed);
+            return Task.CompletedTask;
+        });
+
         [Fact]
         public Task TransferTileAsksTheCollectForATransferAfterCollection() => OnMain(async () =>
         {

@@ -302,13 +302,13 @@ namespace GALRALIX.Lib.Ctrl
         }
 
         /// <summary>
-        /// The search starts at the element's parent, not at the element itself. Passing a DSPage
-        /// directly therefore looks above that page. DSView ancestors are accepted here because
+        /// A DSPage passed directly is used itself; otherwise the search starts at the element's
+        /// parent. DSView ancestors are accepted here because
         /// isViewEnable is true. The value -1 for i and total is passed through unchanged.
         /// </summary>
         public static void SetProgressBar(VisualElement uie, bool global, bool enable, bool disable_ui = true, int i = -1, int total = -1) // set progressbar visible
         {
-            VisualElement v_uie = GetDSMasterParent(uie, true);
+            VisualElement v_uie = (uie is DSPage) ? uie : GetDSMasterParent(uie, true);
 
             if (v_uie != null)
             {
@@ -875,7 +875,13 @@ namespace GALRALIX.Lib.Ctrl
                     foreach (var child in childrens)
                     {
                         // Descendant DSControl or DSPage objects whose IsDestroyOnUnload is not 1
-                        // are skipped. Other elements in the list are still passed on.
+                        // are skipped, together with everything beneath them. Other elements in
+                        // the list are still passed on.
+                        if (IsUnderKeptControl(child, parent))
+                        {
+                            continue;
+                        }
+
                         if ((child is DSControl) && (((DSControl)child).IsDestroyOnUnload != 1))
                         {
                             continue;
@@ -920,6 +926,16 @@ namespace GALRALIX.Lib.Ctrl
             catch (Exception)
             {
             }
+        }
+
+        private static bool IsUnderKeptControl(Element child, Element parent)
+        {
+            for (var p = child?.Parent; p != null && p != parent; p = p.Parent)
+            {
+                if ((p is DSControl) && (((DSControl)p).IsDestroyOnUnload != 1)) return true;
+                if ((p is DSPage) && (((DSPage)p).IsDestroyOnUnload != 1)) return true;
+            }
+            return false;
         }
 
         /// <summary>
