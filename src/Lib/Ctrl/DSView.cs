@@ -200,6 +200,27 @@ namespace GALRALIX.Lib.Ctrl
 		/// </summary>
 		public virtual void ProgressBarDisable(bool global)
 		{
+			// An enclosing page, view or dialog owns the counter and indicator, so the reset goes there.
+			var master_ctrl = DSUIHelper.GetDSMasterParent(this, false);
+			if (master_ctrl != null)
+			{
+				if (master_ctrl is DSPage parent1)
+				{
+					parent1.ProgressBarDisable(global);
+				}
+				else
+				if (master_ctrl is DSView parent2)
+				{
+					parent2.ProgressBarDisable(global);
+				}
+				else
+				if (master_ctrl is DSDialogPage parent3)
+				{
+					parent3.ProgressBarDisable(global);
+				}
+				return;
+			}
+
 			var prg_bar_enabled = this.IsProgressBarEnabled(global);
 
 			if (global)
