@@ -1254,7 +1254,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
 
         /// <summary>
-        /// The trend line follows Data1. Around each point a band is filled from Data2 (one end) to
+        /// The trend line follows Data. Around each point a band is filled from Data2 (one end) to
         /// Data1 (the other). Data3 supplies the colour code.
         /// </summary>
         public virtual void PaintGraphLineTrend(DSRectangle reClient, DSCube view, DSGraphicsBase g, bool is_preview = false)
@@ -1305,7 +1305,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                         br1 = GetBrush((int)x);
                         if (br1 != null) br2 = br1;
                     }
-                    y = gm.GetRawValue1(i);
+                    y = gm.GetRawValue(i);
 
                     if (gm.IsInvalidValue(y))
                     {
