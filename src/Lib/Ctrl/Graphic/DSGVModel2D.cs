@@ -218,10 +218,10 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 { }
                                 else
                                 {
-                                    // Here y stays a raw row index rather than a world coordinate.
-                                    // GetRectangle therefore receives the cell's x in world units
-                                    // and its y in cell units.
-                                    y = j;
+                                    // Here y is converted to a world coordinate, like x.
+                                    // GetRectangle therefore receives the cell's x and y in world
+                                    // units.
+                                    y = j * bm.OScale.YScale + bm.OScale.Y;
 
                                     // DataOrientation picks how (column, row) maps to raw storage.
                                     // 2 reads [Y,X] order. 4 mirrors the column inside the visible
@@ -926,17 +926,20 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
 
                                 val_x = bm.GetData(yy - bm.OScale.YScale, (x - bm.OScale.XScale));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy - bm.OScale.YScale, (x));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
                                 val1 /= cnt;
 
@@ -947,16 +950,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy + bm.OScale.YScale, (x - bm.OScale.XScale));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy + bm.OScale.YScale, (x));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val2 /= cnt;
 
@@ -967,16 +973,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy + bm.OScale.YScale, (x + bm.OScale.XScale));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy + bm.OScale.YScale, (x));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val4 /= cnt;
 
@@ -987,16 +996,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy - bm.OScale.YScale, (x + bm.OScale.XScale));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData(yy - bm.OScale.YScale, (x));
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val3 /= cnt;
                             }
@@ -1009,17 +1021,20 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
 
                                 val_x = bm.GetData((x - bm.OScale.XScale), y - bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x), y - bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val1 += val_x;
+                                    cnt++;
                                 }
                                 val1 /= cnt;
 
@@ -1030,16 +1045,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x - bm.OScale.XScale), y + bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x), y + bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val2 += val_x;
+                                    cnt++;
                                 }
                                 val2 /= cnt;
 
@@ -1050,16 +1068,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x + bm.OScale.XScale), y + bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x), y + bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val4 += val_x;
+                                    cnt++;
                                 }
                                 val4 /= cnt;
 
@@ -1070,16 +1091,19 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x + bm.OScale.XScale), y - bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val_x = bm.GetData((x), y - bm.OScale.YScale);
                                 if (!double.IsNaN(val_x))
                                 {
                                     val3 += val_x;
+                                    cnt++;
                                 }
                                 val3 /= cnt;
                             }
