@@ -210,7 +210,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                     if (x >= maxX)
                         continue;
 
-                    // pX is in scaled view units while pY stays a raw row index; both go to
+                    // pX and pY are in scaled view units; both go to
                     // GetRectangle.
                     pX = (x * data.OScale.XScale + data.OScale.X);
                     for (int y = (int)bottom; y < bottom + top2; y++)
@@ -218,7 +218,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                         if (smdy > 1 && !(smdy > 1 && y % smdy == 0))
                             continue;
 
-                        pY = y;
+                        pY = (y * data.OScale.YScale + data.OScale.Y);
                         // The argument order of GetRawValue follows DataOrientation; orientation 1
                         // and unknown values read (x, y, z).
                         if (DataOrientation == 2)
