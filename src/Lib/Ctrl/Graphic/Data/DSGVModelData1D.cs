@@ -590,7 +590,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
         /// A null list sets the size to 0.
         /// </summary>
         public virtual void SetData(IList<double> dd) {
-            data1Type = DSDataType.Double64;
+            dataType = DSDataType.Double64;
             dataD = dd;
             if (dd!=null) {
                 dataXSize = dd.Count;
@@ -600,7 +600,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
             }
         }
         public virtual void SetDataByte(IList<byte> dd) {
-            data1Type = DSDataType.Byte;
+            dataType = DSDataType.Byte;
             dataB = dd;
             if (dd!=null) {
                 dataXSize = dd.Count;
@@ -610,7 +610,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
             }
         }
         public virtual void SetDataInt(IList<int> dd) {
-            data1Type = DSDataType.Int32;
+            dataType = DSDataType.Int32;
             dataI = dd;
             if (dd!=null) {
                 dataXSize = dd.Count;
@@ -620,7 +620,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
             }
         }
         public virtual void SetDataUInt16(IList<ushort> dd) {
-            data1Type = DSDataType.UInt16;
+            dataType = DSDataType.UInt16;
             dataW = dd;
             if (dd!=null) {
                 dataXSize = dd.Count;
@@ -1215,7 +1215,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
                     vv = InvalidValue;
                 }
                 else {
-                    vv = GetData(x);
+                    vv = GetDoubleFromObj(dataO[(int)x]);
                 }
             }
             if (IsInvalidValue(vv)) {
@@ -1274,7 +1274,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
                     vv = InvalidValue;
                 }
                 else {
-                    vv = GetData1(x);
+                    vv = GetDoubleFromObj(dataO1[(int)x]);
                 }
             }
 
@@ -1335,7 +1335,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
                     vv = InvalidValue;
                 }
                 else {
-                    vv = GetData2(x);
+                    vv = GetDoubleFromObj(dataO2[(int)x]);
                 }
             }
 
@@ -1394,7 +1394,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data {
                     vv = InvalidValue;
                 }
                 else {
-                    vv = GetData3(x);
+                    vv = GetDoubleFromObj(dataO3[(int)x]);
                 }
             }
 
