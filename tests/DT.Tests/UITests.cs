@@ -11,6 +11,7 @@ using GALRALIX.Lib.Ctrl.Graphic;
 using GALRALIX.Lib.Ctrl.Graphic.Data;
 using GALRALIX.Lib.Drawing;
 using GALRALIX.Lib.Ctrl;
+using GALRALIX.Lib.Utils;
 using Xamarin.Forms;
 using Xunit;
 
@@ -220,5 +221,24 @@ namespace DT.Tests
                 ctx.SetSessionAttribute("UNITS", "0");
             }
         });
+
+        // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,
+        // read into a new model, and a cell then set to a number.
+        [Fact]
+        public void HalfScaleDSDataGraphSavesLoadsAndTakesANumber()
+        {
+            var model = new DSGVModel2D { Data = new DSGVModelData2D(DSDataType.DSData, DSDataType.Byte, DSDataType.Byte) { DataXScale = 0.5 } };
+            var data = (DSGVModelData2D)model.Data;
+            data.DataYSize = 2;
+            data.DataXSize = 4;
+            data.SetObjValue(new DSDataDouble { data = 7 }, 0, 1);
+
+            var loaded = new DSGVModel2D();
+            loaded.FromHashtable(model.ToHashtable());
+            loaded.Data[0, 0] = 5;
+
+            Assert.Equal(5, loaded.Data[0, 0]);
+            Assert.Equal(7, loaded.Data[0, 1]);
+        }
     }
 }

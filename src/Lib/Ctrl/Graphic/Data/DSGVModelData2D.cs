@@ -1570,7 +1570,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 					{
 						for (int j = 0; j < (int)DataYSize; j++)
 						{
-							d[i, j] = (IDSData)(dataO[i, j]);
+							d[i, j] = (IDSData)(GetObjValue(i, j));
 						}
 					}
 					byte[] dd = DSConvert.EncodeArray2DSData(d, dataType, 0, 1, (int)DataXSize, (int)DataYSize);
@@ -1620,7 +1620,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 					{
 						for (int j = 0; j < (int)Data1YSize; j++)
 						{
-							d[i, j] = (IDSData)(dataO1[i, j]);
+							d[i, j] = (IDSData)(GetObjValue1(i, j));
 						}
 					}
 					byte[] dd = DSConvert.EncodeArray2DSData(d, dataType, 0, 1, (int)Data1XSize, (int)Data1YSize);
@@ -1669,7 +1669,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 					{
 						for (int j = 0; j < (int)Data2YSize; j++)
 						{
-							d[i, j] = (IDSData)(dataO2[i, j]);
+							d[i, j] = (IDSData)(GetObjValue2(i, j));
 						}
 					}
 					byte[] dd = DSConvert.EncodeArray2DSData(d, dataType, 0, 1, (int)Data2XSize, (int)Data2YSize);
@@ -1764,8 +1764,16 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 						try
 						{
 							String sh = DSConvert.GetString(ht["DataO"]).Replace(" ", "+");
-							// The decoded IDSData array is stored directly as the object grid.
-							dataO = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)DataXSize, (int)DataYSize);
+							// The decoded IDSData values are copied into a plain object grid.
+							Object[,] dec = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)DataXSize, (int)DataYSize);
+							if (dec != null)
+							{
+								Object[,] grid = new Object[dec.GetLength(0), dec.GetLength(1)];
+								Array.Copy(dec, grid, dec.Length);
+								dataO = grid;
+							}
+							else
+								dataO = null;
 						}
 						catch
 						{
@@ -1834,7 +1842,13 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 						try
 						{
 							String sh = DSConvert.GetString(ht["DataO1"]).Replace(" ", "+");
-							dataO1 = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)Data1XSize, (int)Data1YSize);
+							Object[,] dec = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)Data1XSize, (int)Data1YSize);
+							dataO1 = null;
+							if (dec != null)
+							{
+								dataO1 = new Object[dec.GetLength(0), dec.GetLength(1)];
+								Array.Copy(dec, dataO1, dec.Length);
+							}
 						}
 						catch
 						{
@@ -1903,7 +1917,13 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 						try
 						{
 							String sh = DSConvert.GetString(ht["DataO2"]).Replace(" ", "+");
-							dataO2 = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)Data2XSize, (int)Data2YSize);
+							Object[,] dec = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)Data2XSize, (int)Data2YSize);
+							dataO2 = null;
+							if (dec != null)
+							{
+								dataO2 = new Object[dec.GetLength(0), dec.GetLength(1)];
+								Array.Copy(dec, dataO2, dec.Length);
+							}
 						}
 						catch
 						{
