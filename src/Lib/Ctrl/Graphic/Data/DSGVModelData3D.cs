@@ -102,11 +102,11 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
         {
             get
             {
-                return GetRawValue(index0, index1, index3);
+                return GetRawValue(index0, index1, index2);
             }
             set
             {
-                SetRawValue(value, index0, index1, index3);
+                SetRawValue(value, index0, index1, index2);
             }
         }
 
