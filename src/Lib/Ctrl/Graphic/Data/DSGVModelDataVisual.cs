@@ -33,7 +33,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 
         #region Initial
         /// <summary>
-        /// Disposes every figure still in the list before dropping the list, then lets the base
+        /// Disposes the image figures still in the list, which each model owns, before dropping the
+        /// list; other figures can be shared with copies and are not disposed here. Then lets the base
         /// class release its own resources. Null entries are skipped, and a second call finds the
         /// list already null and only reaches the base.
         /// </summary>
@@ -45,7 +46,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
                 {
                     if (visualList[i] != null)
                     {
-                        if (visualList[i] != null)
+                        if (visualList[i] is DSVisualImage)
                         {
                             visualList[i].Dispose();
                         }
