@@ -271,7 +271,7 @@ namespace GALRALIX.Lib.Ctrl.PieChart
                                 if (borderSize.X > 0)
                                     g.DrawLine(hPen, r.X + borderSize.X / 2, r.Y, r.X + borderSize.X / 2, r.Y + r.Height);
                                 if (borderSize.Y > 0)
-                                    g.DrawLine(hPen, r.X, r.Y + borderSize.Y / 2, r.X + r.Width, r.Y + borderSize.Y1 / 2);
+                                    g.DrawLine(hPen, r.X, r.Y + borderSize.Y / 2, r.X + r.Width, r.Y + borderSize.Y / 2);
                                 if (borderSize.X1 > 0)
                                     g.DrawLine(hPen, r.X + r.Width - borderSize.X1 / 2, r.Y, r.X + r.Width - borderSize.X1 / 2, r.Y + r.Height);
                                 if (borderSize.Y1 > 0)
@@ -422,7 +422,7 @@ namespace GALRALIX.Lib.Ctrl.PieChart
                     i++;
                 }
             }
-            hBrush.Dispose();
+            hBrush?.Dispose();
         }
 
         #region IDSHashtableSerializable Members
