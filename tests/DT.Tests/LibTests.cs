@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using GALRALIX.Lib.Drawing;
+using GALRALIX.Lib.Drawing.Visual;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -73,6 +75,16 @@ namespace DT.Tests
             Assert.Equal("POST /x_patient_edit.xml name=A+B", await DSWeb.ReadURLAsync(url + "x_patient_edit.xml", form, null, 5000));
             Assert.Null(await DSWeb.ReadURLDataAsync(url + "missing", null, null, 5000));
             await served;
+        }
+
+        // A figure filled with a plain colour is saved with that colour and read back.
+        [Fact]
+        public void VisualColourFillRoundTrips()
+        {
+            var saved = new DSVisualRectangle() { Brush = DSColor.Red };
+            var figure = new DSVisualRectangle();
+            figure.FromHashtable(saved.ToHashtable());
+            Assert.Equal(DSColor.Red, figure.Brush.GetColor());
         }
     }
 }

@@ -50,7 +50,7 @@ namespace GALRALIX.Lib.Drawing
         public static DSBrush FromO(DSColor d)
         {
             if (d == null) { return Empty; }
-            return new DSBrush() { o = d };
+            return new DSSolidBrush(d);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace GALRALIX.Lib.Drawing
         public static implicit operator DSColor(DSBrush d)
         {
             if (d == null || d == Empty) { return null; }
-            return (DSColor)(d.o);
+            return d.GetColor();
         }
 
         /// <summary>
@@ -135,8 +135,12 @@ namespace GALRALIX.Lib.Drawing
         /// </summary>
         public virtual DSColor GetColor(object o)
         {
+#if NATIVEDROID
             if (o == null || !(o is D.Paint)) { return DSColor.Empty; }
             return(DSColor)((D.Paint)o).Color;
+#else
+            return DSColor.Empty;
+#endif
         }
 
         /// <summary>
@@ -274,10 +278,12 @@ namespace GALRALIX.Lib.Drawing
                 {
                     b = (DSBrush)o;
                 }
+#if NATIVEDROID
                 else if (o is D.Paint)
                 {
                     b = DSBrush.FromO((D.Paint)o);
                 }
+#endif
                 else if (o is DSColor)
                 {
                     b = DSBrush.GatBrush((DSColor)o);
