@@ -109,7 +109,7 @@ namespace GALRALIX.Lib.Drawing {
             this.zScale = zScale1;
             this.tScale = 1;
             this.fScale = 1;
-            this.vScale = 0;
+            this.vScale = 1;
         }
         /// <summary>
         /// Конструктор
