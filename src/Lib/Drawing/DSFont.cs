@@ -187,22 +187,23 @@ namespace GALRALIX.Lib.Drawing
 
         /// <summary>
         /// The typeface is cached in d.o on the first conversion. Later changes to FontFamily are
-        /// not picked up until Dispose clears the cache. It is always created with Normal style,
-        /// regardless of FontAttributes.
+        /// not picked up until Dispose clears the cache. It is created bold for a bold font and
+        /// with Normal style otherwise.
         /// </summary>
         public static implicit operator Android.Graphics.Typeface(DSFont d)
         {
             if (d == null || d == Empty) return null;
             if (d.o != null) return d.o;
+            Android.Graphics.TypefaceStyle style = d.FontAttributes.HasFlag(Xamarin.Forms.FontAttributes.Bold) ? Android.Graphics.TypefaceStyle.Bold : Android.Graphics.TypefaceStyle.Normal;
 
             // A null or empty family uses the platform default typeface.
             if ((d.FontFamily == null) || (d.FontFamily == ""))
             {
-                d.o = Android.Graphics.Typeface.DefaultFromStyle(Android.Graphics.TypefaceStyle.Normal);
+                d.o = Android.Graphics.Typeface.DefaultFromStyle(style);
             }
             else
             {
-                d.o = Android.Graphics.Typeface.Create(d.FontFamily, Android.Graphics.TypefaceStyle.Normal);
+                d.o = Android.Graphics.Typeface.Create(d.FontFamily, style);
             }
 
             return d.o;
@@ -227,7 +228,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(5);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(5, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -243,7 +244,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(6);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(6, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont6
@@ -258,7 +259,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(7);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(7, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont7
@@ -272,7 +273,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(8);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(8, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont8
@@ -287,7 +288,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(9);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(9, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -303,7 +304,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(10);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(10, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont10
@@ -317,7 +318,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(11);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(11, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont11
@@ -332,7 +333,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(12);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(12, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -347,7 +348,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(13);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(13, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont13
@@ -361,7 +362,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(14);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(14, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont14
@@ -376,7 +377,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(15);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(15, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -391,7 +392,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(16);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(16, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont16
@@ -405,7 +406,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(17);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(17, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont17
@@ -419,7 +420,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(19);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(19, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont19
@@ -434,7 +435,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(18);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(18, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -450,7 +451,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(21);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(21, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont21
@@ -464,7 +465,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(20);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(20, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont20
@@ -478,7 +479,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(22);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(22, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -493,7 +494,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(24);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(24, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont24
@@ -507,7 +508,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(26);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(26, Xamarin.Forms.FontAttributes.Bold);
             }
         }
 
@@ -523,7 +524,7 @@ namespace GALRALIX.Lib.Drawing
         {
             get
             {
-                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(30);
+                return (DSFont)Xamarin.Forms.Font.SystemFontOfSize(30, Xamarin.Forms.FontAttributes.Bold);
             }
         }
         public static DSFont UIFont30
