@@ -207,6 +207,10 @@ namespace Android.Graphics
 
 		public void Translate(float dx, float dy) { }
 
+		public int Save() { return 1; }
+
+		public void Restore() { }
+
 		public bool ClipPath(Path path) { return true; }
 
 		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }

@@ -183,31 +183,32 @@ namespace GALRALIX.Lib.Drawing
             paint.TextSize = (float)(f.FontSize * DpiX / 96);
 
             s = TestTransformation(s, f);
-            // This moves the caller's rectangle itself, so the DSRectangle passed in comes back
-            // lowered by half the font spacing.
-            r.Y += paint.FontSpacing / 2;
+            // The text is lowered by half the font spacing; the caller's rectangle is left as it
+            // is.
+            double top = r.Y + paint.FontSpacing / 2;
 
+            Android.Text.Layout.Alignment align = Android.Text.Layout.Alignment.AlignNormal;
             if (sf != null)
             {
-                // Near alignment, and any other value, leaves the paint at its default left
+                // Near alignment, and any other value, keeps the layout's normal left
                 // alignment.
                 if (sf.Alignment == StringAlignment.Far)
-                    paint.TextAlign = Paint.Align.Right;
+                    align = Android.Text.Layout.Alignment.AlignOpposite;
                 if (sf.Alignment == StringAlignment.Center)
-                    paint.TextAlign = Paint.Align.Center;
+                    align = Android.Text.Layout.Alignment.AlignCenter;
             }
 
             // The wrapping width is truncated to whole pixels, and line spacing is 1.3 times the
-            // font's. Centre and right alignment come from the paint's TextAlign, not from the
-            // layout alignment.
-            StaticLayout layout = new StaticLayout(s, paint, (int)r.Width, Android.Text.Layout.Alignment.AlignNormal, (float)1.3, 0, false);
+            // font's. Centre and right alignment come from the layout alignment, and the paint
+            // keeps its default left alignment.
+            StaticLayout layout = new StaticLayout(s, paint, (int)r.Width, align, (float)1.3, 0, false);
             // The canvas is shifted so the layout draws at the origin; the reverse translate at
             // the end must stay paired with this one or every later draw on this canvas is offset.
-            o.Translate((float)r.X, (float)r.Y);
+            o.Translate((float)r.X, (float)top);
             layout.Draw(o);
             layout.Dispose();
             paint.Dispose();
-            o.Translate(-(float)r.X, -(float)r.Y);
+            o.Translate(-(float)r.X, -(float)top);
             return null;
         }
         public override object DrawString(string s, DSFont f, DSBrush b, double x, double y, DSStringFormat sf)
@@ -283,7 +284,10 @@ namespace GALRALIX.Lib.Drawing
 
         public override void DrawPie(DSPen pen, DSBrush brush, DSRectangle r, double startAngle, double sweepAngle)
         {
-            DrawArc(pen, brush, r, startAngle, sweepAngle);
+            if (brush != null)
+                o.DrawArc((RectF)r, (float)startAngle, (float)sweepAngle, true, (Paint)brush);
+            if (pen != null)
+                o.DrawArc((RectF)r, (float)startAngle, (float)sweepAngle, true, (Paint)pen);
         }
         public override void DrawPie(DSPen pen, DSBrush brush, double x, double y, double w, double h, double startAngle, double sweepAngle)
         {
@@ -291,8 +295,7 @@ namespace GALRALIX.Lib.Drawing
         }
         public override void DrawArc(DSPen pen, DSBrush brush, DSRectangle r, double startAngle, double sweepAngle)
         {
-            // useCenter is false, so a pie is drawn the same as an arc and gets no wedge edges to
-            // the centre.
+            // useCenter is false, so an arc gets no wedge edges to the centre.
             if (brush != null)
                 o.DrawArc((RectF)r, (float)startAngle, (float)sweepAngle, false, (Paint)brush);
             if (pen != null)
@@ -311,11 +314,13 @@ namespace GALRALIX.Lib.Drawing
                 for (int i = 1; i < p.Length; i++)
                     path.LineTo((float)p[i].X, (float)p[i].Y);
                 path.Close();
-                // This clip is never restored, so every later drawing on this canvas stays limited
-                // to the polygon's area.
+                // The clip is restored after the fill, so later drawing on this canvas is not
+                // limited to the polygon's area.
+                o.Save();
                 o.ClipPath(path);
 
                 o.DrawPath(path, (Paint)brush);
+                o.Restore();
             }
             if (pen != null)
             {
