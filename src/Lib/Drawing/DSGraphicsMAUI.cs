@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -472,7 +473,7 @@ namespace GALRALIX.Lib.Drawing
                     l.HeightRequest = r.Width;
                     l.Rotation = 90;
                     l.AnchorX = 0;
-                    l.AnchorY = r.Width;
+                    l.AnchorY = 1;
                     r.Y = r.Y - r.Width;
                 }
             }
@@ -545,7 +546,7 @@ namespace GALRALIX.Lib.Drawing
                     DSSize ss = f.MeasureString(s);
                     l.Rotation = 90;
                     l.AnchorX = 0;
-                    l.AnchorY = ss.Height;
+                    l.AnchorY = 1;
                     y -= ss.Height;
                 }
             }
@@ -585,7 +586,7 @@ namespace GALRALIX.Lib.Drawing
             if (IsBrushPenEmpty(pen, null)) { return; }
             // Only vertical and horizontal lines are drawn, as filled rectangles as thick as the
             // pen; the thickness extends to the right of a vertical line and below a horizontal
-            // one. Diagonal lines produce no element. A reversed line gives a negative size, which
+            // one. Diagonal lines are drawn as a rotated bar. A reversed line gives a negative size, which
             // DrawRectangle normalizes.
             if (x == x1)
             {
@@ -597,6 +598,17 @@ namespace GALRALIX.Lib.Drawing
                 DrawRectangle(null, DSBrush.GatBrush(pen.GetColor()), new DSRectangle(x, y, x1 - x, pen.Thickness));
                 return;
             }
+            BoxView line = new BoxView();
+            line.Color = pen.GetColor();
+            line.WidthRequest = Math.Sqrt((x1 - x) * (x1 - x) + (y1 - y) * (y1 - y));
+            line.HeightRequest = pen.Thickness;
+            line.AnchorX = 0;
+            line.AnchorY = 0;
+            line.Rotation = Math.Atan2(y1 - y, x1 - x) * 180 / Math.PI;
+            line.Margin = new DSThickness(x, y, 0, 0);
+            line.HorizontalOptions = LayoutOptions.Start;
+            line.VerticalOptions = LayoutOptions.Start;
+            Render(line);
         }
 
         /// <summary>
