@@ -86,5 +86,17 @@ namespace DT.Tests
             figure.FromHashtable(saved.ToHashtable());
             Assert.Equal(DSColor.Red, figure.Brush.GetColor());
         }
+
+        // An image figure loaded from a web address is saved with its address and read back.
+        [Fact]
+        public async System.Threading.Tasks.Task ImageVisualFromUrlRoundTrips()
+        {
+            await MainThread.Started;
+            var saved = new DSVisualImage(DSImage.FromObject("http://127.0.0.1/logo.png"), new DSRectangle(0, 0, 4, 3));
+            var figure = new DSVisualImage();
+            figure.FromHashtable(saved.ToHashtable());
+            Assert.Equal("http://127.0.0.1/logo.png", figure.Image.SourceUrl);
+            Assert.NotNull(figure.Image.o1);
+        }
     }
 }

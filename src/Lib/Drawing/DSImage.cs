@@ -49,7 +49,10 @@ namespace GALRALIX.Lib.Drawing
         public static DSImage FromUrl(string url)
         {
             // new Uri throws on a null or malformed string.
-            return FromO(Xamarin.Forms.ImageSource.FromUri(new Uri(url)));
+            DSImage g = FromO(Xamarin.Forms.ImageSource.FromUri(new Uri(url)));
+            g.SourceType = 1;
+            g.SourceUrl = url;
+            return g;
         }
 
         public static DSImage FromFile(string path)
@@ -63,7 +66,7 @@ namespace GALRALIX.Lib.Drawing
         public static async Task<DSImage> FromUrlAsync(string url)
         {
 
-            return FromO(Xamarin.Forms.ImageSource.FromUri(new Uri(url)));
+            return FromUrl(url);
         }
 
 
