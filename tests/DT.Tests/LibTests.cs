@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -97,6 +98,29 @@ namespace DT.Tests
             figure.FromHashtable(saved.ToHashtable());
             Assert.Equal("http://127.0.0.1/logo.png", figure.Image.SourceUrl);
             Assert.NotNull(figure.Image.o1);
+        }
+
+        // Figures saved on a phone whose culture writes a decimal comma read back in place.
+        [Fact]
+        public void VisualsRoundTripUnderDecimalComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var box = new DSVisualRectangle();
+                box.FromHashtable(new DSVisualRectangle() { Rect = new DSRectangle(1.5, 2, 30.25, 40) }.ToHashtable());
+                Assert.Equal(new[] { 1.5, 2, 30.25, 40 }, new[] { box.Rect.X, box.Rect.Y, box.Rect.Width, box.Rect.Height });
+                var line = new DSVisualLine();
+                line.FromHashtable(new DSVisualLine(null, 1.5, 2, 10.25, 4).ToHashtable());
+                Assert.Equal(new[] { 1.5, 2, 10.25, 4 }, new[] { line.PT1.X, line.PT1.Y, line.PT2.X, line.PT2.Y });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -98,8 +98,8 @@ namespace GALRALIX.Lib.Drawing
         }
 
         /// <summary>
-        /// Takes a DSPoint (returned as is), a table, or "x;y[;z]" text (',' also separates);
-        /// anything else gives (0, 0).
+        /// Takes a DSPoint (returned as is), a table, or "x;y[;z]" text (',' separates only when
+        /// no ';' is present, else it is a decimal comma); anything else gives (0, 0).
         /// </summary>
         public static DSPoint FromObject(object o)
         {
@@ -113,7 +113,7 @@ namespace GALRALIX.Lib.Drawing
             }
             if (o is string && (string)o != "")
             {
-                string[] ss = ((string)o).Replace(";", ",").Split(',');
+                string[] ss = ((string)o).Contains(";") ? ((string)o).Replace(",", ".").Split(';') : ((string)o).Split(',');
                 if (ss.Length >= 1) Result.X = DSConvert.ToDouble(ss[0], 0);
                 if (ss.Length >= 2) Result.Y = DSConvert.ToDouble(ss[1], 0);
                 if (ss.Length >= 3) Result.Z = DSConvert.ToDouble(ss[2], 0);

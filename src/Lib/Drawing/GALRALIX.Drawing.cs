@@ -168,9 +168,9 @@ namespace GALRALIX.Lib.Drawing
                 else if (o is string) {
                     // Null, an empty string or any other type all give a zero size.
                     if ((o?.ToString() ?? "") != "") {
-                        // Either ';' or ',' separates values, in the order Width, Height, Deep.
-                        // Example: "30;40" gives Width 30, Height 40 and Deep 0.
-                        string[] ss = (o?.ToString() ?? "").Replace(";", ",").Split(',');
+                        // ';' separates values, or ',' when no ';' is present, in the order Width, Height, Deep.
+                        // With ';' a ',' is a decimal comma. Example: "30;40,5" gives Width 30, Height 40.5 and Deep 0.
+                        string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSSize();
                         if (ss != null && ss.Length >= 1) Result.Width = DSConvert.ToDouble((string)ss[0], 0);
                         if (ss != null && ss.Length >= 2) Result.Height = DSConvert.ToDouble((string)ss[1], 0);
@@ -502,9 +502,9 @@ namespace GALRALIX.Lib.Drawing
                 else if (o is string) {
                     if ((o?.ToString() ?? "") != "") {
                         // The order is X, Y, Width, Height, Z, Deep, which matches ToSerialObject.
-                        // Either ';' or ',' separates values, and positions past the end of the
-                        // list keep the zero defaults.
-                        string[] ss = (o?.ToString() ?? "").Replace(";", ",").Split(',');
+                        // ';' separates values, or ',' when no ';' is present (with ';' a ',' is a
+                        // decimal comma), and positions past the end of the list keep the zero defaults.
+                        string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSRectangle();
                         if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble((string)ss[0], 0);
                         if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble((string)ss[1], 0);
@@ -724,7 +724,7 @@ namespace GALRALIX.Lib.Drawing
 
                 else if (o is string) {
                     if ((o?.ToString() ?? "") != "") {
-                        string[] ss = (o?.ToString() ?? "").Replace(";", ",").Split(',');
+                        string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSThickness();
                         if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble((string)ss[0], 0);
                         if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble((string)ss[1], 0);
