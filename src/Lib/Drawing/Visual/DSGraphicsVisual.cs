@@ -345,7 +345,7 @@ namespace GALRALIX.Lib.Drawing.Visual
             DSVisualPolygon f = new DSVisualPolygon();
             f.Brush = brush;
             f.Pen = pen;
-            f.Points = p;
+            f.Points = p == null ? null : GetPoints(p);
             f.CloseCurve = closeCurve;
             FixFigure(f);
             f.Page = page;
