@@ -160,9 +160,9 @@ namespace GALRALIX.Lib.Drawing.Visual
 
         public double GetY(double y, double yC, double yCHeight, double viewY, double viewYSize)
         {
-            // The client origin is subtracted rather than added, unlike GetX and GetZ; y 50, view
-            // 0..100, height 400, yC 10 gives -10 + 200 = 190.
-            return -yC + (y - viewY) / viewYSize * yCHeight;
+            // The client origin is added, as in GetX and GetZ; y 50, view 0..100, height 400,
+            // yC 10 gives 10 + 200 = 210.
+            return yC + (y - viewY) / viewYSize * yCHeight;
         }
 
         public double GetZ(double z, double zC, double zCDeep, double viewZ, double viewZSize)
@@ -216,7 +216,6 @@ namespace GALRALIX.Lib.Drawing.Visual
                 return rect;
             }
 
-            bool screenApplied = false;
             // Screen mode reads values as percent of the client rectangle: X 10, width 50 on a
             // 400-wide client starting at 20 gives x 60, width 200. An axis not in screen mode
             // keeps its raw value.
@@ -245,14 +244,13 @@ namespace GALRALIX.Lib.Drawing.Visual
                         // the parent's LastRelativePoint.
                         return rect;
                     }
-                    // When only one axis is screen-mapped, the model-percent step is skipped for
-                    // the other axis as well.
-                    screenApplied = true;
+                    // When only one axis is screen-mapped, the other axis still goes through the
+                    // model-percent step below.
                 }
             }
             // Model mode reads values as percent of the view: X 10 in a view from 0 of size 500
             // gives 50. A null view leaves the values unchanged.
-            if (!screenApplied && (XSizeMode == DSSystemSizeMode.CoordinatesModel || YSizeMode == DSSystemSizeMode.CoordinatesModel))
+            if (XSizeMode == DSSystemSizeMode.CoordinatesModel || YSizeMode == DSSystemSizeMode.CoordinatesModel)
             {
                 if (view != null)
                 {
@@ -574,8 +572,7 @@ namespace GALRALIX.Lib.Drawing.Visual
         /// </summary>
         public DSPoint[] GetPoints(DSPoint[] points, DSRectangle clientRect, DSCube view, DSVisualTransform transform)
         {
-            // With a null view, points come back unchanged, even in screen mode.
-            if (view == null) return points;
+            // With a null view, points still go through screen mapping and parent alignment.
             if (XSizeMode == DSSystemSizeMode.CoordinatesItem && YSizeMode == DSSystemSizeMode.CoordinatesItem)
             {
                 return points;
