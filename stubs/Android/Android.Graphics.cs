@@ -60,6 +60,8 @@ namespace Android.Graphics
 		public void EraseColor(int c) { FillColor = c; }
 
 		public void Recycle() { IsRecycled = true; }
+
+		public Bitmap Copy(Config config, bool isMutable) { return new Bitmap(Width, Height) { FillColor = FillColor }; }
 	}
 
 	public class Rect : Java.Lang.Object

@@ -122,5 +122,19 @@ namespace DT.Tests
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        // A copied image figure keeps its picture after the original figure is disposed.
+        [Fact]
+        public void CopiedImageVisualOutlivesTheOriginal()
+        {
+            var image = new DSImage(4, 3);
+            image.o1 = Xamarin.Forms.ImageSource.FromFile("logo.png");
+            var figure = new DSVisualImage(image, new DSRectangle(0, 0, 4, 3));
+            var copy = (DSVisualImage)figure.Copy();
+            figure.Dispose();
+            Assert.NotNull(copy.Image.o1);
+            Assert.Equal(4, copy.Image.Width);
+            Assert.False(copy.Image.o.IsRecycled);
+        }
     }
 }

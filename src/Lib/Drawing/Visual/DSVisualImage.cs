@@ -14,8 +14,8 @@ namespace GALRALIX.Lib.Drawing.Visual
     private DSImage image;
     private DSRectangle srcRect = new DSRectangle(0, 0, 0, 0);
     /// <summary>
-    /// When true, disposing this visual also disposes the image; copies share the same image
-    /// object, so only one owner should keep this true.
+    /// When true, disposing this visual also disposes the image; copies then get their own
+    /// image, while with false they share the same image object.
     /// </summary>
     public bool DisposeImage = true;
 
@@ -180,9 +180,15 @@ namespace GALRALIX.Lib.Drawing.Visual
       g3.DisposeImage = this.DisposeImage;
 
       g3.SrcRect = this.SrcRect;
-      // The image is shared rather than duplicated, so with DisposeImage true on both, either
-      // dispose releases it for the other.
+      // An owned image is duplicated so each visual disposes only its own: the copy keeps the
+      // source and the picture, and gets its own bitmap. Otherwise the image is shared.
       g3.Image = this.Image;
+      if (this.DisposeImage && this.Image != null)
+      {
+        g3.Image = DSImage.FromObject(this.Image.ToHashtable());
+        g3.Image.o1 = this.Image.o1;
+        g3.Image.o = this.Image.o?.Copy(Android.Graphics.Bitmap.Config.Argb8888, true);
+      }
 
       return g3;
     }
