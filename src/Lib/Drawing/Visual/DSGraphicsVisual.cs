@@ -105,14 +105,8 @@ namespace GALRALIX.Lib.Drawing.Visual
                         if (f is DSVisualClosedCurve)
                             ((DSVisualClosedCurve)f).Points = pts;
                     }
-                    // A line keeps its geometry in PT1 and PT2, so both endpoints are scaled with
-                    // the same factors as Rect.
-                    if (f is DSVisualLine)
-                    {
-                        DSVisualLine vf = (DSVisualLine)f;
-                        vf.PT1 = new DSPoint(vf.PT1.X * Transform.Scale.Width, vf.PT1.Y * Transform.Scale.Height);
-                        vf.PT2 = new DSPoint(vf.PT2.X * Transform.Scale.Width, vf.PT2.Y * Transform.Scale.Height);
-                    }
+                    // A line takes PT1 and PT2 from the scaled Rect, so its endpoints are scaled
+                    // with it.
                 }
             }
             return f;

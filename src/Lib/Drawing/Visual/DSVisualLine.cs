@@ -93,10 +93,9 @@ namespace GALRALIX.Lib.Drawing.Visual
     public override DSRectangle Rect {
       get { return base.Rect; }
       set {
-        // The points are taken from the previous base rectangle, read before the new value is
-        // stored.
-        pt1 = base.Rect.Location;
-        pt2 = new DSPoint(pt1.X + base.Rect.Width, pt1.Y + base.Rect.Height);
+        // The points are taken from the new rectangle before it is stored in the base.
+        pt1 = value.Location;
+        pt2 = new DSPoint(pt1.X + value.Width, pt1.Y + value.Height);
         base.Rect = value;
       }
     }
