@@ -65,12 +65,12 @@ namespace GALRALIX.Lib.Drawing.Visual
                     // When the top is above the client area but the rectangle still reaches into
                     // it, the rectangle is clipped so its text stays visible; the label itself is
                     // drawn into rect1.
-                    if (rect.Y < clientRect.Y)
+                    if (rect1.Y < clientRect.Y)
                     {
-                        if (clientRect.Y - rect.Y < rect.Height)
+                        if (clientRect.Y - rect1.Y < rect1.Height)
                         {
-                            rect.Height = rect.Height - (clientRect.Y - rect.Y);
-                            rect.Y = clientRect.Y;
+                            rect1.Height = rect1.Height - (clientRect.Y - rect1.Y);
+                            rect1.Y = clientRect.Y;
                         }
                     }
                 }
