@@ -25,7 +25,7 @@ namespace GALRALIX.Lib.Sound
                 Resources r = context.Resources;
                 // GetIdentifier returns 0 when no resource matches, and then Create returns null
                 // instead of throwing.
-                MediaPlayer mediaPlayer = MediaPlayer.Create(context, r.GetIdentifier(wav.ToLower(), null, null));
+                MediaPlayer mediaPlayer = MediaPlayer.Create(context, r.GetIdentifier(wav.ToLower(), "raw", context.PackageName));
                 if (mediaPlayer != null)
                 {
                     mediaPlayer.Start();
