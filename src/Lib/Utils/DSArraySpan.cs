@@ -129,7 +129,7 @@ namespace GALRALIX.Lib.Utils
 
         /// <summary>
         /// Composes r1 on top of r0: r1's bounds are offsets relative to r0. A null or whole-range
-        /// side returns the other one unchanged. Example: r0 = [10,50), r1 = [5,20) gives [15,35).
+        /// side returns the other one unchanged. Example: r0 = [10,50), r1 = [5,20) gives [15,30).
         /// </summary>
         public static DSRange Add(this DSRange r0, DSRange r1)
         {
@@ -142,22 +142,21 @@ namespace GALRALIX.Lib.Utils
             r.IndexMap = r0.IndexMap;
 
             // A sentinel or zero start in r1 adds no offset; a zero or vStart start in r0 simply
-            // takes r1's start.
+            // takes r1's start, scaled by r0's step.
             if (r1.From == 0 || r1.From == DSRange.vStart || r1.From == DSRange.vEnd || r1.From == DSRange.vEnd2 || r1.From == DSRange.vAll || r1.From == DSRange.vInvalid)
             {
                 // Nothing
             }
             else if (r.From == 0 || r.From == DSRange.vStart)
             {
-                r.From = r1.From;
+                r.From = r1.From * r0.Step;
             }
             else if (r.From != DSRange.vEnd && r.From != DSRange.vEnd2 && r.From != DSRange.vAll && r.From != DSRange.vInvalid)
             {
-                r.From = r.From + r1.From;
+                r.From = r.From + r1.From * r0.Step;
             }
 
-            // The end is computed from the already shifted From, so From must be updated before
-            // To.
+            // The end is computed from r0's original start, scaled by r0's step.
             if (r1.To == DSRange.vEnd || r1.To == DSRange.vEnd2 || r1.To == DSRange.vStart || r1.To == DSRange.vAll || r1.To == DSRange.vInvalid)
             {
                 // Nothing
@@ -168,7 +167,7 @@ namespace GALRALIX.Lib.Utils
             }
             else if (r.To != DSRange.vStart && r.To != DSRange.vInvalid)
             {
-                r.To = r.From + r1.To;
+                r.To = (r0.From == DSRange.vStart ? 0 : r0.From) + r1.To * r0.Step;
             }
 
 
