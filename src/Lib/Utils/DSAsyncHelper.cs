@@ -225,14 +225,25 @@ namespace GALRALIX.Lib.Utils {
                 await action();
                 return;
             }
+            var tcs = new TaskCompletionSource<object>();
+            Action run = async () => {
+                try {
+                    await action();
+                    tcs.TrySetResult(null);
+                } catch (Exception exc) {
+                    tcs.TrySetException(exc);
+                }
+            };
             if (dispatcher != null) {
                 if (activity != null) {
-                    activity.RunOnUiThread(async () => await action());
+                    activity.RunOnUiThread(run);
+                    await tcs.Task;
                     return;
                 }
                 using (var handler = new Handler(dispatcher)) {
-                    handler.Post(async () => await action());
+                    handler.Post(run);
                 }
+                await tcs.Task;
             }
         }
 
