@@ -82,7 +82,7 @@ namespace GALRALIX.Lib.Utils {
             for (int i = 0; i < akeyList.Count; i++) {
 
                 string st = (akeyList[i]?.ToString() ?? "");
-                if (st.IndexOf(st1) == 0) {
+                if ((st + ":").IndexOf(st1) == 0) {
                     htCache.Remove(akeyList[i]);
                 }
             }
