@@ -45,6 +45,38 @@ namespace DT.Tests
             Assert.Equal("Wrong password", DSXML.GetXMLNodeContent("ERROR", ref error, 0));
         }
 
+        // A channel's 24-bit values, encoded and decoded as its hashtable carries them: three bytes each.
+        [Fact]
+        public void UInt24ValuesRoundTrip()
+        {
+            var values = DSArray<double>.CreateArray(3);
+            values[0] = 1;
+            values[1] = 0x123456;
+            values[2] = 7;
+            byte[] ba = DSConvert.EncodeArray<double>(values, 1, DSDataType.UInt24, 0, 1, 3);
+            var back = DSConvert.DecodeArray<double>(ba, 1, DSDataType.UInt24, 0, 1, 3);
+            Assert.Equal(new double[] { 1, 0x123456, 7 }, new[] { back[0], back[1], back[2] });
+        }
+
+        // A float read as a number under a culture with a decimal comma.
+        [Fact]
+        public void FloatToNumberUnderCommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var uiCulture = System.Globalization.CultureInfo.CurrentUICulture;
+            DSAsyncHelper.SetCurrentCulture("fi-FI");
+            try
+            {
+                Assert.Equal(1.5, DSConvert.ToDouble(1.5f));
+                Assert.Equal(2, DSConvert.ToInt(2.5f));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                System.Globalization.CultureInfo.CurrentUICulture = uiCulture;
+            }
+        }
+
         // GET as text, POST of a table as a form, and a failed request giving null.
         [Fact]
         public async System.Threading.Tasks.Task WebGetsAndPostsToALocalServer()

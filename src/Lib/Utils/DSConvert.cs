@@ -165,7 +165,11 @@ namespace GALRALIX.Lib.Utils
             {
                 dv = (BitConverter.ToUInt16(ba, (int)index));
             }
-            else if (data_type == DSDataType.UInt24 || data_type == DSDataType.UInt32)
+            else if (data_type == DSDataType.UInt24)
+            {
+                dv = ToUInt24(ba, (int)index);
+            }
+            else if (data_type == DSDataType.UInt32)
             {
                 dv = (BitConverter.ToUInt32(ba, (int)index));
             }
@@ -215,7 +219,11 @@ namespace GALRALIX.Lib.Utils
             {
                 BitConverter.GetBytes((ushort)d).CopyTo(ba, index);
             }
-            else if (data_type == DSDataType.UInt24 || data_type == DSDataType.UInt32)
+            else if (data_type == DSDataType.UInt24)
+            {
+                Array.Copy(BitConverter.GetBytes((uint)d), 0, ba, index, 3);
+            }
+            else if (data_type == DSDataType.UInt32)
             {
                 BitConverter.GetBytes((uint)d).CopyTo(ba, index);
             }
@@ -456,6 +464,7 @@ namespace GALRALIX.Lib.Utils
                 {
 
                     var f = DecodeArray3DSData(ba, data_type, data_type1, mode, (int)xsize, (int)ysize, (int)zsize);
+                    if (f == null) return null;
                     for (int x = 0; x < f.GetLength(0); x++)
                     {
                         for (int y = 0; y < f.GetLength(1); y++)
@@ -472,6 +481,7 @@ namespace GALRALIX.Lib.Utils
                 {
 
                     var f = DecodeArray2DSData(ba, data_type, data_type1, mode, (int)xsize, (int)ysize);
+                    if (f == null) return null;
                     for (int x = 0; x < f.GetLength(0); x++)
                     {
                         for (int y = 0; y < f.GetLength(1); y++)
@@ -484,6 +494,7 @@ namespace GALRALIX.Lib.Utils
                 else
                 {
                     var f = DecodeArrayDSData(ba, data_type, data_type1, mode, (int)xsize);
+                    if (f == null) return null;
                     for (int x = 0; x < f.GetLength(0); x++)
                     {
                         data[x] = (T)f[x];
@@ -2226,7 +2237,7 @@ namespace GALRALIX.Lib.Utils
             }
             else
             {
-                s = o?.ToString() ?? "";
+                s = Convert.ToString(o, CultureInfo.InvariantCulture) ?? "";
             }
 
             if (s == null || s.Length <= 0)
@@ -2388,7 +2399,7 @@ namespace GALRALIX.Lib.Utils
             }
             else
             {
-                s = o?.ToString() ?? "";
+                s = Convert.ToString(o, CultureInfo.InvariantCulture) ?? "";
             }
 
             if (s == null || s.Length <= 0)
@@ -2576,7 +2587,7 @@ namespace GALRALIX.Lib.Utils
             }
             else
             {
-                s = o?.ToString() ?? "";
+                s = Convert.ToString(o, CultureInfo.InvariantCulture) ?? "";
             }
 
             if (s == null || s.Length <= 0)
@@ -3138,12 +3149,20 @@ namespace GALRALIX.Lib.Utils
 
         public static string CompressString(ref string input)
         {
-            return GetUTF8String(Compress(StringToUTF8ByteArray(input)));
+            var compressed = Compress(StringToUTF8ByteArray(input));
+            return compressed == null ? null : Convert.ToBase64String(compressed);
         }
 
         public static string DeCompressString(ref string input)
         {
-            return GetUTF8String(DeCompress(StringToUTF8ByteArray(input)));
+            try
+            {
+                return GetUTF8String(DeCompress(Convert.FromBase64String(input)));
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
 
         public static byte[] CompressStringB(ref string input)
