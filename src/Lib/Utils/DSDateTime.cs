@@ -303,12 +303,17 @@ namespace GALRALIX.Lib.Utils
 
         public bool Equals(DSDateTime value)
         {
-            return o.Equals(value.DateTime);
+            return !(value is null) && o.Equals(value.DateTime);
         }
 
         public override bool Equals(object value)
         {
-            return o.Equals(value);
+            return value is DSDateTime d ? Equals(d) : o.Equals(value);
+        }
+
+        public override int GetHashCode()
+        {
+            return o.GetHashCode();
         }
 
         /// <summary>
