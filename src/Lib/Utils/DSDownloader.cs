@@ -275,11 +275,11 @@ namespace GALRALIX.Lib.Utils
 			try {
 				// Setting Status to anything other than 2 or 3 stops the copy after the current
 				// chunk. Its final Status then becomes 1.
-				while ((bytes = inStream.Read(buffer, 0, 4096)) > 0 && Status == 2)
+				while ((bytes = inStream.Read(buffer, 0, 4096)) > 0 && (Status == 2 || Status == 3))
 				{
-					if (Status == 3)
+					while (Status == 3)
 						await DSAsyncHelper.SleepAsync(1500);
-					else {
+					if (Status == 2) {
 						outStream.Write(buffer, 0, bytes);
 
 						DataCurrentSize += bytes;
