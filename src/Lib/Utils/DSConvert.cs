@@ -3279,7 +3279,7 @@ namespace GALRALIX.Lib.Utils
                 }
                 else
                 {
-                    string[] b = a[i].Split('=');
+                    string[] b = a[i].Split(new char[] { '=' }, 2);
                     if (b.Length > 1)
                     {
                         list[b[0]] = b[1];

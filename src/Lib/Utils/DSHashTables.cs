@@ -36,7 +36,7 @@ namespace GALRALIX.Lib.Utils
 				if (kvarr [a] == null || kvarr [a] == "") {
 					continue;
 				}
-				var va = kvarr [a].Split (sp1 [0]);
+				var va = kvarr [a].Split (new char[] { sp1 [0] }, 2);
 				if (va.Length > 1 && va[0] != null && va[0] != "") {
 					// Values are query-string decoded only for the exact "&" and "=" pair; other
 					// separators keep the raw text.
