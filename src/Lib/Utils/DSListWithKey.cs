@@ -34,6 +34,11 @@ namespace GALRALIX.Lib.Utils
 			} 
 			set
 			{ 
+				var t = base [index];
+				if (t is DSValueWithKey<T>) {
+					((DSValueWithKey<T>)t).Value = value;
+					return;
+				}
 				base [index] = value;
 			}
 		}
@@ -257,7 +262,9 @@ namespace GALRALIX.Lib.Utils
 
 		public void CopyTo(T[] array, int arrayIndex)
 		{
-			base.CopyTo (array, arrayIndex);
+			for (int a = 0; a < Count; a++) {
+				array [arrayIndex + a] = this [a];
+			}
 		}
 
 
@@ -291,7 +298,7 @@ namespace GALRALIX.Lib.Utils
 
 		public int IndexOf(T value)
 		{
-			return base.IndexOf (value);
+			return IndexOf ((object)value);
 		}
 
 		void ICollection<T>.Add(T item)
