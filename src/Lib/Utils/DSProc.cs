@@ -702,9 +702,10 @@ namespace GALRALIX.Lib.Utils
 	if(s == null)     return false;
     // Needs a seekable stream with a known Length.
     byte[] bb = new byte[s.Length];
-    // A single Read may return fewer bytes than asked, and reading starts from the stream's
-    // current position.
-    s.Read(bb, 0, bb.Length);
+    // Reading starts from the beginning and repeats until the buffer is full or the stream ends.
+    s.Position = 0;
+    int n = 0, r;
+    while(n < bb.Length && (r = s.Read(bb, n, bb.Length - n)) > 0) n += r;
 	await DSStorageHelper.WriteAllBytesAsync(to_file, bb);
 	return true;
     }
