@@ -217,6 +217,22 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void QJsonTableKeepsAnAccentedKeyAndAnItemWithAFileName()
+        {
+            var items = new DSArrayList<DSQJsonData>();
+            items.Add(DSQJson.CreateQJsonString("Größe", "180"));
+            items.Add(DSQJson.CreateQJsonString("note", "ok", 0, "recording_2024_03_05.bmf"));
+            items.Add(DSQJson.CreateQJsonString("last", "end"));
+
+            byte[] data = DSQJson.CreateQJsonHashtable(items, "BMF01", true);
+            DSHashtableWithMetadata r = DSQJson.GetQJsonHashtable(data, Array.IndexOf(data, (byte)'{') + 1);
+
+            Assert.Equal("180", r["Größe"]);
+            Assert.Equal("ok", r["note"]);
+            Assert.Equal("end", r["last"]);
+        }
+
+        [Fact]
         public void EdfKeepsChannelsAndRateOfARecordOfTwoSeconds()
         {
             var m = new DTMeasurement();

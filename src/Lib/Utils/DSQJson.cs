@@ -31,7 +31,7 @@ namespace GALRALIX.Lib.Utils
                 long key_end = IndexOf(data, ':', offset, 64);       //find end of key
                 if (key_end <= 0) return null;
 
-                long type_end = IndexOf(data, ':', key_end + 1, 16);     //find end of data type
+                long type_end = IndexOf(data, ':', key_end + 1);     //find end of data type
                 if (type_end <= 0) return null;
 
                 // The third ':' only exists when metadata follows the length. A '=' seen before it
@@ -560,7 +560,7 @@ namespace GALRALIX.Lib.Utils
 
                 // One byte for the '&' written before every item except the first.
                 if (total > 0 && i > 0) total++;
-                total += item.key.Length;
+                total += DSConvert.StringToUTF8ByteArray(item.key).Length;
                 // Five fixed bytes per item: two ':' plus '=', '{' and '}'.
                 total += 5;
 
@@ -709,7 +709,7 @@ namespace GALRALIX.Lib.Utils
                 if (item == null) continue;
 
                 if (total > 0 && i > 0) total++;
-                total += item.key.Length;
+                total += DSConvert.StringToUTF8ByteArray(item.key).Length;
                 total += 5;
 
                 total += (item.data_type.ToString() ?? "").Length;
@@ -889,13 +889,23 @@ namespace GALRALIX.Lib.Utils
             {
                 total_c += key.Length;
                 total_c += 5;
-                total_c += "6".Length;
+                total_c += "10".Length;
                 total_c += (total.ToString() ?? "").Length; //total non-compressed OutFileLength
             }
 
             byte[] ba_c = new byte[total_c];
 
             int mp = 0;
+            if (add_key_header)
+            {
+                AddToByteArray(ba_c, key, ref mp);
+                ba_c[mp++] = (byte)':'; //:
+                AddToByteArray(ba_c, "10", ref mp);
+                ba_c[mp++] = (byte)':'; //:
+                AddToByteArray(ba_c, total.ToString() ?? "", ref mp);
+                ba_c[mp++] = (byte)'='; //=
+                ba_c[mp++] = (byte)'{'; //{
+            }
 
             for (int i = 0; i < data.Count; i++)
             {
@@ -1084,8 +1094,8 @@ namespace GALRALIX.Lib.Utils
         }
 
         /// <summary>
-        /// Uses type 12, so data is cast to IDSHashtable in CreateQJsonObj. A byte[] argument fails
-        /// that cast.
+        /// Uses type 12, with data taken as already serialized hashtable bytes that are only
+        /// encoded.
         /// </summary>
         public static DSQJsonData CreateQJsonQHWByteArray(string key, byte[] data, int data_encoding = 0, string data_info = null, DSHashtable meta_data = null)
         {
@@ -1096,7 +1106,7 @@ namespace GALRALIX.Lib.Utils
             qarr.data_encoding = data_encoding;
             qarr.data_info = data_info;
             qarr.meta_data = meta_data;
-            qarr.data_bytes = CreateQJsonObj(data, qarr.data_type, qarr.data_encoding);
+            qarr.data_bytes = EncodeData(data, qarr.data_encoding);
             return qarr;
         }
     }
