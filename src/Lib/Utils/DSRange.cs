@@ -478,7 +478,7 @@ namespace GALRALIX.Lib.Utils
         /// </summary>
         public double GetTime(double frequency = 0)
         {
-            if (Units == DSUnits.UnitsSec)
+            if (Units == DSUnits.UnitsSec || Duration == DSRange.vStart || Duration == DSRange.vEnd || Duration == DSRange.vEnd2 || Duration == DSRange.vInvalid || Duration == DSRange.vAll)
                 return Duration;
 
             if (Units >= DSUnits.UnitsSec && Units <= DSUnits.UnitsYear)
