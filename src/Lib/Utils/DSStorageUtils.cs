@@ -216,10 +216,11 @@ namespace GALRALIX.Lib.Utils {
             using (var stream = await file.OpenFile(FileAccess.Read, 1)) {
                 if (stream == null) return null;
                 if (stream.CanSeek) {
-                    // The whole stream length is assumed to fit in one array and to be returned by
-                    // a single Read call.
+                    // The whole stream length is assumed to fit in one array; Read is repeated
+                    // until the array is full or the stream ends.
                     byte[] buffer = new byte[stream.Length];
-                    stream.Read(buffer, 0, buffer.Length);
+                    int total = 0, n;
+                    while (total < buffer.Length && (n = stream.Read(buffer, total, buffer.Length - total)) > 0) total += n;
                     stream.Close();
                     stream.Dispose();
                     return buffer;

@@ -132,7 +132,8 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 				return null;
 			}
 			byte []data_bytes = new byte[totalBytes];
-			fileStream.Read(data_bytes, 0, (int)totalBytes);
+			int n = 0, r;
+			while (n < totalBytes && (r = fileStream.Read(data_bytes, n, (int)totalBytes - n)) > 0) n += r;
 			CloseStream();
 			return data_bytes;
 		}
