@@ -233,6 +233,19 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void TableFromAListOfHashtablesKeepsTheirValues()
+        {
+            var a = new DSHashtable(); a["name"] = "Anna"; a["pulse"] = 72;
+            var b = new DSHashtable(); b["name"] = "Berg"; b["pulse"] = 64;
+
+            DSTable t = DSTable.GetDataTableFromArrayList(new DSArrayList<DSHashtable> { a, b });
+
+            Assert.Equal(2, t.Count);
+            Assert.Equal("Anna", t.GetRowHT(0)["name"]);
+            Assert.Equal(64, t.GetRowHT(1)["pulse"]);
+        }
+
+        [Fact]
         public void EdfKeepsChannelsAndRateOfARecordOfTwoSeconds()
         {
             var m = new DTMeasurement();

@@ -236,6 +236,7 @@ namespace GALRALIX.Lib.Utils
 
             if (dr == null)
                 dr = dt.NewRow();
+            if (dr == null) return (dt, null);
 
             for (int i = 0; i < cols.Count; i++)
             {
@@ -295,6 +296,8 @@ namespace GALRALIX.Lib.Utils
 
                     if (dt.Columns.Contains("" + cols[i]) == false)
                         continue;
+
+                    dr?.SetByKey("" + cols[i], ht[cols[i]]);
                 }
 
                 dt.AddRow(dr);
@@ -375,7 +378,7 @@ namespace GALRALIX.Lib.Utils
             {
                 // Each row is written as an object keyed by column name; rows are separated by
                 // commas, with none before the first.
-                string json = GetRowHT(i).ToJson();
+                string json = GetRowHT(i)?.ToJson() ?? "null";
                 if (i != 0) sb.Append(",");
                 sb.Append(json);
             }
@@ -490,7 +493,7 @@ namespace GALRALIX.Lib.Utils
                 sb.Append(s_raw);
             }
 
-            int rows_count = Rows.Count;
+            int rows_count = Count;
             for (int i = 0; i < rows_count; i++)
             {
 
@@ -699,9 +702,9 @@ namespace GALRALIX.Lib.Utils
 
             var from_row = (DSTableRowBase)this;
 
-            // Count is the table's row count, not its column count, so it sets how many slots are
-            // copied by index; slots the target cannot hold are dropped by its SetByIndex.
-            int from_count = from_row.Count;
+            // The source table's column count sets how many slots are copied by index; slots the
+            // target cannot hold are dropped by its SetByIndex.
+            int from_count = from_row.Table?.Columns?.Count ?? 0;
 
             for (int i = 0; i < from_count; i++)
             {
