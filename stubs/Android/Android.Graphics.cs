@@ -60,6 +60,8 @@ namespace Android.Graphics
 		public void EraseColor(int c) { FillColor = c; }
 
 		public void Recycle() { IsRecycled = true; }
+
+		public Bitmap Copy(Config config, bool isMutable) { return new Bitmap(Width, Height) { FillColor = FillColor }; }
 	}
 
 	public class Rect : Java.Lang.Object
@@ -206,6 +208,10 @@ namespace Android.Graphics
 		public Bitmap Bitmap { get; }
 
 		public void Translate(float dx, float dy) { }
+
+		public int Save() { return 1; }
+
+		public void Restore() { }
 
 		public bool ClipPath(Path path) { return true; }
 

@@ -217,6 +217,35 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void QJsonTableKeepsAnAccentedKeyAndAnItemWithAFileName()
+        {
+            var items = new DSArrayList<DSQJsonData>();
+            items.Add(DSQJson.CreateQJsonString("Größe", "180"));
+            items.Add(DSQJson.CreateQJsonString("note", "ok", 0, "recording_2024_03_05.bmf"));
+            items.Add(DSQJson.CreateQJsonString("last", "end"));
+
+            byte[] data = DSQJson.CreateQJsonHashtable(items, "BMF01", true);
+            DSHashtableWithMetadata r = DSQJson.GetQJsonHashtable(data, Array.IndexOf(data, (byte)'{') + 1);
+
+            Assert.Equal("180", r["Größe"]);
+            Assert.Equal("ok", r["note"]);
+            Assert.Equal("end", r["last"]);
+        }
+
+        [Fact]
+        public void TableFromAListOfHashtablesKeepsTheirValues()
+        {
+            var a = new DSHashtable(); a["name"] = "Anna"; a["pulse"] = 72;
+            var b = new DSHashtable(); b["name"] = "Berg"; b["pulse"] = 64;
+
+            DSTable t = DSTable.GetDataTableFromArrayList(new DSArrayList<DSHashtable> { a, b });
+
+            Assert.Equal(2, t.Count);
+            Assert.Equal("Anna", t.GetRowHT(0)["name"]);
+            Assert.Equal(64, t.GetRowHT(1)["pulse"]);
+        }
+
+        [Fact]
         public void EdfKeepsChannelsAndRateOfARecordOfTwoSeconds()
         {
             var m = new DTMeasurement();

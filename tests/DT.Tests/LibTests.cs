@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using GALRALIX.Lib.Drawing;
+using GALRALIX.Lib.Drawing.Visual;
 using GALRALIX.Lib.Utils;
 using Xunit;
 
@@ -42,6 +45,38 @@ namespace DT.Tests
             Assert.Equal("Wrong password", DSXML.GetXMLNodeContent("ERROR", ref error, 0));
         }
 
+        // A channel's 24-bit values, encoded and decoded as its hashtable carries them: three bytes each.
+        [Fact]
+        public void UInt24ValuesRoundTrip()
+        {
+            var values = DSArray<double>.CreateArray(3);
+            values[0] = 1;
+            values[1] = 0x123456;
+            values[2] = 7;
+            byte[] ba = DSConvert.EncodeArray<double>(values, 1, DSDataType.UInt24, 0, 1, 3);
+            var back = DSConvert.DecodeArray<double>(ba, 1, DSDataType.UInt24, 0, 1, 3);
+            Assert.Equal(new double[] { 1, 0x123456, 7 }, new[] { back[0], back[1], back[2] });
+        }
+
+        // A float read as a number under a culture with a decimal comma.
+        [Fact]
+        public void FloatToNumberUnderCommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var uiCulture = System.Globalization.CultureInfo.CurrentUICulture;
+            DSAsyncHelper.SetCurrentCulture("fi-FI");
+            try
+            {
+                Assert.Equal(1.5, DSConvert.ToDouble(1.5f));
+                Assert.Equal(2, DSConvert.ToInt(2.5f));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                System.Globalization.CultureInfo.CurrentUICulture = uiCulture;
+            }
+        }
+
         // GET as text, POST of a table as a form, and a failed request giving null.
         [Fact]
         public async System.Threading.Tasks.Task WebGetsAndPostsToALocalServer()
@@ -73,6 +108,65 @@ namespace DT.Tests
             Assert.Equal("POST /x_patient_edit.xml name=A+B", await DSWeb.ReadURLAsync(url + "x_patient_edit.xml", form, null, 5000));
             Assert.Null(await DSWeb.ReadURLDataAsync(url + "missing", null, null, 5000));
             await served;
+        }
+
+        // A figure filled with a plain colour is saved with that colour and read back.
+        [Fact]
+        public void VisualColourFillRoundTrips()
+        {
+            var saved = new DSVisualRectangle() { Brush = DSColor.Red };
+            var figure = new DSVisualRectangle();
+            figure.FromHashtable(saved.ToHashtable());
+            Assert.Equal(DSColor.Red, figure.Brush.GetColor());
+        }
+
+        // An image figure loaded from a web address is saved with its address and read back.
+        [Fact]
+        public async System.Threading.Tasks.Task ImageVisualFromUrlRoundTrips()
+        {
+            await MainThread.Started;
+            var saved = new DSVisualImage(DSImage.FromObject("http://127.0.0.1/logo.png"), new DSRectangle(0, 0, 4, 3));
+            var figure = new DSVisualImage();
+            figure.FromHashtable(saved.ToHashtable());
+            Assert.Equal("http://127.0.0.1/logo.png", figure.Image.SourceUrl);
+            Assert.NotNull(figure.Image.o1);
+        }
+
+        // Figures saved on a phone whose culture writes a decimal comma read back in place.
+        [Fact]
+        public void VisualsRoundTripUnderDecimalComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var box = new DSVisualRectangle();
+                box.FromHashtable(new DSVisualRectangle() { Rect = new DSRectangle(1.5, 2, 30.25, 40) }.ToHashtable());
+                Assert.Equal(new[] { 1.5, 2, 30.25, 40 }, new[] { box.Rect.X, box.Rect.Y, box.Rect.Width, box.Rect.Height });
+                var line = new DSVisualLine();
+                line.FromHashtable(new DSVisualLine(null, 1.5, 2, 10.25, 4).ToHashtable());
+                Assert.Equal(new[] { 1.5, 2, 10.25, 4 }, new[] { line.PT1.X, line.PT1.Y, line.PT2.X, line.PT2.Y });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        // A copied image figure keeps its picture after the original figure is disposed.
+        [Fact]
+        public void CopiedImageVisualOutlivesTheOriginal()
+        {
+            var image = new DSImage(4, 3);
+            image.o1 = Xamarin.Forms.ImageSource.FromFile("logo.png");
+            var figure = new DSVisualImage(image, new DSRectangle(0, 0, 4, 3));
+            var copy = (DSVisualImage)figure.Copy();
+            figure.Dispose();
+            Assert.NotNull(copy.Image.o1);
+            Assert.Equal(4, copy.Image.Width);
+            Assert.False(copy.Image.o.IsRecycled);
         }
     }
 }
