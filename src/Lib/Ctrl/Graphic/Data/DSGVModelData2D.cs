@@ -1766,14 +1766,12 @@ namespace GALRALIX.Lib.Ctrl.Graphic.Data
 							String sh = DSConvert.GetString(ht["DataO"]).Replace(" ", "+");
 							// The decoded IDSData values are copied into a plain object grid.
 							Object[,] dec = DSConvert.DecodeArray2DSData(System.Convert.FromBase64String(sh), dataType, 0, 1, (int)DataXSize, (int)DataYSize);
+							dataO = null;
 							if (dec != null)
 							{
-								Object[,] grid = new Object[dec.GetLength(0), dec.GetLength(1)];
-								Array.Copy(dec, grid, dec.Length);
-								dataO = grid;
+								dataO = new Object[dec.GetLength(0), dec.GetLength(1)];
+								Array.Copy(dec, dataO, dec.Length);
 							}
-							else
-								dataO = null;
 						}
 						catch
 						{
