@@ -6,7 +6,7 @@ using GALRALIX.Lib.Drawing;
 
 namespace GALRALIX.DT.Lib1.DO.Conf
 {
-    // What a channel graph draws (DTChannelTools.SetGVChannels, DTChannelTools.9): the providers that
+    // What a channel graph draws (DTChannelTools.SetGVChannels, DTChannelTools.GV2DColorsAndAutoFilter): the providers that
     // a graph holds for a channel, the pen, the placement and the vertical corridor.
 
     /// <summary>
