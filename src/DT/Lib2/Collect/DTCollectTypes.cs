@@ -158,7 +158,7 @@ namespace GALRALIX.DT.Lib2.Collect
     public enum DTEventDateTimeMode { Data = 1 }
     public enum DTEventNotification { Silent = 1 }
 
-    // Holders named by `using static` in DTCollectQHW.11.cs and DTQHWDevice.cs; nothing is read from them.
+    // Holders named by `using static` in DTCollectQHW.DataPreparation.cs and DTQHWDevice.cs; nothing is read from them.
     public static class Chm { }
     public static class CT { }
     public static class DTNChannel { }
@@ -172,7 +172,7 @@ namespace GALRALIX.DT.Lib2.Collect
 }
 
 // Holders named only by qualified `using static` directives of this folder (DTQHWDevice.cs,
-// DTCollectQHW.11.cs, DTCollectQHW.4.cs, DTQHWProtocol.4.cs); nothing is read from them.
+// DTCollectQHW.DataPreparation.cs, DTCollectQHW.Devices.cs, DTQHWProtocol.4.cs); nothing is read from them.
 namespace GALRALIX.DT.Tools
 {
     public static class DTErr { }
