@@ -172,7 +172,7 @@ namespace GALRALIX.DT.Lib2.Collect
 }
 
 // Holders named only by qualified `using static` directives of this folder (DTQHWDevice.cs,
-// DTCollectQHW.DataPreparation.cs, DTCollectQHW.Devices.cs, DTQHWProtocol.4.cs); nothing is read from them.
+// DTCollectQHW.DataPreparation.cs, DTCollectQHW.Devices.cs, DTQHWProtocol.DeviceInfo.cs); nothing is read from them.
 namespace GALRALIX.DT.Tools
 {
     public static class DTErr { }
