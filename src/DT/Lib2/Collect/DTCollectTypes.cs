@@ -171,8 +171,8 @@ namespace GALRALIX.DT.Lib2.Collect
     public static class DTDOData { }
 }
 
-// Holders named only by qualified `using static` directives of this folder (DTQHWDevice.cs,
-// DTCollectQHW.DataPreparation.cs, DTCollectQHW.Devices.cs, DTQHWProtocol.DeviceInfo.cs); nothing is read from them.
+// Holders named only by `using static` directives of this folder (DTQHWDevice.cs,
+// DTCollectQHW.DataPreparation.cs); nothing is read from them.
 namespace GALRALIX.DT.Tools
 {
     public static class DTErr { }
