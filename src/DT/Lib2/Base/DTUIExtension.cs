@@ -13,7 +13,7 @@ namespace GALRALIX.DT.Lib2.Base
     /// These extension shortcuts let controls and pages reach the app context, properties, texts
     /// and conversions.
     /// </summary>
-    public static class DTUDTUIHelpertils
+    public static class DTUIExtension
     {
 
          
