@@ -1,220 +1,241 @@
 using System;
+using System.Threading.Tasks;
 
+using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
-using GALRALIX.Lib.Ctrl;
 using GALRALIX.DT.Lib1.DO;
-using GALRALIX.Lib.Utils;
-using GALRALIX.DT.Lib2.Utils;
-using GALRALIX.DT.Lib2.BO;
 using GALRALIX.DT.Lib2.Base;
 
-namespace GALRALIX.DT.Lib2.Ctrl
-{
-    /// <summary>
-    /// Navigation item record with click, right-click, double-click and focus events, which fire
-    /// only while it is visible and enabled.
-    /// </summary>
-    public class DTDONavItem : IDisposable
-    {
-        public long ID { get; set; }
-        public string Code { get; set; }
-        public string Label { get; set; }
-        /// <summary>
-        /// Name, IconFA4, Image, IsEnabled and IsDisabled are aliases that share storage with
-        /// another property.
-        /// </summary>
-        public string Name { get => Label; set => Label = value; }
-        public string SubLabel { get; set; }
-        public string LabelShort { get; set; }
-        /// <summary>
-        /// Falls back to Label when LabelShort is null or empty.
-        /// </summary>
-        public string LabelShort1 => (LabelShort ?? "") == "" ? Label : LabelShort;
-        public string Description { get; set; }
-        public string ToolTip { get; set; }
-        public DSIconFA4Icon IconSymbol { get; set; }
-        public DSIconFA4Icon IconFA4 { get => IconSymbol; set => IconSymbol = value; }
-        public string IconBitmap { get; set; }
-        public string Image { get => IconBitmap; set => IconBitmap = value; }
-        public Color BackgroundColor { get; set; }
-        public Color TextColor { get; set; }
-        public string BackgroundImage { get; set; }
-        public object Arguments { get; set; }
-        public bool IsSelected { get; set; }
-        public bool IsChecked { get; set; }
-        public int ViewType { get; set; }
-        public int Priority { get; set; }
-        public string Category { get; set; }
-        public int NavigationType { get; set; }
-        public Type NavPageClassType { get; set; }
-        public string NavSubPage { get; set; }
-        public string ParamsString { get; set; }
-        public virtual string Group { get; set; }
+using GALRALIX.Lib.Base;
+using GALRALIX.Lib.Ctrl;
+using GALRALIX.Lib.Drawing;
+using GALRALIX.Lib.Graphic;
+using GALRALIX.Lib.Graphic.Map;
+using GALRALIX.Lib.Utils;
 
-        public virtual bool Visible { get; set; }
-        public virtual bool Enabled { get; set; }
-        public bool IsEnabled { get => Enabled; set => Enabled = value; }
-        public bool IsDisabled { get => !Enabled; set => Enabled = !value; }
+using GALRALIX.Lib.Common.App;
+using GALRALIX.Lib.Common.App.DO;
 
-        public DTDONavItem()
-        {
-            // New items are visible and enabled, so their events fire by default.
-            Visible = true;
-            Enabled = true;
-        }
-
-
-        public object o;
-        public object o1;
-
-        public void NotifyPropertyChanged()
-        {
-
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            // Drops every subscriber so the item no longer keeps handlers alive; Code and the tag
-            // objects are cleared as well.
-            onClick = null;
-            onRightClick = null;
-            onDoubleClick = null;
-            onFocused = null;
-            Code = null;
-            o = null; o1 = null;
-        }
-
-        protected EventHandler onClick;
-        public void OnClickChanged(object sender, System.EventArgs e)
-        {
-            if (!Visible || !Enabled) return;
-            // The item itself is passed as the sender instead of the control that raised the
-            // event.
-            if (onClick != null) onClick(this, e);
-        }
-        public event EventHandler Click
-        {
-            add { onClick += value; }
-            remove { onClick -= value; }
-        }
-        /// <summary>
-        /// Another name for Click; both add to the same handler list.
-        /// </summary>
-        public event EventHandler ClickChanged
-        {
-            add { onClick += value; }
-            remove { onClick -= value; }
-        }
-
-        protected EventHandler onRightClick;
-        public void OnRightClickChanged(object sender, System.EventArgs e)
-        {
-            if (!Visible || !Enabled) return;
-            if (onRightClick != null) onRightClick(this, e);
-        }
-        public event EventHandler RightClickChanged
-        {
-            add { onRightClick += value; }
-            remove { onRightClick -= value; }
-        }
-
-        protected EventHandler onDoubleClick;
-        public void OnDoubleClickChanged(object sender, System.EventArgs e)
-        {
-            if (!Visible || !Enabled) return;
-            if (onDoubleClick != null) onDoubleClick(this, e);
-        }
-        public event EventHandler DoubleClickChanged
-        {
-            add { onDoubleClick += value; }
-            remove { onDoubleClick -= value; }
-        }
-
-        protected EventHandler onFocused;
-        public void OnFocusedChanged(object sender, System.EventArgs e)
-        {
-            if (!Visible || !Enabled) return;
-            if (onFocused != null) onFocused(this, e);
-        }
-        public event EventHandler FocusedChanged
-        {
-            add { onFocused += value; }
-            remove { onFocused -= value; }
-        }
+namespace GALRALIX.DT.Lib2.Ctrl {
+    public class DTViewBase : DTView {
+        protected EventHandler onOKClick;
+        protected EventHandler onCancelClick;
 
         /// <summary>
-        /// Copies the data properties onto an existing item and returns it; handlers and the o and
-        /// o1 fields are not copied. A null target returns null.
+        /// These values are stored on the view even when no master parent exists to receive them.
         /// </summary>
-        public DTDONavItem CopyTo(DTDONavItem to)
-        {
-            if (to == null) return to;
-            var n = this;
-            to.ID = n.ID;
-            to.Code = n.Code;
-            to.Label = n.Label;
-            to.SubLabel = n.SubLabel;
-            to.LabelShort = n.LabelShort;
-            to.Description = n.Description;
-            to.ToolTip = n.ToolTip;
-            to.IconSymbol = n.IconSymbol;
-            // The alias assignments write the same values again.
-            to.IconFA4 = n.IconFA4;
-            to.IconBitmap = n.IconBitmap;
-            to.BackgroundColor = n.BackgroundColor;
-            to.TextColor = n.TextColor;
-            to.BackgroundImage = n.BackgroundImage;
-            to.Arguments = n.Arguments;
-            to.IsSelected = n.IsSelected;
-            to.IsChecked = n.IsChecked;
-            to.ViewType = n.ViewType;
-            to.Priority = n.Priority;
-            to.Category = n.Category;
-            to.NavigationType = n.NavigationType;
-            to.NavPageClassType = n.NavPageClassType;
-            to.NavSubPage = n.NavSubPage;
-            to.ParamsString = n.ParamsString;
-            to.Visible = n.Visible;
-            to.Enabled = n.Enabled;
-            to.Group = n.Group;
-            return to;
-        }
-    }
+        public int NavigationBarType = 3;
+        public int NavigationBarViewType = 1;
 
-    public class DTArrayListNavItem : DSArrayList<DTDONavItem>
-    {
-        public DTArrayListNavItem()
-        {
-        }
-    }
+        protected bool IsDialogFormMode = false;
 
-    /// <summary>
-    /// Tab item that carries the view it shows.
-    /// </summary>
-    public class DTDONavTabsItem : DTDONavItem
-    {
-        public DTDONavTabsItem(int type, string c, string t, DTView view)
-        {
-            ViewType = type;
-            Code = c;
-            Label = t;
-            ContentView = view;
+
+        public DTViewBase() {
+
         }
 
-        public DTView ContentView { get; set; }
+        public DTViewBase(IDSContext context) : base(context) {
 
-        protected override void Dispose(bool disposing)
-        {
-            // Releases the view reference before the base class clears the handlers.
-            ContentView = null;
+        }
+
+        protected override void Dispose(bool disposing) {
+            this.onOKClick = null;
+            this.onCancelClick = null;
             base.Dispose(disposing);
         }
+
+        public virtual void SetNavigationBarType(int bar_type, int bar_view_type)
+        {
+            this.NavigationBarType = bar_type;
+            this.NavigationBarViewType = bar_view_type;
+            VisualElement v = this.GetDSMasterParent(false);
+            if (v != null && v is DTPageBase) {
+                ((DTPageBase)v).SetNavigationBarType(bar_type, bar_view_type);
+            }
+            else if (v != null && v is DTDialogPage) {
+                ((DTDialogPage)v).SetNavigationBarType(bar_type, bar_view_type);
+            }
+            else if(v != null) {
+                // For a generic parent, only bar type 1 shows the navigation bar; every other
+                // value hides it.
+                NavigationPage.SetHasNavigationBar(v, (bar_type == 1));
+            }
+        }
+
+
+
+        public virtual DTNavigationBar GetDTNavigationBar()
+        {
+            VisualElement v = this.GetDSMasterParent(false);
+            if (v != null && v is DTPageBase) {
+                return ((DTPageBase)v).GetDTNavigationBar();
+            }
+            else if (v != null && v is DTDialogPage) {
+                return ((DTDialogPage)v).GetDTNavigationBar();
+            }
+            return null;
+        }
+
+
+        public virtual int BlockBackButton {
+            get {
+                VisualElement v = this.GetDSMasterParent(false);
+                if (v != null && v is DSPage){
+                    return ((DSPage)v).BlockBackButton;
+                }
+                return 0;
+            }
+            set{
+                VisualElement v = this.GetDSMasterParent(false);
+                if (v != null && v is DSPage) {
+                     ((DSPage)v).BlockBackButton = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The image is also pushed to a hosting Page so the page background matches the view.
+        /// </summary>
+        public override string BackgroundImage {
+            get {
+                return base.BackgroundImage;
+            }
+            set{
+                base.BackgroundImage = value;
+
+                VisualElement v = this.GetDSMasterParent(false);
+                if (v != null && v is Page) {
+                    ((Page)v).BackgroundImageSource = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Passes the title on to the host's own title handling when it has one, and otherwise sets
+        /// Page.Title directly.
+        /// </summary>
+        public override string Title
+        {
+            get
+            {
+                return base.Title;
+            }
+
+            set
+            {
+                base.Title = value;
+
+                VisualElement v = this.GetDSMasterParent(false);
+                if (v != null && v is DTPageBase) {
+                    ((DTPageBase)v).SetTitle(value);
+                }
+                else if (v != null && v is DTDialogPage) {
+                    ((DTDialogPage)v).SetTitle(value);
+                }
+                else if (v != null && v is Page) {
+                    ((Page)v).Title = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The resizable argument is not applied; the form is always made resizable. An empty title
+        /// falls back to the view's own Title.
+        /// </summary>
+        public virtual async Task<DSDialogBoxResult> ShowModalAsync(IDSUIContext context, String title = null, DSSize size = null, bool resizable = true, bool maximized = false, bool showtitle = true)
+        {
+            if (context == null) {
+                context = this.GetDSUIContext();
+            }
+            IsDialogFormMode = true;
+
+            DTDialogPage form = new DTDialogPage(context?.GetDSSessionContext());
+            form.Resizable = true;
+            if ((title ?? "") != "") {
+                form.SetTitle(title);
+            }
+            else {
+                form.SetTitle(Title);
+            }
+         
+            form.ContentView = this;
+            DSDialogBoxResult res = await form.ShowModalAsync(context);
+            // The view is detached from the form before disposal so that disposing the form does
+            // not take the view with it.
+            IsDialogFormMode = false;
+            form.ContentView = null;
+
+            
+            // Short pause before disposing the form.
+            await DSAsyncHelper.SleepAsync(50);
+            form.Dispose();
+
+            return (res);
+        }
+
+        public virtual async Task Show(IDSUIContext context, String title = null)
+        {
+            if(context == null)
+            {
+                context = this.GetDSUIContext();
+            }
+
+            IsDialogFormMode = false;
+            DTPageBase page = DTPageBase.Create(this);
+            if((title ?? "") != "")
+            {
+                page.SetTitle(title);
+            }
+            else
+            {
+                page.SetTitle(Title);
+            }
+            // The raw title argument is passed to Show even when it is empty and the page title
+            // was already set from Title.
+            await page.Show(context, title);
+        }
+
+        /// <summary>
+        /// Handlers run synchronously; the returned Task completes once they have all returned.
+        /// </summary>
+        public virtual async Task OnCancelClickChanged(EventArgs e)
+        {
+            if (onCancelClick != null) {
+                onCancelClick(this, e);
+            }
+        }
+
+        public virtual async Task OnOKClickChanged(EventArgs e) {
+            if (onOKClick != null) {
+                onOKClick(this, e);
+            }
+        }
+
+        public event EventHandler OKClickChanged
+        {
+            add { onOKClick += value; }
+            remove { onOKClick -= value; }
+        }
+
+        public event EventHandler CancelClickChanged
+        {
+            add { onCancelClick += value; }
+            remove { onCancelClick -= value; }
+        }
+
+        protected int mode0 = 1; //Edit or new etc
+        protected int mode1 = 1; //New from
+
+        public virtual int Mode0 {
+            get { return (mode0); }
+            set { mode0 = value; }
+        }
+
+        public virtual int Mode1 {
+            get { return (mode1); }
+            set { mode1 = value; }
+        }
+
     }
 }
