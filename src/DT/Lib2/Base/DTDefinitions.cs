@@ -2460,467 +2460,466 @@ namespace GALRALIX.DT.Lib2.Base
         /// </summary>
         public string GetChannelName1(int channel_type, out DTChCatType ch_type0, out int ch_type1, int mode = 1)
         {
-            int num1 = channel_type;
             int num2 = 0;
             ch_type1 = 0;
             string str = "";
-            if (num1 == 1001)
+            if (channel_type == 1001)
             {
                 str = "ECG";
                 num2 = 1;
                 ch_type1 = 1;
             }
-            else if (num1 == 1002)
+            else if (channel_type == 1002)
             {
                 str = "ECG:I";
                 num2 = 1;
                 ch_type1 = 2;
             }
-            else if (num1 == 1003)
+            else if (channel_type == 1003)
             {
                 str = "ECG:II";
                 num2 = 1;
                 ch_type1 = 3;
             }
-            else if (num1 == 1004)
+            else if (channel_type == 1004)
             {
                 str = "ECG:III";
                 num2 = 1;
                 ch_type1 = 4;
             }
-            else if (num1 == 1005)
+            else if (channel_type == 1005)
             {
                 str = "ECG:aVF";
                 num2 = 1;
                 ch_type1 = 5;
             }
-            else if (num1 == 1006)
+            else if (channel_type == 1006)
             {
                 str = "ECG:aVL";
                 num2 = 1;
                 ch_type1 = 6;
             }
-            else if (num1 == 1007)
+            else if (channel_type == 1007)
             {
                 str = "ECG:aVR";
                 num2 = 1;
                 ch_type1 = 7;
             }
-            else if (num1 == 1008)
+            else if (channel_type == 1008)
             {
                 str = "ECG:V1";
                 num2 = 1;
                 ch_type1 = 8;
             }
-            else if (num1 == 1009)
+            else if (channel_type == 1009)
             {
                 str = "ECG:V2";
                 num2 = 1;
                 ch_type1 = 9;
             }
-            else if (num1 == 1010)
+            else if (channel_type == 1010)
             {
                 str = "ECG:V3";
                 num2 = 1;
                 ch_type1 = 10;
             }
-            else if (num1 == 1011)
+            else if (channel_type == 1011)
             {
                 str = "ECG:V4";
                 num2 = 1;
                 ch_type1 = 11;
             }
-            else if (num1 == 1012)
+            else if (channel_type == 1012)
             {
                 str = "ECG:V5";
                 num2 = 1;
                 ch_type1 = 12;
             }
-            else if (num1 == 1013)
+            else if (channel_type == 1013)
             {
                 str = "ECG:V6";
                 num2 = 1;
                 ch_type1 = 13;
             }
-            else if (num1 == 1014)
+            else if (channel_type == 1014)
             {
                 str = "ECG:RA";
                 num2 = 1;
                 ch_type1 = 14;
             }
-            else if (num1 == 1015)
+            else if (channel_type == 1015)
             {
                 str = "ECG:LA";
                 num2 = 1;
                 ch_type1 = 15;
             }
-            else if (num1 == 1016)
+            else if (channel_type == 1016)
             {
                 str = "ECG:RL";
                 num2 = 1;
                 ch_type1 = 16;
             }
-            else if (num1 == 1017)
+            else if (channel_type == 1017)
             {
                 str = "ECG:LL";
                 num2 = 1;
                 ch_type1 = 17;
             }
-            else if (num1 == 1018)
+            else if (channel_type == 1018)
             {
                 str = "PPG";
                 num2 = 2;
                 ch_type1 = 1;
             }
-            else if (num1 == 1019)
+            else if (channel_type == 1019)
             {
                 str = "PPG:2";
                 num2 = 2;
                 ch_type1 = 2;
             }
-            else if (num1 == 1020)
+            else if (channel_type == 1020)
             {
                 str = "PPG:3";
                 num2 = 2;
                 ch_type1 = 3;
             }
-            else if (num1 == 1172)
+            else if (channel_type == 1172)
             {
                 str = "PPG:4";
                 num2 = 2;
                 ch_type1 = 8;
             }
-            else if (num1 == 1160)
+            else if (channel_type == 1160)
             {
                 str = "PVR";
                 num2 = 2;
                 ch_type1 = 4;
             }
-            else if (num1 == 1161)
+            else if (channel_type == 1161)
             {
                 str = "PVR:2";
                 num2 = 2;
                 ch_type1 = 5;
             }
-            else if (num1 == 1170)
+            else if (channel_type == 1170)
             {
                 str = "PVR:3";
                 num2 = 2;
                 ch_type1 = 6;
             }
-            else if (num1 == 1171)
+            else if (channel_type == 1171)
             {
                 str = "PVR:4";
                 num2 = 2;
                 ch_type1 = 7;
             }
-            else if (num1 == 1021)
+            else if (channel_type == 1021)
             {
                 str = GetText("Breathing");
                 num2 = 3;
                 ch_type1 = 1;
             }
-            else if (num1 == 1022)
+            else if (channel_type == 1022)
             {
                 str = "RR";
                 num2 = 5;
                 ch_type1 = 1;
             }
-            else if (num1 == 1443)
+            else if (channel_type == 1443)
             {
                 str = "RR";
                 num2 = 5;
                 ch_type1 = 2;
             }
-            else if (num1 == 1266)
+            else if (channel_type == 1266)
             {
                 str = "QT";
                 num2 = 5;
                 ch_type1 = 12;
             }
-            else if (num1 == 1023)
+            else if (channel_type == 1023)
             {
                 str = "R-R";
                 num2 = 6;
                 ch_type1 = 1;
             }
-            else if (num1 == 1024)
+            else if (channel_type == 1024)
             {
                 str = "EMG";
                 num2 = 7;
                 ch_type1 = 1;
             }
-            else if (num1 == 1025)
+            else if (channel_type == 1025)
             {
                 str = "SPO2";
                 num2 = 8;
                 ch_type1 = 1;
             }
-            else if (num1 == 1026)
+            else if (channel_type == 1026)
             {
                 str = "SPO2:2";
                 num2 = 8;
                 ch_type1 = 2;
             }
-            else if (num1 == 1027)
+            else if (channel_type == 1027)
             {
                 str = "SPO2:3";
                 num2 = 8;
                 ch_type1 = 3;
             }
-            else if (num1 == 1083)
+            else if (channel_type == 1083)
             {
                 str = "PCO2";
                 num2 = 8;
                 ch_type1 = 4;
             }
-            else if (num1 == 1084)
+            else if (channel_type == 1084)
             {
                 str = "FSPO2";
                 num2 = 8;
                 ch_type1 = 5;
             }
-            else if (num1 == 1090)
+            else if (channel_type == 1090)
             {
                 str = "FiO2";
                 num2 = 8;
                 ch_type1 = 6;
             }
-            else if (num1 == 1091)
+            else if (channel_type == 1091)
             {
                 str = "SAO2";
                 num2 = 8;
                 ch_type1 = 7;
             }
-            else if (num1 == 1094)
+            else if (channel_type == 1094)
             {
                 str = "xSPO2";
                 num2 = 8;
                 ch_type1 = 8;
             }
-            else if (num1 == 1028)
+            else if (channel_type == 1028)
             {
                 str = GetText("Heart Rate");
                 num2 = 9;
                 ch_type1 = 1;
             }
-            else if (num1 == 1087)
+            else if (channel_type == 1087)
             {
                 str = GetText("Heart Rate Average");
                 num2 = 9;
                 ch_type1 = 2;
             }
-            else if (num1 == 1085)
+            else if (channel_type == 1085)
             {
                 str = "FHR";
                 num2 = 9;
                 ch_type1 = 5;
             }
-            else if (num1 == 1086)
+            else if (channel_type == 1086)
             {
                 str = "FHR:2";
                 num2 = 9;
                 ch_type1 = 6;
             }
-            else if (num1 == 1029)
+            else if (channel_type == 1029)
             {
                 str = GetText("Respiration Wave");
                 num2 = 10;
                 ch_type1 = 1;
             }
-            else if (num1 == 1078)
+            else if (channel_type == 1078)
             {
                 str = GetText("Respiration Rate");
                 num2 = 10;
                 ch_type1 = 7;
             }
-            else if (num1 == 1120)
+            else if (channel_type == 1120)
             {
                 str = GetText("Airflow") + " " + GetText("Therm");
                 num2 = 10;
                 ch_type1 = 16;
             }
-            else if (num1 == 1119)
+            else if (channel_type == 1119)
             {
                 str = GetText("Airflow") + " " + GetText("Pressure");
                 num2 = 10;
                 ch_type1 = 17;
             }
-            else if (num1 == 1159)
+            else if (channel_type == 1159)
             {
                 str = GetText("Airflow") + " " + GetText("Imp");
                 num2 = 10;
                 ch_type1 = 18;
             }
-            else if (num1 == 1173)
+            else if (channel_type == 1173)
             {
                 str = GetText("Airflow") + " " + GetText("Calc") + " " + GetText("Imp");
                 num2 = 10;
                 ch_type1 = 19;
             }
-            else if (num1 == 1261)
+            else if (channel_type == 1261)
             {
                 str = GetText("Respiration");
                 num2 = 60;
                 ch_type1 = 1;
             }
-            else if (num1 == 1073)
+            else if (channel_type == 1073)
             {
                 str = GetText("Insp. Time");
                 num2 = 60;
                 ch_type1 = 2;
             }
-            else if (num1 == 1074)
+            else if (channel_type == 1074)
             {
                 str = GetText("Exp. Time");
                 num2 = 60;
                 ch_type1 = 3;
             }
-            else if (num1 == 1075)
+            else if (channel_type == 1075)
             {
                 str = GetText("Insp. Tidal Volume");
                 num2 = 60;
                 ch_type1 = 4;
             }
-            else if (num1 == 1076)
+            else if (channel_type == 1076)
             {
                 str = GetText("Exp. Tidal Volume");
                 num2 = 60;
                 ch_type1 = 5;
             }
-            else if (num1 == 1077)
+            else if (channel_type == 1077)
             {
                 str = GetText("I:E Ratio");
                 num2 = 60;
                 ch_type1 = 6;
             }
-            else if (num1 == 1260)
+            else if (channel_type == 1260)
             {
                 str = GetText("Respiration Rate");
                 num2 = 60;
                 ch_type1 = 7;
             }
-            else if (num1 == 1079)
+            else if (channel_type == 1079)
             {
                 str = GetText("Respiration Pressure");
                 num2 = 60;
                 ch_type1 = 8;
             }
-            else if (num1 == 1080)
+            else if (channel_type == 1080)
             {
                 str = GetText("Mean Respiration Pressure");
                 num2 = 60;
                 ch_type1 = 9;
             }
-            else if (num1 == 1081)
+            else if (channel_type == 1081)
             {
                 str = GetText("Respiration Leaks");
                 num2 = 60;
                 ch_type1 = 10;
             }
-            else if (num1 == 1082)
+            else if (channel_type == 1082)
             {
                 str = GetText("Tidal Volume");
                 num2 = 60;
                 ch_type1 = 11;
             }
-            else if (num1 == 1088)
+            else if (channel_type == 1088)
             {
                 str = GetText("Insp. Volume per Minute");
                 num2 = 60;
                 ch_type1 = 12;
             }
-            else if (num1 == 1089)
+            else if (channel_type == 1089)
             {
                 str = GetText("Exp. Volume per Minute");
                 num2 = 60;
                 ch_type1 = 13;
             }
-            else if (num1 == 1095)
+            else if (channel_type == 1095)
             {
                 str = GetText("Expiratory Positive Airway Pressure");
                 num2 = 60;
                 ch_type1 = 14;
             }
-            else if (num1 == 1111)
+            else if (channel_type == 1111)
             {
                 str = GetText("Minute Ventilation");
                 num2 = 60;
                 ch_type1 = 15;
             }
-            else if (num1 == 1158)
+            else if (channel_type == 1158)
             {
                 str = GetText("Effort Belt Phase");
                 num2 = 60;
                 ch_type1 = 16;
             }
-            else if (num1 == 1192)
+            else if (channel_type == 1192)
             {
                 str = GetText("RSA");
                 num2 = 60;
                 ch_type1 = 17;
             }
-            else if (num1 == 1030)
+            else if (channel_type == 1030)
             {
                 str = GetText("Events");
                 num2 = 11;
                 ch_type1 = 1;
             }
-            else if (num1 == 1096)
+            else if (channel_type == 1096)
             {
                 str = "ECG " + GetText("Events");
                 num2 = 11;
                 ch_type1 = 2;
             }
-            else if (num1 == 1032)
+            else if (channel_type == 1032)
             {
                 str = GetText("Temperature");
                 num2 = 14;
                 ch_type1 = 1;
             }
-            else if (num1 == 1112)
+            else if (channel_type == 1112)
             {
                 str = GetText("Skin Temperature");
                 num2 = 14;
                 ch_type1 = 2;
             }
-            else if (num1 == 1113)
+            else if (channel_type == 1113)
             {
                 str = GetText("Rectal Temperature");
                 num2 = 14;
                 ch_type1 = 3;
             }
-            else if (num1 == 1033)
+            else if (channel_type == 1033)
             {
                 str = GetText("Speed");
                 num2 = 15;
                 ch_type1 = 1;
             }
-            else if (num1 == 1034)
+            else if (channel_type == 1034)
             {
                 str = GetText("Force");
                 num2 = 16;
                 ch_type1 = 1;
             }
-            else if (num1 == 1035)
+            else if (channel_type == 1035)
             {
                 str = GetText("Direction") + ":x";
                 num2 = 17;
                 ch_type1 = 1;
             }
-            else if (num1 == 1036)
+            else if (channel_type == 1036)
             {
                 str = GetText("Direction") + ":y";
                 num2 = 17;
                 ch_type1 = 2;
             }
-            else if (num1 == 1037)
+            else if (channel_type == 1037)
             {
                 str = GetText("Direction") + ":z";
                 num2 = 17;
                 ch_type1 = 3;
             }
-            else if (num1 == 1093)
+            else if (channel_type == 1093)
             {
                 str = GetText("Acceleration");
                 num2 = 17;
@@ -2928,277 +2927,277 @@ namespace GALRALIX.DT.Lib2.Base
                 // and 0 gives back the default code 1093, so the pair round-trips.
                 ch_type1 = 0;
             }
-            else if (num1 == 1038)
+            else if (channel_type == 1038)
             {
                 str = "BP";
                 num2 = 18;
                 ch_type1 = 1;
             }
-            else if (num1 == 1039)
+            else if (channel_type == 1039)
             {
                 str = "BP:" + GetText("Systolic");
                 num2 = 18;
                 ch_type1 = 2;
             }
-            else if (num1 == 1040)
+            else if (channel_type == 1040)
             {
                 str = "BP:" + GetText("Diastolic");
                 num2 = 18;
                 ch_type1 = 3;
             }
-            else if (num1 == 1042)
+            else if (channel_type == 1042)
             {
                 str = "BP:" + GetText("Systolic") + " 2";
                 num2 = 18;
                 ch_type1 = 4;
             }
-            else if (num1 == 1043)
+            else if (channel_type == 1043)
             {
                 str = "BP:" + GetText("Diastolic") + " 2";
                 num2 = 18;
                 ch_type1 = 5;
             }
-            else if (num1 == 1041)
+            else if (channel_type == 1041)
             {
                 str = "BP:" + GetText("Cuff");
                 num2 = 18;
                 ch_type1 = 6;
             }
-            else if (num1 == 1044)
+            else if (channel_type == 1044)
             {
                 str = "BP:" + GetText("Cuff") + " 2";
                 num2 = 18;
                 ch_type1 = 7;
             }
-            else if (num1 == 1164)
+            else if (channel_type == 1164)
             {
                 str = "BP:" + GetText("Systolic") + " 3";
                 num2 = 18;
                 ch_type1 = 10;
             }
-            else if (num1 == 1165)
+            else if (channel_type == 1165)
             {
                 str = "BP:" + GetText("Diastolic") + " 3";
                 num2 = 18;
                 ch_type1 = 11;
             }
-            else if (num1 == 1166)
+            else if (channel_type == 1166)
             {
                 str = "BP:" + GetText("Cuff") + " 3";
                 num2 = 18;
                 ch_type1 = 12;
             }
-            else if (num1 == 1167)
+            else if (channel_type == 1167)
             {
                 str = "BP:" + GetText("Systolic") + " 4";
                 num2 = 18;
                 ch_type1 = 14;
             }
-            else if (num1 == 1169)
+            else if (channel_type == 1169)
             {
                 str = "BP:" + GetText("Diastolic") + " 4";
                 num2 = 18;
                 ch_type1 = 15;
             }
-            else if (num1 == 1168)
+            else if (channel_type == 1168)
             {
                 str = "BP:" + GetText("Cuff") + " 4";
                 num2 = 18;
                 ch_type1 = 16;
             }
-            else if (num1 == 1162)
+            else if (channel_type == 1162)
             {
                 str = "BP:" + GetText("Systolic") + " " + GetText("Calc");
                 num2 = 18;
                 ch_type1 = 8;
             }
-            else if (num1 == 1163)
+            else if (channel_type == 1163)
             {
                 str = "BP:" + GetText("Diastolic") + " " + GetText("Calc");
                 num2 = 18;
                 ch_type1 = 9;
             }
-            else if (num1 == 1045)
+            else if (channel_type == 1045)
             {
                 str = GetText("Altitude");
                 num2 = 19;
                 ch_type1 = 1;
             }
-            else if (num1 == 1046)
+            else if (channel_type == 1046)
             {
                 str = GetText("Power");
                 num2 = 20;
                 ch_type1 = 1;
             }
-            else if (num1 == 1047)
+            else if (channel_type == 1047)
             {
                 str = "RPM-" + GetText("Cadence");
                 num2 = 21;
                 ch_type1 = 1;
             }
-            else if (num1 == 1048)
+            else if (channel_type == 1048)
             {
                 str = "GPS:" + GetText("Latitude");
                 num2 = 22;
                 ch_type1 = 1;
             }
-            else if (num1 == 1049)
+            else if (channel_type == 1049)
             {
                 str = "GPS:" + GetText("Longitude");
                 num2 = 22;
                 ch_type1 = 2;
             }
-            else if (num1 == 1050)
+            else if (channel_type == 1050)
             {
                 str = GetText("Distance");
                 num2 = 22;
                 ch_type1 = 3;
             }
-            else if (num1 == 1051)
+            else if (channel_type == 1051)
             {
                 str = "V-" + GetText("Voltage");
                 num2 = 23;
                 ch_type1 = 1;
             }
-            else if (num1 == 1052)
+            else if (channel_type == 1052)
             {
                 str = "R-" + GetText("Resistance");
                 num2 = 24;
                 ch_type1 = 1;
             }
-            else if (num1 == 1053)
+            else if (channel_type == 1053)
             {
                 str = "I-" + GetText("Electric Current");
                 num2 = 25;
                 ch_type1 = 1;
             }
-            else if (num1 == 1054)
+            else if (channel_type == 1054)
             {
                 str = GetText("Sound");
                 num2 = 26;
                 ch_type1 = 1;
             }
-            else if (num1 == 1055)
+            else if (channel_type == 1055)
             {
                 str = GetText("Decibels");
                 num2 = 27;
                 ch_type1 = 1;
             }
-            else if (num1 == 1056)
+            else if (channel_type == 1056)
             {
                 str = GetText("Weather");
                 num2 = 28;
                 ch_type1 = 1;
             }
-            else if (num1 == 1057)
+            else if (channel_type == 1057)
             {
                 str = GetText("Price");
                 num2 = 29;
                 ch_type1 = 1;
             }
-            else if (num1 == 1058)
+            else if (channel_type == 1058)
             {
                 str = "VO2";
                 num2 = 30;
                 ch_type1 = 1;
             }
-            else if (num1 == 1059)
+            else if (channel_type == 1059)
             {
                 str = GetText("Calories");
                 num2 = 31;
                 ch_type1 = 1;
             }
-            else if (num1 == 1060)
+            else if (channel_type == 1060)
             {
                 str = GetText("Strides");
                 num2 = 32;
                 ch_type1 = 1;
             }
-            else if (num1 == 1061)
+            else if (channel_type == 1061)
             {
                 str = GetText("Doppler Wave");
                 num2 = 33;
                 ch_type1 = 1;
             }
-            else if (num1 == 1062)
+            else if (channel_type == 1062)
             {
                 str = "Doppler Data";
                 num2 = 34;
                 ch_type1 = 1;
             }
-            else if (num1 == 1070)
+            else if (channel_type == 1070)
             {
                 str = GetText("Doppler");
                 num2 = 35;
                 ch_type1 = 1;
             }
-            else if (num1 == 1063)
+            else if (channel_type == 1063)
             {
                 str = GetText("Bio Impedance") + " (Z)";
                 num2 = 36;
                 ch_type1 = 1;
             }
-            else if (num1 == 1064)
+            else if (channel_type == 1064)
             {
                 str = GetText("Bio Resistance") + " (R)";
                 num2 = 36;
                 ch_type1 = 2;
             }
-            else if (num1 == 1065)
+            else if (channel_type == 1065)
             {
                 str = GetText("Bio Reactance") + " (X)";
                 num2 = 36;
                 ch_type1 = 3;
             }
-            else if (num1 == 1066)
+            else if (channel_type == 1066)
             {
                 str = "Doppler Sound";
                 num2 = 37;
                 ch_type1 = 1;
             }
-            else if (num1 == 1067)
+            else if (channel_type == 1067)
             {
                 str = GetText("Frequency");
                 num2 = 38;
                 ch_type1 = 1;
             }
-            else if (num1 == 1068)
+            else if (channel_type == 1068)
             {
                 str = GetText("Segment");
                 num2 = 39;
                 ch_type1 = 1;
             }
-            else if (num1 == 1069)
+            else if (channel_type == 1069)
             {
                 str = GetText("Segment Mode");
                 num2 = 39;
                 ch_type1 = 2;
             }
-            else if (num1 == 1262)
+            else if (channel_type == 1262)
             {
                 str = GetText("Test Type");
                 num2 = 39;
                 ch_type1 = 3;
             }
-            else if (num1 == 1071)
+            else if (channel_type == 1071)
             {
                 str = GetText("Battery");
                 num2 = 40;
                 ch_type1 = 1;
             }
-            else if (num1 == 1072)
+            else if (channel_type == 1072)
             {
                 str = GetText("Tocodynamometer");
                 num2 = 41;
                 ch_type1 = 1;
             }
-            else if (num1 == 1092)
+            else if (channel_type == 1092)
             {
                 str = "EWS";
                 num2 = 42;
                 ch_type1 = 1;
             }
-            else if (num1 == 1097)
+            else if (channel_type == 1097)
             {
                 str = "SDNN";
                 // The parameter codes report category 101, 102 or 103, and ch_type1 comes back as
@@ -3206,907 +3205,907 @@ namespace GALRALIX.DT.Lib2.Base
                 num2 = 101;
                 ch_type1 = 10017;
             }
-            else if (num1 == 1098)
+            else if (channel_type == 1098)
             {
                 str = "VLF";
                 num2 = 101;
                 ch_type1 = 10020;
             }
-            else if (num1 == 1099)
+            else if (channel_type == 1099)
             {
                 str = "LF";
                 num2 = 101;
                 ch_type1 = 10021;
             }
-            else if (num1 == 1101)
+            else if (channel_type == 1101)
             {
                 str = "HF";
                 num2 = 101;
                 ch_type1 = 10022;
             }
-            else if (num1 == 1109)
+            else if (channel_type == 1109)
             {
                 str = "TP";
                 num2 = 101;
                 ch_type1 = 10031;
             }
-            else if (num1 == 1110)
+            else if (channel_type == 1110)
             {
                 str = "LF/HF";
                 num2 = 101;
                 ch_type1 = 10426;
             }
-            else if (num1 == 1100)
+            else if (channel_type == 1100)
             {
                 str = GetText("Relaxation Index");
                 num2 = 101;
                 ch_type1 = 10345;
             }
-            else if (num1 == 1178)
+            else if (channel_type == 1178)
             {
                 str = GetText("Spectrogram");
                 num2 = 101;
                 ch_type1 = 10095;
             }
-            else if (num1 == 1102)
+            else if (channel_type == 1102)
             {
                 str = "QRS";
                 num2 = 103;
                 ch_type1 = 10049;
             }
-            else if (num1 == 1104)
+            else if (channel_type == 1104)
             {
                 str = "ST " + GetText("interval");
                 num2 = 103;
                 ch_type1 = 10047;
             }
-            else if (num1 == 1103)
+            else if (channel_type == 1103)
             {
                 str = "ST " + GetText("segment");
                 num2 = 103;
                 ch_type1 = 10048;
             }
-            else if (num1 == 1105)
+            else if (channel_type == 1105)
             {
                 str = "ST " + GetText("elevation");
                 num2 = 103;
                 ch_type1 = 11391;
             }
-            else if (num1 == 1114)
+            else if (channel_type == 1114)
             {
                 str = "ST " + GetText("delta");
                 num2 = 103;
                 ch_type1 = 11392;
             }
-            else if (num1 == 1107)
+            else if (channel_type == 1107)
             {
                 str = "QTc " + GetText("interval");
                 num2 = 103;
                 ch_type1 = 11390;
             }
-            else if (num1 == 1108)
+            else if (channel_type == 1108)
             {
                 str = "PR " + GetText("interval");
                 num2 = 103;
                 ch_type1 = 10045;
             }
-            else if (num1 == 1106)
+            else if (channel_type == 1106)
             {
                 str = "PR " + GetText("segment");
                 num2 = 103;
                 ch_type1 = 10046;
             }
-            else if (num1 == 1151)
+            else if (channel_type == 1151)
             {
                 str = GetText("Sleep Quality");
                 num2 = 102;
                 ch_type1 = 11475;
             }
-            else if (num1 == 1176)
+            else if (channel_type == 1176)
             {
                 str = "EMG:1";
                 num2 = 7;
                 ch_type1 = 2;
             }
-            else if (num1 == 1177)
+            else if (channel_type == 1177)
             {
                 str = "EMG:2";
                 num2 = 7;
                 ch_type1 = 3;
             }
-            else if (num1 == 1116)
+            else if (channel_type == 1116)
             {
                 str = "EMG:" + GetText("Chin");
                 num2 = 7;
                 ch_type1 = 4;
             }
-            else if (num1 == 1115)
+            else if (channel_type == 1115)
             {
                 str = "EMG:" + GetText("Chin") + "2";
                 num2 = 7;
                 ch_type1 = 5;
             }
-            else if (num1 == 1127)
+            else if (channel_type == 1127)
             {
                 str = "EMG:" + GetText("Left Leg");
                 num2 = 7;
                 ch_type1 = 6;
             }
-            else if (num1 == 1126)
+            else if (channel_type == 1126)
             {
                 str = "EMG:" + GetText("Right Leg");
                 num2 = 7;
                 ch_type1 = 7;
             }
-            else if (num1 == 1125)
+            else if (channel_type == 1125)
             {
                 str = "EMG:" + GetText("Left Arm");
                 num2 = 7;
                 ch_type1 = 8;
             }
-            else if (num1 == 1124)
+            else if (channel_type == 1124)
             {
                 str = "EMG:" + GetText("Right Arm");
                 num2 = 7;
                 ch_type1 = 9;
             }
-            else if (num1 == 1123)
+            else if (channel_type == 1123)
             {
                 str = "EMG:" + GetText("Back");
                 num2 = 7;
                 ch_type1 = 10;
             }
-            else if (num1 == 1122)
+            else if (channel_type == 1122)
             {
                 str = "EMG:" + GetText("Chest");
                 num2 = 7;
                 ch_type1 = 11;
             }
-            else if (num1 == 1121)
+            else if (channel_type == 1121)
             {
                 str = "EMG:" + GetText("Abdomen");
                 num2 = 7;
                 ch_type1 = 12;
             }
-            else if (num1 == 1031)
+            else if (channel_type == 1031)
             {
                 str = "EEG";
                 num2 = 12;
                 ch_type1 = 1;
             }
-            else if (num1 == 1174)
+            else if (channel_type == 1174)
             {
                 str = "EEG:1";
                 num2 = 12;
                 ch_type1 = 2;
             }
-            else if (num1 == 1175)
+            else if (channel_type == 1175)
             {
                 str = "EEG:2";
                 num2 = 12;
                 ch_type1 = 3;
             }
-            else if (num1 == 1118)
+            else if (channel_type == 1118)
             {
                 str = "EEG:3";
                 num2 = 12;
                 ch_type1 = 4;
             }
-            else if (num1 == 1117)
+            else if (channel_type == 1117)
             {
                 str = "EEG:4";
                 num2 = 12;
                 ch_type1 = 5;
             }
-            else if (num1 == 1129)
+            else if (channel_type == 1129)
             {
                 str = "EEG:5";
                 num2 = 12;
                 ch_type1 = 6;
             }
-            else if (num1 == 1128)
+            else if (channel_type == 1128)
             {
                 str = "EEG:6";
                 num2 = 12;
                 ch_type1 = 7;
             }
-            else if (num1 == 1130)
+            else if (channel_type == 1130)
             {
                 str = "EEG:7";
                 num2 = 12;
                 ch_type1 = 8;
             }
-            else if (num1 == 1131)
+            else if (channel_type == 1131)
             {
                 str = "EEG:8";
                 num2 = 12;
                 ch_type1 = 9;
             }
-            else if (num1 == 1132)
+            else if (channel_type == 1132)
             {
                 str = "EEG:E1";
                 num2 = 12;
                 ch_type1 = 10;
             }
-            else if (num1 == 1133)
+            else if (channel_type == 1133)
             {
                 str = "EEG:E2";
                 num2 = 12;
                 ch_type1 = 11;
             }
-            else if (num1 == 1193)
+            else if (channel_type == 1193)
             {
                 str = "EEG:FP1";
                 num2 = 12;
                 ch_type1 = 12;
             }
-            else if (num1 == 1194)
+            else if (channel_type == 1194)
             {
                 str = "EEG:F3";
                 num2 = 12;
                 ch_type1 = 13;
             }
-            else if (num1 == 1195)
+            else if (channel_type == 1195)
             {
                 str = "EEG:C3";
                 num2 = 12;
                 ch_type1 = 14;
             }
-            else if (num1 == 1196)
+            else if (channel_type == 1196)
             {
                 str = "EEG:P3";
                 num2 = 12;
                 ch_type1 = 15;
             }
-            else if (num1 == 1197)
+            else if (channel_type == 1197)
             {
                 str = "EEG:O1";
                 num2 = 12;
                 ch_type1 = 16;
             }
-            else if (num1 == 1198)
+            else if (channel_type == 1198)
             {
                 str = "EEG:F7";
                 num2 = 12;
                 ch_type1 = 17;
             }
-            else if (num1 == 1199)
+            else if (channel_type == 1199)
             {
                 str = "EEG:T3";
                 num2 = 12;
                 ch_type1 = 18;
             }
-            else if (num1 == 1200)
+            else if (channel_type == 1200)
             {
                 str = "EEG:T5";
                 num2 = 12;
                 ch_type1 = 19;
             }
-            else if (num1 == 1201)
+            else if (channel_type == 1201)
             {
                 str = "EEG:Fz";
                 num2 = 12;
                 ch_type1 = 20;
             }
-            else if (num1 == 1202)
+            else if (channel_type == 1202)
             {
                 str = "EEG:FCz";
                 num2 = 12;
                 ch_type1 = 21;
             }
-            else if (num1 == 1203)
+            else if (channel_type == 1203)
             {
                 str = "EEG:CP3";
                 num2 = 12;
                 ch_type1 = 22;
             }
-            else if (num1 == 1204)
+            else if (channel_type == 1204)
             {
                 str = "EEG:FC3";
                 num2 = 12;
                 ch_type1 = 23;
             }
-            else if (num1 == 1205)
+            else if (channel_type == 1205)
             {
                 str = "EEG:TP7";
                 num2 = 12;
                 ch_type1 = 24;
             }
-            else if (num1 == 1206)
+            else if (channel_type == 1206)
             {
                 str = "EEG:FPz";
                 num2 = 12;
                 ch_type1 = 25;
             }
-            else if (num1 == 1207)
+            else if (channel_type == 1207)
             {
                 str = "EEG:FT7";
                 num2 = 12;
                 ch_type1 = 26;
             }
-            else if (num1 == 1208)
+            else if (channel_type == 1208)
             {
                 str = "EEG:FP2";
                 num2 = 12;
                 ch_type1 = 27;
             }
-            else if (num1 == 1209)
+            else if (channel_type == 1209)
             {
                 str = "EEG:F4";
                 num2 = 12;
                 ch_type1 = 28;
             }
-            else if (num1 == 1210)
+            else if (channel_type == 1210)
             {
                 str = "EEG:C4";
                 num2 = 12;
                 ch_type1 = 29;
             }
-            else if (num1 == 1211)
+            else if (channel_type == 1211)
             {
                 str = "EEG:P4";
                 num2 = 12;
                 ch_type1 = 30;
             }
-            else if (num1 == 1212)
+            else if (channel_type == 1212)
             {
                 str = "EEG:O2";
                 num2 = 12;
                 ch_type1 = 31;
             }
-            else if (num1 == 1213)
+            else if (channel_type == 1213)
             {
                 str = "EEG:F8";
                 num2 = 12;
                 ch_type1 = 32;
             }
-            else if (num1 == 1214)
+            else if (channel_type == 1214)
             {
                 str = "EEG:T4";
                 num2 = 12;
                 ch_type1 = 33;
             }
-            else if (num1 == 1215)
+            else if (channel_type == 1215)
             {
                 str = "EEG:T6";
                 num2 = 12;
                 ch_type1 = 34;
             }
-            else if (num1 == 1216)
+            else if (channel_type == 1216)
             {
                 str = "EEG:Cz";
                 num2 = 12;
                 ch_type1 = 35;
             }
-            else if (num1 == 1217)
+            else if (channel_type == 1217)
             {
                 str = "EEG:Pz";
                 num2 = 12;
                 ch_type1 = 36;
             }
-            else if (num1 == 1218)
+            else if (channel_type == 1218)
             {
                 str = "EEG:CPz";
                 num2 = 12;
                 ch_type1 = 37;
             }
-            else if (num1 == 1219)
+            else if (channel_type == 1219)
             {
                 str = "EEG:CP4";
                 num2 = 12;
                 ch_type1 = 38;
             }
-            else if (num1 == 1220)
+            else if (channel_type == 1220)
             {
                 str = "EEG:FC4";
                 num2 = 12;
                 ch_type1 = 39;
             }
-            else if (num1 == 1221)
+            else if (channel_type == 1221)
             {
                 str = "EEG:TP8";
                 num2 = 12;
                 ch_type1 = 40;
             }
-            else if (num1 == 1222)
+            else if (channel_type == 1222)
             {
                 str = "EEG:Oz";
                 num2 = 12;
                 ch_type1 = 41;
             }
-            else if (num1 == 1223)
+            else if (channel_type == 1223)
             {
                 str = "EEG:FT8";
                 num2 = 12;
                 ch_type1 = 42;
             }
-            else if (num1 == 1224)
+            else if (channel_type == 1224)
             {
                 str = "EEG:FP1-F7";
                 num2 = 12;
                 ch_type1 = 203;
             }
-            else if (num1 == 1225)
+            else if (channel_type == 1225)
             {
                 str = "EEG:F7-T3";
                 num2 = 12;
                 ch_type1 = 204;
             }
-            else if (num1 == 1226)
+            else if (channel_type == 1226)
             {
                 str = "EEG:T3-T5";
                 num2 = 12;
                 ch_type1 = 205;
             }
-            else if (num1 == 1227)
+            else if (channel_type == 1227)
             {
                 str = "EEG:T5-O1";
                 num2 = 12;
                 ch_type1 = 206;
             }
-            else if (num1 == 1228)
+            else if (channel_type == 1228)
             {
                 str = "EEG:FP1-F3";
                 num2 = 12;
                 ch_type1 = 207;
             }
-            else if (num1 == 1229)
+            else if (channel_type == 1229)
             {
                 str = "EEG:F3-C3";
                 num2 = 12;
                 ch_type1 = 208;
             }
-            else if (num1 == 1230)
+            else if (channel_type == 1230)
             {
                 str = "EEG:C3-P3";
                 num2 = 12;
                 ch_type1 = 209;
             }
-            else if (num1 == 1231)
+            else if (channel_type == 1231)
             {
                 str = "EEG:P3-O1";
                 num2 = 12;
                 ch_type1 = 210;
             }
-            else if (num1 == 1232)
+            else if (channel_type == 1232)
             {
                 str = "EEG:FP1-Fz";
                 num2 = 12;
                 ch_type1 = 211;
             }
-            else if (num1 == 1233)
+            else if (channel_type == 1233)
             {
                 str = "EEG:Fz-Cz";
                 num2 = 12;
                 ch_type1 = 212;
             }
-            else if (num1 == 1234)
+            else if (channel_type == 1234)
             {
                 str = "EEG:Cz-Pz";
                 num2 = 12;
                 ch_type1 = 213;
             }
-            else if (num1 == 1235)
+            else if (channel_type == 1235)
             {
                 str = "EEG:Pz-O1";
                 num2 = 12;
                 ch_type1 = 214;
             }
-            else if (num1 == 1464)
+            else if (channel_type == 1464)
             {
                 str = "EEG:Pz-O2";
                 num2 = 12;
                 ch_type1 = 243;
             }
-            else if (num1 == 1236)
+            else if (channel_type == 1236)
             {
                 str = "EEG:FP2-F4";
                 num2 = 12;
                 ch_type1 = 215;
             }
-            else if (num1 == 1237)
+            else if (channel_type == 1237)
             {
                 str = "EEG:F4-C4";
                 num2 = 12;
                 ch_type1 = 216;
             }
-            else if (num1 == 1238)
+            else if (channel_type == 1238)
             {
                 str = "EEG:C4-P4";
                 num2 = 12;
                 ch_type1 = 217;
             }
-            else if (num1 == 1239)
+            else if (channel_type == 1239)
             {
                 str = "EEG:P4-O2";
                 num2 = 12;
                 ch_type1 = 218;
             }
-            else if (num1 == 1240)
+            else if (channel_type == 1240)
             {
                 str = "EEG:FP2-F8";
                 num2 = 12;
                 ch_type1 = 219;
             }
-            else if (num1 == 1241)
+            else if (channel_type == 1241)
             {
                 str = "EEG:F8-T4";
                 num2 = 12;
                 ch_type1 = 220;
             }
-            else if (num1 == 1242)
+            else if (channel_type == 1242)
             {
                 str = "EEG:T4-T6";
                 num2 = 12;
                 ch_type1 = 221;
             }
-            else if (num1 == 1243)
+            else if (channel_type == 1243)
             {
                 str = "EEG:T6-O2";
                 num2 = 12;
                 ch_type1 = 222;
             }
-            else if (num1 == 1444)
+            else if (channel_type == 1444)
             {
                 str = "EEG:F7-FP1";
                 num2 = 12;
                 ch_type1 = 223;
             }
-            else if (num1 == 1445)
+            else if (channel_type == 1445)
             {
                 str = "EEG:FP1-FP2";
                 num2 = 12;
                 ch_type1 = 224;
             }
-            else if (num1 == 1447)
+            else if (channel_type == 1447)
             {
                 str = "EEG:F7-F3";
                 num2 = 12;
                 ch_type1 = 226;
             }
-            else if (num1 == 1448)
+            else if (channel_type == 1448)
             {
                 str = "EEG:F3-Fz";
                 num2 = 12;
                 ch_type1 = 227;
             }
-            else if (num1 == 1449)
+            else if (channel_type == 1449)
             {
                 str = "EEG:Fz-F4";
                 num2 = 12;
                 ch_type1 = 228;
             }
-            else if (num1 == 1450)
+            else if (channel_type == 1450)
             {
                 str = "EEG:F4-F8";
                 num2 = 12;
                 ch_type1 = 229;
             }
-            else if (num1 == 1451)
+            else if (channel_type == 1451)
             {
                 str = "EEG:M1-T3";
                 num2 = 12;
                 ch_type1 = 230;
             }
-            else if (num1 == 1452)
+            else if (channel_type == 1452)
             {
                 str = "EEG:T3-C3";
                 num2 = 12;
                 ch_type1 = 231;
             }
-            else if (num1 == 1453)
+            else if (channel_type == 1453)
             {
                 str = "EEG:C3-Cz";
                 num2 = 12;
                 ch_type1 = 232;
             }
-            else if (num1 == 1454)
+            else if (channel_type == 1454)
             {
                 str = "EEG:Cz-C4";
                 num2 = 12;
                 ch_type1 = 233;
             }
-            else if (num1 == 1455)
+            else if (channel_type == 1455)
             {
                 str = "EEG:C4-T4";
                 num2 = 12;
                 ch_type1 = 234;
             }
-            else if (num1 == 1456)
+            else if (channel_type == 1456)
             {
                 str = "EEG:T4-M2";
                 num2 = 12;
                 ch_type1 = 235;
             }
-            else if (num1 == 1457)
+            else if (channel_type == 1457)
             {
                 str = "EEG:T5-P3";
                 num2 = 12;
                 ch_type1 = 236;
             }
-            else if (num1 == 1458)
+            else if (channel_type == 1458)
             {
                 str = "EEG:P3-Pz";
                 num2 = 12;
                 ch_type1 = 237;
             }
-            else if (num1 == 1459)
+            else if (channel_type == 1459)
             {
                 str = "EEG:Pz-P4";
                 num2 = 12;
                 ch_type1 = 238;
             }
-            else if (num1 == 1460)
+            else if (channel_type == 1460)
             {
                 str = "EEG:P4-T6";
                 num2 = 12;
                 ch_type1 = 239;
             }
-            else if (num1 == 1462)
+            else if (channel_type == 1462)
             {
                 str = "EEG:O1-O2";
                 num2 = 12;
                 ch_type1 = 241;
             }
-            else if (num1 == 1461)
+            else if (channel_type == 1461)
             {
                 str = "EEG:O2-T6";
                 num2 = 12;
                 ch_type1 = 242;
             }
-            else if (num1 == 1256)
+            else if (channel_type == 1256)
             {
                 str = "EEG:M1";
                 num2 = 12;
                 ch_type1 = 63;
             }
-            else if (num1 == 1257)
+            else if (channel_type == 1257)
             {
                 str = "EEG:M2";
                 num2 = 12;
                 ch_type1 = 64;
             }
-            else if (num1 == 1259)
+            else if (channel_type == 1259)
             {
                 str = "EEG:Nz";
                 num2 = 12;
                 ch_type1 = 66;
             }
-            else if (num1 == 1263)
+            else if (channel_type == 1263)
             {
                 str = "EEG:Avg";
                 num2 = 12;
                 ch_type1 = 67;
             }
-            else if (num1 == 1264)
+            else if (channel_type == 1264)
             {
                 str = "EEG:Av1";
                 num2 = 12;
                 ch_type1 = 68;
             }
-            else if (num1 == 1265)
+            else if (channel_type == 1265)
             {
                 str = "EEG:Av2";
                 num2 = 12;
                 ch_type1 = 69;
             }
-            else if (num1 == 1401)
+            else if (channel_type == 1401)
             {
                 str += "EEG:AF3";
                 num2 = 12;
                 ch_type1 = 81;
             }
-            else if (num1 == 1402)
+            else if (channel_type == 1402)
             {
                 str += "EEG:F1";
                 num2 = 12;
                 ch_type1 = 82;
             }
-            else if (num1 == 1403)
+            else if (channel_type == 1403)
             {
                 str += "EEG:F5";
                 num2 = 12;
                 ch_type1 = 83;
             }
-            else if (num1 == 1404)
+            else if (channel_type == 1404)
             {
                 str += "EEG:FC1";
                 num2 = 12;
                 ch_type1 = 84;
             }
-            else if (num1 == 1405)
+            else if (channel_type == 1405)
             {
                 str += "EEG:FC5";
                 num2 = 12;
                 ch_type1 = 85;
             }
-            else if (num1 == 1406)
+            else if (channel_type == 1406)
             {
                 str += "EEG:C1";
                 num2 = 12;
                 ch_type1 = 86;
             }
-            else if (num1 == 1407)
+            else if (channel_type == 1407)
             {
                 str += "EEG:C5";
                 num2 = 12;
                 ch_type1 = 87;
             }
-            else if (num1 == 1408)
+            else if (channel_type == 1408)
             {
                 str += "EEG:CP1";
                 num2 = 12;
                 ch_type1 = 88;
             }
-            else if (num1 == 1409)
+            else if (channel_type == 1409)
             {
                 str += "EEG:CP5";
                 num2 = 12;
                 ch_type1 = 89;
             }
-            else if (num1 == 1410)
+            else if (channel_type == 1410)
             {
                 str += "EEG:P1";
                 num2 = 12;
                 ch_type1 = 90;
             }
-            else if (num1 == 1411)
+            else if (channel_type == 1411)
             {
                 str += "EEG:P5";
                 num2 = 12;
                 ch_type1 = 91;
             }
-            else if (num1 == 1412)
+            else if (channel_type == 1412)
             {
                 str += "EEG:PO3";
                 num2 = 12;
                 ch_type1 = 92;
             }
-            else if (num1 == 1413)
+            else if (channel_type == 1413)
             {
                 str += "EEG:PO5";
                 num2 = 12;
                 ch_type1 = 93;
             }
-            else if (num1 == 1414)
+            else if (channel_type == 1414)
             {
                 str += "EEG:PO7";
                 num2 = 12;
                 ch_type1 = 94;
             }
-            else if (num1 == 1415)
+            else if (channel_type == 1415)
             {
                 str += "EEG:CB1";
                 num2 = 12;
                 ch_type1 = 95;
             }
-            else if (num1 == 1416)
+            else if (channel_type == 1416)
             {
                 str += "EEG:AF7";
                 num2 = 12;
                 ch_type1 = 96;
             }
-            else if (num1 == 1417)
+            else if (channel_type == 1417)
             {
                 str += "EEG:FT9";
                 num2 = 12;
                 ch_type1 = 97;
             }
-            else if (num1 == 1418)
+            else if (channel_type == 1418)
             {
                 str += "EEG:POz";
                 num2 = 12;
                 ch_type1 = 71;
             }
-            else if (num1 == 1419)
+            else if (channel_type == 1419)
             {
                 str += "EEG:AFz";
                 num2 = 12;
                 ch_type1 = 72;
             }
-            else if (num1 == 1421)
+            else if (channel_type == 1421)
             {
                 str += "EEG:AF4";
                 num2 = 12;
                 ch_type1 = 101;
             }
-            else if (num1 == 1422)
+            else if (channel_type == 1422)
             {
                 str += "EEG:F2";
                 num2 = 12;
                 ch_type1 = 102;
             }
-            else if (num1 == 1423)
+            else if (channel_type == 1423)
             {
                 str += "EEG:F6";
                 num2 = 12;
                 ch_type1 = 103;
             }
-            else if (num1 == 1424)
+            else if (channel_type == 1424)
             {
                 str += "EEG:FC2";
                 num2 = 12;
                 ch_type1 = 104;
             }
-            else if (num1 == 1425)
+            else if (channel_type == 1425)
             {
                 str += "EEG:FC6";
                 num2 = 12;
                 ch_type1 = 105;
             }
-            else if (num1 == 1426)
+            else if (channel_type == 1426)
             {
                 str += "EEG:C2";
                 num2 = 12;
                 ch_type1 = 106;
             }
-            else if (num1 == 1427)
+            else if (channel_type == 1427)
             {
                 str += "EEG:C6";
                 num2 = 12;
                 ch_type1 = 107;
             }
-            else if (num1 == 1428)
+            else if (channel_type == 1428)
             {
                 str += "EEG:CP2";
                 num2 = 12;
                 ch_type1 = 108;
             }
-            else if (num1 == 1429)
+            else if (channel_type == 1429)
             {
                 str += "EEG:CP6";
                 num2 = 12;
                 ch_type1 = 109;
             }
-            else if (num1 == 1430)
+            else if (channel_type == 1430)
             {
                 str += "EEG:P2";
                 num2 = 12;
                 ch_type1 = 110;
             }
-            else if (num1 == 1431)
+            else if (channel_type == 1431)
             {
                 str += "EEG:P6";
                 num2 = 12;
                 ch_type1 = 111;
             }
-            else if (num1 == 1432)
+            else if (channel_type == 1432)
             {
                 str += "EEG:PO6";
                 num2 = 12;
                 ch_type1 = 112;
             }
-            else if (num1 == 1433)
+            else if (channel_type == 1433)
             {
                 str += "EEG:PO4";
                 num2 = 12;
                 ch_type1 = 113;
             }
-            else if (num1 == 1434)
+            else if (channel_type == 1434)
             {
                 str += "EEG:PO8";
                 num2 = 12;
                 ch_type1 = 114;
             }
-            else if (num1 == 1435)
+            else if (channel_type == 1435)
             {
                 str += "EEG:CB2";
                 num2 = 12;
                 ch_type1 = 115;
             }
-            else if (num1 == 1436)
+            else if (channel_type == 1436)
             {
                 str += "EEG:AF8";
                 num2 = 12;
                 ch_type1 = 116;
             }
-            else if (num1 == 1437)
+            else if (channel_type == 1437)
             {
                 str += "EEG:FT10";
                 num2 = 12;
                 ch_type1 = 117;
             }
-            else if (num1 == 1258)
+            else if (channel_type == 1258)
             {
                 // These codes are shared with the EEG branch of GetChannelName, but here they
                 // always resolve to category 13.
@@ -4114,565 +4113,565 @@ namespace GALRALIX.DT.Lib2.Base
                 num2 = 13;
                 ch_type1 = 65;
             }
-            else if (num1 == 1267)
+            else if (channel_type == 1267)
             {
                 str = "EEG:Gnd";
                 num2 = 13;
                 ch_type1 = 70;
             }
-            else if (num1 == 1465)
+            else if (channel_type == 1465)
             {
                 str = "EEG:CSD";
                 num2 = 13;
                 ch_type1 = 73;
             }
-            else if (num1 == 1471)
+            else if (channel_type == 1471)
             {
                 str = "EEG:Laplacian";
                 num2 = 13;
                 ch_type1 = 74;
             }
-            else if (num1 == 1472)
+            else if (channel_type == 1472)
             {
                 str = "EEG:RefAdj";
                 num2 = 13;
                 ch_type1 = 75;
             }
-            else if (num1 == 1269)
+            else if (channel_type == 1269)
             {
                 str = "EEG:Fz raw";
                 num2 = 13;
                 ch_type1 = 120;
             }
-            else if (num1 == 1268)
+            else if (channel_type == 1268)
             {
                 str = "EEG:Pz raw";
                 num2 = 13;
                 ch_type1 = 136;
             }
-            else if (num1 == 1134)
+            else if (channel_type == 1134)
             {
                 str = GetText("Body") + " " + GetText("Position");
                 num2 = 43;
                 ch_type1 = 1;
             }
-            else if (num1 == 1135)
+            else if (channel_type == 1135)
             {
                 str = GetText("Sleep") + " " + GetText("Position");
                 num2 = 43;
                 ch_type1 = 2;
             }
-            else if (num1 == 1136)
+            else if (channel_type == 1136)
             {
                 str = "EOG";
                 num2 = 44;
                 ch_type1 = 1;
             }
-            else if (num1 == 1137)
+            else if (channel_type == 1137)
             {
                 str = "LEOG";
                 num2 = 44;
                 ch_type1 = 2;
             }
-            else if (num1 == 1138)
+            else if (channel_type == 1138)
             {
                 str = "REOG";
                 num2 = 44;
                 ch_type1 = 3;
             }
-            else if (num1 == 1139)
+            else if (channel_type == 1139)
             {
                 str = GetText("Effort");
                 num2 = 45;
                 ch_type1 = 1;
             }
-            else if (num1 == 1140)
+            else if (channel_type == 1140)
             {
                 str = GetText("Thorax") + " " + GetText("Effort");
                 num2 = 45;
                 ch_type1 = 2;
             }
-            else if (num1 == 1141)
+            else if (channel_type == 1141)
             {
                 str = GetText("Abdomen") + " " + GetText("Effort");
                 num2 = 45;
                 ch_type1 = 3;
             }
-            else if (num1 == 1142)
+            else if (channel_type == 1142)
             {
                 str = GetText("Stage");
                 num2 = 46;
                 ch_type1 = 1;
             }
-            else if (num1 == 1143)
+            else if (channel_type == 1143)
             {
                 str = GetText("Environment");
                 num2 = 46;
                 ch_type1 = 2;
             }
-            else if (num1 == 1145)
+            else if (channel_type == 1145)
             {
                 str = GetText("Sub") + "-" + GetText("Stage");
                 num2 = 46;
                 ch_type1 = 3;
             }
-            else if (num1 == 1146)
+            else if (channel_type == 1146)
             {
                 str = GetText("Sleep") + " " + GetText("Stage");
                 num2 = 46;
                 ch_type1 = 4;
             }
-            else if (num1 == 1144)
+            else if (channel_type == 1144)
             {
                 str = GetText("Video");
                 num2 = 47;
                 ch_type1 = 1;
             }
-            else if (num1 == 1466)
+            else if (channel_type == 1466)
             {
                 str = GetText("Video") + " " + GetText("Images");
                 num2 = 47;
                 ch_type1 = 2;
             }
-            else if (num1 == 1147)
+            else if (channel_type == 1147)
             {
                 str = GetText("Snore") + ":" + GetText("Mic");
                 num2 = 26;
                 ch_type1 = 21;
             }
-            else if (num1 == 1148)
+            else if (channel_type == 1148)
             {
                 str = GetText("Snore") + ":" + GetText("Resp");
                 num2 = 26;
                 ch_type1 = 22;
             }
-            else if (num1 == 1149)
+            else if (channel_type == 1149)
             {
                 str = GetText("Sleep") + " " + GetText("Events");
                 num2 = 11;
                 ch_type1 = 3;
             }
-            else if (num1 == 1150)
+            else if (channel_type == 1150)
             {
                 str = GetText("EEG") + " " + GetText("Events");
                 num2 = 11;
                 ch_type1 = 4;
             }
-            else if (num1 == 1180)
+            else if (channel_type == 1180)
             {
                 str = GetText("ICG");
                 num2 = 48;
                 ch_type1 = 1;
             }
-            else if (num1 == 1191)
+            else if (channel_type == 1191)
             {
                 str = GetText("Cardiac Output");
                 num2 = 48;
                 ch_type1 = 2;
             }
-            else if (num1 == 1181)
+            else if (channel_type == 1181)
             {
                 str = GetText("ACI");
                 num2 = 48;
                 ch_type1 = 3;
             }
-            else if (num1 == 1182)
+            else if (channel_type == 1182)
             {
                 str = GetText("Stroke Volume");
                 num2 = 48;
                 ch_type1 = 4;
             }
-            else if (num1 == 1183)
+            else if (channel_type == 1183)
             {
                 str = GetText("TFC");
                 num2 = 48;
                 ch_type1 = 5;
             }
-            else if (num1 == 1184)
+            else if (channel_type == 1184)
             {
                 str = GetText("SVR");
                 num2 = 48;
                 ch_type1 = 6;
             }
-            else if (num1 == 1185)
+            else if (channel_type == 1185)
             {
                 str = GetText("VET");
                 num2 = 48;
                 ch_type1 = 7;
             }
-            else if (num1 == 1186)
+            else if (channel_type == 1186)
             {
                 str = GetText("PEP");
                 num2 = 48;
                 ch_type1 = 8;
             }
-            else if (num1 == 1187)
+            else if (channel_type == 1187)
             {
                 str = GetText("STR");
                 num2 = 48;
                 ch_type1 = 9;
             }
-            else if (num1 == 1188)
+            else if (channel_type == 1188)
             {
                 str = GetText("SVRI");
                 num2 = 48;
                 ch_type1 = 10;
             }
-            else if (num1 == 1189)
+            else if (channel_type == 1189)
             {
                 str = GetText("TFCI");
                 num2 = 48;
                 ch_type1 = 11;
             }
-            else if (num1 == 1190)
+            else if (channel_type == 1190)
             {
                 str = GetText("Cardiac Index");
                 num2 = 48;
                 ch_type1 = 12;
             }
-            else if (num1 == 1245)
+            else if (channel_type == 1245)
             {
                 str = GetText("Light");
                 num2 = 59;
                 ch_type1 = 1;
             }
-            else if (num1 == 1246)
+            else if (channel_type == 1246)
             {
                 str = "MCG";
                 num2 = 49;
                 ch_type1 = 1;
             }
-            else if (num1 == 1247)
+            else if (channel_type == 1247)
             {
                 str = "MEG";
                 num2 = 50;
                 ch_type1 = 1;
             }
-            else if (num1 == 1248)
+            else if (channel_type == 1248)
             {
                 str = "ERG";
                 num2 = 51;
                 ch_type1 = 1;
             }
-            else if (num1 == 1249)
+            else if (channel_type == 1249)
             {
                 str = GetText("Angle");
                 num2 = 52;
                 ch_type1 = 1;
             }
-            else if (num1 == 1250)
+            else if (channel_type == 1250)
             {
                 str = GetText("Mass");
                 num2 = 53;
                 ch_type1 = 1;
             }
-            else if (num1 == 1251)
+            else if (channel_type == 1251)
             {
                 str = GetText("Duration");
                 num2 = 54;
                 ch_type1 = 1;
             }
-            else if (num1 == 1252)
+            else if (channel_type == 1252)
             {
                 str = GetText("Volume");
                 num2 = 55;
                 ch_type1 = 1;
             }
-            else if (num1 == 1253)
+            else if (channel_type == 1253)
             {
                 str = GetText("Area");
                 num2 = 56;
                 ch_type1 = 1;
             }
-            else if (num1 == 1254)
+            else if (channel_type == 1254)
             {
                 str = GetText("Distance");
                 num2 = 57;
                 ch_type1 = 1;
             }
-            else if (num1 == 1255)
+            else if (channel_type == 1255)
             {
                 str = GetText("Percentage");
                 num2 = 58;
                 ch_type1 = 1;
             }
-            else if (num1 == 1270)
+            else if (channel_type == 1270)
             {
                 str = GetText("Stimulator") + " " + GetText("Type");
                 num2 = 61;
                 ch_type1 = 2;
             }
-            else if (num1 == 1271)
+            else if (channel_type == 1271)
             {
                 str = GetText("Stimulator") + " " + GetText("Frequency");
                 num2 = 61;
                 ch_type1 = 3;
             }
-            else if (num1 == 1272)
+            else if (channel_type == 1272)
             {
                 str = GetText("Stimulator") + " " + GetText("Intensity");
                 num2 = 61;
                 ch_type1 = 4;
             }
-            else if (num1 == 1467)
+            else if (channel_type == 1467)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Score");
                 num2 = 62;
                 ch_type1 = 1;
             }
-            else if (num1 == 1468)
+            else if (channel_type == 1468)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Score") + "2";
                 num2 = 62;
                 ch_type1 = 2;
             }
-            else if (num1 == 1469)
+            else if (channel_type == 1469)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Threshold");
                 num2 = 62;
                 ch_type1 = 3;
             }
-            else if (num1 == 1470)
+            else if (channel_type == 1470)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Threshold") + "2";
                 num2 = 62;
                 ch_type1 = 4;
             }
-            else if (num1 == 1301)
+            else if (channel_type == 1301)
             {
                 str = "Ch1";
                 num2 = 200;
                 ch_type1 = 1;
             }
-            else if (num1 == 1302)
+            else if (channel_type == 1302)
             {
                 str = "Ch2";
                 num2 = 200;
                 ch_type1 = 2;
             }
-            else if (num1 == 1303)
+            else if (channel_type == 1303)
             {
                 str = "Ch3";
                 num2 = 200;
                 ch_type1 = 3;
             }
-            else if (num1 == 1304)
+            else if (channel_type == 1304)
             {
                 str = "Ch4";
                 num2 = 200;
                 ch_type1 = 4;
             }
-            else if (num1 == 1305)
+            else if (channel_type == 1305)
             {
                 str = "Ch5";
                 num2 = 200;
                 ch_type1 = 5;
             }
-            else if (num1 == 1306)
+            else if (channel_type == 1306)
             {
                 str = "Ch6";
                 num2 = 200;
                 ch_type1 = 6;
             }
-            else if (num1 == 1307)
+            else if (channel_type == 1307)
             {
                 str = "Ch7";
                 num2 = 200;
                 ch_type1 = 7;
             }
-            else if (num1 == 1308)
+            else if (channel_type == 1308)
             {
                 str = "Ch8";
                 num2 = 200;
                 ch_type1 = 8;
             }
-            else if (num1 == 1309)
+            else if (channel_type == 1309)
             {
                 str = "Ch9";
                 num2 = 200;
                 ch_type1 = 9;
             }
-            else if (num1 == 1310)
+            else if (channel_type == 1310)
             {
                 str = "Ch10";
                 num2 = 200;
                 ch_type1 = 10;
             }
-            else if (num1 == 1311)
+            else if (channel_type == 1311)
             {
                 str = "Ch11";
                 num2 = 200;
                 ch_type1 = 11;
             }
-            else if (num1 == 1312)
+            else if (channel_type == 1312)
             {
                 str = "Ch12";
                 num2 = 200;
                 ch_type1 = 12;
             }
-            else if (num1 == 1313)
+            else if (channel_type == 1313)
             {
                 str = "Ch13";
                 num2 = 200;
                 ch_type1 = 13;
             }
-            else if (num1 == 1314)
+            else if (channel_type == 1314)
             {
                 str = "Ch14";
                 num2 = 200;
                 ch_type1 = 14;
             }
-            else if (num1 == 1315)
+            else if (channel_type == 1315)
             {
                 str = "Ch15";
                 num2 = 200;
                 ch_type1 = 15;
             }
-            else if (num1 == 1316)
+            else if (channel_type == 1316)
             {
                 str = "Ch16";
                 num2 = 200;
                 ch_type1 = 16;
             }
-            else if (num1 == 1317)
+            else if (channel_type == 1317)
             {
                 str = "Ch17";
                 num2 = 200;
                 ch_type1 = 17;
             }
-            else if (num1 == 1318)
+            else if (channel_type == 1318)
             {
                 str = "Ch18";
                 num2 = 200;
                 ch_type1 = 18;
             }
-            else if (num1 == 1319)
+            else if (channel_type == 1319)
             {
                 str = "Ch19";
                 num2 = 200;
                 ch_type1 = 19;
             }
-            else if (num1 == 1320)
+            else if (channel_type == 1320)
             {
                 str = "Ch20";
                 num2 = 200;
                 ch_type1 = 20;
             }
-            else if (num1 == 1321)
+            else if (channel_type == 1321)
             {
                 str = "Ch21";
                 num2 = 200;
                 ch_type1 = 21;
             }
-            else if (num1 == 1322)
+            else if (channel_type == 1322)
             {
                 str = "Ch22";
                 num2 = 200;
                 ch_type1 = 22;
             }
-            else if (num1 == 1323)
+            else if (channel_type == 1323)
             {
                 str = "Ch23";
                 num2 = 200;
                 ch_type1 = 23;
             }
-            else if (num1 == 1324)
+            else if (channel_type == 1324)
             {
                 str = "Ch24";
                 num2 = 200;
                 ch_type1 = 24;
             }
-            else if (num1 == 1325)
+            else if (channel_type == 1325)
             {
                 str = "Ch25";
                 num2 = 200;
                 ch_type1 = 25;
             }
-            else if (num1 == 1326)
+            else if (channel_type == 1326)
             {
                 str = "Ch26";
                 num2 = 200;
                 ch_type1 = 26;
             }
-            else if (num1 == 1327)
+            else if (channel_type == 1327)
             {
                 str = "Ch27";
                 num2 = 200;
                 ch_type1 = 27;
             }
-            else if (num1 == 1328)
+            else if (channel_type == 1328)
             {
                 str = "Ch28";
                 num2 = 200;
                 ch_type1 = 28;
             }
-            else if (num1 == 1329)
+            else if (channel_type == 1329)
             {
                 str = "Ch29";
                 num2 = 200;
                 ch_type1 = 29;
             }
-            else if (num1 == 1330)
+            else if (channel_type == 1330)
             {
                 str = "Ch30";
                 num2 = 200;
                 ch_type1 = 30;
             }
-            else if (num1 == 1331)
+            else if (channel_type == 1331)
             {
                 str = "Ch31";
                 num2 = 200;
                 ch_type1 = 31;
             }
-            else if (num1 == 1332)
+            else if (channel_type == 1332)
             {
                 str = "Ch32";
                 num2 = 200;
                 ch_type1 = 32;
             }
-            else if (num1 == 1333)
+            else if (channel_type == 1333)
             {
                 str = "Ch33";
                 num2 = 200;
                 ch_type1 = 33;
             }
-            else if (num1 == 1334)
+            else if (channel_type == 1334)
             {
                 str = "Ch34";
                 num2 = 200;
                 ch_type1 = 34;
             }
-            else if (num1 == 1335)
+            else if (channel_type == 1335)
             {
                 str = "Ch35";
                 num2 = 200;
                 ch_type1 = 35;
             }
-            else if (num1 == 1336)
+            else if (channel_type == 1336)
             {
                 str = "Ch36";
                 num2 = 200;
                 ch_type1 = 36;
             }
-            else if (num1 == 1337)
+            else if (channel_type == 1337)
             {
                 str = "Ch37";
                 num2 = 200;
                 ch_type1 = 37;
             }
-            else if (num1 == 1338)
+            else if (channel_type == 1338)
             {
                 str = "Ch38";
                 num2 = 200;
                 ch_type1 = 38;
             }
-            else if (num1 == 1339)
+            else if (channel_type == 1339)
             {
                 str = "Ch39";
                 num2 = 200;
                 ch_type1 = 39;
             }
-            else if (num1 == 1340)
+            else if (channel_type == 1340)
             {
                 str = "Ch40";
                 num2 = 200;
