@@ -2453,476 +2453,476 @@ namespace GALRALIX.DT.Lib2.Base
         }
 
         /// <summary>
-        /// Reverse lookup from a combined code to a name, a category and a sub-index. num2 holds
-        /// the numeric category value. An unlisted code leaves the category at 0, the sub-index at
+        /// Reverse lookup from a combined code to a name, a category and a sub-index. An unlisted
+        /// code leaves the category at 0, the sub-index at
         /// 0 and the name empty. Names here are not always the same text that GetChannelName
         /// produces for the same channel.
         /// </summary>
         public string GetChannelName1(int channel_type, out DTChCatType ch_type0, out int ch_type1, int mode = 1)
         {
-            int num2 = 0;
+            DTChCatType category = DTChCatType.Unknown;
             ch_type1 = 0;
             string str = "";
             if (channel_type == 1001)
             {
                 str = "ECG";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1002)
             {
                 str = "ECG:I";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 2;
             }
             else if (channel_type == 1003)
             {
                 str = "ECG:II";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 3;
             }
             else if (channel_type == 1004)
             {
                 str = "ECG:III";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 4;
             }
             else if (channel_type == 1005)
             {
                 str = "ECG:aVF";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 5;
             }
             else if (channel_type == 1006)
             {
                 str = "ECG:aVL";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 6;
             }
             else if (channel_type == 1007)
             {
                 str = "ECG:aVR";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 7;
             }
             else if (channel_type == 1008)
             {
                 str = "ECG:V1";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 8;
             }
             else if (channel_type == 1009)
             {
                 str = "ECG:V2";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 9;
             }
             else if (channel_type == 1010)
             {
                 str = "ECG:V3";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 10;
             }
             else if (channel_type == 1011)
             {
                 str = "ECG:V4";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 11;
             }
             else if (channel_type == 1012)
             {
                 str = "ECG:V5";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 12;
             }
             else if (channel_type == 1013)
             {
                 str = "ECG:V6";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 13;
             }
             else if (channel_type == 1014)
             {
                 str = "ECG:RA";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 14;
             }
             else if (channel_type == 1015)
             {
                 str = "ECG:LA";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 15;
             }
             else if (channel_type == 1016)
             {
                 str = "ECG:RL";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 16;
             }
             else if (channel_type == 1017)
             {
                 str = "ECG:LL";
-                num2 = 1;
+                category = DTChCatType.ECG;
                 ch_type1 = 17;
             }
             else if (channel_type == 1018)
             {
                 str = "PPG";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 1;
             }
             else if (channel_type == 1019)
             {
                 str = "PPG:2";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 2;
             }
             else if (channel_type == 1020)
             {
                 str = "PPG:3";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 3;
             }
             else if (channel_type == 1172)
             {
                 str = "PPG:4";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 8;
             }
             else if (channel_type == 1160)
             {
                 str = "PVR";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 4;
             }
             else if (channel_type == 1161)
             {
                 str = "PVR:2";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 5;
             }
             else if (channel_type == 1170)
             {
                 str = "PVR:3";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 6;
             }
             else if (channel_type == 1171)
             {
                 str = "PVR:4";
-                num2 = 2;
+                category = DTChCatType.PL;
                 ch_type1 = 7;
             }
             else if (channel_type == 1021)
             {
                 str = GetText("Breathing");
-                num2 = 3;
+                category = DTChCatType.Breathing;
                 ch_type1 = 1;
             }
             else if (channel_type == 1022)
             {
                 str = "RR";
-                num2 = 5;
+                category = DTChCatType.RR;
                 ch_type1 = 1;
             }
             else if (channel_type == 1443)
             {
                 str = "RR";
-                num2 = 5;
+                category = DTChCatType.RR;
                 ch_type1 = 2;
             }
             else if (channel_type == 1266)
             {
                 str = "QT";
-                num2 = 5;
+                category = DTChCatType.RR;
                 ch_type1 = 12;
             }
             else if (channel_type == 1023)
             {
                 str = "R-R";
-                num2 = 6;
+                category = DTChCatType.RR1;
                 ch_type1 = 1;
             }
             else if (channel_type == 1024)
             {
                 str = "EMG";
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1025)
             {
                 str = "SPO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 1;
             }
             else if (channel_type == 1026)
             {
                 str = "SPO2:2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 2;
             }
             else if (channel_type == 1027)
             {
                 str = "SPO2:3";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 3;
             }
             else if (channel_type == 1083)
             {
                 str = "PCO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 4;
             }
             else if (channel_type == 1084)
             {
                 str = "FSPO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 5;
             }
             else if (channel_type == 1090)
             {
                 str = "FiO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 6;
             }
             else if (channel_type == 1091)
             {
                 str = "SAO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 7;
             }
             else if (channel_type == 1094)
             {
                 str = "xSPO2";
-                num2 = 8;
+                category = DTChCatType.SPO2;
                 ch_type1 = 8;
             }
             else if (channel_type == 1028)
             {
                 str = GetText("Heart Rate");
-                num2 = 9;
+                category = DTChCatType.HeartRate;
                 ch_type1 = 1;
             }
             else if (channel_type == 1087)
             {
                 str = GetText("Heart Rate Average");
-                num2 = 9;
+                category = DTChCatType.HeartRate;
                 ch_type1 = 2;
             }
             else if (channel_type == 1085)
             {
                 str = "FHR";
-                num2 = 9;
+                category = DTChCatType.HeartRate;
                 ch_type1 = 5;
             }
             else if (channel_type == 1086)
             {
                 str = "FHR:2";
-                num2 = 9;
+                category = DTChCatType.HeartRate;
                 ch_type1 = 6;
             }
             else if (channel_type == 1029)
             {
                 str = GetText("Respiration Wave");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 1;
             }
             else if (channel_type == 1078)
             {
                 str = GetText("Respiration Rate");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 7;
             }
             else if (channel_type == 1120)
             {
                 str = GetText("Airflow") + " " + GetText("Therm");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 16;
             }
             else if (channel_type == 1119)
             {
                 str = GetText("Airflow") + " " + GetText("Pressure");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 17;
             }
             else if (channel_type == 1159)
             {
                 str = GetText("Airflow") + " " + GetText("Imp");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 18;
             }
             else if (channel_type == 1173)
             {
                 str = GetText("Airflow") + " " + GetText("Calc") + " " + GetText("Imp");
-                num2 = 10;
+                category = DTChCatType.RespirationFlow;
                 ch_type1 = 19;
             }
             else if (channel_type == 1261)
             {
                 str = GetText("Respiration");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 1;
             }
             else if (channel_type == 1073)
             {
                 str = GetText("Insp. Time");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 2;
             }
             else if (channel_type == 1074)
             {
                 str = GetText("Exp. Time");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 3;
             }
             else if (channel_type == 1075)
             {
                 str = GetText("Insp. Tidal Volume");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 4;
             }
             else if (channel_type == 1076)
             {
                 str = GetText("Exp. Tidal Volume");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 5;
             }
             else if (channel_type == 1077)
             {
                 str = GetText("I:E Ratio");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 6;
             }
             else if (channel_type == 1260)
             {
                 str = GetText("Respiration Rate");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 7;
             }
             else if (channel_type == 1079)
             {
                 str = GetText("Respiration Pressure");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 8;
             }
             else if (channel_type == 1080)
             {
                 str = GetText("Mean Respiration Pressure");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 9;
             }
             else if (channel_type == 1081)
             {
                 str = GetText("Respiration Leaks");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 10;
             }
             else if (channel_type == 1082)
             {
                 str = GetText("Tidal Volume");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 11;
             }
             else if (channel_type == 1088)
             {
                 str = GetText("Insp. Volume per Minute");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 12;
             }
             else if (channel_type == 1089)
             {
                 str = GetText("Exp. Volume per Minute");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 13;
             }
             else if (channel_type == 1095)
             {
                 str = GetText("Expiratory Positive Airway Pressure");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 14;
             }
             else if (channel_type == 1111)
             {
                 str = GetText("Minute Ventilation");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 15;
             }
             else if (channel_type == 1158)
             {
                 str = GetText("Effort Belt Phase");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 16;
             }
             else if (channel_type == 1192)
             {
                 str = GetText("RSA");
-                num2 = 60;
+                category = DTChCatType.Respiration;
                 ch_type1 = 17;
             }
             else if (channel_type == 1030)
             {
                 str = GetText("Events");
-                num2 = 11;
+                category = DTChCatType.Events;
                 ch_type1 = 1;
             }
             else if (channel_type == 1096)
             {
                 str = "ECG " + GetText("Events");
-                num2 = 11;
+                category = DTChCatType.Events;
                 ch_type1 = 2;
             }
             else if (channel_type == 1032)
             {
                 str = GetText("Temperature");
-                num2 = 14;
+                category = DTChCatType.Temperature;
                 ch_type1 = 1;
             }
             else if (channel_type == 1112)
             {
                 str = GetText("Skin Temperature");
-                num2 = 14;
+                category = DTChCatType.Temperature;
                 ch_type1 = 2;
             }
             else if (channel_type == 1113)
             {
                 str = GetText("Rectal Temperature");
-                num2 = 14;
+                category = DTChCatType.Temperature;
                 ch_type1 = 3;
             }
             else if (channel_type == 1033)
             {
                 str = GetText("Speed");
-                num2 = 15;
+                category = DTChCatType.Speed;
                 ch_type1 = 1;
             }
             else if (channel_type == 1034)
             {
                 str = GetText("Force");
-                num2 = 16;
+                category = DTChCatType.Force;
                 ch_type1 = 1;
             }
             else if (channel_type == 1035)
             {
                 str = GetText("Direction") + ":x";
-                num2 = 17;
+                category = DTChCatType.Direction;
                 ch_type1 = 1;
             }
             else if (channel_type == 1036)
             {
                 str = GetText("Direction") + ":y";
-                num2 = 17;
+                category = DTChCatType.Direction;
                 ch_type1 = 2;
             }
             else if (channel_type == 1037)
             {
                 str = GetText("Direction") + ":z";
-                num2 = 17;
+                category = DTChCatType.Direction;
                 ch_type1 = 3;
             }
             else if (channel_type == 1093)
             {
                 str = GetText("Acceleration");
-                num2 = 17;
+                category = DTChCatType.Direction;
                 // This is the only entry that reports sub-index 0. GetChannelName with Direction
                 // and 0 gives back the default code 1093, so the pair round-trips.
                 ch_type1 = 0;
@@ -2930,271 +2930,271 @@ namespace GALRALIX.DT.Lib2.Base
             else if (channel_type == 1038)
             {
                 str = "BP";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 1;
             }
             else if (channel_type == 1039)
             {
                 str = "BP:" + GetText("Systolic");
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 2;
             }
             else if (channel_type == 1040)
             {
                 str = "BP:" + GetText("Diastolic");
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 3;
             }
             else if (channel_type == 1042)
             {
                 str = "BP:" + GetText("Systolic") + " 2";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 4;
             }
             else if (channel_type == 1043)
             {
                 str = "BP:" + GetText("Diastolic") + " 2";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 5;
             }
             else if (channel_type == 1041)
             {
                 str = "BP:" + GetText("Cuff");
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 6;
             }
             else if (channel_type == 1044)
             {
                 str = "BP:" + GetText("Cuff") + " 2";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 7;
             }
             else if (channel_type == 1164)
             {
                 str = "BP:" + GetText("Systolic") + " 3";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 10;
             }
             else if (channel_type == 1165)
             {
                 str = "BP:" + GetText("Diastolic") + " 3";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 11;
             }
             else if (channel_type == 1166)
             {
                 str = "BP:" + GetText("Cuff") + " 3";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 12;
             }
             else if (channel_type == 1167)
             {
                 str = "BP:" + GetText("Systolic") + " 4";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 14;
             }
             else if (channel_type == 1169)
             {
                 str = "BP:" + GetText("Diastolic") + " 4";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 15;
             }
             else if (channel_type == 1168)
             {
                 str = "BP:" + GetText("Cuff") + " 4";
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 16;
             }
             else if (channel_type == 1162)
             {
                 str = "BP:" + GetText("Systolic") + " " + GetText("Calc");
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 8;
             }
             else if (channel_type == 1163)
             {
                 str = "BP:" + GetText("Diastolic") + " " + GetText("Calc");
-                num2 = 18;
+                category = DTChCatType.BloodPressure;
                 ch_type1 = 9;
             }
             else if (channel_type == 1045)
             {
                 str = GetText("Altitude");
-                num2 = 19;
+                category = DTChCatType.Altitude;
                 ch_type1 = 1;
             }
             else if (channel_type == 1046)
             {
                 str = GetText("Power");
-                num2 = 20;
+                category = DTChCatType.Power;
                 ch_type1 = 1;
             }
             else if (channel_type == 1047)
             {
                 str = "RPM-" + GetText("Cadence");
-                num2 = 21;
+                category = DTChCatType.Cadence;
                 ch_type1 = 1;
             }
             else if (channel_type == 1048)
             {
                 str = "GPS:" + GetText("Latitude");
-                num2 = 22;
+                category = DTChCatType.GPSLocation;
                 ch_type1 = 1;
             }
             else if (channel_type == 1049)
             {
                 str = "GPS:" + GetText("Longitude");
-                num2 = 22;
+                category = DTChCatType.GPSLocation;
                 ch_type1 = 2;
             }
             else if (channel_type == 1050)
             {
                 str = GetText("Distance");
-                num2 = 22;
+                category = DTChCatType.GPSLocation;
                 ch_type1 = 3;
             }
             else if (channel_type == 1051)
             {
                 str = "V-" + GetText("Voltage");
-                num2 = 23;
+                category = DTChCatType.Voltage;
                 ch_type1 = 1;
             }
             else if (channel_type == 1052)
             {
                 str = "R-" + GetText("Resistance");
-                num2 = 24;
+                category = DTChCatType.Resistance;
                 ch_type1 = 1;
             }
             else if (channel_type == 1053)
             {
                 str = "I-" + GetText("Electric Current");
-                num2 = 25;
+                category = DTChCatType.ElectricCurrent;
                 ch_type1 = 1;
             }
             else if (channel_type == 1054)
             {
                 str = GetText("Sound");
-                num2 = 26;
+                category = DTChCatType.Sound;
                 ch_type1 = 1;
             }
             else if (channel_type == 1055)
             {
                 str = GetText("Decibels");
-                num2 = 27;
+                category = DTChCatType.Decibels;
                 ch_type1 = 1;
             }
             else if (channel_type == 1056)
             {
                 str = GetText("Weather");
-                num2 = 28;
+                category = DTChCatType.Weather;
                 ch_type1 = 1;
             }
             else if (channel_type == 1057)
             {
                 str = GetText("Price");
-                num2 = 29;
+                category = DTChCatType.Price;
                 ch_type1 = 1;
             }
             else if (channel_type == 1058)
             {
                 str = "VO2";
-                num2 = 30;
+                category = DTChCatType.VO2;
                 ch_type1 = 1;
             }
             else if (channel_type == 1059)
             {
                 str = GetText("Calories");
-                num2 = 31;
+                category = DTChCatType.Calories;
                 ch_type1 = 1;
             }
             else if (channel_type == 1060)
             {
                 str = GetText("Strides");
-                num2 = 32;
+                category = DTChCatType.Strides;
                 ch_type1 = 1;
             }
             else if (channel_type == 1061)
             {
                 str = GetText("Doppler Wave");
-                num2 = 33;
+                category = DTChCatType.DopplerWave;
                 ch_type1 = 1;
             }
             else if (channel_type == 1062)
             {
                 str = "Doppler Data";
-                num2 = 34;
+                category = DTChCatType.DopplerData;
                 ch_type1 = 1;
             }
             else if (channel_type == 1070)
             {
                 str = GetText("Doppler");
-                num2 = 35;
+                category = DTChCatType.DopplerParam;
                 ch_type1 = 1;
             }
             else if (channel_type == 1063)
             {
                 str = GetText("Bio Impedance") + " (Z)";
-                num2 = 36;
+                category = DTChCatType.BioImpedance;
                 ch_type1 = 1;
             }
             else if (channel_type == 1064)
             {
                 str = GetText("Bio Resistance") + " (R)";
-                num2 = 36;
+                category = DTChCatType.BioImpedance;
                 ch_type1 = 2;
             }
             else if (channel_type == 1065)
             {
                 str = GetText("Bio Reactance") + " (X)";
-                num2 = 36;
+                category = DTChCatType.BioImpedance;
                 ch_type1 = 3;
             }
             else if (channel_type == 1066)
             {
                 str = "Doppler Sound";
-                num2 = 37;
+                category = DTChCatType.DopplerSound;
                 ch_type1 = 1;
             }
             else if (channel_type == 1067)
             {
                 str = GetText("Frequency");
-                num2 = 38;
+                category = DTChCatType.Frequency;
                 ch_type1 = 1;
             }
             else if (channel_type == 1068)
             {
                 str = GetText("Segment");
-                num2 = 39;
+                category = DTChCatType.Segment;
                 ch_type1 = 1;
             }
             else if (channel_type == 1069)
             {
                 str = GetText("Segment Mode");
-                num2 = 39;
+                category = DTChCatType.Segment;
                 ch_type1 = 2;
             }
             else if (channel_type == 1262)
             {
                 str = GetText("Test Type");
-                num2 = 39;
+                category = DTChCatType.Segment;
                 ch_type1 = 3;
             }
             else if (channel_type == 1071)
             {
                 str = GetText("Battery");
-                num2 = 40;
+                category = DTChCatType.Battery;
                 ch_type1 = 1;
             }
             else if (channel_type == 1072)
             {
                 str = GetText("Tocodynamometer");
-                num2 = 41;
+                category = DTChCatType.Tocodynamometer;
                 ch_type1 = 1;
             }
             else if (channel_type == 1092)
             {
                 str = "EWS";
-                num2 = 42;
+                category = DTChCatType.EWS;
                 ch_type1 = 1;
             }
             else if (channel_type == 1097)
@@ -3202,907 +3202,907 @@ namespace GALRALIX.DT.Lib2.Base
                 str = "SDNN";
                 // The parameter codes report category 101, 102 or 103, and ch_type1 comes back as
                 // the large parameter id.
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10017;
             }
             else if (channel_type == 1098)
             {
                 str = "VLF";
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10020;
             }
             else if (channel_type == 1099)
             {
                 str = "LF";
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10021;
             }
             else if (channel_type == 1101)
             {
                 str = "HF";
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10022;
             }
             else if (channel_type == 1109)
             {
                 str = "TP";
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10031;
             }
             else if (channel_type == 1110)
             {
                 str = "LF/HF";
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10426;
             }
             else if (channel_type == 1100)
             {
                 str = GetText("Relaxation Index");
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10345;
             }
             else if (channel_type == 1178)
             {
                 str = GetText("Spectrogram");
-                num2 = 101;
+                category = DTChCatType.HRV;
                 ch_type1 = 10095;
             }
             else if (channel_type == 1102)
             {
                 str = "QRS";
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 10049;
             }
             else if (channel_type == 1104)
             {
                 str = "ST " + GetText("interval");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 10047;
             }
             else if (channel_type == 1103)
             {
                 str = "ST " + GetText("segment");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 10048;
             }
             else if (channel_type == 1105)
             {
                 str = "ST " + GetText("elevation");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 11391;
             }
             else if (channel_type == 1114)
             {
                 str = "ST " + GetText("delta");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 11392;
             }
             else if (channel_type == 1107)
             {
                 str = "QTc " + GetText("interval");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 11390;
             }
             else if (channel_type == 1108)
             {
                 str = "PR " + GetText("interval");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 10045;
             }
             else if (channel_type == 1106)
             {
                 str = "PR " + GetText("segment");
-                num2 = 103;
+                category = DTChCatType.ECGParam;
                 ch_type1 = 10046;
             }
             else if (channel_type == 1151)
             {
                 str = GetText("Sleep Quality");
-                num2 = 102;
+                category = DTChCatType.Sleep;
                 ch_type1 = 11475;
             }
             else if (channel_type == 1176)
             {
                 str = "EMG:1";
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 2;
             }
             else if (channel_type == 1177)
             {
                 str = "EMG:2";
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 3;
             }
             else if (channel_type == 1116)
             {
                 str = "EMG:" + GetText("Chin");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 4;
             }
             else if (channel_type == 1115)
             {
                 str = "EMG:" + GetText("Chin") + "2";
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 5;
             }
             else if (channel_type == 1127)
             {
                 str = "EMG:" + GetText("Left Leg");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 6;
             }
             else if (channel_type == 1126)
             {
                 str = "EMG:" + GetText("Right Leg");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 7;
             }
             else if (channel_type == 1125)
             {
                 str = "EMG:" + GetText("Left Arm");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 8;
             }
             else if (channel_type == 1124)
             {
                 str = "EMG:" + GetText("Right Arm");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 9;
             }
             else if (channel_type == 1123)
             {
                 str = "EMG:" + GetText("Back");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 10;
             }
             else if (channel_type == 1122)
             {
                 str = "EMG:" + GetText("Chest");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 11;
             }
             else if (channel_type == 1121)
             {
                 str = "EMG:" + GetText("Abdomen");
-                num2 = 7;
+                category = DTChCatType.EMG;
                 ch_type1 = 12;
             }
             else if (channel_type == 1031)
             {
                 str = "EEG";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1174)
             {
                 str = "EEG:1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 2;
             }
             else if (channel_type == 1175)
             {
                 str = "EEG:2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 3;
             }
             else if (channel_type == 1118)
             {
                 str = "EEG:3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 4;
             }
             else if (channel_type == 1117)
             {
                 str = "EEG:4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 5;
             }
             else if (channel_type == 1129)
             {
                 str = "EEG:5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 6;
             }
             else if (channel_type == 1128)
             {
                 str = "EEG:6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 7;
             }
             else if (channel_type == 1130)
             {
                 str = "EEG:7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 8;
             }
             else if (channel_type == 1131)
             {
                 str = "EEG:8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 9;
             }
             else if (channel_type == 1132)
             {
                 str = "EEG:E1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 10;
             }
             else if (channel_type == 1133)
             {
                 str = "EEG:E2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 11;
             }
             else if (channel_type == 1193)
             {
                 str = "EEG:FP1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 12;
             }
             else if (channel_type == 1194)
             {
                 str = "EEG:F3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 13;
             }
             else if (channel_type == 1195)
             {
                 str = "EEG:C3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 14;
             }
             else if (channel_type == 1196)
             {
                 str = "EEG:P3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 15;
             }
             else if (channel_type == 1197)
             {
                 str = "EEG:O1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 16;
             }
             else if (channel_type == 1198)
             {
                 str = "EEG:F7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 17;
             }
             else if (channel_type == 1199)
             {
                 str = "EEG:T3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 18;
             }
             else if (channel_type == 1200)
             {
                 str = "EEG:T5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 19;
             }
             else if (channel_type == 1201)
             {
                 str = "EEG:Fz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 20;
             }
             else if (channel_type == 1202)
             {
                 str = "EEG:FCz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 21;
             }
             else if (channel_type == 1203)
             {
                 str = "EEG:CP3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 22;
             }
             else if (channel_type == 1204)
             {
                 str = "EEG:FC3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 23;
             }
             else if (channel_type == 1205)
             {
                 str = "EEG:TP7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 24;
             }
             else if (channel_type == 1206)
             {
                 str = "EEG:FPz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 25;
             }
             else if (channel_type == 1207)
             {
                 str = "EEG:FT7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 26;
             }
             else if (channel_type == 1208)
             {
                 str = "EEG:FP2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 27;
             }
             else if (channel_type == 1209)
             {
                 str = "EEG:F4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 28;
             }
             else if (channel_type == 1210)
             {
                 str = "EEG:C4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 29;
             }
             else if (channel_type == 1211)
             {
                 str = "EEG:P4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 30;
             }
             else if (channel_type == 1212)
             {
                 str = "EEG:O2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 31;
             }
             else if (channel_type == 1213)
             {
                 str = "EEG:F8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 32;
             }
             else if (channel_type == 1214)
             {
                 str = "EEG:T4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 33;
             }
             else if (channel_type == 1215)
             {
                 str = "EEG:T6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 34;
             }
             else if (channel_type == 1216)
             {
                 str = "EEG:Cz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 35;
             }
             else if (channel_type == 1217)
             {
                 str = "EEG:Pz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 36;
             }
             else if (channel_type == 1218)
             {
                 str = "EEG:CPz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 37;
             }
             else if (channel_type == 1219)
             {
                 str = "EEG:CP4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 38;
             }
             else if (channel_type == 1220)
             {
                 str = "EEG:FC4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 39;
             }
             else if (channel_type == 1221)
             {
                 str = "EEG:TP8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 40;
             }
             else if (channel_type == 1222)
             {
                 str = "EEG:Oz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 41;
             }
             else if (channel_type == 1223)
             {
                 str = "EEG:FT8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 42;
             }
             else if (channel_type == 1224)
             {
                 str = "EEG:FP1-F7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 203;
             }
             else if (channel_type == 1225)
             {
                 str = "EEG:F7-T3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 204;
             }
             else if (channel_type == 1226)
             {
                 str = "EEG:T3-T5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 205;
             }
             else if (channel_type == 1227)
             {
                 str = "EEG:T5-O1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 206;
             }
             else if (channel_type == 1228)
             {
                 str = "EEG:FP1-F3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 207;
             }
             else if (channel_type == 1229)
             {
                 str = "EEG:F3-C3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 208;
             }
             else if (channel_type == 1230)
             {
                 str = "EEG:C3-P3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 209;
             }
             else if (channel_type == 1231)
             {
                 str = "EEG:P3-O1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 210;
             }
             else if (channel_type == 1232)
             {
                 str = "EEG:FP1-Fz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 211;
             }
             else if (channel_type == 1233)
             {
                 str = "EEG:Fz-Cz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 212;
             }
             else if (channel_type == 1234)
             {
                 str = "EEG:Cz-Pz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 213;
             }
             else if (channel_type == 1235)
             {
                 str = "EEG:Pz-O1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 214;
             }
             else if (channel_type == 1464)
             {
                 str = "EEG:Pz-O2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 243;
             }
             else if (channel_type == 1236)
             {
                 str = "EEG:FP2-F4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 215;
             }
             else if (channel_type == 1237)
             {
                 str = "EEG:F4-C4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 216;
             }
             else if (channel_type == 1238)
             {
                 str = "EEG:C4-P4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 217;
             }
             else if (channel_type == 1239)
             {
                 str = "EEG:P4-O2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 218;
             }
             else if (channel_type == 1240)
             {
                 str = "EEG:FP2-F8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 219;
             }
             else if (channel_type == 1241)
             {
                 str = "EEG:F8-T4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 220;
             }
             else if (channel_type == 1242)
             {
                 str = "EEG:T4-T6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 221;
             }
             else if (channel_type == 1243)
             {
                 str = "EEG:T6-O2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 222;
             }
             else if (channel_type == 1444)
             {
                 str = "EEG:F7-FP1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 223;
             }
             else if (channel_type == 1445)
             {
                 str = "EEG:FP1-FP2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 224;
             }
             else if (channel_type == 1447)
             {
                 str = "EEG:F7-F3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 226;
             }
             else if (channel_type == 1448)
             {
                 str = "EEG:F3-Fz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 227;
             }
             else if (channel_type == 1449)
             {
                 str = "EEG:Fz-F4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 228;
             }
             else if (channel_type == 1450)
             {
                 str = "EEG:F4-F8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 229;
             }
             else if (channel_type == 1451)
             {
                 str = "EEG:M1-T3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 230;
             }
             else if (channel_type == 1452)
             {
                 str = "EEG:T3-C3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 231;
             }
             else if (channel_type == 1453)
             {
                 str = "EEG:C3-Cz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 232;
             }
             else if (channel_type == 1454)
             {
                 str = "EEG:Cz-C4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 233;
             }
             else if (channel_type == 1455)
             {
                 str = "EEG:C4-T4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 234;
             }
             else if (channel_type == 1456)
             {
                 str = "EEG:T4-M2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 235;
             }
             else if (channel_type == 1457)
             {
                 str = "EEG:T5-P3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 236;
             }
             else if (channel_type == 1458)
             {
                 str = "EEG:P3-Pz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 237;
             }
             else if (channel_type == 1459)
             {
                 str = "EEG:Pz-P4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 238;
             }
             else if (channel_type == 1460)
             {
                 str = "EEG:P4-T6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 239;
             }
             else if (channel_type == 1462)
             {
                 str = "EEG:O1-O2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 241;
             }
             else if (channel_type == 1461)
             {
                 str = "EEG:O2-T6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 242;
             }
             else if (channel_type == 1256)
             {
                 str = "EEG:M1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 63;
             }
             else if (channel_type == 1257)
             {
                 str = "EEG:M2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 64;
             }
             else if (channel_type == 1259)
             {
                 str = "EEG:Nz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 66;
             }
             else if (channel_type == 1263)
             {
                 str = "EEG:Avg";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 67;
             }
             else if (channel_type == 1264)
             {
                 str = "EEG:Av1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 68;
             }
             else if (channel_type == 1265)
             {
                 str = "EEG:Av2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 69;
             }
             else if (channel_type == 1401)
             {
                 str += "EEG:AF3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 81;
             }
             else if (channel_type == 1402)
             {
                 str += "EEG:F1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 82;
             }
             else if (channel_type == 1403)
             {
                 str += "EEG:F5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 83;
             }
             else if (channel_type == 1404)
             {
                 str += "EEG:FC1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 84;
             }
             else if (channel_type == 1405)
             {
                 str += "EEG:FC5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 85;
             }
             else if (channel_type == 1406)
             {
                 str += "EEG:C1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 86;
             }
             else if (channel_type == 1407)
             {
                 str += "EEG:C5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 87;
             }
             else if (channel_type == 1408)
             {
                 str += "EEG:CP1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 88;
             }
             else if (channel_type == 1409)
             {
                 str += "EEG:CP5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 89;
             }
             else if (channel_type == 1410)
             {
                 str += "EEG:P1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 90;
             }
             else if (channel_type == 1411)
             {
                 str += "EEG:P5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 91;
             }
             else if (channel_type == 1412)
             {
                 str += "EEG:PO3";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 92;
             }
             else if (channel_type == 1413)
             {
                 str += "EEG:PO5";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 93;
             }
             else if (channel_type == 1414)
             {
                 str += "EEG:PO7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 94;
             }
             else if (channel_type == 1415)
             {
                 str += "EEG:CB1";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 95;
             }
             else if (channel_type == 1416)
             {
                 str += "EEG:AF7";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 96;
             }
             else if (channel_type == 1417)
             {
                 str += "EEG:FT9";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 97;
             }
             else if (channel_type == 1418)
             {
                 str += "EEG:POz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 71;
             }
             else if (channel_type == 1419)
             {
                 str += "EEG:AFz";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 72;
             }
             else if (channel_type == 1421)
             {
                 str += "EEG:AF4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 101;
             }
             else if (channel_type == 1422)
             {
                 str += "EEG:F2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 102;
             }
             else if (channel_type == 1423)
             {
                 str += "EEG:F6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 103;
             }
             else if (channel_type == 1424)
             {
                 str += "EEG:FC2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 104;
             }
             else if (channel_type == 1425)
             {
                 str += "EEG:FC6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 105;
             }
             else if (channel_type == 1426)
             {
                 str += "EEG:C2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 106;
             }
             else if (channel_type == 1427)
             {
                 str += "EEG:C6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 107;
             }
             else if (channel_type == 1428)
             {
                 str += "EEG:CP2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 108;
             }
             else if (channel_type == 1429)
             {
                 str += "EEG:CP6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 109;
             }
             else if (channel_type == 1430)
             {
                 str += "EEG:P2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 110;
             }
             else if (channel_type == 1431)
             {
                 str += "EEG:P6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 111;
             }
             else if (channel_type == 1432)
             {
                 str += "EEG:PO6";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 112;
             }
             else if (channel_type == 1433)
             {
                 str += "EEG:PO4";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 113;
             }
             else if (channel_type == 1434)
             {
                 str += "EEG:PO8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 114;
             }
             else if (channel_type == 1435)
             {
                 str += "EEG:CB2";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 115;
             }
             else if (channel_type == 1436)
             {
                 str += "EEG:AF8";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 116;
             }
             else if (channel_type == 1437)
             {
                 str += "EEG:FT10";
-                num2 = 12;
+                category = DTChCatType.EEG;
                 ch_type1 = 117;
             }
             else if (channel_type == 1258)
@@ -4110,577 +4110,575 @@ namespace GALRALIX.DT.Lib2.Base
                 // These codes are shared with the EEG branch of GetChannelName, but here they
                 // always resolve to category 13.
                 str = "EEG:Ref";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 65;
             }
             else if (channel_type == 1267)
             {
                 str = "EEG:Gnd";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 70;
             }
             else if (channel_type == 1465)
             {
                 str = "EEG:CSD";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 73;
             }
             else if (channel_type == 1471)
             {
                 str = "EEG:Laplacian";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 74;
             }
             else if (channel_type == 1472)
             {
                 str = "EEG:RefAdj";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 75;
             }
             else if (channel_type == 1269)
             {
                 str = "EEG:Fz raw";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 120;
             }
             else if (channel_type == 1268)
             {
                 str = "EEG:Pz raw";
-                num2 = 13;
+                category = DTChCatType.EEGraw;
                 ch_type1 = 136;
             }
             else if (channel_type == 1134)
             {
                 str = GetText("Body") + " " + GetText("Position");
-                num2 = 43;
+                category = DTChCatType.BodyPosition;
                 ch_type1 = 1;
             }
             else if (channel_type == 1135)
             {
                 str = GetText("Sleep") + " " + GetText("Position");
-                num2 = 43;
+                category = DTChCatType.BodyPosition;
                 ch_type1 = 2;
             }
             else if (channel_type == 1136)
             {
                 str = "EOG";
-                num2 = 44;
+                category = DTChCatType.EOG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1137)
             {
                 str = "LEOG";
-                num2 = 44;
+                category = DTChCatType.EOG;
                 ch_type1 = 2;
             }
             else if (channel_type == 1138)
             {
                 str = "REOG";
-                num2 = 44;
+                category = DTChCatType.EOG;
                 ch_type1 = 3;
             }
             else if (channel_type == 1139)
             {
                 str = GetText("Effort");
-                num2 = 45;
+                category = DTChCatType.Effort;
                 ch_type1 = 1;
             }
             else if (channel_type == 1140)
             {
                 str = GetText("Thorax") + " " + GetText("Effort");
-                num2 = 45;
+                category = DTChCatType.Effort;
                 ch_type1 = 2;
             }
             else if (channel_type == 1141)
             {
                 str = GetText("Abdomen") + " " + GetText("Effort");
-                num2 = 45;
+                category = DTChCatType.Effort;
                 ch_type1 = 3;
             }
             else if (channel_type == 1142)
             {
                 str = GetText("Stage");
-                num2 = 46;
+                category = DTChCatType.Stage;
                 ch_type1 = 1;
             }
             else if (channel_type == 1143)
             {
                 str = GetText("Environment");
-                num2 = 46;
+                category = DTChCatType.Stage;
                 ch_type1 = 2;
             }
             else if (channel_type == 1145)
             {
                 str = GetText("Sub") + "-" + GetText("Stage");
-                num2 = 46;
+                category = DTChCatType.Stage;
                 ch_type1 = 3;
             }
             else if (channel_type == 1146)
             {
                 str = GetText("Sleep") + " " + GetText("Stage");
-                num2 = 46;
+                category = DTChCatType.Stage;
                 ch_type1 = 4;
             }
             else if (channel_type == 1144)
             {
                 str = GetText("Video");
-                num2 = 47;
+                category = DTChCatType.Video;
                 ch_type1 = 1;
             }
             else if (channel_type == 1466)
             {
                 str = GetText("Video") + " " + GetText("Images");
-                num2 = 47;
+                category = DTChCatType.Video;
                 ch_type1 = 2;
             }
             else if (channel_type == 1147)
             {
                 str = GetText("Snore") + ":" + GetText("Mic");
-                num2 = 26;
+                category = DTChCatType.Sound;
                 ch_type1 = 21;
             }
             else if (channel_type == 1148)
             {
                 str = GetText("Snore") + ":" + GetText("Resp");
-                num2 = 26;
+                category = DTChCatType.Sound;
                 ch_type1 = 22;
             }
             else if (channel_type == 1149)
             {
                 str = GetText("Sleep") + " " + GetText("Events");
-                num2 = 11;
+                category = DTChCatType.Events;
                 ch_type1 = 3;
             }
             else if (channel_type == 1150)
             {
                 str = GetText("EEG") + " " + GetText("Events");
-                num2 = 11;
+                category = DTChCatType.Events;
                 ch_type1 = 4;
             }
             else if (channel_type == 1180)
             {
                 str = GetText("ICG");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1191)
             {
                 str = GetText("Cardiac Output");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 2;
             }
             else if (channel_type == 1181)
             {
                 str = GetText("ACI");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 3;
             }
             else if (channel_type == 1182)
             {
                 str = GetText("Stroke Volume");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 4;
             }
             else if (channel_type == 1183)
             {
                 str = GetText("TFC");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 5;
             }
             else if (channel_type == 1184)
             {
                 str = GetText("SVR");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 6;
             }
             else if (channel_type == 1185)
             {
                 str = GetText("VET");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 7;
             }
             else if (channel_type == 1186)
             {
                 str = GetText("PEP");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 8;
             }
             else if (channel_type == 1187)
             {
                 str = GetText("STR");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 9;
             }
             else if (channel_type == 1188)
             {
                 str = GetText("SVRI");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 10;
             }
             else if (channel_type == 1189)
             {
                 str = GetText("TFCI");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 11;
             }
             else if (channel_type == 1190)
             {
                 str = GetText("Cardiac Index");
-                num2 = 48;
+                category = DTChCatType.ICG;
                 ch_type1 = 12;
             }
             else if (channel_type == 1245)
             {
                 str = GetText("Light");
-                num2 = 59;
+                category = DTChCatType.Light;
                 ch_type1 = 1;
             }
             else if (channel_type == 1246)
             {
                 str = "MCG";
-                num2 = 49;
+                category = DTChCatType.MCG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1247)
             {
                 str = "MEG";
-                num2 = 50;
+                category = DTChCatType.MEG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1248)
             {
                 str = "ERG";
-                num2 = 51;
+                category = DTChCatType.ERG;
                 ch_type1 = 1;
             }
             else if (channel_type == 1249)
             {
                 str = GetText("Angle");
-                num2 = 52;
+                category = DTChCatType.Angle;
                 ch_type1 = 1;
             }
             else if (channel_type == 1250)
             {
                 str = GetText("Mass");
-                num2 = 53;
+                category = DTChCatType.Mass;
                 ch_type1 = 1;
             }
             else if (channel_type == 1251)
             {
                 str = GetText("Duration");
-                num2 = 54;
+                category = DTChCatType.Duration;
                 ch_type1 = 1;
             }
             else if (channel_type == 1252)
             {
                 str = GetText("Volume");
-                num2 = 55;
+                category = DTChCatType.Volume;
                 ch_type1 = 1;
             }
             else if (channel_type == 1253)
             {
                 str = GetText("Area");
-                num2 = 56;
+                category = DTChCatType.Area;
                 ch_type1 = 1;
             }
             else if (channel_type == 1254)
             {
                 str = GetText("Distance");
-                num2 = 57;
+                category = DTChCatType.Distance;
                 ch_type1 = 1;
             }
             else if (channel_type == 1255)
             {
                 str = GetText("Percentage");
-                num2 = 58;
+                category = DTChCatType.Percentage;
                 ch_type1 = 1;
             }
             else if (channel_type == 1270)
             {
                 str = GetText("Stimulator") + " " + GetText("Type");
-                num2 = 61;
+                category = DTChCatType.Stimulator;
                 ch_type1 = 2;
             }
             else if (channel_type == 1271)
             {
                 str = GetText("Stimulator") + " " + GetText("Frequency");
-                num2 = 61;
+                category = DTChCatType.Stimulator;
                 ch_type1 = 3;
             }
             else if (channel_type == 1272)
             {
                 str = GetText("Stimulator") + " " + GetText("Intensity");
-                num2 = 61;
+                category = DTChCatType.Stimulator;
                 ch_type1 = 4;
             }
             else if (channel_type == 1467)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Score");
-                num2 = 62;
+                category = DTChCatType.NeuroFeedback;
                 ch_type1 = 1;
             }
             else if (channel_type == 1468)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Score") + "2";
-                num2 = 62;
+                category = DTChCatType.NeuroFeedback;
                 ch_type1 = 2;
             }
             else if (channel_type == 1469)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Threshold");
-                num2 = 62;
+                category = DTChCatType.NeuroFeedback;
                 ch_type1 = 3;
             }
             else if (channel_type == 1470)
             {
                 str = GetText("NeuroFeedback") + " " + GetText("Threshold") + "2";
-                num2 = 62;
+                category = DTChCatType.NeuroFeedback;
                 ch_type1 = 4;
             }
             else if (channel_type == 1301)
             {
                 str = "Ch1";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 1;
             }
             else if (channel_type == 1302)
             {
                 str = "Ch2";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 2;
             }
             else if (channel_type == 1303)
             {
                 str = "Ch3";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 3;
             }
             else if (channel_type == 1304)
             {
                 str = "Ch4";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 4;
             }
             else if (channel_type == 1305)
             {
                 str = "Ch5";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 5;
             }
             else if (channel_type == 1306)
             {
                 str = "Ch6";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 6;
             }
             else if (channel_type == 1307)
             {
                 str = "Ch7";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 7;
             }
             else if (channel_type == 1308)
             {
                 str = "Ch8";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 8;
             }
             else if (channel_type == 1309)
             {
                 str = "Ch9";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 9;
             }
             else if (channel_type == 1310)
             {
                 str = "Ch10";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 10;
             }
             else if (channel_type == 1311)
             {
                 str = "Ch11";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 11;
             }
             else if (channel_type == 1312)
             {
                 str = "Ch12";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 12;
             }
             else if (channel_type == 1313)
             {
                 str = "Ch13";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 13;
             }
             else if (channel_type == 1314)
             {
                 str = "Ch14";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 14;
             }
             else if (channel_type == 1315)
             {
                 str = "Ch15";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 15;
             }
             else if (channel_type == 1316)
             {
                 str = "Ch16";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 16;
             }
             else if (channel_type == 1317)
             {
                 str = "Ch17";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 17;
             }
             else if (channel_type == 1318)
             {
                 str = "Ch18";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 18;
             }
             else if (channel_type == 1319)
             {
                 str = "Ch19";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 19;
             }
             else if (channel_type == 1320)
             {
                 str = "Ch20";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 20;
             }
             else if (channel_type == 1321)
             {
                 str = "Ch21";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 21;
             }
             else if (channel_type == 1322)
             {
                 str = "Ch22";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 22;
             }
             else if (channel_type == 1323)
             {
                 str = "Ch23";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 23;
             }
             else if (channel_type == 1324)
             {
                 str = "Ch24";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 24;
             }
             else if (channel_type == 1325)
             {
                 str = "Ch25";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 25;
             }
             else if (channel_type == 1326)
             {
                 str = "Ch26";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 26;
             }
             else if (channel_type == 1327)
             {
                 str = "Ch27";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 27;
             }
             else if (channel_type == 1328)
             {
                 str = "Ch28";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 28;
             }
             else if (channel_type == 1329)
             {
                 str = "Ch29";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 29;
             }
             else if (channel_type == 1330)
             {
                 str = "Ch30";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 30;
             }
             else if (channel_type == 1331)
             {
                 str = "Ch31";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 31;
             }
             else if (channel_type == 1332)
             {
                 str = "Ch32";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 32;
             }
             else if (channel_type == 1333)
             {
                 str = "Ch33";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 33;
             }
             else if (channel_type == 1334)
             {
                 str = "Ch34";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 34;
             }
             else if (channel_type == 1335)
             {
                 str = "Ch35";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 35;
             }
             else if (channel_type == 1336)
             {
                 str = "Ch36";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 36;
             }
             else if (channel_type == 1337)
             {
                 str = "Ch37";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 37;
             }
             else if (channel_type == 1338)
             {
                 str = "Ch38";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 38;
             }
             else if (channel_type == 1339)
             {
                 str = "Ch39";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 39;
             }
             else if (channel_type == 1340)
             {
                 str = "Ch40";
-                num2 = 200;
+                category = DTChCatType.Custom;
                 ch_type1 = 40;
             }
 
-            // This cast relies on the enum values matching the numbers written above. It is
-            // unchecked, so a number with no enum member still casts.
-            ch_type0 = (DTChCatType)num2;
+            ch_type0 = category;
             return str;
         }
 
