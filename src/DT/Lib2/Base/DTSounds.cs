@@ -43,19 +43,19 @@ namespace GALRALIX.DT.Lib2.Base
             System.IO.Stream stream = assembly.GetManifestResourceStream(DSEmbeddedResource.GetResourcePath(2, s, "DTLib1"));
 
             int count = (int)stream.Length;
-            int num2 = 0;
+            int offset = 0;
             byte[] buffer = new byte[count];
             // Read may return fewer bytes than asked; the loop keeps reading until the buffer is
             // full or the stream ends.
             while (count > 0)
             {
-                int num3 = stream.Read(buffer, num2, count);
-                if (num3 == 0)
+                int read = stream.Read(buffer, offset, count);
+                if (read == 0)
                 {
                     break;
                 }
-                num2 += num3;
-                count -= num3;
+                offset += read;
+                count -= read;
             }
             stream.Close();
             // The resource is decoded as UTF-16 little-endian, and line breaks are reduced to "\n"

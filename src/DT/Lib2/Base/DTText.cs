@@ -55,17 +55,17 @@ namespace GALRALIX.DT.Lib2.Base
             System.IO.Stream stream = assembly.GetManifestResourceStream(DSEmbeddedResource.GetResourcePath(2, s, "DTLib1"));
 
             int count = (int)stream.Length;
-            int num2 = 0;
+            int offset = 0;
             byte[] buffer = new byte[count];
             while (count > 0)
             {
-                int num3 = stream.Read(buffer, num2, count);
-                if (num3 == 0)
+                int read = stream.Read(buffer, offset, count);
+                if (read == 0)
                 {
                     break;
                 }
-                num2 += num3;
-                count -= num3;
+                offset += read;
+                count -= read;
             }
             stream.Close();
             stream.Dispose();
