@@ -141,31 +141,31 @@ namespace GALRALIX.DT.Lib2.Base
         /// </summary>
         public virtual string GetText(string s, int language)
         {
-            int count = 1;
-            if (language == 1) count = 5;
-            if (language == 37) count = 9;
-            if (language == 16) count = 6;
-            if (language == 5) count = 8;
-            if (language == 4) count = 7;
-            if (language == 9) count = 10;
-            if (language == 11) count = 11;
-            if (language == 29) count = 12;
-            if (language == 28) count = 13;
-            if (language == 12) count = 14;
-            if (language == 3) count = 15;
-            if (language == 39) count = 16;
-            if (language == 44) count = 17;
-            if (language == 30) count = 18;
-            if (language == 35) count = 19;
-            if (language == 14) count = 20;
-            // After this line count is only 1, 5 or 6, matching the 7-element rows that Load
+            int column = 1;
+            if (language == 1) column = 5;
+            if (language == 37) column = 9;
+            if (language == 16) column = 6;
+            if (language == 5) column = 8;
+            if (language == 4) column = 7;
+            if (language == 9) column = 10;
+            if (language == 11) column = 11;
+            if (language == 29) column = 12;
+            if (language == 28) column = 13;
+            if (language == 12) column = 14;
+            if (language == 3) column = 15;
+            if (language == 39) column = 16;
+            if (language == 44) column = 17;
+            if (language == 30) column = 18;
+            if (language == 35) column = 19;
+            if (language == 14) column = 20;
+            // After this line column is only 1, 5 or 6, matching the 7-element rows that Load
             // builds. Index 1 is always null, so unlisted codes return null.
-            if (count > 5) count = 6;
+            if (column > 5) column = 6;
             string[] p = (string[])data[s];
             string ret = "";
             if (p != null)
             {
-                ret = p[count];
+                ret = p[column];
             }
             if (ret != null && ret != "")
             {
