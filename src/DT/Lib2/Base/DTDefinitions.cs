@@ -4999,7 +4999,7 @@ namespace GALRALIX.DT.Lib2.Base
         {
             if (htChannelSettings == null)
                 htChannelSettings = new DSHashtable();
-            htChannelSettings[(object)((int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode)] = c;
+            htChannelSettings[(int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode] = c;
         }
 
         /// <summary>
@@ -5029,44 +5029,44 @@ namespace GALRALIX.DT.Lib2.Base
                             // does not know is stored under category 0 and sub-index 0.
                             GetChannelName1((int)dbUserChannelType.channel_type, out ch_cattype, out ch_type1, 1);
                             if ((dbUserChannelType.Name ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "name", 1, (object)dbUserChannelType.Name);
+                                SetChannelSetting(ch_cattype, ch_type1, "name", 1, dbUserChannelType.Name);
                             if ((dbUserChannelType.name_short ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "name_short", 1, (object)dbUserChannelType.name_short);
+                                SetChannelSetting(ch_cattype, ch_type1, "name_short", 1, dbUserChannelType.name_short);
                             // The value and zoom limits are always stored, even when they are
                             // zero. Filters, filter types and text settings are stored only when
                             // they are positive or non-empty, so unset values do not shadow the
                             // fallback lookups.
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "round_value", 1, (object)dbUserChannelType.round_value);
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "zoom_min", 1, (object)dbUserChannelType.zoom_min);
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "zoom_max", 1, (object)dbUserChannelType.zoom_max);
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "invalid_value", 1, (object)dbUserChannelType.invalid_value);
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "invalid_min", 1, (object)dbUserChannelType.invalid_min);
-                            SetChannelSetting(ch_cattype, (long)ch_type1, "invalid_max", 1, (object)dbUserChannelType.invalid_max);
+                            SetChannelSetting(ch_cattype, ch_type1, "round_value", 1, dbUserChannelType.round_value);
+                            SetChannelSetting(ch_cattype, ch_type1, "zoom_min", 1, dbUserChannelType.zoom_min);
+                            SetChannelSetting(ch_cattype, ch_type1, "zoom_max", 1, dbUserChannelType.zoom_max);
+                            SetChannelSetting(ch_cattype, ch_type1, "invalid_value", 1, dbUserChannelType.invalid_value);
+                            SetChannelSetting(ch_cattype, ch_type1, "invalid_min", 1, dbUserChannelType.invalid_min);
+                            SetChannelSetting(ch_cattype, ch_type1, "invalid_max", 1, dbUserChannelType.invalid_max);
                             if (dbUserChannelType.filters_high_pass > 0.0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filters_high_pass", 1, (object)dbUserChannelType.filters_high_pass);
+                                SetChannelSetting(ch_cattype, ch_type1, "filters_high_pass", 1, dbUserChannelType.filters_high_pass);
                             if (dbUserChannelType.filters_low_pass > 0.0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filters_low_pass", 1, (object)dbUserChannelType.filters_low_pass);
+                                SetChannelSetting(ch_cattype, ch_type1, "filters_low_pass", 1, dbUserChannelType.filters_low_pass);
                             if (dbUserChannelType.filters_notch > 0.0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filters_notch", 1, (object)dbUserChannelType.filters_notch);
+                                SetChannelSetting(ch_cattype, ch_type1, "filters_notch", 1, dbUserChannelType.filters_notch);
                             if (dbUserChannelType.filter1_type > 0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filter1_type", 1, (object)dbUserChannelType.filter1_type);
+                                SetChannelSetting(ch_cattype, ch_type1, "filter1_type", 1, dbUserChannelType.filter1_type);
                             if (dbUserChannelType.filter2_type > 0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filter2_type", 1, (object)dbUserChannelType.filter2_type);
+                                SetChannelSetting(ch_cattype, ch_type1, "filter2_type", 1, dbUserChannelType.filter2_type);
                             if (dbUserChannelType.view_filter_type > 0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "view_filter_type", 1, (object)dbUserChannelType.view_filter_type);
+                                SetChannelSetting(ch_cattype, ch_type1, "view_filter_type", 1, dbUserChannelType.view_filter_type);
                             if (dbUserChannelType.average_filter_type > 0)
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "average_filter_type", 1, (object)dbUserChannelType.average_filter_type);
+                                SetChannelSetting(ch_cattype, ch_type1, "average_filter_type", 1, dbUserChannelType.average_filter_type);
                             if ((dbUserChannelType.filter1_settings ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filter1_settings", 1, (object)dbUserChannelType.filter1_settings);
+                                SetChannelSetting(ch_cattype, ch_type1, "filter1_settings", 1, dbUserChannelType.filter1_settings);
                             if ((dbUserChannelType.filter2_settings ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "filter2_settings", 1, (object)dbUserChannelType.filter2_settings);
+                                SetChannelSetting(ch_cattype, ch_type1, "filter2_settings", 1, dbUserChannelType.filter2_settings);
                             if ((dbUserChannelType.view_filter_settings ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "view_filter_settings", 1, (object)dbUserChannelType.view_filter_settings);
+                                SetChannelSetting(ch_cattype, ch_type1, "view_filter_settings", 1, dbUserChannelType.view_filter_settings);
                             if ((dbUserChannelType.average_filter_settings ?? "") != "")
-                                SetChannelSetting(ch_cattype, (long)ch_type1, "average_filter_settings", 1, (object)dbUserChannelType.average_filter_settings);
+                                SetChannelSetting(ch_cattype, ch_type1, "average_filter_settings", 1, dbUserChannelType.average_filter_settings);
                             if (dbUserChannelType.color != null && dbUserChannelType.color != "")
                             {
-                                DSColor colorFromHexa = (DSColor)null;
+                                DSColor colorFromHexa = null;
                                 // A color that fails to parse is ignored. That color then has no
                                 // entry, and the built-in defaults apply.
                                 try
@@ -5079,22 +5079,22 @@ namespace GALRALIX.DT.Lib2.Base
 
                                 if (colorFromHexa != null)
                                 {
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 1, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 3, (object)colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 1, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 3, colorFromHexa);
                                     // Mode 5 moves each channel 20% of the way toward 255. R = 100
                                     // gives 100 + 155 × 0.2 = 131, and 255 stays 255.
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 5, (object)DSColor.FromArgb((int)byte.MaxValue, (int)((double)colorFromHexa.R + (255.0 - (double)colorFromHexa.R) * 0.2), (int)((double)colorFromHexa.G + (255.0 - (double)colorFromHexa.G) * 0.2), (int)((double)colorFromHexa.B + (255.0 - (double)colorFromHexa.B) * 0.2)));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 5, DSColor.FromArgb(byte.MaxValue, (int)(colorFromHexa.R + (255.0 - colorFromHexa.R) * 0.2), (int)(colorFromHexa.G + (255.0 - colorFromHexa.G) * 0.2), (int)(colorFromHexa.B + (255.0 - colorFromHexa.B) * 0.2)));
                                     // Modes 2, 4 and 6 store the same RGB with alpha 50 out of
                                     // 255.
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 2, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 4, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color", 6, (object)DSColor.FromArgb(50, (int)((double)colorFromHexa.R + (255.0 - (double)colorFromHexa.R) * 0.2), (int)((double)colorFromHexa.G + (255.0 - (double)colorFromHexa.G) * 0.2), (int)((double)colorFromHexa.B + (255.0 - (double)colorFromHexa.B) * 0.2)));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 2, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 4, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color", 6, DSColor.FromArgb(50, (int)(colorFromHexa.R + (255.0 - colorFromHexa.R) * 0.2), (int)(colorFromHexa.G + (255.0 - colorFromHexa.G) * 0.2), (int)(colorFromHexa.B + (255.0 - colorFromHexa.B) * 0.2)));
                                 }
                             }
 
                             if (dbUserChannelType.color2 != null && dbUserChannelType.color2 != "")
                             {
-                                DSColor colorFromHexa = (DSColor)null;
+                                DSColor colorFromHexa = null;
                                 try
                                 {
                                     colorFromHexa = DSColor.GetColorFromHexa(dbUserChannelType.color2);
@@ -5105,20 +5105,20 @@ namespace GALRALIX.DT.Lib2.Base
 
                                 if (colorFromHexa != null)
                                 {
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 1, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 3, (object)colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 1, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 3, colorFromHexa);
                                     // color2 and color4 store the unlightened color for modes 5
                                     // and 6. color and color3 store a lightened color there.
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 5, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 2, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 4, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color2", 6, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 5, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 2, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 4, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color2", 6, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
                                 }
                             }
 
                             if (dbUserChannelType.color3 != null && dbUserChannelType.color3 != "")
                             {
-                                DSColor colorFromHexa = (DSColor)null;
+                                DSColor colorFromHexa = null;
                                 try
                                 {
                                     colorFromHexa = DSColor.GetColorFromHexa(dbUserChannelType.color3);
@@ -5129,18 +5129,18 @@ namespace GALRALIX.DT.Lib2.Base
 
                                 if (colorFromHexa != null)
                                 {
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 1, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 3, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 5, (object)DSColor.FromArgb((int)byte.MaxValue, (int)((double)colorFromHexa.R + (255.0 - (double)colorFromHexa.R) * 0.2), (int)((double)colorFromHexa.G + (255.0 - (double)colorFromHexa.G) * 0.2), (int)((double)colorFromHexa.B + (255.0 - (double)colorFromHexa.B) * 0.2)));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 2, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 4, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color3", 6, (object)DSColor.FromArgb(50, (int)((double)colorFromHexa.R + (255.0 - (double)colorFromHexa.R) * 0.2), (int)((double)colorFromHexa.G + (255.0 - (double)colorFromHexa.G) * 0.2), (int)((double)colorFromHexa.B + (255.0 - (double)colorFromHexa.B) * 0.2)));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 1, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 3, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 5, DSColor.FromArgb(byte.MaxValue, (int)(colorFromHexa.R + (255.0 - colorFromHexa.R) * 0.2), (int)(colorFromHexa.G + (255.0 - colorFromHexa.G) * 0.2), (int)(colorFromHexa.B + (255.0 - colorFromHexa.B) * 0.2)));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 2, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 4, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color3", 6, DSColor.FromArgb(50, (int)(colorFromHexa.R + (255.0 - colorFromHexa.R) * 0.2), (int)(colorFromHexa.G + (255.0 - colorFromHexa.G) * 0.2), (int)(colorFromHexa.B + (255.0 - colorFromHexa.B) * 0.2)));
                                 }
                             }
 
                             if (dbUserChannelType.color4 != null && dbUserChannelType.color4 != "")
                             {
-                                DSColor colorFromHexa = (DSColor)null;
+                                DSColor colorFromHexa = null;
                                 try
                                 {
                                     colorFromHexa = DSColor.GetColorFromHexa(dbUserChannelType.color4);
@@ -5151,12 +5151,12 @@ namespace GALRALIX.DT.Lib2.Base
 
                                 if (colorFromHexa != null)
                                 {
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 1, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 3, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 5, (object)colorFromHexa);
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 2, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 4, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
-                                    SetChannelSetting(ch_cattype, (long)ch_type1, "color4", 6, (object)DSColor.FromArgb(50, (int)colorFromHexa.R, (int)colorFromHexa.G, (int)colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 1, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 3, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 5, colorFromHexa);
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 2, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 4, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
+                                    SetChannelSetting(ch_cattype, ch_type1, "color4", 6, DSColor.FromArgb(50, colorFromHexa.R, colorFromHexa.G, colorFromHexa.B));
                                 }
                             }
                         }
@@ -5175,27 +5175,27 @@ namespace GALRALIX.DT.Lib2.Base
         /// </summary>
         public object GetChannelSetting(DTChCatType ch_cattype, long ch_type1, string field, int mode)
         {
-            if (htChannelSettings != null && htChannelSettings[(object)((int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode)] != null)
-                return htChannelSettings[(object)((int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode)];
-            if (htChannelSettings != null && htChannelSettings[(object)((int)ch_cattype + ":1:" + field + ":" + mode)] != null)
-                return htChannelSettings[(object)((int)ch_cattype + ":1:" + field + ":" + mode)];
-            return htChannelSettings != null && htChannelSettings[(object)((int)ch_cattype + ":0:" + field + ":" + mode)] != null ? htChannelSettings[(object)((int)ch_cattype + ":0:" + field + ":" + mode)] : (object)null;
+            if (htChannelSettings != null && htChannelSettings[(int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode] != null)
+                return htChannelSettings[(int)ch_cattype + ":" + ch_type1 + ":" + field + ":" + mode];
+            if (htChannelSettings != null && htChannelSettings[(int)ch_cattype + ":1:" + field + ":" + mode] != null)
+                return htChannelSettings[(int)ch_cattype + ":1:" + field + ":" + mode];
+            return htChannelSettings != null && htChannelSettings[(int)ch_cattype + ":0:" + field + ":" + mode] != null ? htChannelSettings[(int)ch_cattype + ":0:" + field + ":" + mode] : null;
         }
 
         public DSColor GetChannelColor(DTChannel ch, int mode)
         {
             if (ch == null)
-                return (DSColor)null;
+                return null;
             // A color set on the channel itself takes priority over stored and default colors.
-            return ch.graph_color != null ? ch.graph_color : GetChannelColor(ch.ch_cattype, (long)ch.ch_type1, mode);
+            return ch.graph_color != null ? ch.graph_color : GetChannelColor(ch.ch_cattype, ch.ch_type1, mode);
         }
 
         public DSColor GetChannelColor(DTChCatType ch_cattype, long ch_type1, int mode)
         {
-            object obj = (object)null;
+            object obj = null;
             // A combined code passed as ch_type1 is brought back to a sub-index first, so the keys
             // and the EEG side checks below see the short form.
-            ch_type1 = (long)CheckChType1(ch_cattype, (int)ch_type1);
+            ch_type1 = CheckChType1(ch_cattype, (int)ch_type1);
             // In the lightened modes, the color2 setting is tried before the main color.
             if (mode == 5 || mode == 6)
                 obj = GetChannelSetting(ch_cattype, ch_type1, "color2", mode);
@@ -5207,7 +5207,7 @@ namespace GALRALIX.DT.Lib2.Base
             // the defaults.
             if (obj != null && obj is string)
             {
-                string str = obj != null ? obj.ToString() : (string)null;
+                string str = obj != null ? obj.ToString() : null;
                 if (str == null)
                     str = "";
                 if (str != "")
@@ -5230,36 +5230,36 @@ namespace GALRALIX.DT.Lib2.Base
                 if (ch_cattype == DTChCatType.ECG && mode == 1)
                     colorFromArgb2 = DSColor.Red;
                 if (ch_cattype == DTChCatType.ECG && mode == 3)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 146, 39, 143);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 146, 39, 143);
                 if (ch_cattype == DTChCatType.ECG && mode == 5)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 146, 39, 143);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 146, 39, 143);
                 // For EEG, the side checks run in order right, left, center. A sub-index that
                 // several checks accept takes the last match.
                 if (ch_cattype == DTChCatType.EEG)
                 {
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 0, 84, 166);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 0, 84, 166);
                     if (DTnDefinitions.IsEEGRight((int)ch_type1))
-                        colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 0, 84, 166);
+                        colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 0, 84, 166);
                     if (DTnDefinitions.IsEEGLeft((int)ch_type1))
-                        colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 0, 125, 166);
+                        colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 0, 125, 166);
                     if (DTnDefinitions.IsEEGCenter((int)ch_type1))
-                        colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 74, 0, 166);
+                        colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 74, 0, 166);
                 }
 
                 if (ch_cattype == DTChCatType.RR || ch_cattype == DTChCatType.RR1 || ch_cattype == DTChCatType.HeartRate)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 51, 153, 51);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 51, 153, 51);
                 if (ch_cattype == DTChCatType.PL || ch_cattype == DTChCatType.SPO2)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 0, 174, 239);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 0, 174, 239);
                 if (ch_cattype == DTChCatType.Temperature)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 242, 101, 34);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 242, 101, 34);
                 if (ch_cattype == DTChCatType.RespirationFlow)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 25, 123, 48);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 25, 123, 48);
                 if (ch_cattype == DTChCatType.Respiration)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 25, 123, 48);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 25, 123, 48);
                 if (ch_cattype == DTChCatType.BloodPressure)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 0, 84, 166);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 0, 84, 166);
                 if (ch_cattype == DTChCatType.Battery || ch_cattype == DTChCatType.EWS)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 64, 64, 64);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 64, 64, 64);
                 // Parameter categories always use dark gray, which overrides any per-category
                 // color set above.
                 int num;
@@ -5277,11 +5277,11 @@ namespace GALRALIX.DT.Lib2.Base
                 }
 
                 if (num != 0)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, 64, 64, 64);
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 64, 64, 64);
                 // Lightens by 20% toward white, the same rule used for stored colors. For example,
                 // 0, 84, 166 becomes 51, 118, 184.
                 if (mode == 5)
-                    colorFromArgb2 = DSColor.FromArgb((int)byte.MaxValue, (int)((double)colorFromArgb2.R + (255.0 - (double)colorFromArgb2.R) * 0.2), (int)((double)colorFromArgb2.G + (255.0 - (double)colorFromArgb2.G) * 0.2), (int)((double)colorFromArgb2.B + (255.0 - (double)colorFromArgb2.B) * 0.2));
+                    colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, (int)(colorFromArgb2.R + (255.0 - colorFromArgb2.R) * 0.2), (int)(colorFromArgb2.G + (255.0 - colorFromArgb2.G) * 0.2), (int)(colorFromArgb2.B + (255.0 - colorFromArgb2.B) * 0.2));
                 colorFromArgb1 = colorFromArgb2;
             }
 
@@ -5321,7 +5321,7 @@ namespace GALRALIX.DT.Lib2.Base
                 if (num != 0)
                     colorFromArgb2 = DSColor.FromArgb(50, 64, 64, 64);
                 if (mode == 6)
-                    colorFromArgb2 = DSColor.FromArgb(50, (int)((double)colorFromArgb2.R + (255.0 - (double)colorFromArgb2.R) * 0.2), (int)((double)colorFromArgb2.G + (255.0 - (double)colorFromArgb2.G) * 0.2), (int)((double)colorFromArgb2.B + (255.0 - (double)colorFromArgb2.B) * 0.2));
+                    colorFromArgb2 = DSColor.FromArgb(50, (int)(colorFromArgb2.R + (255.0 - colorFromArgb2.R) * 0.2), (int)(colorFromArgb2.G + (255.0 - colorFromArgb2.G) * 0.2), (int)(colorFromArgb2.B + (255.0 - colorFromArgb2.B) * 0.2));
                 colorFromArgb1 = colorFromArgb2;
             }
 
