@@ -5262,21 +5262,21 @@ namespace GALRALIX.DT.Lib2.Base
                     colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 64, 64, 64);
                 // Parameter categories always use dark gray, which overrides any per-category
                 // color set above.
-                int num;
+                int isParamCategory;
                 switch (ch_cattype)
                 {
                     case DTChCatType.DTParam:
                     case DTChCatType.ECGParam:
                     case DTChCatType.EEGParam:
                     case DTChCatType.Sleep:
-                        num = 1;
+                        isParamCategory = 1;
                         break;
                     default:
-                        num = 0;
+                        isParamCategory = 0;
                         break;
                 }
 
-                if (num != 0)
+                if (isParamCategory != 0)
                     colorFromArgb2 = DSColor.FromArgb(byte.MaxValue, 64, 64, 64);
                 // Lightens by 20% toward white, the same rule used for stored colors. For example,
                 // 0, 84, 166 becomes 51, 118, 184.
@@ -5304,21 +5304,21 @@ namespace GALRALIX.DT.Lib2.Base
                     colorFromArgb2 = DSColor.FromArgb(50, 0, 84, 166);
                 if (ch_cattype == DTChCatType.Battery || ch_cattype == DTChCatType.EWS)
                     colorFromArgb2 = DSColor.FromArgb(50, 64, 64, 64);
-                int num;
+                int isParamCategory;
                 switch (ch_cattype)
                 {
                     case DTChCatType.DTParam:
                     case DTChCatType.ECGParam:
                     case DTChCatType.EEGParam:
                     case DTChCatType.Sleep:
-                        num = 1;
+                        isParamCategory = 1;
                         break;
                     default:
-                        num = 0;
+                        isParamCategory = 0;
                         break;
                 }
 
-                if (num != 0)
+                if (isParamCategory != 0)
                     colorFromArgb2 = DSColor.FromArgb(50, 64, 64, 64);
                 if (mode == 6)
                     colorFromArgb2 = DSColor.FromArgb(50, (int)(colorFromArgb2.R + (255.0 - colorFromArgb2.R) * 0.2), (int)(colorFromArgb2.G + (255.0 - colorFromArgb2.G) * 0.2), (int)(colorFromArgb2.B + (255.0 - colorFromArgb2.B) * 0.2));
