@@ -151,20 +151,20 @@ namespace GALRALIX.DT.Lib2.Base
 			{
 				text = GetPropString("REGKEY", "", "LANGUAGE", "1");
 			}
-			int num = 1;
+			int language = 1;
 			try
 			{
-				num = Convert.ToInt32(text);
+				language = Convert.ToInt32(text);
 			}
 			catch
 			{
 			}
-			if (num <= 0)
+			if (language <= 0)
 			{
-				num = 1;
+				language = 1;
 			}
-			SetAttribute("LANGUAGE", string.Concat(num));
-			return num;
+			SetAttribute("LANGUAGE", string.Concat(language));
+			return language;
 		}
 
 		public virtual int GetUnits()
@@ -184,21 +184,21 @@ namespace GALRALIX.DT.Lib2.Base
 					text = GetPropString("REGKEY", "", "UNITS", "0");
 				}
 			}
-			int num = 0;
+			int units = 0;
 			if (GetAppSettingInt("USAMedical") > 0)
 			{
-				num = DSConvert.ToInt(text, 1);
+				units = DSConvert.ToInt(text, 1);
 			}
 			else
 			{
-				num = DSConvert.ToInt(text, 0);
+				units = DSConvert.ToInt(text, 0);
 			}
-			if (num < 0)
+			if (units < 0)
 			{
-				num = 0;
+				units = 0;
 			}
-			SetAttribute("UNITS", string.Concat(num));
-			return num;
+			SetAttribute("UNITS", string.Concat(units));
+			return units;
 		}
 
 		public virtual string GetPropString(string key_type, string cat, string k, string default_value = null)
@@ -289,22 +289,21 @@ namespace GALRALIX.DT.Lib2.Base
 			{
 				text = cat + "_" + k;
 			}
-			long num = default_value;
 			if (key_type == "TEXTKEY")
 			{
-				return DSConvert.ToInt64(GetTextPropString(text, num.ToString() ?? ""), default_value);
+				return DSConvert.ToInt64(GetTextPropString(text, default_value.ToString() ?? ""), default_value);
 			}
 			if (key_type == "REGKEY")
 			{
-				return DSConvert.ToInt64(GetRegPropString(text, num.ToString() ?? ""), default_value);
+				return DSConvert.ToInt64(GetRegPropString(text, default_value.ToString() ?? ""), default_value);
 			}
 			if (key_type == "DATAKEY")
 			{
-				return DSConvert.ToInt64(GetRegPropString(text, num.ToString() ?? ""), default_value);
+				return DSConvert.ToInt64(GetRegPropString(text, default_value.ToString() ?? ""), default_value);
 			}
 			if (key_type == "VAL")
 			{
-				return DSConvert.ToInt64(GetValPropString(text, num.ToString() ?? ""), default_value);
+				return DSConvert.ToInt64(GetValPropString(text, default_value.ToString() ?? ""), default_value);
 			}
 			if (key_type == "OPT")
 			{
@@ -721,18 +720,18 @@ namespace GALRALIX.DT.Lib2.Base
 				}
 				if (k == "TARGETDIR")
 				{
-					string text2 = GetPropString("REGKEY", "", "TARGETDIR");
-					if (text2 == null || text2 == "")
+					string targetDir = GetPropString("REGKEY", "", "TARGETDIR");
+					if (targetDir == null || targetDir == "")
 					{
 						// When no target directory is stored, it is derived from the assembly
 						// location. The result always ends in a backslash unless it is empty or null.
-						text2 = System.IO.Path.GetDirectoryName(typeof(DTProperties).GetTypeInfo().Assembly.Location);
+						targetDir = System.IO.Path.GetDirectoryName(typeof(DTProperties).GetTypeInfo().Assembly.Location);
 					}
-					if (text2 != null && text2.Length > 0 && text2[text2.Length - 1] != '\\')
+					if (targetDir != null && targetDir.Length > 0 && targetDir[targetDir.Length - 1] != '\\')
 					{
-						text2 += "\\";
+						targetDir += "\\";
 					}
-					text = text2;
+					text = targetDir;
 					return text;
 				}
 				return text;
