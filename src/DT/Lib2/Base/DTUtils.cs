@@ -543,9 +543,6 @@ namespace GALRALIX.DT.Lib2.Base
                 }
 
 
-                String str1;
-                    str1 = log_line;
-
                     if (mode != 2)
                     {
                         fs.Seek(0, SeekOrigin.End);
@@ -553,7 +550,7 @@ namespace GALRALIX.DT.Lib2.Base
 
                     // The byte count is the string length, which matches the ASCII byte count
                     // since ASCII encodes one byte per character.
-                    fs.Write(Encoding.ASCII.GetBytes(str1), 0, str1.Length);
+                    fs.Write(Encoding.ASCII.GetBytes(log_line), 0, log_line.Length);
 
                     fs.Close();
                     fs.Dispose();
