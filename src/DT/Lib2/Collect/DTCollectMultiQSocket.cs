@@ -1082,7 +1082,7 @@ namespace GALRALIX.DT.Lib2.Collect
             }
 
             Status = 0;
-            DTHWCollectDeviceArrayList list1;
+            DTHWCollectDeviceArrayList foundDevices;
 
             int res = await OpenConnections(hwConn);
             if (res < 0)
@@ -1107,16 +1107,16 @@ namespace GALRALIX.DT.Lib2.Collect
             // after 8 s.
             await DSAsyncHelper.SleepAsync(4000);
 
-            list1 = await RefreshDevices(hwConn, null, true, true);
-            if (list1 == null || list1.Count <= 0)
+            foundDevices = await RefreshDevices(hwConn, null, true, true);
+            if (foundDevices == null || foundDevices.Count <= 0)
             {
                 await DSAsyncHelper.SleepAsync(8000);
-                list1 = await RefreshDevices(hwConn, null, true, true);
+                foundDevices = await RefreshDevices(hwConn, null, true, true);
             }
 
             if (CheckIfDevices)
             {
-                if (list1 == null || list1.Count <= 0)
+                if (foundDevices == null || foundDevices.Count <= 0)
                 {
                     Error = 104;
                     Error1 = 1;
@@ -1129,7 +1129,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     return null;
                 }
             }
-            list1 = null;
+            foundDevices = null;
 
             await DSAsyncHelper.SleepAsync(2500);
             DTHWMultiQSocketDevice device = null;
@@ -1172,8 +1172,8 @@ namespace GALRALIX.DT.Lib2.Collect
                 {
                     //record start
                     DSLog.Log(1, "DTCollectMultiQSocket", "DoCollect", "2");
-                    list1 = await RefreshDevices(hwConn, Devices, true, false);
-                    if (list1 == null || list1.Count <= 0)
+                    foundDevices = await RefreshDevices(hwConn, Devices, true, false);
+                    if (foundDevices == null || foundDevices.Count <= 0)
                     {
                         DSLog.Log(1, "DTCollectMultiQSocket", "DoCollect", "3");
                         Error = 105;
@@ -1186,7 +1186,7 @@ namespace GALRALIX.DT.Lib2.Collect
                         Devices = null;
                         return null;
                     }
-                    list1 = null;
+                    foundDevices = null;
                     if (Devices != null)
                     {
                         for (int i = 0; i < Devices?.Count; i++)
@@ -1542,18 +1542,18 @@ namespace GALRALIX.DT.Lib2.Collect
                 }
                 if (elem_cnt > 0)
                 {
-                    DTHWCollectDeviceArrayList list2 = new DTHWCollectDeviceArrayList();
+                    DTHWCollectDeviceArrayList keptDevices = new DTHWCollectDeviceArrayList();
                     elem_cnt = 0;
                     for (i = 0; i < Devices?.Count; i++)
                     {
                         if (GetDevice(i) != null && GetDevice(i).DataSize >= 20)
                         {
-                            list2.Add(GetDevice(i));
+                            keptDevices.Add(GetDevice(i));
                             elem_cnt++;
                         }
                     }
 
-                    Devices = list2;
+                    Devices = keptDevices;
                 }
                 else
                 {
