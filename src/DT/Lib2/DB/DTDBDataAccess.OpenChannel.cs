@@ -965,11 +965,11 @@ namespace GALRALIX.DT.Lib2.DB
             else
             {
                 int pos_g1 = 0;
-                string str2 = this.GetNode("measurement_parameter", ref str, pos_g1, 1);
+                string node = this.GetNode("measurement_parameter", ref str, pos_g1, 1);
                 int xmlnode_position_g1 = xmlnode_position;
-                while (str2 != null && str2.Length > 0)
+                while (node != null && node.Length > 0)
                 {
-                    DTDBResultValue result = GetResultValueByXML(null, ref str2);
+                    DTDBResultValue result = GetResultValueByXML(null, ref node);
                     if (result != null && result.ID > 0)
                     {
                         systems.Add(result);
@@ -978,8 +978,8 @@ namespace GALRALIX.DT.Lib2.DB
                     // The next search starts after the node just read, using the position GetNode
                     // recorded in xmlnode_position. That position must be captured right after
                     // each call, before it is overwritten.
-                    pos_g1 = xmlnode_position_g1 + str2.Length;
-                    str2 = this.GetNode("measurement_parameter", ref str, pos_g1, 1);
+                    pos_g1 = xmlnode_position_g1 + node.Length;
+                    node = this.GetNode("measurement_parameter", ref str, pos_g1, 1);
                     xmlnode_position_g1 = xmlnode_position;
                 }
             }
