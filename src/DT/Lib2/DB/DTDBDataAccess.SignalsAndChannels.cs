@@ -106,7 +106,7 @@ namespace GALRALIX.DT.Lib2.DB
 				return null;
 			}						
 
-			DSArrayList<DTDBResultValue1> item1 = new DSArrayList<DTDBResultValue1> ();
+			DSArrayList<DTDBResultValue1> list = new DSArrayList<DTDBResultValue1> ();
 
 			//Optimization for big size
 			if (xdata.Length > 500000) 
@@ -125,11 +125,11 @@ namespace GALRALIX.DT.Lib2.DB
 						// node never reaches the result list.
 						if (item != null && item.ID > 0)
 						{
-							item1.Add (item);
+							list.Add (item);
 						}
 					}
 				}
-				return item1;
+				return list;
 			} 	
 
 			int position = 0;				
@@ -141,7 +141,7 @@ namespace GALRALIX.DT.Lib2.DB
 			while (sNode != null && sNode.Length >0) {
 				DTDBResultValue1 item = GetResultValue1ByXML (null, ref sNode); //This passes by reference
 				if (item != null && item.ID > 0) {
-					item1.Add (item);
+					list.Add (item);
 				}
 
 				// The next search starts just past the node that was found. This keeps the loop
@@ -151,7 +151,7 @@ namespace GALRALIX.DT.Lib2.DB
 				nextposition = xmlnode_position;
 			}
 			
-			return item1;
+			return list;
 		}
 
 		public DTDBResultValue1 GetResultValue1ByXML (DTDBResultValue1 item, ref string xdata)
@@ -230,7 +230,7 @@ namespace GALRALIX.DT.Lib2.DB
 				return null;
 			}						
 
-			DSArrayList<DTDBSignal> item1 = new DSArrayList<DTDBSignal> ();
+			DSArrayList<DTDBSignal> list = new DSArrayList<DTDBSignal> ();
 
 			int position = 0;				
 			//Default
@@ -239,7 +239,7 @@ namespace GALRALIX.DT.Lib2.DB
 			while (sNode != null && sNode.Length >0) {
 				DTDBSignal item = GetSignalByXML (null, ref sNode); //This passes by reference
 				if (item != null && item.ID > 0) {
-					item1.Add (item);
+					list.Add (item);
 				}
 
 				position = nextposition + sNode.Length;
@@ -247,7 +247,7 @@ namespace GALRALIX.DT.Lib2.DB
 				nextposition = xmlnode_position;
 			}
 			
-			return item1;
+			return list;
 		}
 
 		public DTDBSignal GetSignalByXML (DTDBSignal item, ref string xdata)
@@ -415,7 +415,7 @@ namespace GALRALIX.DT.Lib2.DB
 				return null;
 			}						
 
-			DSArrayList<DTDBChannel> item1 = new DSArrayList<DTDBChannel> ();
+			DSArrayList<DTDBChannel> list = new DSArrayList<DTDBChannel> ();
 
 			int position = 0;				
 			//Default
@@ -424,7 +424,7 @@ namespace GALRALIX.DT.Lib2.DB
 			while (sNode != null && sNode.Length >0) {
 				DTDBChannel item = GetChannelByXML (null, ref sNode); //This passes by reference
 				if (item != null && item.ID > 0) {
-					item1.Add (item);
+					list.Add (item);
 				}
 
 				position = nextposition + sNode.Length;
@@ -432,7 +432,7 @@ namespace GALRALIX.DT.Lib2.DB
 				nextposition = xmlnode_position;
 			}
 			
-			return item1;
+			return list;
 		}
 		
 		public DTDBChannel GetChannelByXML (DTDBChannel item, ref string xdata)
