@@ -441,40 +441,40 @@ namespace GALRALIX.DT.Lib2.DB
         /// </summary>
         public override string? ToString()
         {
-            var str0 = this.firstname ?? "";
+            var text = this.firstname ?? "";
 
             if (this.middlename != null && this.middlename.Length > 0)
             {
-                if (str0.Length > 0)
+                if (text.Length > 0)
                 {
-                    str0 += " ";
+                    text += " ";
                 }
 
-                str0 += this.middlename;
+                text += this.middlename;
             }
 
             if (this.lastname != null && this.lastname.Length > 0)
             {
-                if (str0.Length > 0)
+                if (text.Length > 0)
                 {
-                    str0 += " ";
+                    text += " ";
                 }
 
-                str0 += this.lastname;
+                text += this.lastname;
             }
 
-            str0 = str0 + " " + this.GetText("Age") + ":" + this.Age + " ";
+            text = text + " " + this.GetText("Age") + ":" + this.Age + " ";
 
             if (this.Sex == 2)
             {
-                str0 = str0 + this.GetText("Gender") + ":" + this.GetText("KEY_Female") + " ";
+                text = text + this.GetText("Gender") + ":" + this.GetText("KEY_Female") + " ";
             }
             else
             {
-                str0 = str0 + this.GetText("Gender") + ":" + this.GetText("KEY_Male") + " ";
+                text = text + this.GetText("Gender") + ":" + this.GetText("KEY_Male") + " ";
             }
 
-            return str0;
+            return text;
         }
 
         /// <summary>
