@@ -2130,7 +2130,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                         str = "";
                         for (int z = 0; z < ch.YSize; z++)
                         {
-                            string str1 = "";
+                            string zText = "";
                             for (int t = 0; t < ch.ZSize; t++)
                             {
                                 value = ch[(long)start + j, z, t, 0];
@@ -2140,15 +2140,15 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                                 }
                                 if (t > 0)
                                 {
-                                    str1 = str1 + '&';
+                                    zText = zText + '&';
                                 }
-                                str1 = str1 + DSConvert.GetString(value);
+                                zText = zText + DSConvert.GetString(value);
                             }
                             if (z > 0)
                             {
                                 str = str + '|';
                             }
-                            str = str + str1;
+                            str = str + zText;
                         }
                         array_data[j] = str;
                     }
