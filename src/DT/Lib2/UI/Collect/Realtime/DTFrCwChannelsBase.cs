@@ -2609,11 +2609,11 @@ public class DTFrCwChannelsBase : DTFrCwBase {
         double d1 = XSize1 * oScale.XScale;
         if ((gvi.GV.XLabelType == 2)) {
             // Time-of-day labels add the X seconds to today's midnight.
-            DateTime str1 = System.DateTime.Now.Date.AddSeconds(d), str2 = System.DateTime.Now.Date.AddSeconds(d + d1);
+            DateTime startTime = System.DateTime.Now.Date.AddSeconds(d), endTime = System.DateTime.Now.Date.AddSeconds(d + d1);
             if ((d1 == 0)) {
-                s = s + "  X = " + str1.ToString("HH:mm:ss");
+                s = s + "  X = " + startTime.ToString("HH:mm:ss");
             } else {
-                s = s + "  X = " + str1.ToString("HH:mm:ss") + " - " + str2.ToString("HH:mm:ss") + " (" + DSGVTools.GetString(d1) + data0.RScale.XLabel + ")";
+                s = s + "  X = " + startTime.ToString("HH:mm:ss") + " - " + endTime.ToString("HH:mm:ss") + " (" + DSGVTools.GetString(d1) + data0.RScale.XLabel + ")";
             }
         } else {
             if ((d1 == 0)) {
@@ -2626,11 +2626,11 @@ public class DTFrCwChannelsBase : DTFrCwBase {
             double d2 = Y1 * oScale.YScale + oScale.Y;
             double d3 = YSize1 * oScale.YScale;
             if ((gvi.GV.YLabelType == 2)) {
-                DateTime str1 = System.DateTime.Now.Date.AddSeconds(d2), str2 = System.DateTime.Now.Date.AddSeconds(d2 + d3);
+                DateTime startTime = System.DateTime.Now.Date.AddSeconds(d2), endTime = System.DateTime.Now.Date.AddSeconds(d2 + d3);
                 if ((d3 == 0)) {
-                    s = s + "  Y = " + str1.ToString("HH:mm:ss");
+                    s = s + "  Y = " + startTime.ToString("HH:mm:ss");
                 } else {
-                    s = s + "  Y = " + str1.ToString("HH:mm:ss") + " - " + str2.ToString("HH:mm:ss") + " (" + DSGVTools.GetString(d3) + data0.RScale.YLabel + ")";
+                    s = s + "  Y = " + startTime.ToString("HH:mm:ss") + " - " + endTime.ToString("HH:mm:ss") + " (" + DSGVTools.GetString(d3) + data0.RScale.YLabel + ")";
                 }
             } else {
                 if ((d3 == 0)) {
