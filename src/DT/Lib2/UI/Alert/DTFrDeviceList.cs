@@ -134,7 +134,7 @@ namespace GALRALIX.DT.Lib2.UI.Alert
                 // shown first and turned off after.
                 DSArrayList<DTDBDevice> list = await DSAsyncHelper.RunSyncNewThreadAsync(async delegate
                     {
-                        DSArrayList<DTDBDevice> list1 = null;
+                        DSArrayList<DTDBDevice> devices = null;
 
                         // A status filter of 1 is changed to -1 before querying and stays -1 on
                         // the frame for later refreshes.
@@ -148,17 +148,17 @@ namespace GALRALIX.DT.Lib2.UI.Alert
                             DTDBDevice obj = await dataAccess.GetDevice(0, 1, null, DeviceModel, PatientID);
                             if (obj != null)
                             {
-                                list1 = new DSArrayList<DTDBDevice>();
-                                list1.Add(obj);
+                                devices = new DSArrayList<DTDBDevice>();
+                                devices.Add(obj);
                             }
                         }
                         else
                         {
-                            list1 = await
+                            devices = await
                                 dataAccess.GetDevices(0, 2, 0, 1, DeviceModel, this.DeviceType, 0, DeviceStatus, 0);
                         }
 
-                        return list1;
+                        return devices;
                     }
                     );
 
