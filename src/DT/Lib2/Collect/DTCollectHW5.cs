@@ -101,33 +101,33 @@ namespace GALRALIX.DT.Lib2.Collect
                 sig.InitChannels(2);
                 // The sample buffer is sized for 30 seconds of data, e.g. 500 Hz gives room for
                 // 15000 samples.
-                sig.GetChannel((long)0).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)1).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)0).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)0).datetime_mode = sig.measurementinfo.datetime_mode;
-                sig.GetChannel((long)1).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)1).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(0).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(1).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(0).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(0).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(1).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(1).datetime_mode = sig.measurementinfo.datetime_mode;
 
             }
             else if (c == 6) // HW6
             {
                 sig.InitChannels(3);
-                sig.GetChannel((long)0).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)1).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)2).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)0).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)0).datetime_mode = sig.measurementinfo.datetime_mode;
-                sig.GetChannel((long)1).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)1).datetime_mode = sig.measurementinfo.datetime_mode;
-                sig.GetChannel((long)2).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)2).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(0).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(1).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(2).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(0).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(0).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(1).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(1).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(2).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(2).datetime_mode = sig.measurementinfo.datetime_mode;
             }
             else
             {
                 sig.InitChannels(1);
-                sig.GetChannel((long)0).initDataWithBuffer(f * 30, 0);
-                sig.GetChannel((long)0).StartDate = sig.measurementinfo.date;
-                sig.GetChannel((long)0).datetime_mode = sig.measurementinfo.datetime_mode;
+                sig.GetChannel(0).initDataWithBuffer(f * 30, 0);
+                sig.GetChannel(0).StartDate = sig.measurementinfo.date;
+                sig.GetChannel(0).datetime_mode = sig.measurementinfo.datetime_mode;
             }
 
             // For c == 32 the channel holds RR intervals and not a waveform. Its data store is
@@ -138,172 +138,172 @@ namespace GALRALIX.DT.Lib2.Collect
                 f = 1;
                 data_type = DSDataType.UInt16;
 
-                sig.GetChannel((long)0).data = new DTChannelData1DInt32();
-                sig.GetChannel((long)0).initDataWithBuffer(f * 60 * 5, 0);
+                sig.GetChannel(0).data = new DTChannelData1DInt32();
+                sig.GetChannel(0).initDataWithBuffer(f * 60 * 5, 0);
 
-                sig.GetChannel((long)0).frequency = f;
-                sig.GetChannel((long)0).XStart = 0;
-                sig.GetChannel((long)0).VStart = 0;
-                sig.GetChannel((long)0).ch_cattype = DTChCatType.RR;
-                sig.GetChannel((long)0).VStep = 1;
-                sig.GetChannel((long)0).XStep = 1;
-                sig.GetChannel((long)0).Min = 0;
+                sig.GetChannel(0).frequency = f;
+                sig.GetChannel(0).XStart = 0;
+                sig.GetChannel(0).VStart = 0;
+                sig.GetChannel(0).ch_cattype = DTChCatType.RR;
+                sig.GetChannel(0).VStep = 1;
+                sig.GetChannel(0).XStep = 1;
+                sig.GetChannel(0).Min = 0;
                 // Intervals are in milliseconds and bounded at 5000 ms.
-                sig.GetChannel((long)0).Max = 5000;
-                sig.GetChannel((long)0).XLabel = "nb";
-                sig.GetChannel((long)0).VLabel = "ms";
-                sig.GetChannel((long)0).DataType = data_type;
+                sig.GetChannel(0).Max = 5000;
+                sig.GetChannel(0).XLabel = "nb";
+                sig.GetChannel(0).VLabel = "ms";
+                sig.GetChannel(0).DataType = data_type;
             }
             else
             {
-                sig.GetChannel((long)0).frequency = f;
-                sig.GetChannel((long)0).XStart = 0;
-                sig.GetChannel((long)0).VStart = -5;
-                sig.GetChannel((long)0).ch_cattype = DTChCatType.ECG;
-                sig.GetChannel((long)0).ch_type1 = ((DTDOCollectOptQHW)collectOpt).ecg_type;
+                sig.GetChannel(0).frequency = f;
+                sig.GetChannel(0).XStart = 0;
+                sig.GetChannel(0).VStart = -5;
+                sig.GetChannel(0).ch_cattype = DTChCatType.ECG;
+                sig.GetChannel(0).ch_type1 = ((DTDOCollectOptQHW)collectOpt).ecg_type;
                 // Each ECG step is chosen so that the full code range spans about 10.24 mV around
                 // -5. For example 65536 × 0.00015625 = 10.24, 4096 × 0.0025 = 10.24, 1024 × 0.01 =
                 // 10.24 and 256 × 0.04 = 10.24.
                 if (data_type == DSDataType.UInt16) {
-                    sig.GetChannel((long)0).VStep = 0.00015625;
-                    sig.GetChannel((long)0).Min = -5;
-                    sig.GetChannel((long)0).Max = 5;
-                    sig.GetChannel((long)0).DataType = data_type;
+                    sig.GetChannel(0).VStep = 0.00015625;
+                    sig.GetChannel(0).Min = -5;
+                    sig.GetChannel(0).Max = 5;
+                    sig.GetChannel(0).DataType = data_type;
                     }
                 else if (data_type == DSDataType.UInt12) {
-                    sig.GetChannel((long)0).VStep = 0.0025;
-                    sig.GetChannel((long)0).Min = -5;
-                    sig.GetChannel((long)0).Max = 5;
+                    sig.GetChannel(0).VStep = 0.0025;
+                    sig.GetChannel(0).Min = -5;
+                    sig.GetChannel(0).Max = 5;
                     // 12-bit and 10-bit samples are stored in 16-bit slots, because the sample
                     // loop reads two bytes only for UInt16 channels.
-                    sig.GetChannel((long)0).DataType = DSDataType.UInt16;
+                    sig.GetChannel(0).DataType = DSDataType.UInt16;
                 }
                 else if (data_type == DSDataType.UInt10) {
-                    sig.GetChannel((long)0).VStep = 0.01;
-                    sig.GetChannel((long)0).Min = -5;
-                    sig.GetChannel((long)0).Max = 5;
-                    sig.GetChannel((long)0).DataType = DSDataType.UInt16;
+                    sig.GetChannel(0).VStep = 0.01;
+                    sig.GetChannel(0).Min = -5;
+                    sig.GetChannel(0).Max = 5;
+                    sig.GetChannel(0).DataType = DSDataType.UInt16;
                 }
                 else {
-                    sig.GetChannel((long)0).VStep = 0.04;
-                    sig.GetChannel((long)0).Min = -5;
-                    sig.GetChannel((long)0).Max = 5;
-                    sig.GetChannel((long)0).DataType = data_type;
+                    sig.GetChannel(0).VStep = 0.04;
+                    sig.GetChannel(0).Min = -5;
+                    sig.GetChannel(0).Max = 5;
+                    sig.GetChannel(0).DataType = data_type;
                 }
-                sig.GetChannel((long)0).XLabel = "s";
-                sig.GetChannel((long)0).VLabel = "mv";
+                sig.GetChannel(0).XLabel = "s";
+                sig.GetChannel(0).VLabel = "mv";
 
                 // A two-channel request turns channel 0 into a pulse waveform on a 0..1024 scale,
                 // overriding the ECG settings made just above.
                 if (c == 2) // HW2
                 {
-                    sig.GetChannel((long)0).ch_cattype = DTChCatType.PL;
-                    sig.GetChannel((long)0).ch_type1 = 1;
-                    sig.GetChannel((long)0).XLabel = "s";
-                    sig.GetChannel((long)0).VLabel = "";
+                    sig.GetChannel(0).ch_cattype = DTChCatType.PL;
+                    sig.GetChannel(0).ch_type1 = 1;
+                    sig.GetChannel(0).XLabel = "s";
+                    sig.GetChannel(0).VLabel = "";
                     if (data_type == DSDataType.UInt16) {
                         // Pulse steps map any sample width onto 0..1024. For example, a 12-bit
                         // code of 2048 × 0.25 gives 512.
-                        sig.GetChannel((long)0).VStep = 1024.0 / 65536.0;
-                        sig.GetChannel((long)0).Min = 0;
-                        sig.GetChannel((long)0).Max = 1024;
-                        sig.GetChannel((long)0).DataType = data_type;
+                        sig.GetChannel(0).VStep = 1024.0 / 65536.0;
+                        sig.GetChannel(0).Min = 0;
+                        sig.GetChannel(0).Max = 1024;
+                        sig.GetChannel(0).DataType = data_type;
                     }
                     else if (data_type == DSDataType.UInt12) {
-                        sig.GetChannel((long)0).VStep = 1024.0 / 4096.0;
-                        sig.GetChannel((long)0).Min = 0;
-                        sig.GetChannel((long)0).Max = 1024;
-                        sig.GetChannel((long)0).DataType = DSDataType.UInt16;
+                        sig.GetChannel(0).VStep = 1024.0 / 4096.0;
+                        sig.GetChannel(0).Min = 0;
+                        sig.GetChannel(0).Max = 1024;
+                        sig.GetChannel(0).DataType = DSDataType.UInt16;
                     }
                     else if (data_type == DSDataType.UInt10) {
-                        sig.GetChannel((long)0).VStep = 1024.0 / 1024.0;
-                        sig.GetChannel((long)0).Min = 0;
-                        sig.GetChannel((long)0).Max = 1024;
-                        sig.GetChannel((long)0).DataType = DSDataType.UInt16;
+                        sig.GetChannel(0).VStep = 1024.0 / 1024.0;
+                        sig.GetChannel(0).Min = 0;
+                        sig.GetChannel(0).Max = 1024;
+                        sig.GetChannel(0).DataType = DSDataType.UInt16;
                     }
                     else {
-                        sig.GetChannel((long)0).VStep = 1024.0 / 256.0;
-                        sig.GetChannel((long)0).Min = 0;
-                        sig.GetChannel((long)0).Max = 1024;
-                        sig.GetChannel((long)0).DataType = data_type;
+                        sig.GetChannel(0).VStep = 1024.0 / 256.0;
+                        sig.GetChannel(0).Min = 0;
+                        sig.GetChannel(0).Max = 1024;
+                        sig.GetChannel(0).DataType = data_type;
                     }
-                    sig.GetChannel((long)0).VStart = 0;
+                    sig.GetChannel(0).VStart = 0;
                 }
-                sig.GetChannel((long)0).XStep = 1.0 / (double)sig.GetChannel((long)0).frequency;
+                sig.GetChannel(0).XStep = 1.0 / sig.GetChannel(0).frequency;
             }
 
             if (c==4 || c==6) // HW6
             {
-                sig.GetChannel((long)1).frequency = sig.GetChannel((long)0).frequency;
-                sig.GetChannel((long)1).XStart = 0;
-                sig.GetChannel((long)1).ch_cattype = DTChCatType.PL;
-                sig.GetChannel((long)1).ch_type1 = 1;
+                sig.GetChannel(1).frequency = sig.GetChannel(0).frequency;
+                sig.GetChannel(1).XStart = 0;
+                sig.GetChannel(1).ch_cattype = DTChCatType.PL;
+                sig.GetChannel(1).ch_type1 = 1;
                 if (data_type == DSDataType.UInt16) {
-                    sig.GetChannel((long)1).VStep = 1024.0 / 65536.0;
-                    sig.GetChannel((long)1).Min = 0;
-                    sig.GetChannel((long)1).Max = 1024;
-                    sig.GetChannel((long)1).DataType = data_type;
+                    sig.GetChannel(1).VStep = 1024.0 / 65536.0;
+                    sig.GetChannel(1).Min = 0;
+                    sig.GetChannel(1).Max = 1024;
+                    sig.GetChannel(1).DataType = data_type;
                     }
                 else if (data_type == DSDataType.UInt12) {
-                    sig.GetChannel((long)1).VStep = 1024.0 / 4096.0;
-                    sig.GetChannel((long)1).Min = 0;
-                    sig.GetChannel((long)1).Max = 1024;
-                    sig.GetChannel((long)1).DataType = DSDataType.UInt16;
+                    sig.GetChannel(1).VStep = 1024.0 / 4096.0;
+                    sig.GetChannel(1).Min = 0;
+                    sig.GetChannel(1).Max = 1024;
+                    sig.GetChannel(1).DataType = DSDataType.UInt16;
                 }
                 else if (data_type == DSDataType.UInt10) {
-                    sig.GetChannel((long)1).VStep = 1024.0 / 1024.0;
-                    sig.GetChannel((long)1).Min = 0;
-                    sig.GetChannel((long)1).Max = 1024;
-                    sig.GetChannel((long)1).DataType = DSDataType.UInt16;
+                    sig.GetChannel(1).VStep = 1024.0 / 1024.0;
+                    sig.GetChannel(1).Min = 0;
+                    sig.GetChannel(1).Max = 1024;
+                    sig.GetChannel(1).DataType = DSDataType.UInt16;
                 }
                 else {
-                    sig.GetChannel((long)1).VStep = 1024.0 / 256.0;
-                    sig.GetChannel((long)1).Min = 0;
-                    sig.GetChannel((long)1).Max = 1024;
-                    sig.GetChannel((long)1).DataType = data_type;
+                    sig.GetChannel(1).VStep = 1024.0 / 256.0;
+                    sig.GetChannel(1).Min = 0;
+                    sig.GetChannel(1).Max = 1024;
+                    sig.GetChannel(1).DataType = data_type;
                 }
-                sig.GetChannel((long)1).VStart = 0;
+                sig.GetChannel(1).VStart = 0;
                 // The pulse channels reuse channel 0's rate and step, because the sample loop
                 // fills all channels once per sample row.
-                sig.GetChannel((long)1).XStep = 1.0 / (double)sig.GetChannel((long)0).frequency;
-                sig.GetChannel((long)1).XLabel = "s";
-                sig.GetChannel((long)1).VLabel = "";
+                sig.GetChannel(1).XStep = 1.0 / sig.GetChannel(0).frequency;
+                sig.GetChannel(1).XLabel = "s";
+                sig.GetChannel(1).VLabel = "";
             }
 
             if (c==6) // HW6
             {
-                sig.GetChannel((long)2).frequency = sig.GetChannel((long)0).frequency;
-                sig.GetChannel((long)2).XStart = 0;
-                sig.GetChannel((long)2).ch_cattype = DTChCatType.PL;
-                sig.GetChannel((long)2).ch_type1 = 2;
+                sig.GetChannel(2).frequency = sig.GetChannel(0).frequency;
+                sig.GetChannel(2).XStart = 0;
+                sig.GetChannel(2).ch_cattype = DTChCatType.PL;
+                sig.GetChannel(2).ch_type1 = 2;
                 if (data_type == DSDataType.UInt16) {
-                    sig.GetChannel((long)2).VStep = 1024.0 / 65536.0;
-                    sig.GetChannel((long)2).Min = 0;
-                    sig.GetChannel((long)2).Max = 1024;
-                    sig.GetChannel((long)2).DataType = data_type;
+                    sig.GetChannel(2).VStep = 1024.0 / 65536.0;
+                    sig.GetChannel(2).Min = 0;
+                    sig.GetChannel(2).Max = 1024;
+                    sig.GetChannel(2).DataType = data_type;
                     }
                 else if (data_type == DSDataType.UInt12) {
-                    sig.GetChannel((long)2).VStep = 1024.0 / 4096.0;
-                    sig.GetChannel((long)2).Min = 0;
-                    sig.GetChannel((long)2).Max = 1024;
-                    sig.GetChannel((long)2).DataType = DSDataType.UInt16;
+                    sig.GetChannel(2).VStep = 1024.0 / 4096.0;
+                    sig.GetChannel(2).Min = 0;
+                    sig.GetChannel(2).Max = 1024;
+                    sig.GetChannel(2).DataType = DSDataType.UInt16;
                 }
                 else if (data_type == DSDataType.UInt10) {
-                    sig.GetChannel((long)2).VStep = 1024.0 / 1024.0;
-                    sig.GetChannel((long)2).Min = 0;
-                    sig.GetChannel((long)2).Max = 1024;
-                    sig.GetChannel((long)2).DataType = DSDataType.UInt16;
+                    sig.GetChannel(2).VStep = 1024.0 / 1024.0;
+                    sig.GetChannel(2).Min = 0;
+                    sig.GetChannel(2).Max = 1024;
+                    sig.GetChannel(2).DataType = DSDataType.UInt16;
                 }
                 else {
-                    sig.GetChannel((long)2).VStep = 1024.0 / 256.0;
-                    sig.GetChannel((long)2).Min = 0;
-                    sig.GetChannel((long)2).Max = 1024;
-                    sig.GetChannel((long)2).DataType = data_type;
+                    sig.GetChannel(2).VStep = 1024.0 / 256.0;
+                    sig.GetChannel(2).Min = 0;
+                    sig.GetChannel(2).Max = 1024;
+                    sig.GetChannel(2).DataType = data_type;
                 }
-                sig.GetChannel((long)2).VStart = 0;
-                sig.GetChannel((long)2).XStep = 1.0 / (double)sig.GetChannel((long)0).frequency;
-                sig.GetChannel((long)2).XLabel = "s";
-                sig.GetChannel((long)2).VLabel = "";
+                sig.GetChannel(2).VStart = 0;
+                sig.GetChannel(2).XStep = 1.0 / sig.GetChannel(0).frequency;
+                sig.GetChannel(2).XLabel = "s";
+                sig.GetChannel(2).VLabel = "";
             }
 
             // Only vital-sign and activity tests get an extra event channel. It holds one byte per
@@ -314,10 +314,10 @@ namespace GALRALIX.DT.Lib2.Collect
 
                 cev.data = new DTChannelData1DByte();
                 cev.initDataWithBuffer(f * 60 * 5, 0);
-                cev.frequency = sig.GetChannel((long)0).frequency;
-                cev.XStart = sig.GetChannel((long)0).XStart;
-                cev.XStep = sig.GetChannel((long)0).XStep;
-                cev.XLabel = sig.GetChannel((long)0).XLabel;
+                cev.frequency = sig.GetChannel(0).frequency;
+                cev.XStart = sig.GetChannel(0).XStart;
+                cev.XStep = sig.GetChannel(0).XStep;
+                cev.XLabel = sig.GetChannel(0).XLabel;
 
                 cev.ch_cattype = DTChCatType.Events;
                 cev.ch_type1 = 1;
@@ -487,8 +487,8 @@ namespace GALRALIX.DT.Lib2.Collect
             // Mode 1 writes three slots per sample, so the window spans freq/60 samples, which is
             // one 60 Hz cycle. For example, 600 Hz gives lBuf 30, covering 10 samples. Mode 3
             // spans one 50 Hz cycle: 500 Hz gives lBuf 10.
-            if (PowerFilter == 1) lBuf = (int)((double)Device.S.GetChannel((long)0).frequency * 3 / 60);
-            if (PowerFilter == 3) lBuf = (int)((double)Device.S.GetChannel((long)0).frequency * 1 / 50);
+            if (PowerFilter == 1) lBuf = (int)(Device.S.GetChannel(0).frequency * 3 / 60);
+            if (PowerFilter == 3) lBuf = (int)(Device.S.GetChannel(0).frequency * 1 / 50);
 
             // There is one ring-buffer position and one window per signal channel, indexed in the
             // same way as Device.S channels.
@@ -599,7 +599,7 @@ namespace GALRALIX.DT.Lib2.Collect
             int kksize = 0;
             // The SpO2 sensor is read about every 10 seconds of samples. For example, at 500 Hz
             // that is every 5000 rows.
-            int rrr_spo2 = (int)(Device.S.GetChannel((long)0).frequency * 10);
+            int rrr_spo2 = (int)(Device.S.GetChannel(0).frequency * 10);
             int prevStatus = status;
 
             while (processStatus == DataCollectStatus.INIT || processStatus == DataCollectStatus.COLLECT)
@@ -639,7 +639,7 @@ namespace GALRALIX.DT.Lib2.Collect
                     // rrr is set one below the current size so the first new packet raises
                     // OnDataChanged right away.
                     rrr = (int)DataSize - 1;
-                    rrr_spo2 = rrr + (int)(Device.S.GetChannel((long)0).frequency * 10);
+                    rrr_spo2 = rrr + (int)(Device.S.GetChannel(0).frequency * 10);
                     prevStatus = Status;
                 }
 
@@ -717,7 +717,7 @@ namespace GALRALIX.DT.Lib2.Collect
                         // example, 252 bytes fit whole rows of 16-bit samples.
                         int ixsize = 256;
                         if (((DTDOCollectOptQHW)collectOpt).channels == 6) ixsize = 255;
-                        if (((DTDOCollectOptQHW)collectOpt).channels == 6 && ((DTChannel)Device.S.GetChannel((long)0)).data_type == DSDataType.UInt16) ixsize = 252; // HW6F
+                        if (((DTDOCollectOptQHW)collectOpt).channels == 6 && Device.S.GetChannel(0).data_type == DSDataType.UInt16) ixsize = 252; // HW6F
 
                         // Samples are interleaved per row, in channel order, so a row consumes one
                         // value from each non-event channel before kksize advances.
@@ -819,7 +819,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         channel_SpO2_2[kksize - 1] = (double)ddv[0];
                                 }
 
-                                int ddv1 = (int)((Double)Device.S.GetChannel((long)0).frequency * 10);
+                                int ddv1 = (int)(Device.S.GetChannel(0).frequency * 10);
                                 rrr_spo2 = (int)(DataSize + ddv1);
                             }
                         }
@@ -833,8 +833,8 @@ namespace GALRALIX.DT.Lib2.Collect
                             // OnDataChanged is raised about every half second of data, and never
                             // more often than every 180 rows. In the background it is every 5
                             // seconds. For example, 250 Hz gives 125, which is raised to 180.
-                            int ddv = (int)((Double)Device.S.GetChannel((long)0).frequency / 2);
-                            if (this.GetAppContext().BackgroundTaskStatus) ddv = (int)(Device.S.GetChannel((long)0).frequency * 5);
+                            int ddv = (int)(Device.S.GetChannel(0).frequency / 2);
+                            if (this.GetAppContext().BackgroundTaskStatus) ddv = (int)(Device.S.GetChannel(0).frequency * 5);
                             if (ddv < 180) ddv = 180;
                             if (((DTDOCollectOptQHW)collectOpt).channels == 32)
                             {
