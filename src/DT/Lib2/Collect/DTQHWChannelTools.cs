@@ -818,15 +818,15 @@ namespace GALRALIX.DT.Lib2.Collect
 				}
 				// chEEGType picks the montage. When collectOpt is null it defaults to 1, so the
 				// full electrode set is mapped.
-				int num = 1;
+				int eegType = 1;
 				if (collectOpt != null)
 				{
-					num = collectOpt.chEEGType;
+					eegType = collectOpt.chEEGType;
 				}
 				// For EEG types other than 1 to 3, slots 2 to 22 return null. ECG, pulse, the
 				// raw/reference slots 23 to 26, respiration and event stay mapped whatever the
 				// montage.
-				if (num == 1 || num == 2 || num == 3)
+				if (eegType == 1 || eegType == 2 || eegType == 3)
 				{
 					if (index == 2)
 					{
@@ -965,15 +965,15 @@ namespace GALRALIX.DT.Lib2.Collect
 				{
 					result = GetChannel(chGroup, hwType, index, data_type, "pl", DTChCatType.PL, 1);
 				}
-				int num = 1;
+				int eegType = 1;
 				if (collectOpt != null)
 				{
-					num = collectOpt.chEEGType;
+					eegType = collectOpt.chEEGType;
 				}
 				// This reduced montage maps only a subset of the electrodes that group 114 maps,
 				// but reuses the same ch_type1 per electrode. For example, Fp1 is 12 in both
 				// groups.
-				if (num == 1 || num == 2 || num == 3)
+				if (eegType == 1 || eegType == 2 || eegType == 3)
 				{
 					if (index == 2)
 					{
@@ -1042,14 +1042,14 @@ namespace GALRALIX.DT.Lib2.Collect
 				{
 					result = GetChannel(chGroup, hwType, index, data_type, "pl", DTChCatType.PL, 1);
 				}
-				int num = 1;
+				int eegType = 1;
 				if (collectOpt != null)
 				{
-					num = collectOpt.chEEGType;
+					eegType = collectOpt.chEEGType;
 				}
 				// Here EEG type 2 is excluded, unlike groups 114 and 115. With type 2, slots 2 to
 				// 69 return null and only ECG, pulse, EMG, respiration and event remain.
-				if (num == 1 || num == 3)
+				if (eegType == 1 || eegType == 3)
 				{
 					if (index == 2)
 					{
@@ -1379,12 +1379,12 @@ namespace GALRALIX.DT.Lib2.Collect
 				}
 				// Same layout idea as group 117 with fewer extended electrodes. EMG therefore
 				// starts at 38, which GetEMGChType mirrors with its +38 offset.
-				int num = 1;
+				int eegType = 1;
 				if (collectOpt != null)
 				{
-					num = collectOpt.chEEGType;
+					eegType = collectOpt.chEEGType;
 				}
-				if (num == 1 || num == 3)
+				if (eegType == 1 || eegType == 3)
 				{
 					if (index == 2)
 					{
