@@ -278,14 +278,14 @@ namespace GALRALIX.DT.Lib2.Collect
 
             int index = 0;
             // The first byte is the channel count. Zero is reported as -5 with no channels.
-            int num = ffr.Item2[index++];
-            if (num <= 0)
+            int channelCount = ffr.Item2[index++];
+            if (channelCount <= 0)
             {
                 ret.status = -5;
                 return ret;
             }
 
-            ret.qhwChannel = new DTQHWChannel[num];
+            ret.qhwChannel = new DTQHWChannel[channelCount];
 
             for (int i = 0; i < ret.qhwChannel.Count; i++)
             {
