@@ -164,10 +164,10 @@ namespace GALRALIX.DT.Lib2.DB
             if (xmlData == null || xmlData.Length <= 0) { this.errorString = "Internet Connection Error"; this.error = 1; return null; }
             if (this.checkForErrorByXML(ref xmlData) > 0) return null;
             GALRALIX.Lib.Utils.DSArrayList<DTDBChannelLog> list = new GALRALIX.Lib.Utils.DSArrayList<DTDBChannelLog>();
-            int num = 0;
+            int position = 0;
             // Unlike the other list readers, every parsed entry is added here, including null or
             // zero-id ones.
-            for (string node = this.GetNode("channel_log", ref xmlData, num, 1); node != null && node.Length > 0; node = this.GetNode("channel_log", ref xmlData, num, 1))
+            for (string node = this.GetNode("channel_log", ref xmlData, position, 1); node != null && node.Length > 0; node = this.GetNode("channel_log", ref xmlData, position, 1))
             {
                 DTDBChannelLog dTDBChannelLog = GetChannelLogByXML(null, ref node, t, t1);
 
@@ -175,7 +175,7 @@ namespace GALRALIX.DT.Lib2.DB
 
                 // Advances past the current node using the position GetNode stored for it. This
                 // keeps the loop from finding the same node again.
-                num = this.xmlnode_position + node.Length;
+                position = this.xmlnode_position + node.Length;
             }
             return list;
         }
