@@ -1196,7 +1196,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             }
 
             uint i1 = 0;
-            int flag = 0;
+            int result = 0;
 
             //write file header
             DTDSFHeader dsfHeader = new DTDSFHeader();
@@ -1207,21 +1207,21 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             dsfHeader.size = 0;
             dsfHeader.type = 1;
 
-            flag = WriteHeader(dsfHeader);
-            if (flag < 0)
+            result = WriteHeader(dsfHeader);
+            if (result < 0)
             {
                 // Error codes are the step's base plus the callee's result. A failing WriteHeader
                 // (-1) gives -101, and a channel of unsupported type (-7) gives -507.
-                return -100 + flag;
+                return -100 + result;
             }
 
             //write file header1
             DTDSFHeader1 header1 = new DTDSFHeader1();
 
-            flag = WriteHeader1(header1);
-            if (flag < 0)
+            result = WriteHeader1(header1);
+            if (result < 0)
             {
-                return -200 + flag;
+                return -200 + result;
             }
 
             //write signal header
@@ -1265,17 +1265,17 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             signalheader1.reserved8 = 0;
             signalheader1.reserved9 = 0;
 
-            flag = WriteSignalHeader1(signalheader1);
-            if (flag < 0)
+            result = WriteSignalHeader1(signalheader1);
+            if (result < 0)
             {
-                return -300 + flag;
+                return -300 + result;
             }
 
             //write other info
-            flag = WriteOtherInfo(sig.patientinfo, sig.measurementinfo, sig.signalinfo, signalheader1);
-            if (flag < 0)
+            result = WriteOtherInfo(sig.patientinfo, sig.measurementinfo, sig.signalinfo, signalheader1);
+            if (result < 0)
             {
-                return -400 + flag;
+                return -400 + result;
             }
 
             //write channels data
@@ -1287,10 +1287,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                 channelstarts[i1] = (uint)fileStream.Position;
 
                 //write channel info
-                flag = WriteChannel(sig.GetChannel(i1), signalheader1);
-                if (flag < 0)
+                result = WriteChannel(sig.GetChannel(i1), signalheader1);
+                if (result < 0)
                 {
-                    return -500 + flag;
+                    return -500 + result;
                 }
             }
 
@@ -1299,25 +1299,25 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
             // The signal header is written a second time so that it holds the final
             // channels_start. The first write only reserved its place in the file.
-            flag = WriteSignalHeader1(signalheader1);
-            if (flag < 0)
+            result = WriteSignalHeader1(signalheader1);
+            if (result < 0)
             {
-                return -600 + flag;
+                return -600 + result;
             }
 
-            flag = WriteChannelStarts(channelstarts, signalheader1);
-            if (flag < 0)
+            result = WriteChannelStarts(channelstarts, signalheader1);
+            if (result < 0)
             {
-                return -700 + flag;
+                return -700 + result;
             }
 
             //update file header size
             dsfHeader.size = (uint)fileStream.Position;
 
-            flag = WriteHeader(dsfHeader);
-            if (flag < 0)
+            result = WriteHeader(dsfHeader);
+            if (result < 0)
             {
-                return -800 + flag;
+                return -800 + result;
             }
 
             return 1;
@@ -1344,7 +1344,7 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             }
 
             uint i1 = 0;
-            int flag = 0;
+            int result = 0;
 
             //write file header
             DTDSFHeader dsfHeader = new DTDSFHeader();
@@ -1355,10 +1355,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             dsfHeader.size = 0;
             dsfHeader.type = 2;
 
-            flag = WriteHeader(dsfHeader);
-            if (flag < 0)
+            result = WriteHeader(dsfHeader);
+            if (result < 0)
             {
-                return -1000 + flag;
+                return -1000 + result;
             }
 
             //write file header2
@@ -1374,10 +1374,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
             // Header2 takes the slot right after the file header, the same slot Header1 uses in
             // the single-signal layout. The header type (2) is what tells the two layouts apart.
-            flag = WriteHeader2(header2);
-            if (flag < 0)
+            result = WriteHeader2(header2);
+            if (result < 0)
             {
-                return -1100 + flag;
+                return -1100 + result;
             }
 
             //write signals
@@ -1439,17 +1439,17 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                     signalheader2.header.reserved8 = 0;
                     signalheader2.header.reserved9 = 0;
 
-                    flag = WriteSignalHeader2(signalheader2, (int)signalstarts[i]);
-                    if (flag < 0)
+                    result = WriteSignalHeader2(signalheader2, (int)signalstarts[i]);
+                    if (result < 0)
                     {
-                        return -1200 + flag;
+                        return -1200 + result;
                     }
 
                     //write signal other info
-                    flag = WriteOtherInfo(sig.patientinfo, sig.measurementinfo, sig.signalinfo, signalheader2.header);
-                    if (flag < 0)
+                    result = WriteOtherInfo(sig.patientinfo, sig.measurementinfo, sig.signalinfo, signalheader2.header);
+                    if (result < 0)
                     {
-                        return -1300 + flag;
+                        return -1300 + result;
                     }
 
                     //write channels data
@@ -1461,10 +1461,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                         channelstarts[i1] = (uint)fileStream.Position;
 
                         //write channel info
-                        flag = WriteChannel(sig.GetChannel(i1), signalheader2.header);
-                        if (flag < 0)
+                        result = WriteChannel(sig.GetChannel(i1), signalheader2.header);
+                        if (result < 0)
                         {
-                            return -1400 + flag;
+                            return -1400 + result;
                         }
                     }
 
@@ -1477,18 +1477,18 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
                     // Header2 is rewritten in place at the signal start, so that it holds the
                     // final channels_start and signal_size.
-                    flag = WriteSignalHeader2(signalheader2, (int)signalstarts[i]);
-                    if (flag < 0)
+                    result = WriteSignalHeader2(signalheader2, (int)signalstarts[i]);
+                    if (result < 0)
                     {
-                        return -1500 + flag;
+                        return -1500 + result;
                     }
 
                     // WriteChannelStarts seeks to channels_start, which is the current position.
                     // The table follows the channel data, and the next signal starts after it.
-                    flag = WriteChannelStarts(channelstarts, signalheader2.header);
-                    if (flag < 0)
+                    result = WriteChannelStarts(channelstarts, signalheader2.header);
+                    if (result < 0)
                     {
-                        return -1600 + flag;
+                        return -1600 + result;
                     }
                 }
             }
@@ -1496,16 +1496,16 @@ namespace GALRALIX.DT.Lib2.IO.BMF
             //write signal starts
             header2.signals_start = (uint)fileStream.Position;
 
-            flag = WriteHeader2(header2);
-            if (flag < 0)
+            result = WriteHeader2(header2);
+            if (result < 0)
             {
-                return -1700 + flag;
+                return -1700 + result;
             }
 
-            flag = WriteSignalStarts(signalstarts, header2);
-            if (flag < 0)
+            result = WriteSignalStarts(signalstarts, header2);
+            if (result < 0)
             {
-                return -1800 + flag;
+                return -1800 + result;
             }
 
             //update file header size
@@ -1513,10 +1513,10 @@ namespace GALRALIX.DT.Lib2.IO.BMF
 
             // The header size is filled in last because it covers everything, including the signal
             // start table.
-            flag = WriteHeader(dsfHeader);
-            if (flag < 0)
+            result = WriteHeader(dsfHeader);
+            if (result < 0)
             {
-                return -1900 + flag;
+                return -1900 + result;
             }
 
             return 1;
