@@ -100,14 +100,14 @@ namespace GALRALIX.DT.Lib2.SP
       double curValO = 0;
       double curValIn = 0;
       double curOutPassPercent = 0;
-      bool flag = false;
+      bool passed = false;
       double v1 = target1, v2 = target2;
       int curPer = 0;
       for (int i = 0; i < data.GetSize(); i++)
       {
         curValIn = data.GetDoubleVal(i);
         curValO = 0;
-        flag = false;
+        passed = false;
         curOutPassPercent = currentOutPassPercent;
         if (type == DTSPTransformThresholdType.AUTO)
         {
@@ -144,7 +144,7 @@ namespace GALRALIX.DT.Lib2.SP
           if (processPos < period)
             curPer = processPos + 1;
           else
-            curPer = System.Math.Max((int)period, 1);
+            curPer = System.Math.Max(period, 1);
           // In MANUAL mode the comparison uses the running average once more than one sample has
           // been seen, rather than the raw sample.
           if (period > 1)
@@ -158,16 +158,16 @@ namespace GALRALIX.DT.Lib2.SP
         {
           // Both limits are exclusive, so a value exactly equal to a target fails.
           if ((curValIn > v1) && (curValIn < v2))
-            flag = true;
+            passed = true;
         }
         else
         {
           if (curValIn > v1)
-            flag = true;
+            passed = true;
         }
         if (invert)
-          flag = !flag;
-        if (flag)
+          passed = !passed;
+        if (passed)
         {
           curValO = curValIn;
           // A passing sample raises the pass fraction with the same running weighting. A failing
@@ -178,7 +178,7 @@ namespace GALRALIX.DT.Lib2.SP
           curOutPassPercent = (currentOutPassPercent * (curPer - 1)) / curPer;
         currentInVal = data.GetDoubleVal(i);
         currentOutVal = curValO;
-        currentOutPassFail = flag;
+        currentOutPassFail = passed;
         currentOutPassPercent = curOutPassPercent;
         dataO.SetDoubleVal1(i, currentOutVal);
         dataPORes.SetBoolVal1(i, currentOutPassFail);
