@@ -69,7 +69,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
 
         public async override System.Threading.Tasks.Task<int> ShowView()
         {
-            var flag = await base.ShowView();
+            var result = await base.ShowView();
             // Server-fed devices start with the dark skin (2); local devices start with the light
             // skin (1).
             if (collect.collectOpt.DeviceType == GALRALIX.DT.Lib1.DO.Collect.DTHWType.ServerQSocket ||
@@ -81,7 +81,7 @@ namespace GALRALIX.DT.Lib2.UI.Collect.Realtime
             SetSkin(SkinIndex);
 
 
-            return flag;
+            return result;
         }
 
         public override void BuildGVs()
