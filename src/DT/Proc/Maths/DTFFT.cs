@@ -2518,11 +2518,11 @@ namespace GALRALIX.DT.Proc.Maths
             System.Numerics.Complex S_num;
             for (int i = 0; i < NumPoints; i++)
             {
-                System.Numerics.Complex num1 = new System.Numerics.Complex(Re1[i], Im1[i]);
-                System.Numerics.Complex num2 = new System.Numerics.Complex(Re2[i], Im2[i]);
+                System.Numerics.Complex x = new System.Numerics.Complex(Re1[i], Im1[i]);
+                System.Numerics.Complex y = new System.Numerics.Complex(Re2[i], Im2[i]);
                 // X·conj(Y) divided by its own magnitude keeps only the phase difference, so every
                 // bin has magnitude 1. A zero bin divides 0 by 0 and yields NaN.
-                S_num = num1 * System.Numerics.Complex.Conjugate(num2);
+                S_num = x * System.Numerics.Complex.Conjugate(y);
                 S_num /= S_num.Magnitude;
 
                 ORe[i] = S_num.Real;
@@ -2549,9 +2549,9 @@ namespace GALRALIX.DT.Proc.Maths
             System.Numerics.Complex S_num;
             for (int i = 0; i < NumPoints; i++)
             {
-                System.Numerics.Complex num1 = new System.Numerics.Complex(Re1[i], Im1[i]);
-                System.Numerics.Complex num2 = new System.Numerics.Complex(Re2[i], Im2[i]);
-                S_num = num1 * System.Numerics.Complex.Conjugate(num2);
+                System.Numerics.Complex x = new System.Numerics.Complex(Re1[i], Im1[i]);
+                System.Numerics.Complex y = new System.Numerics.Complex(Re2[i], Im2[i]);
+                S_num = x * System.Numerics.Complex.Conjugate(y);
 
                 ORe[i] = S_num.Real;
                 OIm[i] = S_num.Imaginary;
