@@ -615,18 +615,18 @@ namespace GALRALIX.Lib.Ctrl
                     return depObj as T;
                 }
 
-                T obj1 = null;
+                T found = null;
                 try
                 {
-                    obj1 = ((T)depObj).FindByName<T>(childName);
+                    found = ((T)depObj).FindByName<T>(childName);
                 }
                 catch (Exception)
                 {
                 }
 
-                if (obj1 != null)
+                if (found != null)
                 {
-                    return obj1;
+                    return found;
                 }
             }
 
