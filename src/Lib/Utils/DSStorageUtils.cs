@@ -156,20 +156,20 @@ namespace GALRALIX.Lib.Utils {
         /// "/data/files/logs" + FolderSeparator + "a.txt".
         /// </summary>
         public static string GetApplicationDataFilePath(string file_name, string path = null) {
-            string str2 = "";
-            string str3 = "";
+            string file_path = "";
+            string folder = "";
 
             if (DSUIContextWrapper.aContextDefault != null) {
                 // The Android context's files directory is preferred. Without a context, the
                 // ApplicationData special folder is used.
-                str3 = DSUIContextWrapper.aContextDefault.FilesDir?.ToString() + "/";
+                folder = DSUIContextWrapper.aContextDefault.FilesDir?.ToString() + "/";
             } else {
-                str3 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/";
+                folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/";
             }
-            str2 = str3;
-			if (!DSConvert.IsEmpty(path)) str2 = str2 + path + DSStorageFolder.FolderSeparator;
-			if (!DSConvert.IsEmpty(file_name)) str2 = str2 + file_name;
-			return str2;
+            file_path = folder;
+			if (!DSConvert.IsEmpty(path)) file_path = file_path + path + DSStorageFolder.FolderSeparator;
+			if (!DSConvert.IsEmpty(file_name)) file_path = file_path + file_name;
+			return file_path;
         }
     }
 
