@@ -172,9 +172,9 @@ namespace GALRALIX.Lib.Drawing
                         // With ';' a ',' is a decimal comma. Example: "30;40,5" gives Width 30, Height 40.5 and Deep 0.
                         string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSSize();
-                        if (ss != null && ss.Length >= 1) Result.Width = DSConvert.ToDouble((string)ss[0], 0);
-                        if (ss != null && ss.Length >= 2) Result.Height = DSConvert.ToDouble((string)ss[1], 0);
-                        if (ss != null && ss.Length >= 3) Result.Deep = DSConvert.ToDouble((string)ss[2], 0);
+                        if (ss != null && ss.Length >= 1) Result.Width = DSConvert.ToDouble(ss[0], 0);
+                        if (ss != null && ss.Length >= 2) Result.Height = DSConvert.ToDouble(ss[1], 0);
+                        if (ss != null && ss.Length >= 3) Result.Deep = DSConvert.ToDouble(ss[2], 0);
                     }
                 }
             }
@@ -318,10 +318,10 @@ namespace GALRALIX.Lib.Drawing
 
         #region Xamarin.Forms.Rectangle
         private DSRectangle(Xamarin.Forms.Rectangle o1) {
-            X = (double)o1.X;
-            Y = (double)o1.Y;
-            Width = (double)o1.Width;
-            Height = (double)o1.Height;
+            X = o1.X;
+            Y = o1.Y;
+            Width = o1.Width;
+            Height = o1.Height;
         }
         public static DSRectangle FromO(Xamarin.Forms.Rectangle d) {
             if (d == null)
@@ -336,7 +336,7 @@ namespace GALRALIX.Lib.Drawing
             if (IsEmpty(d))
                 return GetXEmpty();
             // Z and Deep are dropped in this conversion.
-            return new Xamarin.Forms.Rectangle((double)d.X, (double)d.Y, (double)d.Width, (double)d.Height);
+            return new Xamarin.Forms.Rectangle(d.X, d.Y, d.Width, d.Height);
         }
         public static implicit operator DSRectangle(Xamarin.Forms.Rectangle d) {
             if (d == null)
@@ -506,12 +506,12 @@ namespace GALRALIX.Lib.Drawing
                         // decimal comma), and positions past the end of the list keep the zero defaults.
                         string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSRectangle();
-                        if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble((string)ss[0], 0);
-                        if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble((string)ss[1], 0);
-                        if (ss != null && ss.Length >= 3) Result.Width = DSConvert.ToDouble((string)ss[2], 0);
-                        if (ss != null && ss.Length >= 4) Result.Height = DSConvert.ToDouble((string)ss[3], 0);
-                        if (ss != null && ss.Length >= 5) Result.Z = DSConvert.ToDouble((string)ss[4], 0);
-                        if (ss != null && ss.Length >= 6) Result.Deep = DSConvert.ToDouble((string)ss[5], 0);
+                        if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble(ss[0], 0);
+                        if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble(ss[1], 0);
+                        if (ss != null && ss.Length >= 3) Result.Width = DSConvert.ToDouble(ss[2], 0);
+                        if (ss != null && ss.Length >= 4) Result.Height = DSConvert.ToDouble(ss[3], 0);
+                        if (ss != null && ss.Length >= 5) Result.Z = DSConvert.ToDouble(ss[4], 0);
+                        if (ss != null && ss.Length >= 6) Result.Deep = DSConvert.ToDouble(ss[5], 0);
                     }
                 }
             }
@@ -609,10 +609,10 @@ namespace GALRALIX.Lib.Drawing
         private DSThickness(Xamarin.Forms.Thickness o1) {
             // The toolkit thickness maps in the order Left, Top, Right, Bottom to X, Y, X1, Y1,
             // and the values are copied straight across.
-            X = (double)o1.Left;
-            Y = (double)o1.Top;
-            X1 = (double)o1.Right;
-            Y1 = (double)o1.Bottom;
+            X = o1.Left;
+            Y = o1.Top;
+            X1 = o1.Right;
+            Y1 = o1.Bottom;
         }
         public static DSThickness FromO(Xamarin.Forms.Thickness d) {
             if (d == null)
@@ -626,7 +626,7 @@ namespace GALRALIX.Lib.Drawing
                 return GetXEmpty();
             if (IsEmpty(d))
                 return GetXEmpty();
-            return new Xamarin.Forms.Thickness((double)d.X, (double)d.Y, (double)d.X1, (double)d.Y1);
+            return new Xamarin.Forms.Thickness(d.X, d.Y, d.X1, d.Y1);
         }
         public static implicit operator DSThickness(Xamarin.Forms.Thickness d) {
             if (d == null)
@@ -726,10 +726,10 @@ namespace GALRALIX.Lib.Drawing
                     if ((o?.ToString() ?? "") != "") {
                         string[] ss = (o?.ToString() ?? "").Contains(";") ? (o?.ToString() ?? "").Replace(",", ".").Split(';') : (o?.ToString() ?? "").Split(',');
                         Result = new DSThickness();
-                        if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble((string)ss[0], 0);
-                        if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble((string)ss[1], 0);
-                        if (ss != null && ss.Length >= 3) Result.X1 = DSConvert.ToDouble((string)ss[2], 0);
-                        if (ss != null && ss.Length >= 4) Result.Y1 = DSConvert.ToDouble((string)ss[3], 0);
+                        if (ss != null && ss.Length >= 1) Result.X = DSConvert.ToDouble(ss[0], 0);
+                        if (ss != null && ss.Length >= 2) Result.Y = DSConvert.ToDouble(ss[1], 0);
+                        if (ss != null && ss.Length >= 3) Result.X1 = DSConvert.ToDouble(ss[2], 0);
+                        if (ss != null && ss.Length >= 4) Result.Y1 = DSConvert.ToDouble(ss[3], 0);
                     }
                 }
             }
