@@ -100,7 +100,7 @@ namespace GALRALIX.Lib.Utils
         {
             if (typeof(T) == typeof(double))
             {
-                value = (double)ToDouble(value);
+                value = ToDouble(value);
             }
             else if (typeof(T) == typeof(float))
             {
@@ -856,7 +856,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
             }
             int bytes = GetDataTypeBytes(data_type);
-            if (xsize < 0) xsize = (int)data.Count;
+            if (xsize < 0) xsize = data.Count;
             byte[] ba = new byte[xsize * bytes];
             double dv = 0;
             for (int x = 0; x < xsize; x++)
@@ -1222,7 +1222,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
             }
             int bytes = GetDataTypeBytes(data_type);
-            if (xsize < 0) xsize = (int)data.Count;
+            if (xsize < 0) xsize = data.Count;
             byte[] ba = new byte[xsize * bytes];
             int dv = 0;
             for (int x = 0; x < xsize; x++)
@@ -1406,7 +1406,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
             }
             int bytes = GetDataTypeBytes(data_type);
-            if (xsize < 0) xsize = (int)data.Count;
+            if (xsize < 0) xsize = data.Count;
             byte[] ba = new byte[xsize * bytes];
             ushort dv = 0;
             for (int x = 0; x < xsize; x++)

@@ -2691,7 +2691,7 @@ namespace GALRALIX.Lib.Utils
             double[,] d = CreateMatrixDouble2D(GetSize(d0, 0), GetSize(d0, 1));
             for (int i = 0; i < GetSize(d, 0); i++)
                 for (int j = 0; j < GetSize(d, 1); j++)
-                    d[i, j] = (double)((double)d0[i, j]);
+                    d[i, j] = (double)d0[i, j];
 
             return d;
         }
@@ -2721,7 +2721,7 @@ namespace GALRALIX.Lib.Utils
         {
             double[] d = new double[GetSize(d0, 0)];
             for (int i = 0; i < GetSize(d, 0); i++)
-                d[i] = (double)((double)d0[i]);
+                d[i] = (double)d0[i];
 
             return d;
         }
