@@ -260,7 +260,7 @@ namespace GALRALIX.DT.Proc
                         }
                         else
                         {
-                            fft_result = DTCaTrend.ProcessFFT(rr_array, 0, (int)rr_array.Length);
+                            fft_result = DTCaTrend.ProcessFFT(rr_array, 0, rr_array.Length);
                         }
 
                         // Output is written only when every band is strictly positive. Otherwise

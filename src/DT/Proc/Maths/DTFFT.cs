@@ -2496,7 +2496,7 @@ namespace GALRALIX.DT.Proc.Maths
 
                 // Normalized by the product of the two deviations. A constant block gives 0/0,
                 // which is NaN.
-                ORe[lag + MaxDelay] = (double)(sum / (Math.Sqrt(sq1) * Math.Sqrt(sq2)));
+                ORe[lag + MaxDelay] = sum / (Math.Sqrt(sq1) * Math.Sqrt(sq2));
 
             }
 

@@ -3260,7 +3260,7 @@ namespace GALRALIX.DT.Lib1.DO.Results
                         {
                             // Math.Round uses banker's rounding by default, so 0.0025 at three
                             // digits becomes 0.002.
-                            tmp = (double)System.Math.Round((double)tmp, roundDigit);
+                            tmp = System.Math.Round(tmp, roundDigit);
                         }
                         if (i == 0)
                         {

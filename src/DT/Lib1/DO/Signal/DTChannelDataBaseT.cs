@@ -249,7 +249,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             {
                 // -------------------
                 if (typeof(T) == typeof(double))
-                    t = (T)(object)(double)(double)InvalidValue;
+                    t = (T)(object)InvalidValue;
                 else if (typeof(T) == typeof(float))
                     t = (T)(object)(float)InvalidValue;
                 else if (typeof(T) == typeof(long))

@@ -345,11 +345,11 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             get
             {
-                return (string) patient_code;
+                return patient_code;
             }
             set
             {
-                patient_code = (string) value;
+                patient_code = value;
             }
         }
 
