@@ -38,8 +38,7 @@ namespace GALRALIX.Lib.Ctrl
                 res = 2;
             }
 
-            var ret = GetButtonResult(buttons, res);
-            return ret;
+            return GetButtonResult(buttons, res);
         }
 
         /// <summary>

@@ -216,8 +216,7 @@ namespace GALRALIX.Lib.Drawing
         public static implicit operator DSFont(Android.Graphics.Typeface d)
         {
             if (d == null) return Empty;
-            var g = new DSFont();
-            return g;
+            return new DSFont();
         }
 
         /// <summary>

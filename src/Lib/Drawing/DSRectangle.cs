@@ -738,13 +738,11 @@ namespace GALRALIX.Lib.Drawing
         }
 
         public object ToSerialObject() {
-            string res = X.ToString() + ";" + Y.ToString() + ";" + X1.ToString() + ";" + Y1.ToString();
-            return res;
+            return X.ToString() + ";" + Y.ToString() + ";" + X1.ToString() + ";" + Y1.ToString();
         }
 
         public override string ToString() {
-            string res = "X=" + X.ToString() + ";Y=" + Y.ToString() + ";X1=" + X1.ToString() + ";Y1=" + Y1.ToString();
-            return res;
+            return "X=" + X.ToString() + ";Y=" + Y.ToString() + ";X1=" + X1.ToString() + ";Y1=" + Y1.ToString();
         }
         #endregion
     }

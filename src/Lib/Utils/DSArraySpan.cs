@@ -101,8 +101,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
 
             DSArraySpan<T> a = (DSArraySpan<T>)array;
-            IDSArraySpan<T> b = a?.Transform(new DSTransformLiner<T>() {Add=d});
-            return b;
+            return a?.Transform(new DSTransformLiner<T>() {Add=d});
         }
         public static IDSArraySpan<T> MultiplyOperation<T>(this IDSArraySpan<T> array, double d)
         {
@@ -112,8 +111,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
 
             DSArraySpan<T> a = (DSArraySpan<T>)array;
-            IDSArraySpan<T> b = a?.Transform(new DSTransformLiner<T>() {Multiply=d});
-            return b;
+            return a?.Transform(new DSTransformLiner<T>() {Multiply=d});
         }
         public static IDSArraySpan<T> DevideOperation<T>(this IDSArraySpan<T> array, double d)
         {
@@ -123,8 +121,7 @@ namespace GALRALIX.Lib.Utils
                 return null;
 
             DSArraySpan<T> a = (DSArraySpan<T>)array;
-            IDSArraySpan<T> b = a?.Transform(new DSTransformLiner<T>() {Devide=d});
-            return b;
+            return a?.Transform(new DSTransformLiner<T>() {Devide=d});
         }
 
         /// <summary>

@@ -2676,8 +2676,7 @@ namespace GALRALIX.Lib.Utils
             }
             if (o.Count <= 0 || o[0] == null)
             {
-                var r2 = new double[0][];
-                return r2;
+                return new double[0][];
             }
             var r = new double[o[0].Count][];
             for (int i = 0; i < r.GetLength(0); i++)
@@ -2702,8 +2701,7 @@ namespace GALRALIX.Lib.Utils
             }
             if (o.Count <= 0)
             {
-                var r2 = new double[0, 0];
-                return r2;
+                return new double[0, 0];
             }
             var r = new double[o.Count, o[0].Count];
             for (int i = 0; i < r.GetLength(0); i++)
@@ -2728,8 +2726,7 @@ namespace GALRALIX.Lib.Utils
             }
             if (o.Count <= 0)
             {
-                var r2 = new double[0, 0];
-                return r2;
+                return new double[0, 0];
             }
             var r = new double[o[0].Count, o.Count];
             for (int i = 0; i < r.GetLength(0); i++)

@@ -135,8 +135,7 @@ namespace GALRALIX.Lib.Utils {
             IDSStorageFolder folder = await GetOrCreateFolder(path, DSStorageType.SharedLocalFolderStorage);
             if (folder == null) return null;
 
-            IDSStorageFile file = await DSStorageFile.FromName(file_name, folder);
-            return file;
+            return await DSStorageFile.FromName(file_name, folder);
         }
 
         public static async Task<IDSStorageFile> GetTemporaryFile(string file_name) {
