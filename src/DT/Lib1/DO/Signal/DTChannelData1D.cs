@@ -462,8 +462,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         {
             if (ba == null || ba.Length == 0) return InvalidValue;
 
-            double v = BitConverter.ToDouble(ba, 0);
-            return v;
+            return BitConverter.ToDouble(ba, 0);
         }
         #endregion
         #endregion

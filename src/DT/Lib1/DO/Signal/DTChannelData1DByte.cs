@@ -59,8 +59,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             if (ba == null || ba.Length == 0) return InvalidValue;
 
             // Only the first byte is read; any extra bytes are ignored.
-            double v = ba[0];
-            return v;
+            return ba[0];
         }
 		#endregion
 		// -------------------------------------------------------------

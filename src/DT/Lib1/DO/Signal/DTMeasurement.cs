@@ -201,8 +201,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
             // For other cases a new measurement shares the parent's info objects, not copies of
             // them.
-            DTMeasurement m = new DTMeasurement(signals[i],this);
-            return m;
+            return new DTMeasurement(signals[i],this);
         }
 
         /// <summary>
