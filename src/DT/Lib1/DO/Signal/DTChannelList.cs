@@ -202,7 +202,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             if (chs == null) return null;
 
             // A category of zero keeps all channels.
-            if (ch_cattype != 0)
+            if (ch_cattype != DTChCatType.Unknown)
             {
                 chs = chs.GetChannelsByType(ch_cattype, ch_type1);
             }
@@ -392,7 +392,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             DTChannelList chs = this;
             if (chs == null) return null;
 
-            if (ch_cattype != 0)
+            if (ch_cattype != DTChCatType.Unknown)
             {
                 chs = chs.GetChannelsByType(ch_cattype, ch_type1);
             }
