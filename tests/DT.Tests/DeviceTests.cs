@@ -120,7 +120,7 @@ namespace DT.Tests
 
 		static double[] Values(DTChannel ch)
 		{
-			return Enumerable.Range(0, (int)ch.GetSize(0)).Select(i => (double)ch[i]).ToArray();
+			return Enumerable.Range(0, (int)ch.GetSize(0)).Select(i => ch[i]).ToArray();
 		}
 
 		static DTChannel Channel(DTMeasurement m, DTChCatType type, int nth = 0)
