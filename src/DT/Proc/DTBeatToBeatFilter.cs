@@ -540,7 +540,7 @@ namespace GALRALIX.DT.Proc
                             {
                                 break;
                             }
-                            double v1 = this.GetOutputBuffer((int)i);
+                            double v1 = this.GetOutputBuffer(i);
                             // Type 0 uses the largest absolute value, type 1 the largest positive
                             // peak, and type 2 the deepest negative peak. Any other type leaves
                             // the amplitude at 0.

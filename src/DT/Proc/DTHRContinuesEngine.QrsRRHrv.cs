@@ -175,35 +175,35 @@ namespace GALRALIX.DT.Proc
                 {
                     // The channel is grown to i+1 before index i is written. Each index gets the
                     // current held value, so the channel stays step-shaped between beats.
-                    channels_info.channel["qrs"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs"].SetSizeC(i + 1);
                     channels_info.channel["qrs"][i] = channels_info.last_value["qrs"];
                 }
                 if (channels_info.channel["qrs_st_interval"] != null)
                 {
 
-                    channels_info.channel["qrs_st_interval"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs_st_interval"].SetSizeC(i + 1);
                     channels_info.channel["qrs_st_interval"][i] = channels_info.last_value["qrs_st_interval"];
                 }
                 if (channels_info.channel["qrs_qt_interval"] != null)
                 {
-                    channels_info.channel["qrs_qt_interval"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs_qt_interval"].SetSizeC(i + 1);
                     channels_info.channel["qrs_qt_interval"][i] = channels_info.last_value["qrs_qt_interval"];
                 }
                 if (channels_info.channel["qrs_st_elevation"] != null)
                 {
-                    channels_info.channel["qrs_st_elevation"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs_st_elevation"].SetSizeC(i + 1);
                     // ST values are stored offset and scaled to suit the channel's storage: ×1000
                     // + 5000. So 0.12 becomes 5120 and -0.05 becomes 4950.
                     channels_info.channel["qrs_st_elevation"][i] = channels_info.last_value["qrs_st_elevation"] * 1000 + 5000;
                 }
                 if (channels_info.channel["qrs_st_delta"] != null)
                 {
-                    channels_info.channel["qrs_st_delta"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs_st_delta"].SetSizeC(i + 1);
                     channels_info.channel["qrs_st_delta"][i] = channels_info.last_value["qrs_st_delta"] * 1000 + 5000;
                 }
                 if (channels_info.channel["qrs_pr_interval"] != null)
                 {
-                    channels_info.channel["qrs_pr_interval"].SetSizeC((int)i + 1);
+                    channels_info.channel["qrs_pr_interval"].SetSizeC(i + 1);
                     channels_info.channel["qrs_pr_interval"][i] = channels_info.last_value["qrs_pr_interval"];
                 }
             }
@@ -721,40 +721,40 @@ namespace GALRALIX.DT.Proc
 
                 if (channels_info.channel["hrv_sdnn"] != null)
                 {
-                    channels_info.channel["hrv_sdnn"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_sdnn"].SetSizeC(i + 1);
                     channels_info.channel["hrv_sdnn"][i] = channels_info.last_value["hrv_sdnn"];
                 }
 
                 if (channels_info.channel["hrv_vlf"] != null)
                 {
-                    channels_info.channel["hrv_vlf"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_vlf"].SetSizeC(i + 1);
                     channels_info.channel["hrv_vlf"][i] = channels_info.last_value["hrv_vlf"];
                 }
                 if (channels_info.channel["hrv_lf"] != null)
                 {
-                    channels_info.channel["hrv_lf"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_lf"].SetSizeC(i + 1);
                     channels_info.channel["hrv_lf"][i] = channels_info.last_value["hrv_lf"];
                 }
                 if (channels_info.channel["hrv_hf"] != null)
                 {
-                    channels_info.channel["hrv_hf"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_hf"].SetSizeC(i + 1);
                     channels_info.channel["hrv_hf"][i] = channels_info.last_value["hrv_hf"];
                 }
                 if (channels_info.channel["hrv_tp"] != null)
                 {
-                    channels_info.channel["hrv_tp"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_tp"].SetSizeC(i + 1);
                     channels_info.channel["hrv_tp"][i] = channels_info.last_value["hrv_tp"];
                 }
                 if (channels_info.channel["hrv_lfhf"] != null)
                 {
-                    channels_info.channel["hrv_lfhf"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_lfhf"].SetSizeC(i + 1);
                     // The ratio and relax values are stored ×100, so a ratio of 1.5 is written as
                     // 150 and a relax of 40% as 4000.
                     channels_info.channel["hrv_lfhf"][i] = channels_info.last_value["hrv_lfhf"] * 100;
                 }
                 if (channels_info.channel["hrv_relax"] != null)
                 {
-                    channels_info.channel["hrv_relax"].SetSizeC((int)i + 1);
+                    channels_info.channel["hrv_relax"].SetSizeC(i + 1);
                     channels_info.channel["hrv_relax"][i] = channels_info.last_value["hrv_relax"] * 100;
                 }
 

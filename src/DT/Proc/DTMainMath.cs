@@ -293,7 +293,7 @@ namespace GALRALIX.DT.Proc
 	                break;
 	            }
 	            double val = out_real[f];
-	            data_out[(int)i] = val;
+	            data_out[i] = val;
 	            f++;
 	            if (f > N)
 	            {
@@ -413,7 +413,7 @@ namespace GALRALIX.DT.Proc
 	            {
 	                if (input_real1 != null && c < input_real1.Count)
 	                {
-	                    inp_real[i] = input_real1[(int)c];
+	                    inp_real[i] = input_real1[c];
 	                }
 	                else
 	                {
@@ -423,7 +423,7 @@ namespace GALRALIX.DT.Proc
 	                {
 	                    if (input_imag1 != null && c < input_imag1.Count)
 	                    {
-	                        inp_imag[i] = input_imag1[(int)c];
+	                        inp_imag[i] = input_imag1[c];
 	                    }
 	                    else
 	                     {
@@ -1147,14 +1147,14 @@ namespace GALRALIX.DT.Proc
 			int i, j = 0;
 			for (i = 0; i < N; i++)
 			{
-				his[(int)i] = 0;
+				his[i] = 0;
 			}
 			for (i = (int)startN; i < startN + brN; i++)
 			{
-				j = (int)((canel[(int)i] - start) / step);
+				j = (int)((canel[i] - start) / step);
 				if (j < N && j >= 0)
 				{
-					his[(int)j] = his[(int)j] + 1;
+					his[j] = his[j] + 1;
 				}
 			}
 

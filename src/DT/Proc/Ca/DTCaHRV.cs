@@ -595,7 +595,7 @@ namespace GALRALIX.DT.Proc.Ca
             {
                 // The index is clamped so that positions index−1 to index+2 stay inside the
                 // channel, which repeats the edge windows near the start and the end.
-                index = (int)k;
+                index = k;
                 if (index < 1)
                     index = 1;
 

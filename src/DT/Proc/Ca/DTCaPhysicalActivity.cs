@@ -194,7 +194,7 @@ namespace GALRALIX.DT.Proc.Ca
                 // current second, so no valid tick is dropped.
                 if (rr > 0 && kkn == kkna && (int)kkn / 1000 < r.time / 1000.0)
                 {
-                    if (r.data_hr[(int)kkn / 1000] == 0) r.data_hr[(int)kkn / 1000] = 60000.0 / (double)rr;
+                    if (r.data_hr[kkn / 1000] == 0) r.data_hr[kkn / 1000] = 60000.0 / (double)rr;
                     else r.data_hr[(int)kkn / 1000] = (r.data_hr[(int)kkn / 1000] + 60000.0 / rr) / 2.0;
                 }
                 if (rr > 0) rr_pre = rr;
@@ -252,7 +252,7 @@ namespace GALRALIX.DT.Proc.Ca
             {
                 rr = 0;
                 for(j = 0; j < 10; j++) rr += (int)d[i * 10 + j];
-                rr = (int)rr / 10;
+                rr = rr / 10;
                 // rr and HRmax are integers, so the %HRmax is truncated. Example: 150*100/190 =
                 // 78.
                 mVO2maxP = GetVO2maxP(rr * 100 / r.HRmax);
@@ -428,7 +428,7 @@ namespace GALRALIX.DT.Proc.Ca
             {
                 rr = 0;
                 for (j = 0; j < 15; j++) rr += (int)d[i * 15 + j];
-                rr = (int)rr / 15;
+                rr = rr / 15;
                 mVO2maxP = GetVO2maxP(rr * 100 / r.HRmax);
                 r.data_activity[i] = 0;
                 // Intensity takes precedence. Only below 40 %VO2max does the LF share choose
@@ -485,7 +485,7 @@ namespace GALRALIX.DT.Proc.Ca
                 rr = 0;
                 // dd is reused as the loop counter here, so its earlier value is lost.
                 for (dd = 0; dd < 15 * 60; dd++) rr += (int)r.data_vo2max[kkn + (int)dd];
-                rr = (int)rr / (15 * 60);
+                rr = rr / (15 * 60);
                 if (rr > r.VO2Max_Max_15min)
                 {
                     i = kkn;
@@ -498,7 +498,7 @@ namespace GALRALIX.DT.Proc.Ca
             {
                 rr = 0;
                 for (dd = 0; dd < 3600; dd++) rr += (int)r.data_vo2max[kkn + (int)dd];
-                rr = (int)rr / (3600);
+                rr = rr / (3600);
                 if (rr > r.VO2Max_Max_60min)
                 {
                     i = kkn;
