@@ -1937,9 +1937,9 @@ namespace GALRALIX.DT.Proc
                                         {
                                             break;
                                         }
-                                        val11 = (ch[(int)o_m]);
-                                        next_val11 = (ch[(int)o_m + 1]);
-                                        val22 = (ch[(int)o_m + 2]);
+                                        val11 = (ch[o_m]);
+                                        next_val11 = (ch[o_m + 1]);
+                                        val22 = (ch[o_m + 2]);
 
                                         if ((o_m) >= j + 1 - rrs.ch_qrs_glpb && (o_m) < j + 1 + rrs.ch_qrs_glpb)
                                         {
@@ -2006,7 +2006,7 @@ namespace GALRALIX.DT.Proc
                                         {
                                             break;
                                         }
-                                        next_val11 = (ch[(int)o_m + 1]);
+                                        next_val11 = (ch[o_m + 1]);
                                         if (next_val11 > val1)
                                         {
                                             d_sig = 5;
@@ -2069,7 +2069,7 @@ namespace GALRALIX.DT.Proc
                                         {
                                             int poi = j;
                                             int poi_max = -1;
-                                            double val3_pred = ch[(int)j];
+                                            double val3_pred = ch[j];
 
                                             for (o_m = 0; o_m < rrs.ch_qrs_glpb * 1.2; o_m++)
                                             {
@@ -2078,19 +2078,19 @@ namespace GALRALIX.DT.Proc
                                                     break;
                                                 }
 
-                                                double val3 = ch[(int)j - o_m];
+                                                double val3 = ch[j - o_m];
                                                 if (val3 < val3_pred)
                                                 {
                                                     val3_pred = val3;
-                                                    poi = (int)j - o_m;
+                                                    poi = j - o_m;
                                                 }
 
                                                 if (val3_pred < rrs.mean
-                                                    && val3_pred < ch[(int)j - o_m]
-                                                    && val3_pred < ch[(int)j - o_m - 1]
-                                                    && val3_pred < ch[(int)j - o_m - 2]
-                                                    && val3_pred < ch[(int)j - o_m - 3]
-                                                    && val3_pred < ch[(int)j - o_m - 4])
+                                                    && val3_pred < ch[j - o_m]
+                                                    && val3_pred < ch[j - o_m - 1]
+                                                    && val3_pred < ch[j - o_m - 2]
+                                                    && val3_pred < ch[j - o_m - 3]
+                                                    && val3_pred < ch[j - o_m - 4])
                                                 {
                                                     // мин нашли
                                                     poi_max = poi;
@@ -2118,7 +2118,7 @@ namespace GALRALIX.DT.Proc
                                         }
                                         rrs.k = j + rrs.ch_rr_next;
                                         rrs.k1 = j + rrs.ch_rr_next_skip_to;
-                                        rrs.last_rr = (int)j + 1;
+                                        rrs.last_rr = j + 1;
                                         if (rrs.EnableVentricularWideR && rrs.last_rr1 > 0 && rrs.last_rr - rrs.last_rr1 < rrs.ch_rr_next * 1.5)
                                         {
                                             if (chBitsOffset + rrs.last_rr1 >= 0)
@@ -2152,7 +2152,7 @@ namespace GALRALIX.DT.Proc
                                             {
                                                 break;
                                             }
-                                            next_val11 = (ch[(int)o_m + 1]);
+                                            next_val11 = (ch[o_m + 1]);
                                             if (next_val11 > val1)
                                             {
                                                 d_sig = 15;
@@ -2189,7 +2189,7 @@ namespace GALRALIX.DT.Proc
                                         if (d_sig == 0)
                                         {
                                             chBit[(int)(chBitsOffset + j + 1)] = (double)BitChecks.Ventricular;
-                                            rrs.last_rr1 = (int)j + 1;
+                                            rrs.last_rr1 = j + 1;
 
                                         }
 
@@ -2221,9 +2221,9 @@ namespace GALRALIX.DT.Proc
                                         {
                                             break;
                                         }
-                                        val11 = (ch[(int)o_m]);
-                                        next_val11 = (ch[(int)o_m + 1]);
-                                        val22 = (ch[(int)o_m + 2]);
+                                        val11 = (ch[o_m]);
+                                        next_val11 = (ch[o_m + 1]);
+                                        val22 = (ch[o_m + 2]);
 
                                         if ((o_m) >= j + 1 - rrs.ch_qrs_glpb && (o_m) < j + 1 + rrs.ch_qrs_glpb)
                                         {
@@ -2289,7 +2289,7 @@ namespace GALRALIX.DT.Proc
                                         {
                                             break;
                                         }
-                                        next_val11 = (ch[(int)o_m + 1]);
+                                        next_val11 = (ch[o_m + 1]);
                                         if (next_val11 < val1)
                                         {
                                             d_sig = 5;
@@ -2359,7 +2359,7 @@ namespace GALRALIX.DT.Proc
 
                                         rrs.k = j + rrs.ch_rr_next;
                                         rrs.k1 = j + rrs.ch_rr_next_skip_to;
-                                        rrs.last_rr = (int)j + 1;
+                                        rrs.last_rr = j + 1;
                                         if (rrs.EnableVentricularWideR && rrs.last_rr1 > 0 && rrs.last_rr - rrs.last_rr1 < rrs.ch_rr_next * 1.5)
                                         {
                                             if (chBitsOffset + rrs.last_rr1 >= 0)
@@ -2393,7 +2393,7 @@ namespace GALRALIX.DT.Proc
                                             {
                                                 break;
                                             }
-                                            next_val11 = (ch[(int)o_m + 1]);
+                                            next_val11 = (ch[o_m + 1]);
                                             if (next_val11 < val1)
                                             {
                                                 d_sig = 15;
@@ -2428,7 +2428,7 @@ namespace GALRALIX.DT.Proc
                                         if (d_sig == 0)
                                         {
                                             chBit[(int)(chBitsOffset + j + 1)] = (double)BitChecks.Ventricular;
-                                            rrs.last_rr1 = (int)j + 1;
+                                            rrs.last_rr1 = j + 1;
 
                                         }
 
