@@ -237,7 +237,7 @@ namespace GALRALIX.Lib.Utils
             }
             else if (data_type == DSDataType.Double64)
             {
-                BitConverter.GetBytes((double)d).CopyTo(ba, index);
+                BitConverter.GetBytes(d).CopyTo(ba, index);
             }
             else if (data_type == DSDataType.RGBA32)
             {
@@ -245,7 +245,7 @@ namespace GALRALIX.Lib.Utils
             }
             else if (data_type == DSDataType.UInt10)
             {
-                BitConverter.GetBytes((double)d).CopyTo(ba, index);
+                BitConverter.GetBytes(d).CopyTo(ba, index);
                 BitConverter.GetBytes((int)0).CopyTo(ba, index + 8);
             }
         }

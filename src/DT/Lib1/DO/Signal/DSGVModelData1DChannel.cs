@@ -105,7 +105,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             }
             if (dataType == DSDataType.ChData)
             {
-                return (double)dataCH.GetValue(i);
+                return dataCH.GetValue(i);
             }
             else
             {
@@ -279,7 +279,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 {
                     // The stored value is converted to display units as raw * VScale + V. Example:
                     // raw 100, VScale 0.1, V -5 gives 5.
-                    return (double)dataCH.GetValue((Int32)x) * OScale.VScale + OScale.V;
+                    return dataCH.GetValue((Int32)x) * OScale.VScale + OScale.V;
                 }
             }
             else
@@ -327,7 +327,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 }
                 else
                 {
-                    return (double)dataCH.GetValue((Int32)x) * RScale.VScale + RScale.V;
+                    return dataCH.GetValue((Int32)x) * RScale.VScale + RScale.V;
                 }
             }
             else
@@ -710,7 +710,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 }
                 else
                 {
-                    return (double)dataCH.GetValue((Int32)x) * OScale.VScale + OScale.V;
+                    return dataCH.GetValue((Int32)x) * OScale.VScale + OScale.V;
                 }
             }
             else
@@ -754,7 +754,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
                 }
                 else
                 {
-                    return (double)dataCH.GetValue((Int32)x) * RScale.VScale + RScale.V;
+                    return dataCH.GetValue((Int32)x) * RScale.VScale + RScale.V;
                 }
             }
             else

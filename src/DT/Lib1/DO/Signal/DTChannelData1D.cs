@@ -455,7 +455,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         public override byte[] GetBytesFromValue(double d)
         {
             // Eight-byte encoding in platform byte order.
-            return BitConverter.GetBytes((double)d);
+            return BitConverter.GetBytes(d);
         }
 
         public override double GetValueFromBytes(byte[] ba)

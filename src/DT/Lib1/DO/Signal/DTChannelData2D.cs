@@ -366,7 +366,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
 
         public override double GetTValue(double value)
         {
-            return (double)value;
+            return value;
         }
 
         public override byte[] GetBytesFromValue(double d)
