@@ -98,8 +98,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 // Example: view.X=5, OScale.X=10, XScale=0.5 and XSize=40 give d_xd=-10 and
                 // c_xd=80. Clipping then makes them 0 and 70, so the count shrinks by the part
                 // that lay left of the data.
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (d_xd < 0)
                 {
                     c_xd += d_xd;
@@ -127,8 +127,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 if (c_xd <= 0.0)
                 { return; }
 
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -161,7 +161,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 // painted. Any value of at least 1 (half a cell per pixel or more) also sets
                 // pixelStep_x. That widens each painted rectangle by one pixel so sampled columns
                 // leave no gaps.
-                int pixelStep_x_Width = (int)((c_xd / (double)reClient.Width) * 2);
+                int pixelStep_x_Width = (int)((c_xd / reClient.Width) * 2);
                 if (pixelStep_x_Width > 0)
                 {
                     pixelStep_x = 1;
@@ -169,7 +169,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
                 if (reClient.Width > 1600)
                 {
-                    pixelStep_x_Width = (int)((c_xd / (double)reClient.Width) * 2);
+                    pixelStep_x_Width = (int)((c_xd / reClient.Width) * 2);
                     if (pixelStep_x_Width > 0)
                     {
                         pixelStep_x = 1;
@@ -177,14 +177,14 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
 
                 // Same sampling rule for rows, using the client height.
-                int pixelStep_y_Height = (int)((c_yd / (double)reClient.Height) * 2);
+                int pixelStep_y_Height = (int)((c_yd / reClient.Height) * 2);
                 if (pixelStep_y_Height > 0)
                 {
                     pixelStep_y = 1;
                 }
                 if (reClient.Height > 800)
                 {
-                    pixelStep_y_Height = (int)((c_yd / (double)reClient.Height) * 2);
+                    pixelStep_y_Height = (int)((c_yd / reClient.Height) * 2);
                     if (pixelStep_y_Height > 0)
                     {
                         pixelStep_y = 1;
@@ -371,8 +371,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 double val;
                 double x, y;
 
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (d_xd < 0)
                 {
                     c_xd = c_xd + d_xd;
@@ -398,8 +398,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 if (c_xd <= 0)
                 { return; }
 
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -427,8 +427,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
                 // Unlike the image mode, the step is the plain cells-per-pixel ratio without
                 // doubling. It only starts skipping at 2 or more cells per pixel.
-                int pixelStep_x_Width = (int)(c_xd / (double)reClient.Width);
-                int pixelStep_y_Height = (int)(c_yd / (double)reClient.Height);
+                int pixelStep_x_Width = (int)(c_xd / reClient.Width);
+                int pixelStep_y_Height = (int)(c_yd / reClient.Height);
 
                 int i_max = (int)bm.DataSize;
                 if (DataOrientation == 2 || DataOrientation == 3)
@@ -570,14 +570,14 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 // Graph3DDepth 0.1 on a 500 px client removes 50 px from the top.
                 DSSize P = new DSSize(GetX(G3.Width, 0, reClient.Width, 0, view.XSize), (float)(GetY(G3.Height, 0, reClient.Height, 0, view.YSize)));
                 DSSize cP = new DSSize((P.Width * view.XSize) / view.YSize, (P.Height * view.YSize) / view.XSize);
-                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * (double)view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * (double)view.XSize), reClient.Height - P.Height * (double)view.YSize - this.Graph3DDepth * reClient.Height);
+                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * view.XSize), reClient.Height - P.Height * view.YSize - this.Graph3DDepth * reClient.Height);
 
                 DSPen gp = this.GPen1;
                 DSPen gp1 = this.GPen2;
                 DSBrush gb = this.GBrush1;
                 DSBrush gb1 = this.GBrush2;
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (d_xd < 0)
                 {
                     c_xd = c_xd + d_xd;
@@ -601,8 +601,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
                 if (c_xd <= 0)
                 { return; }
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -627,8 +627,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 if (c_yd <= 0)
                 { return; }
 
-                int pixelStep_x_Width = (int)(c_xd / (double)reClient.Width);
-                int pixelStep_y_Height = (int)(c_yd / (double)reClient.Height);
+                int pixelStep_x_Width = (int)(c_xd / reClient.Width);
+                int pixelStep_y_Height = (int)(c_yd / reClient.Height);
 
                 int i_max = (int)bm.DataSize;
                 if (DataOrientation == 2 || DataOrientation == 3)
@@ -819,15 +819,15 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 // per-column shift cP, and a reduced plot rectangle re.
                 DSSize P = new DSSize(GetX(G3.Width, 0, reClient.Width, 0, view.XSize), GetY(G3.Height, 0, reClient.Height, 0, view.YSize));
                 DSSize cP = new DSSize((P.Width * view.XSize) / view.YSize, (P.Height * view.YSize) / view.XSize);
-                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * (double)view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * (double)view.XSize), reClient.Height - P.Height * (double)view.YSize - this.Graph3DDepth * reClient.Height);
+                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * view.XSize), reClient.Height - P.Height * view.YSize - this.Graph3DDepth * reClient.Height);
 
                 DSPen gp = this.GPen1;
                 DSBrush gb1 = this.GBrush;
                 DSBrush gb = this.GBrush;
                 DSBrush gb1_2 = this.GBrush;
                 DSPoint[] ps = new DSPoint[3];
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (d_xd < 0)
                 {
                     c_xd = c_xd + d_xd;
@@ -849,8 +849,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
                 if (c_xd <= 0)
                 { return; }
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -1280,11 +1280,11 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
                 DSSize P = new DSSize(GetX(G3.Width, 0, reClient.Width, 0, view.XSize), (GetY(G3.Height, 0, reClient.Height, 0, view.YSize)));
                 DSSize cP = new DSSize((P.Width * view.XSize) / view.YSize, (P.Height * view.YSize) / view.XSize);
-                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * (double)view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * (double)view.XSize), reClient.Height - P.Height * (double)view.YSize - this.Graph3DDepth * reClient.Height);
+                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * view.XSize), reClient.Height - P.Height * view.YSize - this.Graph3DDepth * reClient.Height);
 
 
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (d_xd < 0)
                 {
                     c_xd = c_xd + d_xd;
@@ -1306,8 +1306,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
                 if (c_xd <= 0)
                 { return; }
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -1331,8 +1331,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 if (c_yd <= 0)
                 { return; }
 
-                int pixelStep_x_Width = (int)(c_xd / (double)reClient.Width);
-                int pixelStep_y_Height = (int)(c_yd / (double)reClient.Height);
+                int pixelStep_x_Width = (int)(c_xd / reClient.Width);
+                int pixelStep_y_Height = (int)(c_yd / reClient.Height);
 
                 int i_max = (int)bm.DataSize;
                 if (DataOrientation == 2 || DataOrientation == 3)
@@ -1475,8 +1475,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
                 // This mode does not clip a negative start. The window computation only serves the
                 // early returns below, because the drawing loop walks all rows of the data.
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if ((DataOrientation == 2 || DataOrientation == 3))
                 {//Rawdata is [Y,X] order
                     if ((d_xd + c_xd) > bm.DataYSize)
@@ -1493,8 +1493,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
                 if (c_xd <= 0)
                 { return; }
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -1670,10 +1670,10 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
 
                 DSSize P = new DSSize(GetX(G3.Width, 0, reClient.Width, 0, view.XSize), (GetY(G3.Height, 0, reClient.Height, 0, view.YSize)));
-                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * (double)view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * (double)view.XSize), reClient.Height - P.Height * (double)view.YSize - this.Graph3DDepth * reClient.Height);
+                DSRectangle re = new DSRectangle(reClient.X, reClient.Y + P.Height * view.YSize + this.Graph3DDepth * reClient.Height, reClient.Width - (P.Width * view.XSize), reClient.Height - P.Height * view.YSize - this.Graph3DDepth * reClient.Height);
 
-                double d_xd = (((double)view.X) - bm.OScale.X) / bm.OScale.XScale;
-                double c_xd = ((double)view.XSize) / bm.OScale.XScale;
+                double d_xd = (view.X - bm.OScale.X) / bm.OScale.XScale;
+                double c_xd = view.XSize / bm.OScale.XScale;
                 if (DataOrientation == 2 || DataOrientation == 3)
                 {//Rawdata is [Y,X] order
                     if ((d_xd + c_xd) > bm.DataYSize)
@@ -1690,8 +1690,8 @@ namespace GALRALIX.Lib.Ctrl.Graphic
                 }
                 if (c_xd <= 0)
                 { return; }
-                double d_yd = (((double)view.Y) - bm.OScale.Y) / bm.OScale.YScale;
-                double c_yd = ((double)view.YSize) / bm.OScale.YScale;
+                double d_yd = (view.Y - bm.OScale.Y) / bm.OScale.YScale;
+                double c_yd = view.YSize / bm.OScale.YScale;
                 if (d_yd < 0)
                 {
                     c_yd = c_yd + d_yd;
@@ -1717,7 +1717,7 @@ namespace GALRALIX.Lib.Ctrl.Graphic
 
 
                 // Returns when the view has no positive Z extent relative to the value scale.
-                double c_zd = ((double)view.ZSize) / bm.OScale.VScale;
+                double c_zd = view.ZSize / bm.OScale.VScale;
                 if (c_zd <= 0)
                 { return; }
                 for (int i = 0; i < bm.DataXSize; i++)// x
