@@ -50,7 +50,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 ch.XStep = (double)1 / ch.frequency;
                                 ch.XLabel = chPrimary.XLabel;
                                 ch.VStart = (double)0;
-                                ch.VStep = (double)0.1;
+                                ch.VStep = 0.1;
                                 ch.VLabel = "";
                                 // The score range is 0 to 6 in steps of 0.1 on a Byte channel.
                                 ch.Min = (double)0;
@@ -131,7 +131,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         ch_cardiac_output.XStep = (double)1 / ch_cardiac_output.frequency;
                                         ch_cardiac_output.XLabel = chPrimary.XLabel;
                                         ch_cardiac_output.VStart = (double)0;
-                                        ch_cardiac_output.VStep = (double)0.1;
+                                        ch_cardiac_output.VStep = 0.1;
                                         ch_cardiac_output.VLabel = "l/min";
                                         ch_cardiac_output.Min = (double)0;
                                         ch_cardiac_output.Max = (double)100;
@@ -152,7 +152,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         ch_stroke_volume.XStep = (double)1 / ch_stroke_volume.frequency;
                                         ch_stroke_volume.XLabel = chPrimary.XLabel;
                                         ch_stroke_volume.VStart = (double)0;
-                                        ch_stroke_volume.VStep = (double)0.1;
+                                        ch_stroke_volume.VStep = 0.1;
                                         ch_stroke_volume.VLabel = "ml";
                                         ch_stroke_volume.Min = (double)0;
                                         ch_stroke_volume.Max = (double)100;
@@ -173,7 +173,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         ch_tfc.XStep = (double)1 / ch_tfc.frequency;
                                         ch_tfc.XLabel = chPrimary.XLabel;
                                         ch_tfc.VStart = (double)0;
-                                        ch_tfc.VStep = (double)0.1;
+                                        ch_tfc.VStep = 0.1;
                                         ch_tfc.VLabel = "1/KOhm";
                                         ch_tfc.Min = (double)0;
                                         ch_tfc.Max = (double)100;
@@ -311,7 +311,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     var ch_HRVsdnn = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
                                     // HRV measures update at 0.1 Hz, one sample every 10 s, so
                                     // XStep is 10.
-                                    ch_HRVsdnn.frequency = (double)0.1;
+                                    ch_HRVsdnn.frequency = 0.1;
                                     ch_HRVsdnn.group = 10;
                                     ch_HRVsdnn.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVsdnn, data_chunk_size_sec, buffer_size);
@@ -335,7 +335,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVvlf = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVvlf.frequency = (double)0.1;
+                                    ch_HRVvlf.frequency = 0.1;
                                     ch_HRVvlf.group = 10;
                                     ch_HRVvlf.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVvlf, data_chunk_size_sec, buffer_size);
@@ -359,7 +359,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVlf = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVlf.frequency = (double)0.1;
+                                    ch_HRVlf.frequency = 0.1;
                                     ch_HRVlf.group = 10;
                                     ch_HRVlf.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVlf, data_chunk_size_sec, buffer_size);
@@ -383,7 +383,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVhf = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVhf.frequency = (double)0.1;
+                                    ch_HRVhf.frequency = 0.1;
                                     ch_HRVhf.group = 10;
                                     ch_HRVhf.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVhf, data_chunk_size_sec, buffer_size);
@@ -407,7 +407,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVtp = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVtp.frequency = (double)0.1;
+                                    ch_HRVtp.frequency = 0.1;
                                     ch_HRVtp.group = 10;
                                     ch_HRVtp.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVtp, data_chunk_size_sec, buffer_size);
@@ -433,7 +433,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVvlfhf = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVvlfhf.frequency = (double)0.1;
+                                    ch_HRVvlfhf.frequency = 0.1;
                                     ch_HRVvlfhf.group = 10;
                                     ch_HRVvlfhf.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVvlfhf, data_chunk_size_sec, buffer_size);
@@ -447,7 +447,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     ch_HRVvlfhf.XStep = (double)1 / ch_HRVvlfhf.frequency;
                                     ch_HRVvlfhf.XLabel = chPrimary.XLabel;
                                     ch_HRVvlfhf.VStart = (double)0;
-                                    ch_HRVvlfhf.VStep = (double)0.01;
+                                    ch_HRVvlfhf.VStep = 0.01;
                                     ch_HRVvlfhf.VLabel = "";
                                     ch_HRVvlfhf.Min = (double)0;
                                     ch_HRVvlfhf.Max = (double)5;
@@ -459,7 +459,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                 if (device != null && device.chHRV > 0)
                                 {
                                     var ch_HRVrelax = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                    ch_HRVrelax.frequency = (double)0.1;
+                                    ch_HRVrelax.frequency = 0.1;
                                     ch_HRVrelax.group = 10;
                                     ch_HRVrelax.DataType = DSDataType.UInt16;
                                     SetupChannelData(ch_HRVrelax, data_chunk_size_sec, buffer_size);
@@ -472,7 +472,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     ch_HRVrelax.XStep = (double)1 / ch_HRVrelax.frequency;
                                     ch_HRVrelax.XLabel = chPrimary.XLabel;
                                     ch_HRVrelax.VStart = (double)0;
-                                    ch_HRVrelax.VStep = (double)0.01;
+                                    ch_HRVrelax.VStep = 0.01;
                                     ch_HRVrelax.VLabel = "";
                                     ch_HRVrelax.Min = (double)0;
                                     ch_HRVrelax.Max = (double)100;
@@ -491,7 +491,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
                                         // ECG interval measures update at 0.5 Hz, so XStep is 2 s.
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
@@ -516,7 +516,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     if (device != null && device.chQRS > 0)
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
@@ -540,7 +540,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     if (device != null && device.chQRS > 0)
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
@@ -563,7 +563,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     if (device != null && device.chQRS > 0)
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
@@ -579,7 +579,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         // therefore maps to 0 mV, and the full span needs 10000
                                         // steps, which fits in UInt16.
                                         ch_qrs.VStart = -(double)5;
-                                        ch_qrs.VStep = (double)1.0 / 1000;
+                                        ch_qrs.VStep = 1.0 / 1000;
                                         ch_qrs.VLabel = "mv";
                                         ch_qrs.Min = -(double)5;
                                         ch_qrs.Max = (double)5;
@@ -591,7 +591,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     if (device != null && device.chQRS > 0)
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
@@ -605,7 +605,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                         // This uses the same offset scale as ST elevation: raw 0
                                         // is -5 mV and raw 10000 is 5 mV.
                                         ch_qrs.VStart = -(double)5;
-                                        ch_qrs.VStep = (double)1.0 / 1000;
+                                        ch_qrs.VStep = 1.0 / 1000;
                                         ch_qrs.VLabel = "mv";
                                         ch_qrs.Min = -(double)5;
                                         ch_qrs.Max = (double)5;
@@ -617,7 +617,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                     if (device != null && device.chQRS > 0)
                                     {
                                         var ch_qrs = new GALRALIX.DT.Lib1.DO.Signal.DTChannel();
-                                        ch_qrs.frequency = (double)0.5;
+                                        ch_qrs.frequency = 0.5;
                                         ch_qrs.group = 10;
                                         ch_qrs.DataType = DSDataType.UInt16;
                                         SetupChannelData(ch_qrs, data_chunk_size_sec, buffer_size);
