@@ -2454,9 +2454,8 @@ namespace GALRALIX.DT.Lib2.Base
 
         /// <summary>
         /// Reverse lookup from a combined code to a name, a category and a sub-index. An unlisted
-        /// code leaves the category at 0, the sub-index at
-        /// 0 and the name empty. Names here are not always the same text that GetChannelName
-        /// produces for the same channel.
+        /// code leaves the category at Unknown, the sub-index at 0 and the name empty. Names here
+        /// are not always the same text that GetChannelName produces for the same channel.
         /// </summary>
         public string GetChannelName1(int channel_type, out DTChCatType ch_type0, out int ch_type1, int mode = 1)
         {
