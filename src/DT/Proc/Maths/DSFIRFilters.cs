@@ -267,16 +267,15 @@ namespace GALRALIX.DT.Proc.Maths
                     }
                     _beta = (_N - 1) / 2;
                     weigth = new double[_N];
-                    int flag;
 
                     double fir_bessel_max = Math.Abs(fir_bassel(_beta1));
                     double fir_bassel_temp = 0;
-                    for (flag = 0; flag < _N; flag++)
+                    for (j = 0; j < _N; j++)
                     {
-                        fir_bassel_temp = (1 - 2.0 * flag / (_N - 1)) * (1 - 2.0 * flag / (_N - 1));
+                        fir_bassel_temp = (1 - 2.0 * j / (_N - 1)) * (1 - 2.0 * j / (_N - 1));
                         // Each sample is normalised by I0(beta), so the centre value is 1 and the
                         // ends fall to about 1/I0(beta).
-                        weigth[flag] = Math.Abs(fir_bassel(_beta1 * Math.Sqrt(1 - fir_bassel_temp)) / fir_bessel_max);
+                        weigth[j] = Math.Abs(fir_bassel(_beta1 * Math.Sqrt(1 - fir_bassel_temp)) / fir_bessel_max);
 
                     }
                     break;
