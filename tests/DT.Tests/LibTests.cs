@@ -58,6 +58,18 @@ namespace DT.Tests
             Assert.Equal(new double[] { 1, 0x123456, 7 }, new[] { back[0], back[1], back[2] });
         }
 
+        // A jagged two-index array that allocates chunks only on write: a row never written, in a
+        // chunk that holds another row, reads as the invalid value.
+        [Fact]
+        public void JaggedEmptyChunkArrayReadsUnwrittenRowAsInvalid()
+        {
+            var values = new DSArray<double>(5, -1, 0, 2, true, 10, 3);
+            values[0, 1] = 4;
+            Assert.Equal(4, values[0, 1]);
+            Assert.Equal(-1, values[1]);
+            Assert.Equal(-1, values[1L]);
+        }
+
         // A float read as a number under a culture with a decimal comma.
         [Fact]
         public void FloatToNumberUnderCommaCulture()

@@ -857,7 +857,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array2 == null || roj_array2.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array2[chunk] == null)
+                            if (roj_array2[chunk]?[index0] == null)
                                 return this.InvalidValue;
                             return roj_array2[chunk][index0][0];
                         }
@@ -865,7 +865,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array3 == null || roj_array3.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array3[chunk] == null)
+                            if (roj_array3[chunk]?[index0]?[0] == null)
                                 return this.InvalidValue;
                             return roj_array3[chunk][index0][0][0];
                         }
@@ -873,7 +873,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array4 == null || roj_array4.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array4[chunk] == null)
+                            if (roj_array4[chunk]?[index0]?[0]?[0] == null)
                                 return this.InvalidValue;
                             return roj_array4[chunk][index0][0][0][0];
                         }
@@ -1026,7 +1026,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array2 == null || roj_array2.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array2[chunk] == null)
+                            if (roj_array2[chunk]?[index0] == null)
                                 return this.InvalidValue;
                             return roj_array2[chunk][index0][0];
                         }
@@ -1034,7 +1034,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array3 == null || roj_array3.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array3[chunk] == null)
+                            if (roj_array3[chunk]?[index0]?[0] == null)
                                 return this.InvalidValue;
                             return roj_array3[chunk][index0][0][0];
                         }
@@ -1042,7 +1042,7 @@ namespace GALRALIX.Lib.Utils
                         {
                             if (roj_array4 == null || roj_array4.Length <= chunk)
                                 return this.InvalidValue;
-                            if (roj_array4[chunk] == null)
+                            if (roj_array4[chunk]?[index0]?[0]?[0] == null)
                                 return this.InvalidValue;
                             return roj_array4[chunk][index0][0][0][0];
                         }
