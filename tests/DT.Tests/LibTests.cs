@@ -70,6 +70,21 @@ namespace DT.Tests
             Assert.Equal(-1, values[1L]);
         }
 
+        // A table read by position, then changed through Remove, Add and Clear, is read by the
+        // keys it holds now.
+        [Fact]
+        public void HashtableReadByIndexFollowsRemoveAddAndClear()
+        {
+            var ht = new DSHashtable();
+            ht["pulse"] = 72;
+            Assert.Equal(72, ht.GetByIndex(0));
+            ht.Remove("pulse");
+            ht.Add("spo2", 98);
+            Assert.Equal(98, ht.GetByIndex(0));
+            ht.Clear();
+            Assert.Null(ht.GetKey(0));
+        }
+
         // A float read as a number under a culture with a decimal comma.
         [Fact]
         public void FloatToNumberUnderCommaCulture()

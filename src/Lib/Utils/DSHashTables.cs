@@ -7,7 +7,7 @@ namespace GALRALIX.Lib.Utils
 {
 	/// <summary>
 	/// Hashtable that caches its key order in t_keys so index-based access stays stable until a key
-	/// is set.
+	/// is set, added or removed.
 	/// </summary>
 	public class DSHashtable : Hashtable, IDSHashtable,IDSJson
 	{
@@ -62,6 +62,24 @@ namespace GALRALIX.Lib.Utils
 				t_keys = null;
 				base [key] = value;
 			}
+		}
+
+		public override void Add(Object key, Object value)
+		{
+			t_keys = null;
+			base.Add (key, value);
+		}
+
+		public override void Remove(Object key)
+		{
+			t_keys = null;
+			base.Remove (key);
+		}
+
+		public override void Clear()
+		{
+			t_keys = null;
+			base.Clear ();
 		}
 
 
