@@ -46,10 +46,10 @@ namespace GALRALIX.Lib.Utils
         Float32 = 28,
         Double64 = 29,
         RGBA32 = 30,
-        Complex64 = 31,
+        Complex64 = 34,
 
-        String = 32,
-        DateTime = 33,
+        String = 35,
+        DateTime = 36,
         Object = 100,
 
         //Data Type - Masive
