@@ -16,9 +16,9 @@ namespace GALRALIX.Lib.Utils
         LocalFolderStorage = 2,
         RoamingFolderStorage = 3,
         TemporaryFolderStorage = 4,
-        ApplicationDataFolderStorage = 4,
-        DocumentsFolderStorage = 4,
-        SharedLocalFolderStorage = 4,
+        ApplicationDataFolderStorage = 5,
+        DocumentsFolderStorage = 6,
+        SharedLocalFolderStorage = 7,
     }
 
     /// <summary>
