@@ -170,6 +170,15 @@ namespace DT.Tests
 				for (int i = 0; i < 5; i++) ch[i] = 95 + i;
 				ch.SetSizeC(5); // a remote session sends what its collector holds
 				sig.AddChannel(ch);
+				// and its position: latitude is GPS sub-type 1, longitude 2
+				foreach (var (type1, deg) in new[] { (1, 48.2), (2, 16.4) })
+				{
+					var gps = new DTChannel { frequency = 1, ch_cattype = DTChCatType.GPSLocation, ch_type1 = type1 };
+					gps.SetSize(1);
+					gps[0] = deg;
+					gps.SetSizeC(1);
+					sig.AddChannel(gps);
+				}
 				m.AddSignal(sig);
 				long mid = (await da.AddMeasurement1(pid.ToString(), "", "", m, "R", false, "", "", "", 0)).ID;
 				// the portal raises an alert on the session's channel
@@ -194,6 +203,8 @@ namespace DT.Tests
 				Assert.Equal(mid, device.resultID);
 				Assert.Equal("Rita Remote", device.S.patientinfo.fname + " " + device.S.patientinfo.lname);
 				Assert.Equal(97, device.channels_info.channel["spo2"][2]);
+				Assert.Equal(48.2, device.channels_info.last_value["gps_latitude"], 6);
+				Assert.Equal(16.4, device.channels_info.last_value["gps_longitude"], 6);
 				await MainThread.Run(async () =>
 				{
 					// the patient's tile and the alert row

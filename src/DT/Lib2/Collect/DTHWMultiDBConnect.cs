@@ -1034,7 +1034,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                             device.channels_info.last_realdata_index["speed"] = li;
                                         }
                                     }
-                                    else if ((ch != null) && (ch.ch_cattype == DTChCatType.GPSLocation) && (ch.ch_type1 == (int)1))
+                                    else if ((ch != null) && (ch.ch_cattype == DTChCatType.GPSLocation) && (ch.ch_type1 == (int)2))
                                     {
                                         device.channels_info.last_value["gps_longitude"] = last_val;
                                         if (!ch.IsInvalidValue(last_val))
@@ -1043,7 +1043,7 @@ namespace GALRALIX.DT.Lib2.Collect
                                             device.channels_info.last_realdata_index["gps_longitude"] = li;
                                         }
                                     }
-                                    else if ((ch != null) && (ch.ch_cattype == DTChCatType.GPSLocation) && (ch.ch_type1 == (int)2))
+                                    else if ((ch != null) && (ch.ch_cattype == DTChCatType.GPSLocation) && (ch.ch_type1 == (int)1))
                                     {
                                         device.channels_info.last_value["gps_latitude"] = last_val;
                                         if (!ch.IsInvalidValue(last_val))
