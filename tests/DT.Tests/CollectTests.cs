@@ -50,6 +50,11 @@ namespace DT.Tests
             Assert.Equal("DEV000000001", frame.deviceAddr);
             Assert.Equal("CL01", frame.clientAddr);
             Assert.Equal(new byte[] { 1, 3 }, frame.data);
+            // and by the frame object itself
+            var back = new DTQHWDataFrame();
+            Assert.Equal(1, back.SetFrame(bytes));
+            Assert.Equal("DEV000000001", back.deviceAddr);
+            Assert.Equal(new byte[] { 1, 3 }, back.data);
 
             decoded[decoded.Count - 2] ^= 0x40;
             Assert.Equal(-6, qhw.cmReceiveFrame1(decoded).ret);

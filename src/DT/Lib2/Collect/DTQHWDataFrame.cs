@@ -120,10 +120,9 @@ namespace GALRALIX.DT.Lib2.Collect
         {
             DTQHWDataFrame h = this;
             if (data == null || data.Count < 8) return -1;
-            // The size field is read as total length minus 8, and minus 16 more for 0x81, so it
-            // must match ToUInt16 and not the value GetFrame writes.
-            int ost = DTQHWProtocol.ToUInt16(data, 2) - 8;
-            if (data[4] == 0x81) ost = ost - 16;
+            // The size field holds the payload length only, as GetFrame writes it and
+            // cmReceiveFrame1 reads it.
+            int ost = DTQHWProtocol.ToUInt16(data, 2);
             if (ost < 0) return -4;            
             int hdr = (data[4] == 0x81) ? 23 : 7;
             // Rejects buffers too short for header, payload and checksum, so the loops below stay
