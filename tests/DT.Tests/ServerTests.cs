@@ -150,6 +150,51 @@ namespace DT.Tests
 			}
 		}
 
+		// A remote session of a patient with no name takes the details stored on the phone for its device (CollectDevices),
+		// also when they hold a last name but no birth date.
+		[Fact]
+		public async Task UnnamedRemoteSessionTakesTheStoredDeviceDetails()
+		{
+			using (Start(Directory.CreateTempSubdirectory("dt-server").FullName))
+			{
+				var da = MivoNexContext.G().GetOnlineDataAccess();
+				await da.GetUser("tele", "pw5");
+				var patient = await da.AddPatient(new DTDBPatient { firstname = "Ida" });
+				patient.firstname = "";
+				await da.AddPatient(patient); // the name is taken off again
+				var m = new DTMeasurement();
+				m.patientinfo = new DTPatientInfo();
+				m.measurementinfo = new DTMeasurementInfo { test = DTTestType.RemoteSessionTest, date = DSDateTime.Now };
+				var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+				var ch = new DTChannel { frequency = 1, ch_cattype = DTChCatType.SPO2 };
+				ch.SetSize(3);
+				ch.SetSizeC(3);
+				sig.AddChannel(ch);
+				m.AddSignal(sig);
+				await da.AddMeasurement1(patient.ID.ToString(), "", "", m, "R", false, "", "", "", 0);
+				MivoNexContext.G().SetData("dt_data", "CollectDevices", "Device_0", "LastName", "Novak");
+				try
+				{
+					await MainThread.Started;
+					var ui = new DSControl();
+					var cm = new DTCollectManager(ui) { test = DTTestType.RemoteSessionTest, param = new DSHashtable() };
+					cm.collectOpt = cm.collectOptHW1 = new DTDOCollectOptServerDB { ConnectionType = DTHWConnectionType.DBServer };
+					Assert.Equal(1, await cm.SetCollectOptions());
+					Assert.Equal(1, await cm.SetCollectOptions1());
+					Assert.Equal(1, await cm.CreateConnections());
+					Assert.Equal(1, await cm.DoCollectRealTimeInit());
+					var collect = (DTCollectMultiDB)cm.collect;
+					var broker = new DTCollectBroker(ui) { Collect = collect };
+					await broker.DoCollectStart();
+					for (int t = 0; t < 150 && collect.Device == null; t++) await Task.Delay(100);
+
+					Assert.Equal("Novak", Assert.IsType<DTHWMultiDBDevice>(collect.Device).S.patientinfo.lname);
+					await broker.CollectStop();
+				}
+				finally { MivoNexContext.G().SetData("dt_data", "CollectDevices", "Device_0", "LastName", ""); }
+			}
+		}
+
 		// Multi-patient monitoring (HW_TYPE ServerDB) of a remote session the app uploaded ("R"), behind the access-code
 		// gate: the manager builds the connection and the collector, the broker runs it; its device holds the patient
 		// and the session's values (what the patients page shows), and the events tab's alert row names the patient.

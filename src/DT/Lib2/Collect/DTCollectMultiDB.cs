@@ -170,11 +170,17 @@ namespace GALRALIX.DT.Lib2.Collect
                                         S.patientinfo.mname = GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "MiddleName");
                                         S.patientinfo.fname = GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "FirstName");
                                         // Unparsable stored parts become 0, and DateTime rejects
-                                        // year, month or day 0. Stored details need a valid birth
-                                        // date.
-                                        S.patientinfo.birhtDate = (DSDateTime)new DateTime(DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtYear"), 0),
-                                            DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtMount"), 0),
-                                            DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtDay"), 0));
+                                        // year, month or day 0; the birth date is then left
+                                        // unchanged.
+                                        try
+                                        {
+                                            S.patientinfo.birhtDate = (DSDateTime)new DateTime(DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtYear"), 0),
+                                                DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtMount"), 0),
+                                                DSConvert.ToInt(GetAppContext().GetData("dt_data", "CollectDevices", "Device_" + dc.ToString(), "BirhtDay"), 0));
+                                        }
+                                        catch (Exception)
+                                        {
+                                        }
                                         // Age is the difference in years, minus one when the birth
                                         // month is later than the current month. For example, a
                                         // difference of 44 with birth month 10 in current month 5
