@@ -292,6 +292,32 @@ namespace DT.Tests
 			}
 		}
 
+		// An LE scan started again by Connect after a Disconnect runs its own 30 s: the first scan's stop, due 5 s
+		// earlier, does not end it.
+		[Fact]
+		public async Task LeScanStartedAgainRunsItsWholePeriod()
+		{
+			var belt = new HeartRateBelt("C0:11:22:33:44:0C", "HRM Belt 12");
+			var conn = new DTHWBluetoothLEConnect();
+			bool found = false;
+			conn.onDeviceFoundChange += (d, e) => found = true;
+			Assert.Equal(1, await conn.Connect(Phone(), null, null));
+			await Task.Delay(5000);
+			await conn.Disconnect();
+			Assert.Equal(1, await conn.Connect(Phone(), null, null));
+			await Task.Delay(26500); // the first scan's 30 s are over, the second scan has 3.5 s left
+			belt.Enter();
+			try
+			{
+				await Until(() => found, 3);
+			}
+			finally
+			{
+				belt.Leave();
+				await conn.Disconnect();
+			}
+		}
+
 		[Fact]
 		public async Task GpsPositionsOfAWorkout()
 		{

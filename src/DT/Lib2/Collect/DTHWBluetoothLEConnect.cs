@@ -242,9 +242,12 @@ namespace GALRALIX.DT.Lib2.Collect
 				}
 				// A stop is posted on every call that gets this far, even when the check below
 				// does not restart the scan, so any running scan ends LE_SCAN_PERIOD (30 s) after
-				// the latest call.
+				// the latest call. A stop posted before Connect or Disconnect dropped its handler
+				// belongs to the old scan and does nothing.
+				Handler handler = mHandler;
 				mHandler.PostDelayed(() =>
 				{
+					if (handler != mHandler) return;
 					isBluetoothAdapterScanning = false;
 
 					if (mBluetoothAdapterScanCallback != null && mBluetoothAdapter != null)
