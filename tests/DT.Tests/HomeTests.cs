@@ -64,6 +64,31 @@ namespace DT.Tests
             }
         }
 
+        // A page of the menu signs in with the login's name and password, a password with '&' and '+' in it too.
+        [Fact]
+        public Task WebPageOfTheMenuSignsInWithThePasswordAsTyped() => OnMain(async () =>
+        {
+            var ctx = MivoNexContext.G();
+            string dir = Directory.CreateTempSubdirectory("dt-home-server").FullName;
+            File.WriteAllText(Path.Combine(dir, "users.txt"), "cora rose&ivy+1 2 38=1\n");
+            using var server = Server.Program.Start(0, dir, Path.Combine(dir, "users.txt"));
+            string before = ctx.GetPropString("REGKEY", "", "DBWebServer", "");
+            ctx.SetPropString("REGKEY", "", "DBWebServer", server.Url);
+            try
+            {
+                Assert.NotNull(await ctx.GetOnlineDataAccess().GetUser("cora", "rose&ivy+1"));
+                var view = new DTFrWebView { UrlPage = "u_account", UrlParams = "&" };
+                await view.OnStart(EventArgs.Empty);
+                string page = await new HttpClient().GetStringAsync(((UrlWebViewSource)view.WebView.Source).Url);
+                Assert.Contains("Signed in as cora", page);
+            }
+            finally
+            {
+                await ctx.GetOnlineDataAccess().LogOut();
+                ctx.SetPropString("REGKEY", "", "DBWebServer", before);
+            }
+        });
+
         [Fact]
         public Task WebPageOfTheMenuIsOnTheServerOfThePreferences() => OnMain(async () =>
         {

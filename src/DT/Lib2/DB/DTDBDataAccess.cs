@@ -227,7 +227,7 @@ namespace GALRALIX.DT.Lib2.DB
 
 				public string GetWebLoginStr1()
 				{
-						return ("&username=" + username + "&pass=" + pass) + GetWebExtraStr();
+						return ("&username=" + DSConvert.UrlEncode(username) + "&pass=" + DSConvert.UrlEncode(pass)) + GetWebExtraStr();
 				}
 
 				public string GetWebExtraStr()
