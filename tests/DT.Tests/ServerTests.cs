@@ -99,10 +99,14 @@ namespace DT.Tests
 				await da.GetUser("anna", "secret7");
 				long pid = (await da.AddPatient(new DTDBPatient { firstname = "Eva", lastname = "Berg" })).ID;
 				DTMeasurement m = Measurement();
+				m.GetSignal(0).GetChannel(0).sensor_type = 2;
 
 				DTDBMeasurement saved = await da.AddMeasurement1(pid.ToString(), "", "", m, "D", false, "", "", "", 0);
 				Assert.Equal(0, da.Error);
 				Assert.EndsWith("u_result.dhtml?id=" + saved.ID, saved.report_obj.url);
+				// the channel is stored with its own secondary sensor type, not the primary one
+				var stored = (DTDBChannel)m.GetSignal(0).GetChannel(0).online_obj;
+				Assert.Equal((2, 1), (stored.sensor_type, stored.sensor_type1));
 
 				// A remote session's log upload (DTCollectBroker, "R") gets the new id back as the text of <result>.
 				DTDBMeasurement log = await da.AddMeasurement1(pid.ToString(), "", "", m, null, "R", false, "", "", "", 0);

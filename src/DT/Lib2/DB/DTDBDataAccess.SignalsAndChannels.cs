@@ -682,7 +682,7 @@ namespace GALRALIX.DT.Lib2.DB
 			htPostData ["average_filter_settings"] = ch.average_filter_settings;
 
 			htPostData ["sensor_type"] = ch.sensor_type;
-			htPostData ["sensor_type1"] = ch.sensor_type;
+			htPostData ["sensor_type1"] = ch.sensor_type1;
 			htPostData ["source_type"] = ch.source_type;
 
 			htPostData ["amplification"] = ch.amplification;
