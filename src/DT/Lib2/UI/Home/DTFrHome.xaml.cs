@@ -552,11 +552,11 @@ namespace GALRALIX.DT.Lib2.UI.Home
                                     rList.Add(new DTDONavItem
                                     {
                                         NavPageClassType = typeof(DTFrWebView),
-                                        NavSubPage = "f_fit_workout_log",
+                                        NavSubPage = "f_fit_food_log",
                                         ParamsString = "pid=" + PatientID + "&" + webquery,
-                                        Name = uic.GetText("Workout Log"),
-                                        Code = "f_fit_workout_log",
-                                        IconFA4 = DSIconFA4Icon.FutbolO,
+                                        Name = uic.GetText("Nutrition Log"),
+                                        Code = "f_fit_food_log",
+                                        IconFA4 = DSIconFA4Icon.Cutlery,
                                     });
                                 }
                                 if (uic.CheckPermission(DTUG.F_71_FitnessTools) > 0 || uic.CheckPermission(DTUG.F_72_NutritionTools) > 0) // fitness and nutritional
