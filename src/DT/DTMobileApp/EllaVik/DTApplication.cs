@@ -76,7 +76,7 @@ namespace GALRALIX.DT.DTMobileApp.EllaVik
                 DSLog.Log(1, "AppDomain.CurrentDomain.ProcessExit()", "", "");
             };
             //-------
-            Java.Lang.Thread.DefaultUncaughtExceptionHandler = new DTUncaughtExceptionHandler();
+            Java.Lang.Thread.DefaultUncaughtExceptionHandler = new DTUncaughtExceptionHandler { previous = Java.Lang.Thread.DefaultUncaughtExceptionHandler };
         }
 
         //---------------------------------------------------------------------
@@ -130,13 +130,16 @@ namespace GALRALIX.DT.DTMobileApp.EllaVik
         //---------------------------------------------------------------------
         public class DTUncaughtExceptionHandler : Java.Lang.Object, Java.Lang.Thread.IUncaughtExceptionHandler
         {
+            public Java.Lang.Thread.IUncaughtExceptionHandler previous;
+
             /// <summary>
-            /// Set as the default handler for every Java thread. It replaces any earlier default
-            /// and only logs the throwable with its stack trace.
+            /// Set as the default handler for every Java thread. It logs the throwable with its
+            /// stack trace, then hands it to the earlier default, which ends the process.
             /// </summary>
             public void UncaughtException(Java.Lang.Thread thread, Java.Lang.Throwable e)
             {
                 DSLog.Log(1, "AndroidEnvironment.UnhandledExceptionRaiser()", "", e + ":" + e.StackTrace);
+                previous?.UncaughtException(thread, e);
             }
         }
     }
