@@ -423,6 +423,13 @@ namespace Xamarin.Forms.Platform.Android
 		protected override global::Android.Webkit.WebView CreateNativeControl() { return new global::Android.Webkit.WebView(Context); }
 	}
 
+	/// <summary>The client through which a WebViewRenderer raises the web view's navigation events; no page
+	/// loads here, so it raises none.</summary>
+	public class FormsWebViewClient : global::Android.Webkit.WebViewClient
+	{
+		public FormsWebViewClient(WebViewRenderer renderer) { }
+	}
+
 	public delegate SizeRequest? GetDesiredSizeDelegate(object renderer, int widthConstraint, int heightConstraint);
 
 	public delegate bool? OnLayoutDelegate(object renderer, bool changed, int l, int t, int r, int b);

@@ -22,15 +22,17 @@ namespace GALRALIX.DT.Lib2.Ctrl
 			// gets a second client.
 			if (e.OldElement == null)
 			{
-				var webViewClient = new DTWebViewClient();
+				var webViewClient = new DTWebViewClient(this);
 				webViewClient._xwebView = e.NewElement as DTWebView;
 				_webView.SetWebViewClient(webViewClient);
 
 			}
 		}
 
-		class DTWebViewClient : Android.Webkit.WebViewClient
+		class DTWebViewClient : FormsWebViewClient
 		{
+			public DTWebViewClient(WebViewRenderer renderer) : base(renderer) { }
+
 			public DTWebView _xwebView;
 			public override async void OnPageFinished(Android.Webkit.WebView view, string url)
 			{
