@@ -197,6 +197,25 @@ namespace DT.Tests
 			finally { hw6.Leave(); }
 		}
 
+		// A vital-sign recording of a HW6 runs in the background service (DTCollectBroker.DoCollectStart); the manager's
+		// StopIfAny, as when the collection closes, stops the service and with it the recording.
+		[Fact]
+		public async Task BackgroundRecordingEndsWhenTheServiceIsStopped()
+		{
+			var hw6 = new QhwHw6("00:80:25:00:00:16", "DANTEST 16") { Family = "HW6C", SerialNumber = "06C0002" };
+			hw6.Layouts[1] = new QhwGroupLayout { Channels = 1, PackageType = 1, StatusBytes = 1, ValueBytes = 2 };
+			hw6.Play(1, Enumerable.Range(0, 200 * 60).Select(i => new[] { 30000 + i % 4000 }).ToList());
+			hw6.Enter();
+			try
+			{
+				var (_, broker) = await Start(new DTDOCollectOptHW6C(), DTTestType.VitalSign);
+				Assert.True(DTCollectBackgroundTask.IsActive);
+				await DTCollectBackgroundTask.StopIfAny(Phone());
+				await Until(() => !broker.IsCollectRuning(), 20);
+			}
+			finally { hw6.Leave(); }
+		}
+
 		[Fact]
 		public async Task MegaEcgSamples()
 		{

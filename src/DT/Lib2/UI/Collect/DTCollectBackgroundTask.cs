@@ -111,6 +111,9 @@ namespace GALRALIX.DT.Lib2.UI.Collect
         {
             if (DTCollectBackgroundTask.IsActive)
             {
+                // The collection is cancelled here, while the broker is still set: it is cleared
+                // below, before the service's OnDestroy would cancel it.
+                await StopTask();
                 try
                 {
                     Android.Content.Context mContext = null;
