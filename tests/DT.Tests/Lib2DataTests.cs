@@ -217,6 +217,27 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void XmlExportKeepsCommentsWithLessThanAndAmpersand()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo { fname = "Anna", lname = "Berg" };
+            m.measurementinfo = new DTMeasurementInfo { test = DTTestType.HRVStressTest, doctorcomments = "HR < 60 & BP stable", collectoptions = "mode=1&rate=250" };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+            var ch = new DTChannel { DataType = DSDataType.Double64, name = "rr" };
+            ch.SetSize(2);
+            ch[0] = 800; ch[1] = 810;
+            sig.AddChannel(ch);
+            m.AddSignal(sig);
+
+            string xml = DTFileWrite.MeasurementToXML(m);
+            Assert.NotNull(DSXML.GetXMLNode(xml));
+            DTSignal[] r = new DTFileRead().SignalsFromXML(ref xml);
+
+            Assert.Equal("HR < 60 & BP stable", r[0].measurementinfo.doctorcomments);
+            Assert.Equal("mode=1&rate=250", r[0].measurementinfo.collectoptions);
+        }
+
+        [Fact]
         public void QJsonTableKeepsAnAccentedKeyAndAnItemWithAFileName()
         {
             var items = new DSArrayList<DSQJsonData>();
