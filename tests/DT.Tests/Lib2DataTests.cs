@@ -237,6 +237,31 @@ namespace DT.Tests
             Assert.Equal("mode=1&rate=250", r[0].measurementinfo.collectoptions);
         }
 
+        // A deep-breathing and a Valsalva segment joined into one arterial-vascular signal.
+        [Fact]
+        public void CombinedArterialSignalJoinsTheSegmentsAndLeavesThemAsTheyWere()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo();
+            m.measurementinfo = new DTMeasurementInfo { collectoptions = "blood_pressure=1" };
+            foreach (var (test, values) in new[] { (DTTestType.DeepBreathing, new double[] { 1, 2, 3, 4 }), (DTTestType.Valsalva, new double[] { 5, 6 }) })
+            {
+                var info = new DTMeasurementInfo { test = test, collectoptions = "mode=2" };
+                var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = info, signalinfo = new DTSignalInfo() };
+                var ch = new DTChannel { DataType = DSDataType.Double64, ch_cattype = DTChCatType.ECG, frequency = 2, XStep = 0.5 };
+                ch.SetSize(values.Length);
+                for (int i = 0; i < values.Length; i++) ch[i] = values[i];
+                sig.AddChannel(ch);
+                m.AddSignal(sig);
+            }
+
+            DTSignal c = DTArterialVascularSignalContext.GetCombineSignal(m);
+
+            DTChannel ecg = c.GetChannel(0);
+            Assert.Equal(new double[] { 1, 2, 3, 4, 5, 6 }, Enumerable.Range(0, (int)ecg.GetSize()).Select(i => ecg[i]).ToArray());
+            Assert.Equal(4, (int)m[0].GetChannel(0).GetSize());
+        }
+
         [Fact]
         public void QJsonTableKeepsAnAccentedKeyAndAnItemWithAFileName()
         {

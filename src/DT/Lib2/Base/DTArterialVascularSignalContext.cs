@@ -344,13 +344,12 @@ namespace GALRALIX.DT.Lib2.Base
 
                             if (chIndex >= 0 || addChannelIfNotExist)
                             {
-                                // The new channel is seeded by DoCopy and then has sig1's samples
-                                // appended. It may therefore hold sig1's data twice if DoCopy
-                                // copies samples.
+                                // The new channel takes sig1's settings from DoCopy with no
+                                // samples, and then has sig1's samples appended.
                                 if (chIndex < 0)
                                 {
                                     ch = new DTChannel();
-                                    ch.DoCopy(ch1);
+                                    ch.DoCopy(ch1, 0);
                                     sig.AddChannel(ch, false);
                                     chIndex = (int)(sig.Size - 1);
                                 }
