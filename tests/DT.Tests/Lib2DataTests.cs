@@ -260,6 +260,7 @@ namespace DT.Tests
             DTChannel ecg = c.GetChannel(0);
             Assert.Equal(new double[] { 1, 2, 3, 4, 5, 6 }, Enumerable.Range(0, (int)ecg.GetSize()).Select(i => ecg[i]).ToArray());
             Assert.Equal(4, (int)m[0].GetChannel(0).GetSize());
+            Assert.Equal("mode=2", m[0].measurementinfo.collectoptions);
         }
 
         [Fact]

@@ -270,14 +270,15 @@ namespace GALRALIX.DT.Lib2.Base
 
             if (sig != null && sig.measurementinfo != null && stms1 != null)
             {
+                // The measurement info is copied before retagging and before the timings are
+                // written, so the source signal's info object shared with the measurement is not
+                // changed.
+                var old = sig.measurementinfo;
+                sig.measurementinfo = new GALRALIX.DT.Lib1.DO.Signal.DTMeasurementInfo();
+                sig.measurementinfo.DoCopy(old, true);
                 if (sig.measurementinfo.test == DTTestType.ANS || sig.measurementinfo.test == DTTestType.TrainingAssessment
                     || sig.measurementinfo.test == DTTestType.HRVStressTest)
                 {
-                    // The measurement info is copied before retagging, so the source signal's info
-                    // object shared with the measurement is not changed.
-                    var old = sig.measurementinfo;
-                    sig.measurementinfo = new GALRALIX.DT.Lib1.DO.Signal.DTMeasurementInfo();
-                    sig.measurementinfo.DoCopy(old, true);
                     sig.measurementinfo.test = DTTestType.ArterialVascular;
                     // This marks the combined signal as ArterialVascular, with subtype 6.
                     sig.measurementinfo.test1 = 6;
