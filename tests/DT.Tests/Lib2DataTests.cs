@@ -263,6 +263,29 @@ namespace DT.Tests
             Assert.Equal("mode=2", m[0].measurementinfo.collectoptions);
         }
 
+        // A bioimpedance recording of 200 s opened in the session: its HRV context takes the first 180 s of the ECG.
+        [Fact]
+        public void BioimpedanceSessionKeepsTheWholeECGOfItsRecording()
+        {
+            var m = new DTMeasurement();
+            m.patientinfo = new DTPatientInfo();
+            m.measurementinfo = new DTMeasurementInfo { test = DTTestType.BioImpedance, test1 = 14 };
+            var sig = new DTSignal { patientinfo = m.patientinfo, measurementinfo = m.measurementinfo, signalinfo = new DTSignalInfo() };
+            var ch = new DTChannel { DataType = DSDataType.Double64, ch_cattype = DTChCatType.ECG, frequency = 2 };
+            ch.SetSize(400);
+            for (int i = 0; i < 400; i++) ch[i] = i;
+            sig.AddChannel(ch);
+            m.AddSignal(sig);
+
+            var session = new MivoNexSessionContext(null);
+            Assert.Equal(1, session.OpenMeasurement(m));
+
+            Assert.Equal(400, (int)m[0].GetChannel(0).GetSize());
+            DTChannel hrv = session.GetSignalContext(1).Signal.GetChannel(0);
+            Assert.Equal(360, (int)hrv.GetSize());
+            Assert.Equal(359, hrv[359]);
+        }
+
         [Fact]
         public void QJsonTableKeepsAnAccentedKeyAndAnItemWithAFileName()
         {

@@ -466,17 +466,18 @@ namespace GALRALIX.DT.Lib2.Base
                     hrvSignal.signalinfo.datetime_mode = hrvSignal.measurementinfo.datetime_mode;
                     hrvSignal.signalinfo.duration = hrvSignal.measurementinfo.duration;
 
-                    hrvSignal.Channels = measurement[0].Channels;
+                    hrvSignal.Channels = DTChannelList.Create(measurement[0].Channels, true);
                     hrvSignal.signal_code = measurement[0].signal_code;
                     hrvSignal.eventList = measurement[0].eventList;
 
                     var channel = hrvSignal.GetChannelByType(DTChCatType.ECG, 0);
-                    // An ECG longer than 190 s is cut to its first 180 s. For example, 60000
-                    // samples at 250 Hz is 240 s, so the size becomes 45000. An ECG of 190 s or
-                    // less is left whole.
+                    // An ECG longer than 190 s is replaced in the HRV signal by a copy of its first
+                    // 180 s, so the bioimpedance signal keeps it whole. For example, 60000 samples
+                    // at 250 Hz is 240 s, so the copy holds 45000. An ECG of 190 s or less is left
+                    // whole.
                     if ((channel != null) && ((channel.Size / channel.frequency) > 190))
                     {
-                        channel.SetSize((long)(channel.frequency * 180));
+                        hrvSignal.Channels[hrvSignal.Channels.IndexOf(channel)] = channel.GetSlice(new DSRange {From = 0, To = 180, Units = DSUnits.UnitsSec});
                     }
 
                     var hrvMeasurement = new DTMeasurement(hrvSignal);
