@@ -93,6 +93,17 @@ namespace DT.Tests
             Assert.InRange(q.QT, 380, 450);
         }
 
+        // A pulse-wave result's report items, as the report reads them back by code.
+        [Fact]
+        public void PulseWaveReportCarriesEachPressureVariation()
+        {
+            var r = DTDOResultXML.GetResultData(new DTDOPWVResult { BSA = 2, PPV = 12, SPV = 7 });
+
+            Assert.Equal("2", r["PTG-BSA"]);
+            Assert.Equal("12", r["PTG-PPV"]);
+            Assert.Equal("7", r["PTG-SPV"]);
+        }
+
         // Without a profile VO2max the activity result takes the table estimate, whose bands run
         // in five-year steps: at the same training level a 27-year-old sits between 22 and 32.
         [Fact]

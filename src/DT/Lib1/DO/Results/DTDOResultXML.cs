@@ -2428,8 +2428,8 @@ namespace GALRALIX.DT.Lib1.DO.Results
                 data = AddItem(output_mode, data, testCode, "Q", 1, "Cardiac Output", step, res.Q.ToString(), "");
                 data = AddItem(output_mode, data, testCode, "CI", 1, "Cardiac Index", step, res.CI.ToString(), "");
                 data = AddItem(output_mode, data, testCode, "BSA", 1, "Body Surface Area", step, res.BSA.ToString(), "");
-                data = AddItem(output_mode, data, testCode, "PPV", 1, "Pulse Pressure Variation", step, res.BSA.ToString(), "");
-                data = AddItem(output_mode, data, testCode, "SPV", 1, "Systolic Pressure Variation", step, res.BSA.ToString(), "");
+                data = AddItem(output_mode, data, testCode, "PPV", 1, "Pulse Pressure Variation", step, res.PPV.ToString(), "");
+                data = AddItem(output_mode, data, testCode, "SPV", 1, "Systolic Pressure Variation", step, res.SPV.ToString(), "");
                 data = AddItem(output_mode, data, testCode, "SVR", 1, "Systemic Vascular Resistance", step, res.SVR.ToString(), "");
                 data = AddItem(output_mode, data, testCode, "MAP", 1, "Mean Arterial Pressure", step, res.MAP.ToString(), "");
                 data = AddItem(output_mode, data, testCode, "BV", 1, "Blood Volume", step, res.BV.ToString(), "");
