@@ -68,6 +68,25 @@ namespace DT.Tests
             Assert.Equal(data, output);
         }
 
+        // The cross-channel mean filter (DTQMFilterAvg) called without an output list makes one
+        // of the block's length: each sample loses the mean of the channels at that sample.
+        [Fact]
+        public void ChannelMeanFilterWithoutAnOutputListMakesOne()
+        {
+            var input = new DTChannelList();
+            foreach (double[] v in new[] { new double[] { 1, 4, 10 }, new double[] { 3, 8, 20 } })
+            {
+                var ch = new DTChannel(v.Length);
+                for (int i = 0; i < v.Length; i++) ch[i] = v[i];
+                input.Add(ch);
+            }
+
+            DTChannelList output = new DTQMFilterAvg().CalculateN(input, 1, 2);
+
+            Assert.Equal(new double[] { -2, -5 }, new[] { output[0][0], output[0][1] });
+            Assert.Equal(new double[] { 2, 5 }, new[] { output[1][0], output[1][1] });
+        }
+
         // Window type 2 of the spectrum (DSFIRFilters.Window) starts at 0 and gives finite weights.
         [Fact]
         public void SpectrumWindowTwoGivesFiniteWeights()

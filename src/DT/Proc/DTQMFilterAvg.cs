@@ -138,6 +138,16 @@ namespace GALRALIX.DT.Proc
             // line.
             double[] input_value = new double[input.Count];
             int filter_offset_value = 0;
+            // Without an output list, a new one of length + out_offset samples per channel is made
+            // and indexed from 0, as the single-channel filters do with their output.
+            long output_start_index = input_index_start;
+            if (output == null)
+            {
+                output = new DTChannelList();
+                for (int i = 0; i < input.Count; i++)
+                    output.Add(new DTChannel(length + out_offset));
+                output_start_index = 0;
+            }
             for (int dt_index = 0; dt_index < length; dt_index ++)
             {
 
@@ -159,7 +169,7 @@ namespace GALRALIX.DT.Proc
                         {
                             DTChannel channel_output = output[i];
                             if (channel_output != null && channel_output.Count > 0 && dt_index < channel_output.Count)
-                                    channel_output[input_index_start + dt_index - filter_offset_value + out_offset,0,0,0] = output_values[i];
+                                    channel_output[output_start_index + dt_index - filter_offset_value + out_offset,0,0,0] = output_values[i];
                         }
 
                 }
