@@ -368,6 +368,21 @@ namespace DT.Tests
         }
 
         [Fact]
+        public async Task NiftiSigned8BitRawReadKeepsNegativeVoxels()
+        {
+            var vol = new GALRALIX.DT.Lib2.IO.MRI.NiftiVolume(3, 1, 1, 1);
+            vol.header.datatype = 256;
+            double[] values = { -5, 7, -128 };
+            for (int i = 0; i < 3; i++) vol.data.SetDouble(values[i], i, 0, 0, 0);
+            var file = new System.IO.MemoryStream();
+            vol.Write(file, "a.nii");
+
+            var r = await GALRALIX.DT.Lib2.IO.MRI.NiftiVolume.Read(new System.IO.MemoryStream(file.ToArray()), "a.nii", true);
+
+            for (int i = 0; i < 3; i++) Assert.Equal(values[i], r.data.GetDouble(i, 0, 0, 0));
+        }
+
+        [Fact]
         public void WfdbFormat212KeepsNegativeSamplesAndChannelKinds()
         {
             string hea = "rec 3 250 2\nrec.dat 212 200 12 0 0 0 0 I\nrec.dat 212 200 12 0 0 0 0 SpO2\nrec.dat 212 200 12 0 0 0 0 Light\n";

@@ -154,7 +154,8 @@ namespace GALRALIX.DT.Lib2.IO.MRI
                     }
                     else if (datatype == 256)
                     {
-                        da = new DSArray<byte>(page, 0, 1, 1, autosize, nx, ny, nz);
+                        // Signed 8-bit values are kept in short, which SetDouble and GetDouble handle.
+                        da = new DSArray<short>(page, 0, 1, 1, autosize, nx, ny, nz);
                     }
                     else if (datatype == 1024)
                     {
@@ -220,7 +221,7 @@ namespace GALRALIX.DT.Lib2.IO.MRI
                     }
                     else if (datatype == 256)
                     {
-                        da = new DSArray<byte>(page, 0, 1, 1, autosize, nx, ny, nz, dim);
+                        da = new DSArray<short>(page, 0, 1, 1, autosize, nx, ny, nz, dim);
                     }
                     else if (datatype == 1024)
                     {
