@@ -41,6 +41,24 @@ namespace DT.Tests
             Assert.Equal(Score(45), Score(41));
         }
 
+        // In online mode (2) the score and each parameter's share come from the server's reply
+        // (DTEWSEngine.GetEWSByXML); the engine lists every share under its own label.
+        [Fact]
+        public void EWSContributionsShowEachParametersOwnShare()
+        {
+            var ews = new DTEWSEngine(null);
+            ews.Initialize(2);
+            ews.GetEWSByXML("<EWS>3</EWS><HR_CONTRIBUTION>0.1</HR_CONTRIBUTION><SPO2_CONTRIBUTION>0.2</SPO2_CONTRIBUTION>"
+                + "<TEMPERATURE_CONTRIBUTION>0.3</TEMPERATURE_CONTRIBUTION><RESPIRATION_RATE_CONTRIBUTION>0.15</RESPIRATION_RATE_CONTRIBUTION>"
+                + "<BP_SYS_CONTRIBUTION>0.25</BP_SYS_CONTRIBUTION>");
+            var engine = new DTHRContinuesEngine(null) { Enable_EWS = true, EWSEngine = ews };
+
+            engine.Calculate_EWS();
+
+            Assert.Equal(3, engine.channels_info.last_value["ews"]);
+            Assert.Equal("HR:10% SpO2:20% Temp:30% Resp:15% BP: 25% ", engine.channels_info.last_object["ews_contributions"]);
+        }
+
         // The collectors build their IIR filters from the coefficient tables
         // (DTQFilterCreator.GetFilterIIR): the 1 Hz low-pass at 100 Hz passes a steady level unchanged.
         [Fact]

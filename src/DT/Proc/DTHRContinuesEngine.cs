@@ -807,13 +807,11 @@ namespace GALRALIX.DT.Proc
                 if (kk >= 0)
                 {
                     int bb = EWSEngine.ews_alert;
-                    // All five contributions are read from hr_contribution, so every label in the
-                    // text below shows the same percentage.
                     double aa = EWSEngine.hr_contribution;
-                    double ao = EWSEngine.hr_contribution;
-                    double at = EWSEngine.hr_contribution;
-                    double ar = EWSEngine.hr_contribution;
-                    double ab = EWSEngine.hr_contribution;
+                    double ao = EWSEngine.spo2_contribution;
+                    double at = EWSEngine.temperature_contribution;
+                    double ar = EWSEngine.respiration_rate_contribution;
+                    double ab = EWSEngine.bp_sys_contribution;
 
                     // set data
                     channels_info.last_value["ews"] = kk;
