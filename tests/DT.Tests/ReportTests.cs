@@ -71,6 +71,9 @@ namespace DT.Tests
             for (int i = 0; i < 250 && (first.ContentView == null || !Texts(first.ContentView).Contains("Moderate stress")); i++) await Task.Delay(20);
             Assert.NotNull(first.ContentView);
             Assert.Contains("Moderate stress", Texts(first.ContentView));
+            // Disposed here, while the app's resources style its tab bar: left to its finalizer it would rebuild the bar
+            // on the GC thread, perhaps while a later test builds a new App whose resources are still empty.
+            tabs.Dispose();
         });
     }
 }
