@@ -154,6 +154,18 @@ namespace DT.Tests
 			}
 		}
 
+		// Multi-patient monitoring (HW_TYPE ServerDB) set up as the collect manager does it: options, connection, collector.
+		static async Task<DTCollectMultiDB> MultiPatientCollector(DSControl ui)
+		{
+			var cm = new DTCollectManager(ui) { test = DTTestType.RemoteSessionTest, param = new DSHashtable() };
+			cm.collectOpt = cm.collectOptHW1 = new DTDOCollectOptServerDB { ConnectionType = DTHWConnectionType.DBServer };
+			Assert.Equal(1, await cm.SetCollectOptions());
+			Assert.Equal(1, await cm.SetCollectOptions1());
+			Assert.Equal(1, await cm.CreateConnections());
+			Assert.Equal(1, await cm.DoCollectRealTimeInit());
+			return (DTCollectMultiDB)cm.collect;
+		}
+
 		// A remote session of a patient with no name takes the details stored on the phone for its device (CollectDevices),
 		// also when they hold a last name but no birth date.
 		[Fact]
@@ -181,13 +193,7 @@ namespace DT.Tests
 				{
 					await MainThread.Started;
 					var ui = new DSControl();
-					var cm = new DTCollectManager(ui) { test = DTTestType.RemoteSessionTest, param = new DSHashtable() };
-					cm.collectOpt = cm.collectOptHW1 = new DTDOCollectOptServerDB { ConnectionType = DTHWConnectionType.DBServer };
-					Assert.Equal(1, await cm.SetCollectOptions());
-					Assert.Equal(1, await cm.SetCollectOptions1());
-					Assert.Equal(1, await cm.CreateConnections());
-					Assert.Equal(1, await cm.DoCollectRealTimeInit());
-					var collect = (DTCollectMultiDB)cm.collect;
+					var collect = await MultiPatientCollector(ui);
 					var broker = new DTCollectBroker(ui) { Collect = collect };
 					await broker.DoCollectStart();
 					for (int t = 0; t < 150 && collect.Device == null; t++) await Task.Delay(100);
@@ -235,13 +241,7 @@ namespace DT.Tests
 
 				await MainThread.Started;
 				var ui = new DSControl();
-				var cm = new DTCollectManager(ui) { test = DTTestType.RemoteSessionTest, param = new DSHashtable() };
-				cm.collectOpt = cm.collectOptHW1 = new DTDOCollectOptServerDB { ConnectionType = DTHWConnectionType.DBServer };
-				Assert.Equal(1, await cm.SetCollectOptions());
-				Assert.Equal(1, await cm.SetCollectOptions1());
-				Assert.Equal(1, await cm.CreateConnections());
-				Assert.Equal(1, await cm.DoCollectRealTimeInit());
-				var collect = (DTCollectMultiDB)cm.collect;
+				var collect = await MultiPatientCollector(ui);
 				DTCollectEventArgs alert = null;
 				collect.EventChanged += (s, e) => alert ??= e as DTCollectEventArgs;
 				var broker = new DTCollectBroker(ui) { Collect = collect };
