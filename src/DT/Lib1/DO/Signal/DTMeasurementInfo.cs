@@ -216,14 +216,14 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             // The ?. together with == true skips both null and empty strings. The code is stored
             // under the tag measurementcode, not DBID.
             if (infoFrom.DBID?.IsNotEmpty() == true)
-                sbuilder += "<measurementcode>" + XmlText(infoFrom.DBID) + "</measurementcode>";
+                sbuilder += "<measurementcode>" + DTPatientInfo.XmlText(infoFrom.DBID) + "</measurementcode>";
 
             if (infoFrom.param?.IsNotEmpty() == true)
-                sbuilder += "<param>" + XmlText(infoFrom.param) + "</param>";
+                sbuilder += "<param>" + DTPatientInfo.XmlText(infoFrom.param) + "</param>";
             if (infoFrom.hw_sn?.IsNotEmpty() == true)
-                sbuilder += "<hw_sn>" + XmlText(infoFrom.hw_sn) + "</hw_sn>";
+                sbuilder += "<hw_sn>" + DTPatientInfo.XmlText(infoFrom.hw_sn) + "</hw_sn>";
             if (infoFrom.sw_sn?.IsNotEmpty() == true)
-                sbuilder += "<sw_sn>" + XmlText(infoFrom.sw_sn) + "</sw_sn>";
+                sbuilder += "<sw_sn>" + DTPatientInfo.XmlText(infoFrom.sw_sn) + "</sw_sn>";
             // hw and hw1 are written only when positive, so zero and negative values leave no
             // element.
             if (infoFrom.hw > 0)
@@ -231,78 +231,69 @@ namespace GALRALIX.DT.Lib1.DO.Signal
             if (infoFrom.hw1 > 0)
                 sbuilder += "<hw1>" + infoFrom.hw1 + "</hw1>";
             if (infoFrom.hw_name?.IsNotEmpty() == true)
-                sbuilder += "<hw_name>" + XmlText(infoFrom.hw_name) + "</hw_name>"; 
+                sbuilder += "<hw_name>" + DTPatientInfo.XmlText(infoFrom.hw_name) + "</hw_name>"; 
 
             // reporting_type defaults to 1, so it is normally present. Zero or a negative value
             // omits it.
             if (infoFrom.reporting_type > 0)
                 sbuilder += "<reporting_type>" + infoFrom.reporting_type + "</reporting_type>";
             if (infoFrom.resultcomment1?.IsNotEmpty() == true)
-                sbuilder += "<resultcomment1>" + XmlText(infoFrom.resultcomment1) + "</resultcomment1>";
+                sbuilder += "<resultcomment1>" + DTPatientInfo.XmlText(infoFrom.resultcomment1) + "</resultcomment1>";
             if (infoFrom.resultcomment2?.IsNotEmpty() == true)
-                sbuilder += "<resultcomment2>" + XmlText(infoFrom.resultcomment2) + "</resultcomment2>";
+                sbuilder += "<resultcomment2>" + DTPatientInfo.XmlText(infoFrom.resultcomment2) + "</resultcomment2>";
             if (infoFrom.resultcomment3?.IsNotEmpty() == true)
-                sbuilder += "<resultcomment3>" + XmlText(infoFrom.resultcomment3) + "</resultcomment3>";
+                sbuilder += "<resultcomment3>" + DTPatientInfo.XmlText(infoFrom.resultcomment3) + "</resultcomment3>";
             if (infoFrom.resultcomment4?.IsNotEmpty() == true)
-                sbuilder += "<resultcomment4>" + XmlText(infoFrom.resultcomment4) + "</resultcomment4>";
+                sbuilder += "<resultcomment4>" + DTPatientInfo.XmlText(infoFrom.resultcomment4) + "</resultcomment4>";
             if (infoFrom.resultcomment5?.IsNotEmpty() == true)
-                sbuilder += "<resultcomment5>" + XmlText(infoFrom.resultcomment5) + "</resultcomment5>";
+                sbuilder += "<resultcomment5>" + DTPatientInfo.XmlText(infoFrom.resultcomment5) + "</resultcomment5>";
 
             if (infoFrom.whenisdone?.IsNotEmpty() == true)
-                sbuilder += "<whenisdone>" + XmlText(infoFrom.whenisdone) + "</whenisdone>";
+                sbuilder += "<whenisdone>" + DTPatientInfo.XmlText(infoFrom.whenisdone) + "</whenisdone>";
             if (infoFrom.patientcondition?.IsNotEmpty() == true)
-                sbuilder += "<patientcondition>" + XmlText(infoFrom.patientcondition) + "</patientcondition>";
+                sbuilder += "<patientcondition>" + DTPatientInfo.XmlText(infoFrom.patientcondition) + "</patientcondition>";
             if (infoFrom.patientcondition1?.IsNotEmpty() == true)
-                sbuilder += "<patientcondition1>" + XmlText(infoFrom.patientcondition1) + "</patientcondition1>";
+                sbuilder += "<patientcondition1>" + DTPatientInfo.XmlText(infoFrom.patientcondition1) + "</patientcondition1>";
 
             if (infoFrom.sessioncode?.IsNotEmpty() == true)
-                sbuilder += "<sessioncode>" + XmlText(infoFrom.sessioncode) + "</sessioncode>";
+                sbuilder += "<sessioncode>" + DTPatientInfo.XmlText(infoFrom.sessioncode) + "</sessioncode>";
             if (infoFrom.param1?.IsNotEmpty() == true)
-                sbuilder += "<param1>" + XmlText(infoFrom.param1) + "</param1>";
+                sbuilder += "<param1>" + DTPatientInfo.XmlText(infoFrom.param1) + "</param1>";
 
             if (infoFrom.doctorcomments?.IsNotEmpty() == true)
-                sbuilder += "<doctorcomments>" + XmlText(infoFrom.doctorcomments) + "</doctorcomments>";
+                sbuilder += "<doctorcomments>" + DTPatientInfo.XmlText(infoFrom.doctorcomments) + "</doctorcomments>";
 
             if (infoFrom.collectoptions?.IsNotEmpty() == true)
-                sbuilder += "<collectoptions>" + XmlText(infoFrom.collectoptions) + "</collectoptions>";
+                sbuilder += "<collectoptions>" + DTPatientInfo.XmlText(infoFrom.collectoptions) + "</collectoptions>";
             if (infoFrom.hwoptions?.IsNotEmpty() == true)
-                sbuilder += "<hwoptions>" + XmlText(infoFrom.hwoptions) + "</hwoptions>";
+                sbuilder += "<hwoptions>" + DTPatientInfo.XmlText(infoFrom.hwoptions) + "</hwoptions>";
 
             if (infoFrom.options?.IsNotEmpty() == true)
-                sbuilder += "<options>" + XmlText(infoFrom.options) + "</options>";
+                sbuilder += "<options>" + DTPatientInfo.XmlText(infoFrom.options) + "</options>";
 
             if (infoFrom.systeminfo?.IsNotEmpty() == true)
-                sbuilder += "<systeminfo>" + XmlText(infoFrom.systeminfo) + "</systeminfo>";
+                sbuilder += "<systeminfo>" + DTPatientInfo.XmlText(infoFrom.systeminfo) + "</systeminfo>";
             if (infoFrom.collectdata?.IsNotEmpty() == true)
-                sbuilder += "<collectdata>" + XmlText(infoFrom.collectdata) + "</collectdata>";
+                sbuilder += "<collectdata>" + DTPatientInfo.XmlText(infoFrom.collectdata) + "</collectdata>";
 
             if (infoFrom.symptoms?.IsNotEmpty() == true)
-                sbuilder += "<symptoms>" + XmlText(infoFrom.symptoms) + "</symptoms>";
+                sbuilder += "<symptoms>" + DTPatientInfo.XmlText(infoFrom.symptoms) + "</symptoms>";
             if (infoFrom.medicaments?.IsNotEmpty() == true)
-                sbuilder += "<medicaments>" + XmlText(infoFrom.medicaments) + "</medicaments>";
+                sbuilder += "<medicaments>" + DTPatientInfo.XmlText(infoFrom.medicaments) + "</medicaments>";
 
             //other1 not used
             if (infoFrom.other2?.IsNotEmpty() == true)
-                sbuilder += "<other2>" + XmlText(infoFrom.other2) + "</other2>";
+                sbuilder += "<other2>" + DTPatientInfo.XmlText(infoFrom.other2) + "</other2>";
             if (infoFrom.other3?.IsNotEmpty() == true)
-                sbuilder += "<other3>" + XmlText(infoFrom.other3) + "</other3>";
+                sbuilder += "<other3>" + DTPatientInfo.XmlText(infoFrom.other3) + "</other3>";
             if (infoFrom.other4?.IsNotEmpty() == true)
-                sbuilder += "<other4>" + XmlText(infoFrom.other4) + "</other4>";
+                sbuilder += "<other4>" + DTPatientInfo.XmlText(infoFrom.other4) + "</other4>";
 
             // The closing tag is followed by a single newline, so several fragments can be joined
             // line by line.
             sbuilder += "</measurement_info>" + '\n';
 
             return sbuilder.ToString();
-        }
-
-        /// <summary>
-        /// Escapes the XML special characters so free text such as "A&amp;B" cannot break the
-        /// markup; null stays null and adds nothing to the concatenation.
-        /// </summary>
-        private static string XmlText(string value)
-        {
-            return value == null ? null : System.Security.SecurityElement.Escape(value);
         }
 
         /// <summary>

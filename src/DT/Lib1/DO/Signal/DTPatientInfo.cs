@@ -300,7 +300,7 @@ namespace GALRALIX.DT.Lib1.DO.Signal
         /// Escapes the XML special characters so free text such as "A&amp;B" cannot break the
         /// markup; null stays null and adds nothing to the concatenation.
         /// </summary>
-        private static string XmlText(string value)
+        internal static string XmlText(string value)
         {
             return value == null ? null : SecurityElement.Escape(value);
         }
