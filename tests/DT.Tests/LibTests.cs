@@ -70,6 +70,16 @@ namespace DT.Tests
             Assert.Equal(-1, values[1L]);
         }
 
+        // A chunked array cut from three chunks to two keeps the values of the chunk that is now last.
+        [Fact]
+        public void ChunkedArrayShrunkByAChunkKeepsItsValues()
+        {
+            var values = new DSArray<double>(5, 0, 0, 1, false, 12);
+            values[7] = 3;
+            values.Resize(9);
+            Assert.Equal(3, values[7]);
+        }
+
         // A table read by position, then changed through Remove, Add and Clear, is read by the
         // keys it holds now.
         [Fact]

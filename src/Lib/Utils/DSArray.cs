@@ -409,19 +409,20 @@ namespace GALRALIX.Lib.Utils
                 // discards whatever occupied that slot before.
                 if (!EnableEmptyChunks)
                     rows_1_new[c0 - 1] = new T[es0];
-                // When the chunk count is unchanged, the old last chunk's data is copied into the
-                // new last chunk, cut off at es0 when shrinking. Example: size 9 to 7 with chunk 5
-                // copies 2 of the 4 old elements.
-                if (c0 == c00 && row_array1[c00 - 1] != null)
+                // When the chunk count is unchanged or smaller, the old chunk at the new last slot
+                // is copied into the new last chunk, cut off at es0 when shrinking. Example: size 9
+                // to 7 with chunk 5 copies 2 of the 4 old elements, and size 12 to 9 copies 4 of
+                // the 5 elements of old chunk 1.
+                if (c0 <= c00 && row_array1[c0 - 1] != null)
                 {
-                    long s = DSMatrix.GetSize<T>(row_array1[c00 - 1], 0);
+                    long s = DSMatrix.GetSize<T>(row_array1[c0 - 1], 0);
                     if (rows_1_new[c0 - 1] == null)
                         rows_1_new[c0 - 1] = new T[es0];
                     for (int k = 0; k < s; k++)
                     {
                         if (k >= es0)
                             break;
-                        rows_1_new[c0 - 1][k] = row_array1[c00 - 1][k];
+                        rows_1_new[c0 - 1][k] = row_array1[c0 - 1][k];
                     }
                 }
 
@@ -460,9 +461,9 @@ namespace GALRALIX.Lib.Utils
                     }
                     if (!EnableEmptyChunks)
                         rows_2_new[c0 - 1] = new T[es0, size1];
-                    if (c0 == c00 && row_array2[c00 - 1] != null)
+                    if (c0 <= c00 && row_array2[c0 - 1] != null)
                     {
-                        long s = DSMatrix.GetSize<T>(row_array2[c00 - 1], 0);
+                        long s = DSMatrix.GetSize<T>(row_array2[c0 - 1], 0);
                         if (rows_2_new[c0 - 1] == null)
                             rows_2_new[c0 - 1] = new T[es0, size1];
 
@@ -471,7 +472,7 @@ namespace GALRALIX.Lib.Utils
                             if (k >= es0)
                                 break;
                             for (int l = 0; l < size1; l++)
-                                rows_2_new[c0 - 1][k, l] = row_array2[c00 - 1][k, l];
+                                rows_2_new[c0 - 1][k, l] = row_array2[c0 - 1][k, l];
                         }
                     }
                     row_array2 = rows_2_new;
@@ -506,9 +507,9 @@ namespace GALRALIX.Lib.Utils
                     }
                     if (!EnableEmptyChunks)
                         rows_2_new[c0 - 1] = new T[es0][];
-                    if (c0 == c00 && roj_array2[c00 - 1] != null)
+                    if (c0 <= c00 && roj_array2[c0 - 1] != null)
                     {
-                        long s = DSMatrix.GetSize<T>(roj_array2[c00 - 1], 0);
+                        long s = DSMatrix.GetSize<T>(roj_array2[c0 - 1], 0);
                         if (rows_2_new[c0 - 1] == null)
                             rows_2_new[c0 - 1] = new T[es0][];
 
@@ -517,8 +518,8 @@ namespace GALRALIX.Lib.Utils
                             if (k >= es0)
                                 break;
                             for (int l = 0; l < size1; l++)
-                                if (roj_array2?[c00 - 1]?[k] != null)
-                                    this.SetArrayValue(rows_2_new[c0 - 1], k, l, roj_array2[c00 - 1][k][l]);
+                                if (roj_array2?[c0 - 1]?[k] != null)
+                                    this.SetArrayValue(rows_2_new[c0 - 1], k, l, roj_array2[c0 - 1][k][l]);
                         }
                     }
                     roj_array2 = rows_2_new;
@@ -553,9 +554,9 @@ namespace GALRALIX.Lib.Utils
                     }
                     if (!EnableEmptyChunks)
                         rows_3_new[c0 - 1] = new T[es0, size1, size2];
-                    if (c0 == c00 && row_array3[c00 - 1] != null)
+                    if (c0 <= c00 && row_array3[c0 - 1] != null)
                     {
-                        long s = DSMatrix.GetSize<T>(row_array3[c00 - 1], 0);
+                        long s = DSMatrix.GetSize<T>(row_array3[c0 - 1], 0);
                         if (rows_3_new[c0 - 1] == null)
                             rows_3_new[c0 - 1] = new T[es0, size1, size2];
                         for (int k = 0; k < s; k++)
@@ -564,7 +565,7 @@ namespace GALRALIX.Lib.Utils
                                 break;
                             for (int l = 0; l < size1; l++)
                                 for (int m = 0; m < size2; m++)
-                                    rows_3_new[c0 - 1][k, l, m] = row_array3[c00 - 1][k, l, m];
+                                    rows_3_new[c0 - 1][k, l, m] = row_array3[c0 - 1][k, l, m];
                         }
                     }
                     row_array3 = rows_3_new;
@@ -597,9 +598,9 @@ namespace GALRALIX.Lib.Utils
                     }
                     if (!EnableEmptyChunks)
                         rows_3_new[c0 - 1] = new T[es0][][];
-                    if (c0 == c00 && roj_array3[c00 - 1] != null)
+                    if (c0 <= c00 && roj_array3[c0 - 1] != null)
                     {
-                        long s = DSMatrix.GetSize<T>(roj_array3[c00 - 1], 0);
+                        long s = DSMatrix.GetSize<T>(roj_array3[c0 - 1], 0);
                         if (rows_3_new[c0 - 1] == null)
                             rows_3_new[c0 - 1] = new T[es0][][];
                         for (int k = 0; k < s; k++)
@@ -608,8 +609,8 @@ namespace GALRALIX.Lib.Utils
                                 break;
                             for (int l = 0; l < size1; l++)
                                 for (int m = 0; m < size2; m++)
-                                    if (roj_array3?[c00 - 1]?[k]?[l] != null)
-                                        this.SetArrayValue(rows_3_new[c0 - 1], k, l, m, roj_array3[c00 - 1][k][l][m]);
+                                    if (roj_array3?[c0 - 1]?[k]?[l] != null)
+                                        this.SetArrayValue(rows_3_new[c0 - 1], k, l, m, roj_array3[c0 - 1][k][l][m]);
                         }
                     }
                     roj_array3 = rows_3_new;
@@ -648,9 +649,9 @@ namespace GALRALIX.Lib.Utils
                     }
                     if (!EnableEmptyChunks)
                         rows_4_new[c0 - 1] = new T[es0][][][];
-                    if (c0 == c00 && roj_array4[c00 - 1] != null)
+                    if (c0 <= c00 && roj_array4[c0 - 1] != null)
                     {
-                        long s = DSMatrix.GetSize<T>(roj_array4[c00 - 1], 0);
+                        long s = DSMatrix.GetSize<T>(roj_array4[c0 - 1], 0);
                         if (rows_4_new[c0 - 1] == null)
                             rows_4_new[c0 - 1] = new T[es0][][][];
                         for (int k = 0; k < s; k++)
@@ -660,8 +661,8 @@ namespace GALRALIX.Lib.Utils
                             for (int l = 0; l < size1; l++)
                                 for (int m = 0; m < size2; m++)
                                     for (int n = 0; n < size3; n++)
-                                        if (roj_array4?[c00 - 1]?[k]?[l]?[m] != null)
-                                            this.SetArrayValue(rows_4_new[c0 - 1], k, l, m, n, roj_array4[c00 - 1][k][l][m][n]);
+                                        if (roj_array4?[c0 - 1]?[k]?[l]?[m] != null)
+                                            this.SetArrayValue(rows_4_new[c0 - 1], k, l, m, n, roj_array4[c0 - 1][k][l][m][n]);
                         }
                     }
                     roj_array4 = rows_4_new;
