@@ -70,6 +70,16 @@ namespace DT.Tests
             Assert.Equal(-1, values[1L]);
         }
 
+        // A four-index array, held jagged, is cleared back to zero after a value was written.
+        [Fact]
+        public void JaggedArrayValueCanBeClearedToZero()
+        {
+            var values = new DSArray<double>(2, 2, 2, 2);
+            values[1, 1, 1, 1] = 4;
+            values[1, 1, 1, 1] = 0;
+            Assert.Equal(0, values[1, 1, 1, 1]);
+        }
+
         // A chunked array cut from three chunks to two keeps the values of the chunk that is now last.
         [Fact]
         public void ChunkedArrayShrunkByAChunkKeepsItsValues()

@@ -498,7 +498,8 @@ namespace GALRALIX.Lib.Utils
                                 rows_2_new[i] = new T[DataChunkSize][];
 
                             // Only rows that were allocated are copied. SetArrayValue skips values
-                            // equal to InvalidValue, so these stay unallocated in the new chunk.
+                            // equal to InvalidValue while their row is unallocated, so these stay
+                            // unallocated in the new chunk.
                             for (int k = 0; k < s; k++)
                                 for (int l = 0; l < size1; l++)
                                     if(roj_array2?[c00 - 1]?[k]!=null)
@@ -1533,7 +1534,7 @@ namespace GALRALIX.Lib.Utils
                                     roj_array2[chunk] = new T[DataChunkSize][];
                             }
                             // Jagged writes go through SetArrayValue, which allocates missing
-                            // inner rows and ignores InvalidValue.
+                            // inner rows and ignores InvalidValue for a row not yet allocated.
                             SetArrayValue(roj_array2[chunk], index0, index1, value);
                             return;
                         }
@@ -1654,13 +1655,11 @@ namespace GALRALIX.Lib.Utils
             return false;
         }
         /// <summary>
-        /// Writing InvalidValue or null is never stored, whether or not the row exists. An existing
-        /// element keeps its previous value instead of being overwritten with InvalidValue.
+        /// Writing InvalidValue or null into a row that does not exist yet is skipped, so the row
+        /// stays unallocated. An existing element is overwritten with it, which clears the element.
         /// </summary>
         private void SetArrayValue(T[][] a, long i0, long i1, T v)
         {
-            if (v == null || v.Equals(this.InvalidValue))
-                return;
             if (a[i0] == null && IsInvalid(v))
                 return;
             // A missing row is allocated with DataSize1 elements on the first valid write.
@@ -1674,8 +1673,6 @@ namespace GALRALIX.Lib.Utils
         /// </summary>
         private void SetArrayValue(T[][][] a, long i0, long i1, long i2, T v)
         {
-            if (v == null || v.Equals(this.InvalidValue))
-                return;
             if (a[i0]?[i1] == null && IsInvalid(v))
                 return;
             if (a[i0] == null)
@@ -1690,8 +1687,6 @@ namespace GALRALIX.Lib.Utils
         /// </summary>
         private void SetArrayValue(T[][][][] a, long i0, long i1, long i2, long i3, T v)
         {
-            if (v == null || v.Equals(this.InvalidValue))
-                return;
             if (a[i0]?[i1]?[i2] == null && IsInvalid(v))
                 return;
             if (a[i0] == null)
@@ -1704,8 +1699,6 @@ namespace GALRALIX.Lib.Utils
         }
         private void SetArrayValue(T[][][][][] a, long i0, long i1, long i2, long i3, long i4, T v)
         {
-            if (v == null || v.Equals(this.InvalidValue))
-                return;
             if (a[i0]?[i1]?[i2]?[i3] == null && IsInvalid(v))
                 return;
             if (a[i0] == null)
