@@ -80,6 +80,16 @@ namespace DT.Tests
             Assert.Equal(0, values[1, 1, 1, 1]);
         }
 
+        // An empty array that takes over existing values counts and searches them.
+        [Fact]
+        public void ArrayInitialisedFromValuesCountsAndFindsThem()
+        {
+            var values = new DSArray<double>();
+            values.Init(new double[] { 2, 5, 7 });
+            Assert.Equal(3, values.Count);
+            Assert.Equal(1, values.IndexOf(5));
+        }
+
         // A chunked array cut from three chunks to two keeps the values of the chunk that is now last.
         [Fact]
         public void ChunkedArrayShrunkByAChunkKeepsItsValues()

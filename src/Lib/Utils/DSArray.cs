@@ -702,6 +702,7 @@ namespace GALRALIX.Lib.Utils
             row_array1 = new T[1][];
             row_array1[0] = d;
             row0_array1 = row_array1[0];
+            DataSize0 = (int)size0;
         }
         public void Init(T[,] d)
         {
@@ -731,6 +732,8 @@ namespace GALRALIX.Lib.Utils
                 roj_array2[0] = d != null ? Accord.Math.Matrix.ToJagged<T>(d, false) : null;
                 roj0_array2 = roj_array2[0];
             }
+            DataSize0 = (int)size0;
+            DataSize1 = DSMatrix.GetSize<T>(d, 1);
         }
         public void Init(T[,,] d)
         {
@@ -759,6 +762,9 @@ namespace GALRALIX.Lib.Utils
                 roj_array3 = new T[1][][][];
                 roj0_array3 = roj_array3[0];
             }
+            DataSize0 = (int)size0;
+            DataSize1 = DSMatrix.GetSize<T>(d, 1);
+            DataSize2 = DSMatrix.GetSize<T>(d, 2);
         }
         /// <summary>
         /// Four-dimensional data can only be held jagged, so ArrayType is forced to 2 and the array
@@ -786,6 +792,10 @@ namespace GALRALIX.Lib.Utils
                 roj_array4[0] = d;
                 roj0_array4 = roj_array4[0];
             }
+            DataSize0 = (int)size0;
+            DataSize1 = DSMatrix.GetSize<T>(d, 1);
+            DataSize2 = DSMatrix.GetSize<T>(d, 2);
+            DataSize3 = DSMatrix.GetSize<T>(d, 3);
         }
         /// <summary>
         /// Splits a flat first index into a chunk number and an offset within that chunk. With
