@@ -212,6 +212,17 @@ namespace DT.Tests
             }
         }
 
+        // Under a scaled-size transform a recorded Bezier is scaled like the other figures.
+        [Fact]
+        public void ScaledDrawingScalesBezierPoints()
+        {
+            var g = new DSGraphicsVisual(null, new DSRectangle(0, 0, 100, 100));
+            g.Transform = new DSVisualTransform() { SizeType = DSSizeType.SCALED_SIZE_IMAGE, Scale = new DSSize(2, 0.5) };
+            g.DrawBezier(null, null, new DSPoint(0, 0), new DSPoint(1, 2), new DSPoint(3, 4), new DSPoint(10, 20));
+            var bezier = (DSVisualBezier)g.GetVisualList()[0];
+            Assert.Equal(new[] { 20.0, 10.0 }, new[] { bezier.PT4.X, bezier.PT4.Y });
+        }
+
         // A copied image figure keeps its picture after the original figure is disposed.
         [Fact]
         public void CopiedImageVisualOutlivesTheOriginal()

@@ -69,9 +69,8 @@ namespace GALRALIX.Lib.Drawing.Visual
                 if(Transform.Scale != null)
                 {
                     // Scales both the origin and the size. For example, with Scale 2 x 0.5, a Rect
-                    // of (10, 20, 30, 40) becomes (20, 10, 60, 20). Figures such as Bezier, pie
-                    // and arc have only this Rect scaled; their other points and angles are left
-                    // as they are.
+                    // of (10, 20, 30, 40) becomes (20, 10, 60, 20). Figures such as pie and arc
+                    // have only this Rect scaled; their angles are left as they are.
                     f.Rect = new DSRectangle(f.Rect.X * Transform.Scale.Width, f.Rect.Y * Transform.Scale.Height,
                        f.Rect.Width * Transform.Scale.Width, f.Rect.Height * Transform.Scale.Height);
 
@@ -104,6 +103,16 @@ namespace GALRALIX.Lib.Drawing.Visual
                             ((DSVisualCurve)f).Points = pts;
                         if (f is DSVisualClosedCurve)
                             ((DSVisualClosedCurve)f).Points = pts;
+                    }
+                    // A Bezier gets new, scaled control points, so the caller's points are left as
+                    // they are.
+                    if (f is DSVisualBezier)
+                    {
+                        DSVisualBezier b = (DSVisualBezier)f;
+                        b.PT1 = new DSPoint(b.PT1.X * Transform.Scale.Width, b.PT1.Y * Transform.Scale.Height);
+                        b.PT2 = new DSPoint(b.PT2.X * Transform.Scale.Width, b.PT2.Y * Transform.Scale.Height);
+                        b.PT3 = new DSPoint(b.PT3.X * Transform.Scale.Width, b.PT3.Y * Transform.Scale.Height);
+                        b.PT4 = new DSPoint(b.PT4.X * Transform.Scale.Width, b.PT4.Y * Transform.Scale.Height);
                     }
                     // A line takes PT1 and PT2 from the scaled Rect, so its endpoints are scaled
                     // with it.
