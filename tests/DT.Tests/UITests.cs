@@ -222,6 +222,27 @@ namespace DT.Tests
             }
         });
 
+        // A property grid over one value; GetItems reads the shown cells back into the data, as a page's save does.
+        static DTPropertyGridData GridData(string code, Type type, string category, string editor, object value, DSHashtable list = null)
+        {
+            var data = new DTPropertyGridData();
+            data[code] = value;
+            data.Properties.Add(new DTPropertyGridSpec(code, type, category, "", null, code, false, editor, null, list, null));
+            return data;
+        }
+
+        // A read-only grid shows a list value by its label: reading it back keeps the key.
+        [Fact]
+        public Task ReadOnlyPropertyGridKeepsTheListKey() => OnMain(() =>
+        {
+            var list = new DSHashtable();
+            list[1] = "Male";
+            list[2] = "Female";
+            var grid = new DTPropertyGrid { ReadOnly = true, Items = GridData("Sex", typeof(int), "", "ComboBox", 2, list) };
+            Assert.Equal(2, ((DTPropertyGridData)grid.GetItems())["Sex"]);
+            return Task.CompletedTask;
+        });
+
         // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,
         // read into a new model, and a cell then set to a number.
         [Fact]

@@ -51,10 +51,10 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 {
                     continue;
                 }
-                // Read-only rows are rendered as text cells whose detail can show a list label
-                // instead of the stored key. Skipping them keeps their stored value from being
-                // overwritten with display text.
-                if (property.ReadOnly)
+                // Read-only rows, and the rows of a read-only grid, are rendered as text cells
+                // whose detail can show a list label instead of the stored key. Skipping them keeps
+                // their stored value from being overwritten with display text.
+                if (ReadOnly || property.ReadOnly)
                 {
                     continue;
                 }
