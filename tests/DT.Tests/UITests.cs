@@ -243,6 +243,15 @@ namespace DT.Tests
             return Task.CompletedTask;
         });
 
+        // A photo at a web address: reading the grid back keeps the whole address.
+        [Fact]
+        public Task PropertyGridKeepsAWebImageAddress() => OnMain(() =>
+        {
+            var grid = new DTPropertyGrid { Items = GridData("Image", typeof(string), "", "Image", "http://127.0.0.1:8080/photo.png") };
+            Assert.Equal("http://127.0.0.1:8080/photo.png", ((DTPropertyGridData)grid.GetItems())["Image"]);
+            return Task.CompletedTask;
+        });
+
         // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,
         // read into a new model, and a cell then set to a number.
         [Fact]

@@ -169,15 +169,14 @@ namespace GALRALIX.DT.Lib2.Ctrl
                     Xamarin.Forms.ImageCell imageCell = (Xamarin.Forms.ImageCell)c;
                     if (imageCell.ImageSource is Xamarin.Forms.FileImageSource)
                     {
-                        // A string given to ImageCell.ImageSource becomes a FileImageSource, so
-                        // this returns the same text that was set.
+                        // A string given to ImageCell.ImageSource becomes a FileImageSource, or a
+                        // UriImageSource for a web address; either way this returns the same text
+                        // that was set.
                         v = ((Xamarin.Forms.FileImageSource)imageCell.ImageSource).File;
                     }
                     if (imageCell.ImageSource is Xamarin.Forms.UriImageSource)
                     {
-                        // AbsolutePath holds only the path part, so the scheme and host of a URI
-                        // image are not stored.
-                        v = ((Xamarin.Forms.UriImageSource)imageCell.ImageSource).Uri?.AbsolutePath;
+                        v = ((Xamarin.Forms.UriImageSource)imageCell.ImageSource).Uri?.OriginalString;
                     }
                     
                 }
