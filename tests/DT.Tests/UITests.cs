@@ -252,6 +252,18 @@ namespace DT.Tests
             return Task.CompletedTask;
         });
 
+        // Grouped by category without sorting, with rows that have no category: they share one section.
+        [Fact]
+        public Task PropertyGridGroupsRowsWithoutACategory() => OnMain(() =>
+        {
+            var data = GridData("A", typeof(string), null, "EditBox", "a");
+            data.Properties.Add(new DTPropertyGridSpec("B", typeof(string), "Profile", "", null, "B", false, "EditBox", null, null, null));
+            data.Properties.Add(new DTPropertyGridSpec("C", typeof(string), null, "", null, "C", false, "EditBox", null, null, null));
+            var grid = new DTPropertyGrid { Sorting = false, Items = data };
+            Assert.Equal(new[] { 2, 1 }, ((TableView)grid.Content).Root.Select(s => s.Count));
+            return Task.CompletedTask;
+        });
+
         // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,
         // read into a new model, and a cell then set to a number.
         [Fact]

@@ -266,7 +266,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                     // Because the list is sorted or grouped by category, a new section starts only
                     // when the category changes. Each category should therefore appear as one
                     // section.
-                    if (this.ShowCategory && (ss ?? "") != property.Category)
+                    if (this.ShowCategory && (ss ?? "") != (property.Category ?? ""))
                     {
                         ss = property.Category;
                         ts = new TableSection();
@@ -551,9 +551,10 @@ namespace GALRALIX.DT.Lib2.Ctrl
             {
                 for (int k = 0; k < itemCount - 1; k++)
                 {
-                    // Null entries and unknown sortBy values get an empty key, so null entries
-                    // move to the front. Key 2 is "Category - Name", so "Display - Font" sorts
-                    // before "Display - Size", which sorts before "Network - Host".
+                    // Null entries, unknown sortBy values and a missing name, category or code
+                    // get an empty key, so null entries move to the front. Key 2 is
+                    // "Category - Name", so "Display - Font" sorts before "Display - Size", which
+                    // sorts before "Network - Host".
                     s1 = "";
                     if (list[k] != null && sortBy == 1)
                     {
@@ -590,7 +591,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
                     }
                     // string.CompareTo uses the current culture, so the order can differ between
                     // device languages.
-                    if (s1.CompareTo(s2) > 0)
+                    if ((s1 ?? "").CompareTo(s2 ?? "") > 0)
                     {
                         o = list[k + 1];
                         list[k + 1] = list[k];
