@@ -264,6 +264,15 @@ namespace DT.Tests
             return Task.CompletedTask;
         });
 
+        // The second drawer, pushing the main content aside, is as wide as its own default.
+        [Fact]
+        public Task SecondDrawerPushesTheMainContentByItsOwnWidth() => OnMain(async () =>
+        {
+            var split = new DTSplitView2 { Drawer2Type = 3, MainContent = new BoxView() };
+            await split.OpenDrawer2(true);
+            Assert.Equal(300, ((View)split.MainContent.Parent).Margin.Right);
+        });
+
         // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,
         // read into a new model, and a cell then set to a number.
         [Fact]

@@ -85,7 +85,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
             {
 				if (DrawerContainer != null) return DrawerContainer.WidthRequest;
 				// Default width used before the container exists; the constructor reads it to size
-				// both drawers.
+				// the drawer.
 				return 350;
             }
 			set
@@ -173,8 +173,9 @@ namespace GALRALIX.DT.Lib2.Ctrl
                 DrawerContainer.IsVisible = false;
                 grid.Children.Add(DrawerContainer);
 
+                double drawer2Length = Drawer2Length;
                 Drawer2Container = new DSContentView();
-                Drawer2Container.WidthRequest = DrawerLength;
+                Drawer2Container.WidthRequest = drawer2Length;
                 Drawer2Container.HorizontalOptions = LayoutOptions.Start;
                 Drawer2Container.VerticalOptions = LayoutOptions.FillAndExpand;
                 Drawer2Container.IsVisible = false;
