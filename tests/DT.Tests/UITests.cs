@@ -132,6 +132,14 @@ namespace DT.Tests
             Assert.Equal(new[] { "A", "B" }, ((Layout<View>)root.Children[1]).Children.Select(c => ((Label)c).Text));
         });
 
+        // a radio button of the app's own markup is made and kept in its layout
+        [Fact]
+        public Task MarkupWithADTRadioButtonKeepsIt() => OnMain(async () =>
+        {
+            var root = (StackLayout)await DSXamlReader.Load("<StackLayout><DTRadioButton IsVisible='False'/></StackLayout>");
+            Assert.False(Assert.IsType<DTRadioButton>(Assert.Single(root.Children)).IsVisible);
+        });
+
         // A view kept on unload (as the live collect views keep themselves) inside a view that is disposed:
         // the kept view and what it holds stay alive.
         [Fact]

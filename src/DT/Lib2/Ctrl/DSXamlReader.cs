@@ -1155,6 +1155,7 @@ namespace GALRALIX.DT.Lib2.Ctrl
 
         public async Task<VisualElement> SetDTRadioButton(VisualElement ve, DSHashtable attr, VisualElement parent, XmlNode xmlNode)
         {
+            if (ve == null) { ve = new DTRadioButton(); }
             ve = await SetRadioButton(ve, attr, parent, xmlNode);
             ve = await SetDTCtrlBase(ve, attr, parent, xmlNode);
             return ve;
