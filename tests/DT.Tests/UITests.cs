@@ -6,6 +6,7 @@ using GALRALIX.DT.Lib2.UI.Open;
 using GALRALIX.DT.Lib2.UI.Collect;
 using GALRALIX.DT.Lib2.UI.Collect.Realtime;
 using GALRALIX.DT.Lib1.DO;
+using GALRALIX.DT.Lib1.DO.Base;
 using GALRALIX.DT.Lib1.DO.Signal;
 using GALRALIX.Lib.Ctrl.Graphic;
 using GALRALIX.Lib.Ctrl.Graphic.Data;
@@ -279,6 +280,22 @@ namespace DT.Tests
             var split = new DTSplitView2 { Drawer2Type = 3, MainContent = new BoxView() };
             await split.OpenDrawer2(true);
             Assert.Equal(300, ((View)split.MainContent.Parent).Margin.Right);
+        });
+
+        // Event markers by category (mode 3) on a graph without a recording channel and on a second, sleep graph:
+        // an ECG event is left off the sleep graph only.
+        [Fact]
+        public Task MarkerOfAnotherCategoryStaysOnTheMainGraph() => OnMain(async () =>
+        {
+            var gv = new DSGVCtrl();
+            var gv1 = new DSGVCtrl();
+            var events = new DSArrayListEvent();
+            events.Add(new DTEvent { Time = 2, SeverityLevel = 1, Status = (int)DTEventStatus.New, ChCatType = DTChCatType.ECG, ChannelType = (int)DTChannelType.ECG_1 });
+
+            await DTChannelTools.G(MivoNexContext.G()).SetGVMarkers(gv, gv1, new DTChannelMarkers(events, null), 3, 0, 1, 1, DTChCatType.Sleep);
+
+            Assert.Single(gv.GV.ModelList.GetModelFigure().FigureList);
+            Assert.Empty(gv1.GV.ModelList.GetModelFigure().FigureList);
         });
 
         // A graph of stored items (DSData cells) kept at half resolution along X: saved with its model,

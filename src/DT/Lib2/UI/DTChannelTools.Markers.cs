@@ -208,6 +208,7 @@ namespace GALRALIX.DT.Lib2.UI {
                         // The second view is filled before the main view. A `continue` in the main
                         // view's category check therefore still leaves the marker already added to
                         // the second view.
+                        bool add1 = true;
                         if (gv1?.GV != null) {
                             if (mode == 3) {
                                 int evch_type = ev.ChannelType;
@@ -219,10 +220,11 @@ namespace GALRALIX.DT.Lib2.UI {
                                     int evch_type1 = 0;
                                     GetDTUtils().GetChannelName1(evch_type, out evch_cat_type1, out evch_type1, 1);
                                     // In mode 3, events whose category differs from the view's
-                                    // category are dropped, but only when the event maps to a
-                                    // positive channel type.
+                                    // category are left off this view (the main view still applies
+                                    // its own filter), but only when the event maps to a positive
+                                    // channel type.
                                     if (ch_cattype != DTChCatType.Unknown && mode == 3) {
-                                        if (ch_cattype != evch_cat_type1) continue;
+                                        if (ch_cattype != evch_cat_type1) add1 = false;
                                     }
                                 }
                             }
@@ -300,7 +302,7 @@ namespace GALRALIX.DT.Lib2.UI {
                                 }
                             }
                             r1.Text = txt;
-                            if (f1 != null) {
+                            if (f1 != null && add1) {
                                 f1.FigureList.Add(r1);
                             }
                         }
