@@ -104,6 +104,22 @@ namespace DT.Tests
             Assert.Equal("7", r["PTG-SPV"]);
         }
 
+        // Mode 2 of the interval-to-rate conversion (DTCaHRV.GetHRFromRR) gives one value a second:
+        // 20 beats of 1000 ms make 20 s, the last at 60 bpm; beats 5 to 14 alone make 10 s.
+        [Fact]
+        public void RRToRatePerSecondCoversTheBeatsAsked()
+        {
+            var rr = new DTChannel(20);
+            for (int i = 0; i < 20; i++)
+                rr[i] = 1000;
+
+            DTChannel all = DTCaHRV.GetHRFromRR(rr, 2);
+
+            Assert.Equal(20, all.Size);
+            Assert.Equal(60, all[19]);
+            Assert.Equal(10, DTCaHRV.GetHRFromRR(rr, 2, 5, 10).Size);
+        }
+
         // Without a profile VO2max the activity result takes the table estimate, whose bands run
         // in five-year steps: at the same training level a 27-year-old sits between 22 and 32.
         [Fact]

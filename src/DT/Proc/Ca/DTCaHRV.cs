@@ -997,20 +997,20 @@ namespace GALRALIX.DT.Proc.Ca
                 double timeStart = -1;
                 double timeEnd = -1;
                 double time = 0;
-                // Summing runs up to startN + brN, so timeStart is the end time of beat startN.
-                // With brN of −1 the loop does not run and timeEnd stays as set below.
-                for (int i = 0; i < startN + brN; i++)
+                // Summing runs up to startN + brN (to the end with brN of −1), so timeStart is the
+                // start time of beat startN and timeEnd the end time of the last beat, in ms.
+                for (int i = 0; i < (brN == -1 ? chRR.Count : startN + brN); i++)
                 {
-                    time += chRR[i];
                     if (timeStart < 0 && i >= startN)
                         timeStart = time;
-                    if (brN >= 0 && timeEnd < 0 && i >= startN + brN)
+                    time += chRR[i];
+                    if (brN >= 0 && timeEnd < 0 && i >= startN + brN - 1)
                         timeEnd = time;
                 }
                 if (brN == -1)
                     timeEnd = time;
                 timeEnd = timeEnd - timeStart;
-                IList<double> d = dt.GetDataHRFromRR(chRR, timeStart, timeEnd, out size, frequency);
+                IList<double> d = dt.GetDataHRFromRR(chRR, timeStart / 1000, timeEnd / 1000, out size, frequency);
                 if (d != null && d.Count > 0 && size > 0)
                 {
                     hr.initData(d.Count);
