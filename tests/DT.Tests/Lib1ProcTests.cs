@@ -73,6 +73,23 @@ namespace DT.Tests
             Assert.Equal(5, y, 3);
         }
 
+        // The table's fourth-order high-pass at 0.00005 of the sampling rate (0.001 Hz at 20 Hz)
+        // lets a tone at its cutoff through at 1/sqrt(2).
+        [Fact]
+        public void TableHighPassLetsItsCutoffThroughAtHalfPower()
+        {
+            IDTQFilter flt = DTQFilterCreator.GetFilterIIR(1, new DTChannel(10) { frequency = 20 }, 0.001, 0, 4);
+
+            double peak = 0;
+            for (int i = 0; i < 120000; i++)
+            {
+                double y = flt.Calculate(Math.Sin(2 * Math.PI * 0.001 * i / 20), i, out _);
+                if (i >= 100000) peak = Math.Max(peak, y);
+            }
+
+            Assert.Equal(Math.Sqrt(0.5), peak, 2);
+        }
+
         // The despike filter with its default settings runs a channel past its warm-up.
         [Fact]
         public void DespikeWithDefaultsRunsPastTheWarmUp()
