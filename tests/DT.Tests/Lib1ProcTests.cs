@@ -59,6 +59,24 @@ namespace DT.Tests
             Assert.Equal("HR:10% SpO2:20% Temp:30% Resp:15% BP: 25% ", engine.channels_info.last_object["ews_contributions"]);
         }
 
+        // A belt gives beat intervals only ("rr", no "hr"): sleep staging runs on them and fills
+        // the stage channel over the whole record.
+        [Fact]
+        public void SleepStagesRunOnBeatIntervalsWithoutAHeartRateChannel()
+        {
+            var rr = new DTChannel();
+            rr.SetSizeC(300);
+            for (int i = 0; i < 300; i++)
+                rr[i] = 900 + 50 * Math.Sin(i / 3.0);
+            var engine = new DTHRContinuesEngine(null) { Enable_SleepStages = true };
+            engine.channels_info.channel["rr"] = rr;
+
+            engine.Init_SleepStages();
+
+            Assert.Equal(1, engine.Calculate_SleepStages());
+            Assert.Equal(300, engine.channels_info.channel["sleep_stage"].SizeC);
+        }
+
         // The collectors build their IIR filters from the coefficient tables
         // (DTQFilterCreator.GetFilterIIR): the 1 Hz low-pass at 100 Hz passes a steady level unchanged.
         [Fact]

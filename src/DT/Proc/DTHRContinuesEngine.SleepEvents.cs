@@ -499,9 +499,11 @@ namespace GALRALIX.DT.Proc
         /// <returns></returns>
         public virtual int Init_SleepStages()
         {
-            // Sleep staging needs the "hr" channel. Without it, or when staging is disabled,
-            // nothing is initialised.
-            if (!Enable_SleepStages || channels_info.channel["hr"] == null) return -1;
+            // Sleep staging needs the "hr" channel, or "rr" when "hr" is absent. Without either,
+            // or when staging is disabled, nothing is initialised.
+            string rid = "hr";
+            if (channels_info.channel[rid] == null) rid = "rr";
+            if (!Enable_SleepStages || channels_info.channel[rid] == null) return -1;
             // The output channel is created only once. Calling this again keeps the existing
             // channel and only resets its tracking indices below.
             if (channels_info.channel["sleep_stage"] == null)
@@ -526,10 +528,10 @@ namespace GALRALIX.DT.Proc
                 ch1.Min = 0;
                 ch1.Max = 5000;
                 ch1.view_type = 3;
-                // Start date and datetime mode are copied from "hr" so that the stage timeline
-                // lines up with the heart-rate channel.
-                ch1.StartDate = channels_info.channel["hr"].StartDate;
-                ch1.datetime_mode = channels_info.channel["hr"].datetime_mode;
+                // Start date and datetime mode are copied from that channel so that the stage
+                // timeline lines up with the heart-rate channel.
+                ch1.StartDate = channels_info.channel[rid].StartDate;
+                ch1.datetime_mode = channels_info.channel[rid].datetime_mode;
 
                 channels_info.channel["sleep_stage"] = ch1;
             }

@@ -24,10 +24,11 @@ namespace GALRALIX.DT.Proc
         public virtual int Calculate_SleepStages()
         {
             string rid = "hr";
+            if (channels_info.channel[rid] == null) rid = "rr";
             DTChannel channel_hr = channels_info.channel[rid];
             DTChannel channel_hr2 = channels_info.channel["hr"];
-            // The interval source is taken from "hr", or from "rr" if "hr" is absent. The method
-            // returns -1 when sleep stages are disabled or a channel is missing.
+            // The main channel and the interval source are "hr", or "rr" if "hr" is absent. The
+            // method returns -1 when sleep stages are disabled or both channels are missing.
             if (channel_hr2 == null) channel_hr2 = channels_info.channel["rr"];
             if (!Enable_SleepStages || channel_hr == null || channel_hr2 == null) return -1;
 
