@@ -132,8 +132,9 @@ namespace GALRALIX.DT.Proc.Ca
             if (r.traininglevel <= 1) r.traininglevel = 4;
             if (r.traininglevel > 10) r.traininglevel = 4;
 
-            r.HRmax = GetHRmax(r.age, r.sex, r.traininglevel, (int)r.weight, (int)r.height);
-            // An observed pulse above the formula maximum raises HRmax, so %HRmax stays at 100 or
+            // A profile maximum under 120 counts as unset and is estimated from age and training.
+            if (r.HRmax < 120) r.HRmax = GetHRmax(r.age, r.sex, r.traininglevel, (int)r.weight, (int)r.height);
+            // An observed pulse above that maximum raises HRmax, so %HRmax stays at 100 or
             // below for measured beats.
             if (r.HRmax < r.puMax) r.HRmax = r.puMax;
             r.HRR = r.HRmax - r.HRrest;
