@@ -26,13 +26,15 @@ namespace GALRALIX.DT.Proc.Neuro
                 return null;
             }
 
-            // The requested type is looked up first in every group, but only emptiness is tested
-            // here. quality_check is never applied to this first lookup. So when the requested
-            // channel exists and is not rejected as empty, it is returned at once, even if its
-            // quality would fall below quality_check. All the fallback steps below are then
-            // skipped.
+            // The requested type is looked up first in every group, with the same emptiness and
+            // quality tests as each fallback step. When the requested channel passes both, it is
+            // returned at once and all the fallback steps below are skipped.
             var ch = channel_list.GetChannelByChannelType(channel_type);
             if (check_is_empty && ch != null && ch.IsEmpty(range))
+            {
+                ch = null;
+            }
+            if (quality_check > 0 && ch != null && DTnChsConfigUtils.CheckEEGChannelsQuality(ch, range: range) < quality_check)
             {
                 ch = null;
             }
@@ -1037,7 +1039,7 @@ namespace GALRALIX.DT.Proc.Neuro
                 return ch;
             }
             // Types outside every group get no fallback. The result is the requested channel as
-            // found above, or null when it is missing or was rejected as empty.
+            // found above, or null when it is missing or was rejected as empty or of low quality.
             return ch;
         }
         #endregion
