@@ -113,11 +113,11 @@ namespace DT.Tests
         public void BleHeartRateWithRRValuesAfterEnergyExpended()
         {
             var dev = NewBelt(out var belt);
-            // Flags: 8-bit rate, energy expended (2 bytes), RR present; rate 75, RR 800 and 810 (1/1024 s as sent).
+            // Flags: 8-bit rate, energy expended (2 bytes), RR present; rate 75, RR 800 and 810 (1/1024 s as sent), in ms 781 and 791.
             belt.OnDeviceUpdatedHRValue(dev, new DSEventArgs { i = 75, o = new byte[] { 0x18, 75, 0x34, 0x12, 0x20, 0x03, 0x2A, 0x03 } });
             Assert.Equal(2, dev.kksize);
-            Assert.Equal(800, dev.S.GetChannel(0)[0]);
-            Assert.Equal(810, dev.S.GetChannel(0)[1]);
+            Assert.Equal(781, dev.S.GetChannel(0)[0]);
+            Assert.Equal(791, dev.S.GetChannel(0)[1]);
         }
 
         [Fact]

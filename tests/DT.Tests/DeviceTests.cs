@@ -149,10 +149,9 @@ namespace DT.Tests
 				await Task.Delay(700);
 				var (m, read) = await Finish(cm, broker);
 
-				// The collector keeps the RR field of 0x2A37 as it comes, in 1/1024 s.
-				double[] expected = rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray();
-				Assert.Equal(expected, Values(Channel(m, DTChCatType.RR)));
-				Assert.Equal(expected, Values(Channel(read, DTChCatType.RR)));
+				// The RR field of 0x2A37 comes in 1/1024 s; the collector keeps it in ms.
+				Assert.Equal(rr, Values(Channel(m, DTChCatType.RR)));
+				Assert.Equal(rr, Values(Channel(read, DTChCatType.RR)));
 			}
 			finally { belt.Leave(); }
 		}
@@ -407,7 +406,7 @@ namespace DT.Tests
 				string id = System.Text.RegularExpressions.Regex.Match(list, "<measurement id=\"(\\d+)\"").Groups[1].Value;
 				cloud.NamesDana(list);
 				var read = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
-				Assert.Equal(new[] { 819.0, 840, 809 }, Values(Channel(read, DTChCatType.RR)));
+				Assert.Equal(new[] { 800.0, 820, 790 }, Values(Channel(read, DTChCatType.RR)));
 			}
 			finally { belt.Leave(); }
 		}
@@ -514,7 +513,7 @@ namespace DT.Tests
 				string id = cm.measurements[0].measurementinfo.DBID;
 				cloud.NamesDana(cloud.Get("x_measurement.xml?id=" + id));
 				var bmf = await new DTFileRead(Path.Combine(cloud.dir, "files", "m" + id + "_report_file_bmf.bmf")).ReadBMF();
-				Assert.Equal(rr.Select(v => Math.Round(v * 1024 / 1000)).ToArray(), Values(Channel(bmf, DTChCatType.RR)));
+				Assert.Equal(rr, Values(Channel(bmf, DTChCatType.RR)));
 				cloud.app.Do("tap Measurements");
 				await cloud.Shows("- HRV Health Assessment |");
 			}

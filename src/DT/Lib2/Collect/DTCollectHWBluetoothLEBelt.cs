@@ -678,9 +678,9 @@ namespace GALRALIX.DT.Lib2.Collect
                 // a trailing odd byte rather than reading past the end.
                 for (int k = q; k+1 < v.Length ; k = k + 2)
                 {
-                    // The value is stored as received, with no unit conversion. Example: bytes
-                    // 0x20,0x03 give 32 + 3*256 = 800.
-                    long hr = (int)v[k] + (int)(v[k + 1])*256;
+                    // The value comes in 1/1024 s and is stored in ms. Example: bytes
+                    // 0x20,0x03 give 32 + 3*256 = 800, that is 781 ms.
+                    long hr = (long)Math.Round(((int)v[k] + (int)(v[k + 1])*256) * 1000.0 / 1024);
                     
                     if ( hr > 0)
                     {
