@@ -156,6 +156,29 @@ namespace DT.Tests
 			finally { belt.Leave(); }
 		}
 
+		// With Bluetooth off the request asks the user to turn it on (the stand-in's answer turns it on), also when no
+		// screen is given; an exception on the main thread is caught here to fail the test rather than the run.
+		[Fact]
+		public async Task BluetoothOffIsRequestedOnWithoutAScreen()
+		{
+			Phone();
+			Exception thrown = null;
+			EventHandler<Android.Runtime.RaiseThrowableEventArgs> caught = (s, e) => { thrown = e.Exception; e.Handled = true; };
+			Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += caught;
+			Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsEnabled = false;
+			try
+			{
+				Assert.Equal(1, await DTHWBluetoothLEConnect.EnableBluetoothRequest(null));
+				await Until(() => Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsEnabled || thrown != null, 10);
+				Assert.Null(thrown);
+			}
+			finally
+			{
+				Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser -= caught;
+				Android.Bluetooth.BluetoothAdapter.DefaultAdapter.IsEnabled = true;
+			}
+		}
+
 		[Fact]
 		public async Task QhwHw6EcgSamples()
 		{

@@ -800,7 +800,7 @@ namespace GALRALIX.DT.Lib2.Collect
 
 						// NewTask is required when the Android context is not an activity.
 						enableBtIntent.SetFlags(Android.Content.ActivityFlags.NewTask);
-						context.GetAndroidContext().StartActivity(enableBtIntent);
+						(context.GetAndroidContext() ?? Android.App.Application.Context).StartActivity(enableBtIntent);
 					});
 				}
 			}
