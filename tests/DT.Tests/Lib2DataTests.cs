@@ -347,6 +347,22 @@ namespace DT.Tests
         }
 
         [Fact]
+        public void EdfKeepsTheValueStepOfAChannel()
+        {
+            var m = new DTMeasurement();
+            // One second at 250 Hz, values in steps of 0.5 from 0 to 100.
+            var ch = new DTChannel { DataType = DSDataType.Int16, name = "ecg", frequency = 250, XStep = 0.004, VStep = 0.5, Min = 0, Max = 100 };
+            ch.SetSize(250);
+            var sig = new DTSignal { signalinfo = new DTSignalInfo() };
+            sig.AddChannel(ch);
+            m.AddSignal(sig);
+
+            DTChannel r = DTFileRead.MeasurementFromEDF(DTFileWrite.MeasurementToEDF(m)).GetSignal(0).GetChannel(0);
+            Assert.Equal(0.5, r.VStep, 9);
+            Assert.Equal(0, r.VStart, 9);
+        }
+
+        [Fact]
         public void WavKeepsEachChannelOfInterleaved24BitSamples()
         {
             int[][] values = { new[] { 1, -2, 300000, -8388608 }, new[] { -5, 70000, 0, 8388607 } };

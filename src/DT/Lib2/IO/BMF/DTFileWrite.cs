@@ -306,9 +306,9 @@ namespace GALRALIX.DT.Lib2.IO.BMF
                     var c = s.GetChannel(i);
                     if (c == null || c.GetSize(0) <= 0)
                         continue;
-                    // Digital maximum is the value range divided by XStep, e.g. Min 0, Max 10,
-                    // XStep 0.5 gives 20; a zero XStep gives an infinite or NaN text.
-                    h += ToFixStringSize(((c.Max - c.Min) / c.XStep) + "", 8); //" digital Maxes ";
+                    // Digital maximum is the value range divided by VStep, e.g. Min 0, Max 10,
+                    // VStep 0.5 gives 20; a zero VStep gives an infinite or NaN text.
+                    h += ToFixStringSize(((c.Max - c.Min) / c.VStep) + "", 8); //" digital Maxes ";
                 }
                 for (int i = 0; i < s.GetChannelCount(); i++)
                 {
