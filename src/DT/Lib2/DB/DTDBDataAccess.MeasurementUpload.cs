@@ -750,10 +750,11 @@ namespace GALRALIX.DT.Lib2.DB
             }
 
             IDSStorageFile file = null;
+            IDSStorageFile cabFile = null;
 
             if (DataSaveType != "statonly")
             {
-                file = await GetFileInCabFileAsync(channelLog.file_name);
+                file = cabFile = await GetFileInCabFileAsync(channelLog.file_name);
             }
             
 
@@ -1086,7 +1087,7 @@ namespace GALRALIX.DT.Lib2.DB
 
             if (DataSaveType != "statonly")
             {
-                await file.DeleteAsync();
+                await cabFile.DeleteAsync();
 
                 await channelLog.Delete(DSDeleteOptions.HIDE_ONLY);
             }
