@@ -100,6 +100,16 @@ namespace DT.Tests
             Assert.Equal(3, values[7]);
         }
 
+        // A chunked array handed to a list copy gives its values, across chunks.
+        [Fact]
+        public void ChunkedArrayCopiesItsValuesToAList()
+        {
+            var values = new DSArray<double>(5, 0, 0, 1, false, 7);
+            values[1] = 2;
+            values[6] = 9;
+            Assert.Equal(new double[] { 0, 2, 0, 0, 0, 0, 9 }, System.Linq.Enumerable.ToArray(values));
+        }
+
         // A table read by position, then changed through Remove, Add and Clear, is read by the
         // keys it holds now.
         [Fact]

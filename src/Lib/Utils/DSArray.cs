@@ -1840,9 +1840,14 @@ namespace GALRALIX.Lib.Utils
         {
             GetRowArray().CopyTo(array, arrayIndex);
         }
+        /// <summary>
+        /// Copies the elements through the indexer, one per first-dimension index, as Contains
+        /// reads them.
+        /// </summary>
         public void CopyTo(T[] array, int arrayIndex)
         {
-            GetRowArray().CopyTo(array, arrayIndex);
+            for (int i = 0; i < Count; i++)
+                array[arrayIndex + i] = this[i];
         }
         #endregion
 
